@@ -1,0 +1,7 @@
+/// <summary>
+/// Squirrel uses the default path walking and timed states unchanged.
+/// </summary>
+public class AnimalActor_Squirell : AnimalActor
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty marker component that groups waypoint objects.
+/// </summary>
+public class AnimalWaypointsContainer : MonoBehaviour {
+}

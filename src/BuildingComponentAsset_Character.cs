@@ -1,0 +1,27 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Character component; it only binds the runtime type and the display key.
+/// </summary>
+public class BuildingComponentAsset_Character : BuildingComponentAsset
+{
+    #region Implementation of BuildingComponentAsset
+
+    ///<summary>
+    ///Get Associated Component with this instance.
+    ///</summary>
+    public override Type GetAssociatedComponent()
+    {
+        return typeof(BuildingComponent_Character);
+    }
+
+    ///<summary>
+    ///Get Asset Name of this instance.
+    ///</summary>
+    public override string GetAssetName()
+    {
+        return "Character";
+    }
+    #endregion
+}

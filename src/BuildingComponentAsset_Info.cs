@@ -1,0 +1,28 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Info component; it only binds the runtime type and the display key.
+/// </summary>
+public class BuildingComponentAsset_Info : BuildingComponentAsset
+{
+    #region Implementation of BuildingComponentAsset
+
+    ///<summary>
+    ///Get Associated Component with this instance.
+    ///</summary>
+    public override Type GetAssociatedComponent()
+    {
+        return typeof(BuildingComponent_Info);
+    }
+
+    ///<summary>
+    ///Get Asset Name of this instance.
+    ///</summary>
+    public override string GetAssetName()
+    {
+        return "Info";
+    }
+
+    #endregion
+}

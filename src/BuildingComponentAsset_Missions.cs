@@ -1,0 +1,21 @@
+using UnityEngine;
+using System; 
+
+/// <summary>
+/// Missions component; it only binds the runtime type and the display key.
+/// </summary>
+public class BuildingComponentAsset_Missions : BuildingComponentAsset
+{
+    #region Implementation of BuildingComponentAsset
+
+    ///<summary>
+    ///Get Associated Component with this instance.
+    ///</summary>
+    public override Type GetAssociatedComponent() { return typeof(BuildingComponent_Missions); }
+
+    ///<summary>
+    ///Get Asset Name of this instance.
+    ///</summary>
+    public override string GetAssetName() { return "Missions"; }
+    #endregion
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Types of data request.
+/// </summary>
+public enum DataRequestIdEnum{
+	insertUnique,
+	selectSimple,
+	ccc,
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Callback receiving the retrieved table.
+/// </summary>
+public delegate void OnRetrieveDataDelegate( DataTable dataTable );

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data; the entry is identified only by its itemIndex.
+/// </summary>
+public class DroneListItemData : Gfx2DListItemData
+{
+	public DroneListItemData()
+	{
+		
+
+	}
+}

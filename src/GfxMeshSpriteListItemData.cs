@@ -1,0 +1,10 @@
+using UnityEngine;
+using Alriria.Boardwalk.DataTables;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+
+public class GfxMeshSpriteListItemData : Gfx2DListItemData
+{
+	public Sprite sprite;
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.Events;
+using Alriria.Boardwalk.DataTables;
+using DeltaDNAPopUp1;
+using DeltaDNA;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+
+public class IngameMessage : MonoBehaviour
+{
+	public Gfx2DMesh_Text textItem;
+	public UnityEvent displayEvent;
+	public IngameInfoSystem infoSystem;
+
+	public void Display(string text)
+	{
+		gameObject.SetActive(true);
+		textItem.transform.localScale = Vector3.one;
+		textItem.Rect2D.UpdateFromTransform();
+		textItem.SetText(text);
+		displayEvent.Invoke();
+	}
+
+	public void OnDisplayEnd()
+	{
+		infoSystem.OnMessageDisplayEnd(this);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Boomlagoon.JSON;
+using Gfx2D;
+
+/// <summary>
+/// Has no members; it only marks a list item object.
+/// </summary>
+public class StorageListItem: MonoBehaviour {
+
+}

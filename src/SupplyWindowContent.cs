@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class SupplyWindowContent : TALBEVIAWindowContent
+{
+    /// <summary>
+    /// Adds nothing beyond the base window behaviour.
+    /// </summary>
+    public override void OnOpen()
+    {
+        base.OnOpen();
+    }
+    
+}

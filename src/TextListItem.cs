@@ -1,0 +1,44 @@
+using UnityEngine;
+using NWPDDNA;
+
+/// <summary>
+/// List row for quest text items; completed entries switch to the completed colors and show a check
+/// icon.
+/// </summary>
+public class TextListItem: Gfx2DListItem
+{
+	public Gfx2DMesh_Sprite image;
+	public Gfx2DMesh_Text itemText;
+	public Gfx2DMesh_Sprite checkIcon;
+
+	public TextColors normalColors;
+	public TextColors completedColors;
+
+	public override void SetItem(Gfx2DListItemData itemData)
+	{
+		base.SetItem(itemData);
+
+		RefreshContent();
+	}
+
+	public override void RefreshContent()
+	{
+		QuestTextItemData eventData= data as QuestTextItemData;
+
+		if(eventData.image != null)
+		{
+			image.SetSprite(eventData.image);
+		}
+		else
+		{
+			// The image is hidden when there is none but is never reactivated here, so a reused
+			// row stays without an image.
+			image.gameObject.SetActive(false);
+		}
+		
+		itemText.gameObject.SetActive(true);
+		itemText.SetText(eventData.text);
+		itemText.SetColors(eventData.bDone ? completedColors : normalColors);
+		checkIcon.gameObject.SetActive(eventData.bDone);
+	}
+}
