@@ -1,4 +1,3 @@
-using Gfx2D;
 using Event = Spine.Event;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,7 @@
-using DorlaBex.Messages;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using DorlaBex.Messages.LowLevelMessages;
 
 public enum BuildingWidgetBuildingItemFormEnum
 {

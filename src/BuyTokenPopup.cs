@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Gfx2D;
 using UnityEngine.Events;
 
 public class BuyTokenPopup : Gfx2DComponent

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// One row per entry of the quest manager's event quest list; the row's item index is the position

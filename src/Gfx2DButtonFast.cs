@@ -69,7 +69,7 @@ public class  Gfx2DButtonFast : Gfx2DInputReceiverBase
     /// <summary>
     /// bShowChildren turns every child on or off, whatever their earlier state.
     /// </summary>
-    public void SetInteractive(bool bInteractive, bool bShowChildren)
+    public void SetInteractive(bool bInteractive, bool bShowChildren = true)
     {
 		if (icon == null)
 		{

@@ -220,7 +220,7 @@ public class Gfx2DInputManager : MonoBehaviour
 		Util.DumpParentChain( gameObject, "InputManager.OnDisable" );
 	}
 	
-	public static void CaptureInput(Gfx2DInputReceiverBase receiver, MonoBehaviour captureSource)
+	public static void CaptureInput(Gfx2DInputReceiverBase receiver, MonoBehaviour captureSource = null)
 	{
 		if( (bool) ms_instance && ms_instance.m_captureSource == null )
 		{
@@ -238,7 +238,7 @@ public class Gfx2DInputManager : MonoBehaviour
 		}
 	}
 	
-	public static void ReleaseInput(Gfx2DInputReceiverBase receiver, MonoBehaviour captureSource)
+	public static void ReleaseInput(Gfx2DInputReceiverBase receiver, MonoBehaviour captureSource = null)
 	{
 		if( (bool) ms_instance && ms_instance.m_inputCaptor == receiver )
 		{
@@ -324,7 +324,7 @@ public class Gfx2DInputManager : MonoBehaviour
 	/// Counts every channel not off, including held still fingers; idx is the position among those,
 	/// not the channel id.
 	/// </summary>
-	public InputChannel GetActiveInput(int idx)
+	public InputChannel GetActiveInput(int idx = 0)
 	{
 		int j = 0;
 		for(int i = 0; i < s_maxInputChannels; ++i)

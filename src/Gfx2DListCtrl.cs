@@ -16,7 +16,8 @@ public class Gfx2DListCtrl : Gfx2DInputReceiverBase, IGfx2DLayoutComponent, IGfx
     public enum ScrollMode
     {
         off,
-        on
+        on,
+        none = off
     }
 
     public delegate void UpdateLayoutDelegate();
@@ -903,7 +904,7 @@ public class Gfx2DListCtrl : Gfx2DInputReceiverBase, IGfx2DLayoutComponent, IGfx
         return itemIndex;
     }
 
-    public virtual int GetFirstVisibleItem(bool lookForward)
+    public virtual int GetFirstVisibleItem(bool horizontal)
     {
         int firstItemIndex = -1;
         float minDistanceToMaskPosition = float.MaxValue;

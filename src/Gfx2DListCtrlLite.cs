@@ -78,7 +78,7 @@ public class Gfx2DListCtrlLite : Gfx2DComponent, IGfx2DList
 	/// Add one item data to the list
 	/// </summary>
 	/// <param name="itemData"></param>
-	public void AddItem(Gfx2DListItemData itemData, bool bRefreshLayout)
+	public void AddItem(Gfx2DListItemData itemData, bool bRefreshLayout = true)
 	{
 		Gfx2DListItem item = (Gfx2DListItem)GameObject.Instantiate(templateItem);
 		item.gameObject.SetActive(true);

@@ -10,6 +10,7 @@ public class Gfx2DMesh : Gfx2DComponent
     public enum RotateEnum
     {
     	_none = 0,
+    	none = _none,
     	_90cw = 1,
     	_180  = 2,
     	_90ccw = 3

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alriria.Boardwalk.DataTables;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif

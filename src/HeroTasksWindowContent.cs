@@ -1,6 +1,5 @@
 using UnityEngine;
 using Spine;
-using DarkTonic.MasterAudio;
 using System.Collections.Generic;
 
 public class HeroTasksWindowContent : NWPWindowContent

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 using UnityEngine.Events;
-using CodeStage.AntiCheat.Objects;
 
 public class IAPShopWindowContent : NWPWindowContent
 {

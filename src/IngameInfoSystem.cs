@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using Alriria.Boardwalk.DataTables;
-using DeltaDNAPopUp1;
 using DeltaDNA;
 #if UNITY_EDITOR
 using UnityEditor;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DravaVel.FeedBackSystem;
 
 /// <summary>
 /// Forwards taps on a building plate to its building; a missing model or instance is ignored.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Alriria.Boardwalk.DataTables;
-using DeltaDNAPopUp1;
 using DeltaDNA;
 #if UNITY_EDITOR
 using UnityEditor;

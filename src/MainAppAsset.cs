@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Raltatia;
-using Raltatia.Ui;
-using Raltatia.Gui;
 
 [CreateAssetMenu(fileName = "MainAppAsset", menuName = "MainAppAsset", order = 0)]
 public class MainAppAsset : ScriptableObject

@@ -1,6 +1,4 @@
-using DorlaBex.Data;
 using DorlaBex.Utils;
-using DorlaBex.User;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

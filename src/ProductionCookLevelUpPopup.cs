@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DorlaBex.Meadows;
 using DorlaBex.UI;
 
 public class ProductionCookLevelUpPopup : Gfx2DComponent

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FMODUnity;
 using DorlaBex.UI;
 
 public class ProductionProductItemTooltip : ProductItemTooltip

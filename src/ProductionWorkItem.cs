@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using DanielLochner.Assets.SimpleScrollSnap;
 using DorlaBex.UI;
 
 public class ProductionWorkItemData : Gfx2DListItemData

@@ -1,4 +1,3 @@
-using DorlaBex.Data;
 using DorlaBex.User;
 using System.Collections;
 using System.Collections.Generic;

@@ -67,7 +67,7 @@ public class RewardHudItem : Gfx2DComponent
 		{
 			// The product's own collect sound is used unless it is left at the default, in which
 			// case the global default is played.
-			string productsFX = productAmount.product.collectSfxId.Value != DorlaBex.Utils.DynamicEnum<TEnumTypeAudioEventId>.DefaultValue ? productAmount.product.collectSfxId.Value : AudioManager.Instance.audioManagerAsset.sfxData.defaultSfx.collectProductId.Value;
+			string productsFX = productAmount.product.collectSfxId.Value != DynamicEnum<TEnumTypeAudioEventId>.DefaultValue ? productAmount.product.collectSfxId.Value : AudioManager.Instance.audioManagerAsset.sfxData.defaultSfx.collectProductId.Value;
 			AudioManager.Instance.OnEvent(productsFX);
 		}
 	}

@@ -1,4 +1,3 @@
-using Gfx2D;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;

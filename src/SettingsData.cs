@@ -1,4 +1,3 @@
-using Raltatia;
 using UnityEngine;
 using System.Collections.Generic;
 

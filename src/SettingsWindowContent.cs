@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Gfx2D;
 using DeltaDNA;
 using WebView;
 using Legal;

@@ -1,5 +1,3 @@
-using Boomlagoon.JSON;
-using Gfx2D;
 using System;
 using System.Collections;
 using System.Collections.Generic;

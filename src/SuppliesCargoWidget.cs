@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DorlaBex.Utils;
-using DorlaBex.ShopManagement;
 using DorlaBex.UI;
-using DorlaBex.Events;
 
 /// <summary>
 /// Cargo grid for the selected courier vehicle. statusList is the per-cell model and itemList the

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DorlaBex.UI;
-using Util;
 using Random = UnityEngine.Random;
 
 
@@ -482,7 +481,7 @@ public class TakeAwayOrderListItem : Gfx2DListItem
 					currentDismisTime = remainingTime;
 					if (currentState == TakeAwayOrderState.Dismised)
 					{
-						dismissTimer.SetText(Util.Util.DurationToString(currentDismisTime));
+						dismissTimer.SetText(Util.DurationToString(currentDismisTime));
 
 						ProductAmount speedUpProdCost = GetSpeedUpCost();
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Util;
 
 /// <summary>
 /// A list that puts each item on a fixed anchor from predefinePosition instead of laying items out.

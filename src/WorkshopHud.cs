@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Util;
-using PersistentObjectExtensions;
 
 
 public class WorkshopHud : BuildingHud
