@@ -347,6 +347,7 @@ public class MainGameObject : MonoBehaviour
         if (hudObject == null && mainDlcAsset.mainAppAsset != null)
         {
             hudObject = LoadPrefab(mainDlcAsset.mainAppAsset.hudPrefab, uiCamera, true);
+            topBar = hudObject.GetComponentInChildren<TopBar>(true);
         }
 
         loadingScreen.newProgress = 0.15f;

@@ -117,7 +117,7 @@ public class MessageBox : MonoBehaviour
 		/// With setOnButton true only the first entry is used, so an empty list throws. Otherwise
 		/// the list is copied, and later changes to the caller's list don't reach the box.
 		/// </summary>
-		public MessageBoxData(List<ProductAmount> productList, bool setOnButton)
+		public MessageBoxData(List<ProductAmount> productList, bool setOnButton = false)
 		{
 			if (setOnButton)
 			{
@@ -136,7 +136,7 @@ public class MessageBox : MonoBehaviour
 			this.productList = new List<ProductAmount>(productList);
 		}
 
-		public MessageBoxData(ProductAmount productList, bool setOnButton)
+		public MessageBoxData(ProductAmount productList, bool setOnButton = false)
 		{
 			if (setOnButton)
 			{
@@ -251,12 +251,12 @@ public class MessageBox : MonoBehaviour
 		}
 	}
 
-	public void ShowMessageByAction(MessageActionType action, MessageBoxData data, OnBtnDelegate btnDelegateYes, OnBtnDelegate btnDelegateNo, OnBtnDelegate btnDelegateCancel, float inputDelay = 0f)
+	public void ShowMessageByAction(MessageActionType action, MessageBoxData data = null, OnBtnDelegate btnDelegateYes = null, OnBtnDelegate btnDelegateNo = null, OnBtnDelegate btnDelegateCancel = null, float inputDelay = 0f)
 	{
-		ShowMessage(action, data, btnDelegateYes, btnDelegateNo, btnDelegateCancel, inputDelay);
+		ShowMessage(action, data ?? new MessageBoxData(), btnDelegateYes, btnDelegateNo, btnDelegateCancel, inputDelay);
 	}
 
-	public void ShowMessageDefault(OnBtnDelegate btnDelegateYes, OnBtnDelegate btnDelegateNo, OnBtnDelegate btnDelegateCancel, string message = "", string title = "", float inputDelay = 0f)
+	public void ShowMessageDefault(OnBtnDelegate btnDelegateYes, OnBtnDelegate btnDelegateNo = null, OnBtnDelegate btnDelegateCancel = null, string message = "", string title = "", float inputDelay = 0f)
 	{
 		ShowMessage(MessageActionType.Default, new MessageBoxData(message, title), btnDelegateYes, btnDelegateNo, btnDelegateCancel, inputDelay);
 	}

@@ -6,6 +6,8 @@ public class ObjectLoader : MonoBehaviour
     public List<GameObject> removeObjectList;
     public List<GameObject> loadObjectList;
 
+    // Values passed to Signal by the objects the loading stages wait for.
+    public static class LoadSignal { public const int CharacterManager = 1; }
     static ObjectLoader ms_instance;
     public static ObjectLoader Instance { get { return ( ms_instance ); } }
 

@@ -25,7 +25,7 @@ public class RewardHudItem : Gfx2DComponent
 	/// Starts a reward icon flying from start to end over duration seconds. A layer of -1 means
 	/// defaultLayer. zOffset is applied even when it is -1.
 	/// </summary>
-	public void Set(ProductAmount productAmount, Vector2 _startPoint, Vector2 _endPoint, float duration, int layer = -1, int zOffset = -1)
+	public void Set(ProductAmount productAmount, Vector2 _startPoint, Vector2 _endPoint, float duration = 0.5f, int layer = -1, int zOffset = -1)
 	{
 		gameObject.SetActive(true);
 

@@ -13,7 +13,7 @@ using Legal;
 /// editor.
 /// </summary>
 [ExecuteInEditMode()]
-public class SettingsWindowContent : TALBEVIAWindowContent
+public class SettingsWindowContent : NWPWindowContent
 {
 	public string feedbackUrl = string.Empty;
 

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Hashtable = System.Collections.Generic.Dictionary<string,object>;
 using ArrayList = System.Collections.Generic.List<object>;
 
-public class StorageWindowContent : TALBEVIAWindowContent {
+public class StorageWindowContent : NWPWindowContent {
     public Gfx2DListCtrl productList;
     public Gfx2DMesh_Text capacityText;
     public SellPopup sellPopup;

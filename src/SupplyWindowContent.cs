@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class SupplyWindowContent : TALBEVIAWindowContent
+public class SupplyWindowContent : NWPWindowContent
 {
     /// <summary>
     /// Adds nothing beyond the base window behaviour.

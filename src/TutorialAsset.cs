@@ -15,7 +15,7 @@ public class TutorialAsset : ScriptableObject
     /// </summary>
     public enum InputType
     {
-        tap = 0,
+        click = 0,
         hold = 1,
         drag = 2,
         drop = 3,

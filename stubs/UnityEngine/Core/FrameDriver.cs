@@ -49,6 +49,9 @@ namespace UnityEngine
 			AsyncOperation.ClearWatched();
 			SceneManager.Clear();
 			Resources.Clear();
+			Input.Reset();
+			Screen.width = 1280;
+			Screen.height = 720;
 			deltaTime = DefaultDeltaTime;
 			Time.Reset(deltaTime);
 		}
