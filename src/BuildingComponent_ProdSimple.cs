@@ -325,8 +325,8 @@ public class BuildingComponent_ProdSimple : BuildingComponent
 				}
 			}
 
-			if (SELSAREX.Instance) {
-				SELSAREX.Instance.SendCollectProductFromBuildingsEvent(buildingInstance.buildingAsset, collectedProducts);
+			if (NWPDDNA.Instance) {
+				NWPDDNA.Instance.SendCollectProductFromBuildingsEvent(buildingInstance.buildingAsset, collectedProducts);
 			}
 				
 			// Saves before the HUD and events so the collected state persists even if a later step

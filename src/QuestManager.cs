@@ -484,7 +484,7 @@ public class QuestManager : MonoBehaviour
 			// A quest is registered only when dequeued. EnqueueQuest therefore checks against
 			// quests already processed.
 			m_storyLineQuestDic[rootQuestAsset.questId] = rootQuestAsset;
-			foreach (var unlockQuestAsset in rootQuestAsset.unlockQuests)
+			foreach (SimpleQuestAsset unlockQuestAsset in rootQuestAsset.unlockQuests)
 			{
 				if (unlockQuestAsset != null)
 				{
@@ -857,7 +857,7 @@ public class QuestManager : MonoBehaviour
     private void UnlockNextQuests(SimpleQuestAsset quest, double endTime)
     {
 		var questInsertQuery = EventInsertHelper.ConstructInsertQuery((int)Statistics.EventOpType.playerStart, LevelManager.Instance.CurrentMapId, TimeManager.UtcTime);
-		foreach (var unlockQuestAsset in quest.unlockQuests)
+		foreach (SimpleQuestAsset unlockQuestAsset in quest.unlockQuests)
 		{
 			questInsertQuery = UnlockQuest(unlockQuestAsset, questInsertQuery, endTime);
 		}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using NWPDDNA;
 using DorlaBex.UI;
 
 /// <summary>

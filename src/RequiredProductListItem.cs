@@ -1,5 +1,5 @@
 using UnityEngine;
-using NWPDDNA;
+using static NWPDDNA;
 using System.Collections.Generic;
 using DorlaBex.UI;
 

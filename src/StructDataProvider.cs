@@ -9,8 +9,8 @@ public class DataProviderLocal : DataProvider
     {
         // The slots are filled before base.Init so their dataProvider gets set. Other ids stay
         // null.
-        m_requestArr[(int)DataRequestIdEnum.INSERT_UNIQUE] = new DataRequestTemplate_InsertUnique();
-        m_requestArr[(int)DataRequestIdEnum.SELECT_SIMPLE] = new DataRequestTemplate_SelectSimple();
+        m_requestArr[(int)DataRequestIdEnum.insertUnique] = new DataRequestTemplate_InsertUnique();
+        m_requestArr[(int)DataRequestIdEnum.selectSimple] = new DataRequestTemplate_SelectSimple();
         base.Init();
     }
 
@@ -38,5 +38,5 @@ public class SerializedCharacter
     public int exp;
     public int stamina;
     public double time;
-    public CharacterStatusEnum status;
+    public HeroActor.HeroStatusEnum status;
 }

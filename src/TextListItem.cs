@@ -1,5 +1,4 @@
 using UnityEngine;
-using NWPDDNA;
 
 /// <summary>
 /// List row for quest text items; completed entries switch to the completed colors and show a check

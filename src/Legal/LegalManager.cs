@@ -3,7 +3,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using NWPDDNA = AiUnity.NetworkSupportSystem.Core.NWPDDNA;
 
 namespace Legal
 {

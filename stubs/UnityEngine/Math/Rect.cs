@@ -40,6 +40,12 @@ namespace UnityEngine
 		// Min edges inclusive, max edges exclusive.
 		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 		public bool Contains(Vector3 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
+		// allowInverse: a rect with a negative width or height is tested as its normalised rect.
+		public bool Contains(Vector3 point, bool allowInverse)
+		{
+			if (!allowInverse) return Contains(point);
+			return MinMaxRect(Mathf.Min(xMin, xMax), Mathf.Min(yMin, yMax), Mathf.Max(xMin, xMax), Mathf.Max(yMin, yMax)).Contains(point);
+		}
 		public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
 
 		public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
