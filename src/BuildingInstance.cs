@@ -278,7 +278,7 @@ public class BuildingInstance : MonoBehaviour
         return m_currentStateImpl;
     }
 
-    public void SetState(string stateId, bool bSerialize)
+    public void SetState(string stateId, bool bSerialize = false)
     {
         m_currentStateImpl = stateId;
 
@@ -699,7 +699,7 @@ public class BuildingInstance : MonoBehaviour
         }
     }
 
-    public void SetSuspended(bool bSuspended)
+    public void SetSuspended(bool bSuspended = true)
     {
         // Suspending also stops work, but resuming leaves IsWorking as it was; components must set
         // it again.

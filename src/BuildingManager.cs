@@ -311,7 +311,7 @@ public class BuildingManager : ManagerBase
     /// Pooled plates are reused last in, first out. New ones go into allBuildingPlates so zoom
     /// scaling and layer changes reach every plate ever made.
     /// </summary>
-    public BuildingPlate AcquireBuildingPlate(TutorialItemIdEnum tutorialId, TutorialAsset tutorialAsset)
+    public BuildingPlate AcquireBuildingPlate(TutorialItemIdEnum tutorialId = null, TutorialAsset tutorialAsset = null)
     {
         // Choose from list
         BuildingPlate buildingPlate = null;
@@ -1048,7 +1048,7 @@ public class BuildingManager : ManagerBase
         return buildingToTest;
     }
 
-    public void SelectBuilding(BuildingInstance building, bool bSelect)
+    public void SelectBuilding(BuildingInstance building, bool bSelect = true)
     {
         if (building != null)
         {
@@ -1395,7 +1395,7 @@ public class BuildingManager : ManagerBase
     }
 
 
-    public void FocusOnBuilding(BuildingInstance building, FocusEndDelegate _focusEndDelegate)
+    public void FocusOnBuilding(BuildingInstance building, FocusEndDelegate _focusEndDelegate = null)
     {
         if (m_mapCameraState == BuildingManager.MapCameraState.State_ZoomRotate || m_mapCameraState == BuildingManager.MapCameraState.State_FixRotate)
             return;
@@ -1413,7 +1413,7 @@ public class BuildingManager : ManagerBase
         m_mapCameraState = MapCameraState.State_CameraCloseUp;
     }
 
-    public void FocusOnPosition(Vector3 position, FocusEndDelegate _focusEndDelegate)
+    public void FocusOnPosition(Vector3 position, FocusEndDelegate _focusEndDelegate = null)
     {
         if (m_mapCameraState == BuildingManager.MapCameraState.State_ZoomRotate || m_mapCameraState == BuildingManager.MapCameraState.State_FixRotate)
             return;

@@ -25,4 +25,16 @@ public class DefaultSfx : ScriptableObject
 
     public ButtonSfx buttonSfx;
     public DragDropSfx dragDropSfx;
+
+    /// <summary>
+    /// Shared event ids; most stand in for a building or product id left at the default.
+    /// </summary>
+    public AudioEventIdEnum buttonDown;
+    public AudioEventIdEnum loadingSfxId;
+    public AudioEventIdEnum collectProductId;
+    public AudioEventIdEnum selectBuildingId;
+    public AudioEventIdEnum startBuildingId;
+    public AudioEventIdEnum stillBuildingId;
+    public AudioEventIdEnum finalizeBuildingId;
+    public AudioEventIdEnum debrisFinalizeId;
 }

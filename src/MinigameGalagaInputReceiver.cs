@@ -23,7 +23,7 @@ public class MinigameGalagaInputReceiver : Gfx2DInputReceiverBase {
             case Gfx2DInputTypeEnum.down:
                 // The first touch starts the game; since state is checked again below, the same
                 // touch also sets firing if Play leaves the game Running.
-                if (MinigameGalagaManager.galagaInstance.state == MinigameGalagaManager.MinigameState.Init)
+                if (MinigameGalagaManager.galagaInstance.state == MinigameGalagaManager.MinigameState.WaitOnStart)
                 {
                     MinigameGalagaManager.galagaInstance.Play();
                 }

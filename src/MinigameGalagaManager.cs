@@ -386,7 +386,7 @@ public class MinigameGalagaManager : MinigameManager
 
         if (playerShip.onDestroy != null)
         {
-            playerShip.onDestroy();
+            playerShip.onDestroy.Invoke();
         }
 
         SpawnPlayer(asset.playerSpawnDelay);

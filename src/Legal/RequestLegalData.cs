@@ -1,5 +1,4 @@
 using UnityEngine;
-using AiUnity.NetworkSupportSystem.Core;
 
 namespace Legal
 {

@@ -1,4 +1,3 @@
-using AiUnity.NetworkSupportSystem.Core;
 using UnityEngine;
 
 namespace Legal

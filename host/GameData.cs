@@ -1,0 +1,204 @@
+// The engine's part: the game's assets and prefabs, made in code as the project's asset files would hold them,
+// small: five products, two categories with a road, a storage and a farm, three xp levels, one quest, an 8x8 map.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public class GameData
+	{
+		public GlobalValues globalValues;
+		public Material spriteMaterial, textMaterial, terrainMaterial;
+		public Font font;
+		public Sprite blankSprite;
+
+		public ProductAsset coins, gems, xp, population, fruit;
+		public BuildingAsset road, storage, farm;
+		public BuilderAsset builderAsset;
+		public QuestManagerAsset questManagerAsset;
+		public SimpleQuestAsset firstQuest;
+
+		public LoadingSequenceAsset devLoadingSequence, releaseLoadingSequence;
+		public MainDlcAsset mainDlcAsset;
+		public MainDlcAssetHolder mainDlcAssetHolder;
+		public MainAppAsset mainAppAsset;
+		public Legal.RequestsDataAsset requestsDataAsset;
+
+		public RequestManagerController reqManagerControllerPrefab;
+		public GameObject analyticsPrefab;
+
+		public static GameData Make(Transform prefabs)
+		{
+			var d = new GameData();
+			d.MakeGlobalValues();
+			d.spriteMaterial = new Material(new Shader("Gfx2D/Sprite"));
+			d.textMaterial = new Material(new Shader("Gfx2D/Text"));
+			d.terrainMaterial = new Material(new Shader("Terrain"));
+			d.font = new Font("Blank");
+			d.blankSprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+			d.MakeBuilderData();
+			d.MakeRequestAssets();
+			d.MakeMainAssets();
+			return d;
+		}
+
+		// --- Dynamic enums: the value lists the project's GlobalValues asset holds (CreateInstance constructs each list) ---
+		void MakeGlobalValues()
+		{
+			globalValues = Asset<GlobalValues>("GlobalValues");
+			Values(globalValues.mapIdEnumData, MapId);
+			Values(globalValues.usageEnumData, "none", "ground", "building", "resource");
+			Values(globalValues.terrainTypeEnumData, "none", "grass", "road", "water");
+		}
+
+		static void Values<T>(GlobalValues.DynamicEnumData<T> list, params string[] values) where T : TEnumBase
+		{
+			list.values = new List<string>(values);
+			list.defaultValue = values[0];
+		}
+
+		// --- Builder data: products, buildings, categories, xp levels, the map config ---
+		ProductAsset Product(string id, bool consumable = true)
+		{
+			var p = Asset<ProductAsset>(id);
+			p.id = id;
+			p.displayName = id;
+			p.uiSprite = blankSprite;
+			p.consumable = consumable;
+			return p;
+		}
+
+		static BuildingAsset Building(string id, params ScriptableObject[] components)
+		{
+			var b = Asset<BuildingAsset>(id);
+			b.baseBuildingAsset = b;
+			b.componentList = new List<ScriptableObject>(components);
+			foreach (ScriptableObject c in components)
+				((BuildingComponentAsset)c).buildingAsset = b;
+			return b;
+		}
+
+		static BuildingCategory Category(string id, bool showInMenu, params BuildingAsset[] buildings)
+		{
+			var c = Asset<BuildingCategory>(id);
+			c.id = id;
+			c.displayName = id;
+			c.showInMenu = showInMenu;
+			c.buildingList = new List<BuildingAsset>(buildings);
+			return c;
+		}
+
+		void MakeBuilderData()
+		{
+			coins = Product("coins");
+			gems = Product("gems");
+			xp = Product("xp");
+			population = Product("population", false);
+			population.populationCurrency = true;
+			fruit = Product("fruit");
+
+			road = Building("road", Asset<BuildingComponentAsset_Build>("road_build"), Asset<BuildingComponentAsset_Road>("road_road"));
+			var storageComponent = Asset<BuildingComponentAsset_Storage>("storage_storage");
+			storage = Building("storage", Asset<BuildingComponentAsset_Build>("storage_build"), storageComponent);
+			var prod = Asset<BuildingComponentAsset_ProdSimple>("farm_prod");
+			farm = Building("farm", Asset<BuildingComponentAsset_Build>("farm_build"), prod);
+			fruit.buildingForProduction = farm;
+
+			builderAsset = Asset<BuilderAsset>("BuilderAsset");
+			builderAsset.productList = new List<ProductAsset> { coins, gems, xp, population, fruit };
+			builderAsset.populationCurrencyProduct = population;
+			builderAsset.categoryList = new List<BuildingCategory>
+			{
+				Category("roads", true, road),
+				Category("buildings", true, storage, farm),
+			};
+			builderAsset.buildingComponentsOrder = Asset<BuildingComponentsOrder>("BuildingComponentsOrder");
+			builderAsset.buildingMenuAsset = Asset<BuildingMenuAsset>("BuildingMenuAsset");
+			builderAsset.buildingPlateAsset = Asset<BuildingPlateAsset>("BuildingPlateAsset");
+			builderAsset.xpLevels = new List<BuilderAsset.UserLevelData>
+			{
+				new BuilderAsset.UserLevelData { xp = 0 },
+				new BuilderAsset.UserLevelData { xp = 100, rewards = { new ProductAmount(coins, 50) } },
+				new BuilderAsset.UserLevelData { xp = 200, rewards = { new ProductAmount(gems, 5) } },
+			};
+			var config = Asset<TownMapConfigAsset>("TownMapConfig");
+			config.sectorRows = 4;
+			config.sectorColumns = 4;
+			builderAsset.townMapConfigAsset = config;
+
+			// One storyline quest: the start of the quest line.
+			firstQuest = Asset<SimpleQuestAsset>("quest_first");
+			firstQuest.reward = new List<ProductAmount> { new ProductAmount(coins, 20), new ProductAmount(xp, 10) };
+			questManagerAsset = Asset<QuestManagerAsset>("QuestManagerAsset");
+			questManagerAsset.storyQuests = new List<QuestManagerAsset.QuestTreeRoot> { new QuestManagerAsset.QuestTreeRoot { startQuest = firstQuest } };
+		}
+
+		// --- The request controller (legal and game requests) and the analytics object ---
+		void MakeRequestAssets()
+		{
+			requestsDataAsset = Asset<Legal.RequestsDataAsset>("RequestsDataAsset");
+			requestsDataAsset.isOpenBeta = true;
+			requestsDataAsset.androidGameID = "parkbuilder";
+			requestsDataAsset.iosGameID = "parkbuilder";
+			requestsDataAsset.serverAddress = legalServerAddress;
+			requestsDataAsset.getEula = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = "/getEula" };
+			requestsDataAsset.acceptEula = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = "/acceptEula" };
+			requestsDataAsset.gdprLink = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.get, apiName = "/gdprLink" };
+			requestsDataAsset.gdprInfo = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.get, apiName = "/gdprInfo" };
+			requestsDataAsset.userRegistration = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = "/user" };
+
+			GameObject go = Prefab("RequestManagerController");
+			reqManagerControllerPrefab = go.AddComponent<RequestManagerController>();
+			reqManagerControllerPrefab.reqManager = go.AddComponent<RequestManager>();
+			reqManagerControllerPrefab.user = go.AddComponent<DorlaBex.User.User>();
+			reqManagerControllerPrefab.requestSet = requestsDataAsset;
+			reqManagerControllerPrefab.requestSetOpenBeta = requestsDataAsset;
+
+			analyticsPrefab = Prefab("Analytics");
+			analyticsPrefab.AddComponent<NWPDDNA>();
+			analyticsPrefab.AddComponent<NWPDDNAInventoryEventSender>();
+		}
+
+		// --- Loading sequences, the DLC asset and the app asset with its prefabs ---
+		LoadingSequenceAsset Sequence(string name)
+		{
+			var logo = Asset<LoadingStageAsset_Logo>("Logo");
+			logo.displayTime = 1f;
+			logo.useFadeOut = true;
+			var disclaimer = Asset<LoadingStageAsset_Disclaimer>("Disclaimer");
+			disclaimer.id = DisclaimerStageId;
+			disclaimer.useFadeOut = true;
+			var loading = Asset<LoadingStageAsset_Loading>("Loading");
+			loading.useFadeOut = true;
+			var seq = Asset<LoadingSequenceAsset>(name);
+			seq.stageList = new List<LoadingStageAsset> { logo, disclaimer, loading };
+			return seq;
+		}
+
+		void MakeMainAssets()
+		{
+			devLoadingSequence = Sequence("DevLoadingSequence");
+			releaseLoadingSequence = Sequence("ReleaseLoadingSequence");
+
+			mainAppAsset = Asset<MainAppAsset>("MainAppAsset");
+			mainAppAsset.managersPrefab = Prefabs.Managers(this);
+			mainAppAsset.hudPrefab = Prefabs.Hud(this);
+			mainAppAsset.buildingMenuPrefab = Prefabs.BuildingMenu(this);
+			mainAppAsset.windowPrefab = Prefabs.Window(this);
+			mainAppAsset.messageBoxPrefab = Prefabs.MessageBox(this);
+			mainAppAsset.minigameMessageBoxPrefab = Prefabs.MinigameMessageBox(this);
+			mainAppAsset.tutorialWidget = Prefabs.TutorialWidget(this);
+			mainAppAsset.ingameInfoPrefab = Prefabs.IngameInfo(this);
+
+			mainDlcAsset = Asset<MainDlcAsset>("MainDlcAsset");
+			mainDlcAsset.builderAsset = builderAsset;
+			mainDlcAsset.mainAppAsset = mainAppAsset;
+			mainDlcAsset.audioManagerPrefab = Prefabs.AudioManager(this);
+			mainDlcAsset.loadingScreenPrefab = Prefabs.LoadingScreen(this);
+			mainDlcAsset.storyboard = Prefabs.Storyboard(this);
+			mainDlcAssetHolder = Asset<MainDlcAssetHolder>("MainDlcAssetHolder");
+			mainDlcAssetHolder.asset = mainDlcAsset;
+		}
+	}
+}
