@@ -21,7 +21,6 @@ namespace Host
 
 		public LoadingSequenceAsset devLoadingSequence, releaseLoadingSequence;
 		public MainDlcAsset mainDlcAsset;
-		public MainDlcAssetHolder mainDlcAssetHolder;
 		public MainAppAsset mainAppAsset;
 		public Legal.RequestsDataAsset requestsDataAsset;
 
@@ -142,9 +141,9 @@ namespace Host
 			requestsDataAsset.androidGameID = "parkbuilder";
 			requestsDataAsset.iosGameID = "parkbuilder";
 			requestsDataAsset.serverAddress = legalServerAddress;
-			requestsDataAsset.getEula = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = "/getEula" };
-			requestsDataAsset.acceptEula = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = "/acceptEula" };
-			requestsDataAsset.gdprLink = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.get, apiName = "/gdprLink" };
+			requestsDataAsset.getEula = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = LegalServer.GetEulaPath };
+			requestsDataAsset.acceptEula = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = LegalServer.AcceptEulaPath };
+			requestsDataAsset.gdprLink = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.get, apiName = LegalServer.GdprLinkPath };
 			requestsDataAsset.gdprInfo = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.get, apiName = "/gdprInfo" };
 			requestsDataAsset.userRegistration = new Legal.RequestsDataAsset.RequestData { method = RequestBase.MethodEnum.post, apiName = "/user" };
 
@@ -197,8 +196,6 @@ namespace Host
 			mainDlcAsset.audioManagerPrefab = Prefabs.AudioManager(this);
 			mainDlcAsset.loadingScreenPrefab = Prefabs.LoadingScreen(this);
 			mainDlcAsset.storyboard = Prefabs.Storyboard(this);
-			mainDlcAssetHolder = Asset<MainDlcAssetHolder>("MainDlcAssetHolder");
-			mainDlcAssetHolder.asset = mainDlcAsset;
 		}
 	}
 }

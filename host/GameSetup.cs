@@ -55,18 +55,17 @@ namespace Host
 		/// <summary>A prefab: a child of the inactive holder, so it gets no Awake until instantiated.</summary>
 		internal static GameObject Prefab(string name) { return Obj(name, s_prefabs); }
 
-		/// <summary>A Gfx2D element: a rect (the layout node every Gfx2D script reads) plus the script.</summary>
+		/// <summary>A Gfx2D element: the script, on a rect (the layout node Gfx2D scripts read) unless it is an element itself.</summary>
 		internal static T Rect<T>(string name, Transform parent) where T : Component
 		{
 			GameObject go = Obj(name, parent);
-			if (typeof(T) != typeof(Gfx2DRect)) go.AddComponent<Gfx2DRect>();
+			if (!typeof(Gfx2DElement).IsAssignableFrom(typeof(T))) go.AddComponent<Gfx2DRect>();
 			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
 
 		internal static Gfx2DMesh_Sprite Sprite(GameObject go)
 		{
-			var s = go.AddComponent<Gfx2DMesh_Sprite>();
-			return s;
+			return go.AddComponent<Gfx2DMesh_Sprite>();
 		}
 
 		internal static Gfx2DMesh_Text Text(string name, Transform parent)
@@ -158,7 +157,7 @@ namespace Host
 			services.AddComponent<Gfx2DMaterialManager>();
 			services.AddComponent<Gfx2DInputManager>();
 
-			main.mainDlcAssetHolder = data.mainDlcAssetHolder;
+			main.mainDlcAssetHolder.asset = data.mainDlcAsset;
 			main.releaseLoadingSequence = data.releaseLoadingSequence;
 			main.devLoadingSequence = data.devLoadingSequence;
 			main.reqManagerControllerPrefab = data.reqManagerControllerPrefab;

@@ -64,8 +64,8 @@ public class BuildingMenu : Gfx2DComponent
     }
 
     /// <summary>
-    /// Shows a button for each entry, set up by the selected building's components. Without a
-    /// list the last menu opens again.
+    /// Shows a button for each entry, set up by the components of the building being placed or
+    /// else of the selected one. Without a list the last menu opens again.
     /// </summary>
     public void Open(List<MenuButtonData> menu = null, bool bExclusive = false)
     {
@@ -82,7 +82,10 @@ public class BuildingMenu : Gfx2DComponent
         m_bOpen = true;
         gameObject.SetActive(true);
 
-        BuildingInstance building = BuildingManager.Instance != null ? BuildingManager.Instance.m_selectedBuilding : null;
+        // A building being placed gets its menu before it is selected.
+        BuildingManager buildingManager = BuildingManager.Instance;
+        BuildingInstance building = buildingManager == null ? null :
+            (buildingManager.m_tempBuilding != null ? buildingManager.m_tempBuilding : buildingManager.m_selectedBuilding);
         for (int i = 0; i < m_menu.Count; i++)
         {
             if (i >= m_buttons.Count)

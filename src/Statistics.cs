@@ -211,6 +211,11 @@ public static class Statistics
         Record(EventOpType.productStart, EventProductInsertHelper.ConstructInsertQuery((int)ProductOpType.start, product.id, amount), product.id, amount);
     }
 
+    public static void OnEventStartProduct(BuildingComponentAsset_Production.ProductData productData, int amount)
+    {
+        OnEventStartProduct(productData.product, amount);
+    }
+
     public static void OnEventSpeedUpProduct(ProductAsset product, int amount, ProductAsset costProduct, int cost)
     {
         Record(EventOpType.productSpeedUp, EventProductInsertHelper.ConstructInsertQuery((int)ProductOpType.speedUp, product.id, amount) +

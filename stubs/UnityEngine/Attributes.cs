@@ -93,3 +93,13 @@ namespace UnityEngine
 		public ContextMenu(string itemName) { menuItem = itemName; }
 	}
 }
+
+namespace UnityEngine.Serialization
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class FormerlySerializedAsAttribute : System.Attribute
+	{
+		public readonly string oldName;
+		public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+	}
+}

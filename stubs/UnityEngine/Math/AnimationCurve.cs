@@ -38,6 +38,8 @@ namespace UnityEngine
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
 		}
 
+		public Keyframe this[int index] { get { return m_Curve[index]; } }
+
 		// A copy of the keys, sorted by time; setting stores a sorted copy.
 		public Keyframe[] keys
 		{

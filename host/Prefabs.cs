@@ -1,0 +1,194 @@
+// The engine's part: the prefabs MainGameObject and the managers instantiate, each with the components and children
+// the code reads from it and nothing more. They live under the inactive "Prefabs" holder, as assets do.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public static class Prefabs
+	{
+		/// <summary>A Gfx2D list with its item template (a prefab of its own); a full list also has its mask and content rects.</summary>
+		static T List<T>(string name, Transform parent) where T : Component
+		{
+			T list = Rect<T>(name, parent);
+			GameObject item = Prefab(name + "Item");
+			item.AddComponent<Gfx2DRect>();
+			Gfx2DListItem template = item.AddComponent<Gfx2DListItem>();
+			if (list is Gfx2DListCtrlLite lite) { lite.templateItem = template; return list; }
+			var ctrl = list as Gfx2DListCtrl;
+			ctrl.maskRect = Rect<Gfx2DRect>("Mask", list.transform);
+			ctrl.contentRect = Rect<Gfx2DRect>("Content", ctrl.maskRect.transform);
+			ctrl.templateItem = template;
+			return list;
+		}
+
+		// Every manager the code reaches through X.Instance. GetComponents order is the phase order: GameplayManager
+		// comes last, so the map's load (its OnPostInit) finds every other manager initialised.
+		public static GameObject Managers(GameData d)
+		{
+			GameObject go = Prefab("Managers");
+			var storage = go.AddComponent<StorageManager>();
+			storage.alternateCost = d.gems;
+			var buildings = go.AddComponent<BuildingManager>();
+			buildings.roadCellType = new TerrainTypeEnum { Value = "road" };
+			buildings.waterCellType = new TerrainTypeEnum { Value = "water" };
+			var level = go.AddComponent<LevelManager>();
+			level.townMapPrefab = TownMap(d);
+			var missions = go.AddComponent<MissionManager>();
+			missions.asset = GameSetup.Asset<MissionManagerAsset>("MissionManagerAsset");
+			var unlocked = go.AddComponent<UnlockedManager>();
+			var tutorial = go.AddComponent<TutorialManager>();
+			go.AddComponent<WindowManager>();
+			var quests = go.AddComponent<QuestManager>();
+			quests.questManagerAsset = d.questManagerAsset;
+			var characters = go.AddComponent<CharacterManager>();
+			characters.characterManagerAsset = GameSetup.Asset<CharacterManagerAsset>("CharacterManagerAsset");
+			characters.characterManagerAsset.heroesData.heroXpProduct = d.xp;
+			characters.characterManagerAsset.staffData.staffXPproduct = d.xp;
+			go.AddComponent<SupplyManager>();
+			go.AddComponent<AnimalsManager>();
+			go.AddComponent<LocalNotificationManager>();
+			go.AddComponent<NotificationManager>();
+			go.AddComponent<SocialManager>();
+			var gameplay = go.AddComponent<GameplayManager>();
+			gameplay.buildingManager = buildings;
+			gameplay.levelManager = level;
+			gameplay.missionManager = missions;
+			gameplay.tutorialManager = tutorial;
+			gameplay.unlockedManager = unlocked;
+			gameplay.xpProduct = d.xp;
+			gameplay.mapId = new MapIdEnum { Value = MapId };
+			return go;
+		}
+
+		/// <summary>The map: an 8x8 grid whose cells take the config's defaults, with a road row in the middle.</summary>
+		static TownMap TownMap(GameData d)
+		{
+			GameObject go = Prefab("TownMap");
+			var map = go.AddComponent<TownMap>();
+			var text = new TextAsset("size;8;8;0;0;0;0\n") { name = MapId };
+			map.maps = new List<TextAsset> { text };
+			map.defaultSprite = d.blankSprite;
+			map.terrainMaterial = d.terrainMaterial;
+			map.navMeshGenerator = GameSetup.Child<NavMeshGenerator>("NavMesh", go.transform);
+			map.localNavMeshBuilder = GameSetup.Child<LocalNavMeshBuilder>("LocalNavMesh", go.transform);
+			return map;
+		}
+
+		public static MainHud Hud(GameData d)
+		{
+			GameObject go = Prefab("MainHud");
+			go.AddComponent<Gfx2DRect>();
+			var hud = go.AddComponent<MainHud>();
+			hud.headerList = List<Gfx2DListCtrl>("HeaderList", go.transform);
+			hud.contentList = List<Gfx2DListCtrl>("ContentList", go.transform);
+			hud.buildingsItem = Rect<Gfx2DRect>("BuildingsItem", go.transform);
+			hud.questButtonStar = Rect<Gfx2DRect>("QuestStar", go.transform);
+			hud.heroTaskButtonStar = Rect<Gfx2DRect>("HeroTaskStar", go.transform);
+			hud.openBuildButtonStar = Rect<Gfx2DRect>("OpenBuildStar", go.transform);
+			hud.workshopButtonStar = Rect<Gfx2DRect>("WorkshopStar", go.transform);
+			hud.takeawayButtonStar = Rect<Gfx2DRect>("TakeawayStar", go.transform);
+			hud.notificationButton = Rect<Gfx2DRect>("NotificationButton", go.transform);
+
+			// The top bar: coins, gems and population, each an item with its amount text.
+			TopBar bar = Rect<TopBar>("TopBar", go.transform);
+			bar.coinsAsset = d.coins;
+			bar.gemsAsset = d.gems;
+			bar.populationAsset = d.population;
+			bar.coinsItem = Rect<Gfx2DRect>("Coins", bar.transform);
+			bar.gemsItem = Rect<Gfx2DRect>("Gems", bar.transform);
+			bar.populationItem = Rect<Gfx2DRect>("Population", bar.transform);
+			bar.coinsText = Text("Amount", bar.coinsItem.transform);
+			bar.gemsText = Text("Amount", bar.gemsItem.transform);
+			bar.populationText = Text("Amount", bar.populationItem.transform);
+			bar.storageTarget = Rect<Gfx2DRect>("StorageTarget", bar.transform);
+			bar.rewardHudItemHolder = Rect<Gfx2DRect>("RewardHudItems", bar.transform);
+			return hud;
+		}
+
+		public static Gfx2DRect BuildingMenu(GameData d)
+		{
+			GameObject go = Prefab("BuildingMenu");
+			var rect = go.AddComponent<Gfx2DRect>();
+			var menu = go.AddComponent<global::BuildingMenu>();
+			menu.buttonHolder = Rect<Gfx2DRect>("Buttons", go.transform);
+			menu.previousBuildingArrow = Rect<Gfx2DRect>("PreviousArrow", go.transform).gameObject;
+			menu.nextBuildingArrow = Rect<Gfx2DRect>("NextArrow", go.transform).gameObject;
+			return rect;
+		}
+
+		public static Gfx2DRect Window(GameData d)
+		{
+			GameObject go = Prefab("Window");
+			var rect = go.AddComponent<Gfx2DRect>();
+			var window = go.AddComponent<Gfx2DWindow>();
+			window.mainPanel.windowPanel = Sprite(Rect<Gfx2DRect>("Panel", go.transform).gameObject);
+			window.mainPanel.windowTitle = Text("Title", go.transform);
+			window.mainPanel.contentRect = Rect<Gfx2DRect>("Content", go.transform);
+			return rect;
+		}
+
+		public static Gfx2DRect MessageBox(GameData d)
+		{
+			GameObject go = Prefab("MessageBox");
+			var rect = go.AddComponent<Gfx2DRect>();
+			go.AddComponent<global::MessageBox>();
+			return rect;
+		}
+
+		public static Gfx2DRect MinigameMessageBox(GameData d)
+		{
+			GameObject go = Prefab("MinigameMessageBox");
+			var rect = go.AddComponent<Gfx2DRect>();
+			go.AddComponent<global::MinigameMessageBox>();
+			return rect;
+		}
+
+		public static Gfx2DRect TutorialWidget(GameData d)
+		{
+			GameObject go = Prefab("TutorialWidget");
+			var rect = go.AddComponent<Gfx2DRect>();
+			var widget = go.AddComponent<global::TutorialWidget>();
+			widget.tutorialSkipButton = Rect<Gfx2DButton>("SkipButton", go.transform);
+			return rect;
+		}
+
+		public static IngameInfoSystem IngameInfo(GameData d)
+		{
+			GameObject go = Prefab("IngameInfo");
+			go.AddComponent<Gfx2DRect>();
+			return go.AddComponent<IngameInfoSystem>();
+		}
+
+		public static AudioManager AudioManager(GameData d)
+		{
+			GameObject go = Prefab("AudioManager");
+			var audio = go.AddComponent<global::AudioManager>();
+			audio.audioManagerAsset = GameSetup.Asset<AudioManagerAsset>("AudioManagerAsset");
+			return audio;
+		}
+
+		/// <summary>The loading screen: a row of pellets (list items) and the progress marker.</summary>
+		public static LoadingScreen LoadingScreen(GameData d)
+		{
+			GameObject go = Prefab("LoadingScreen");
+			go.AddComponent<Gfx2DRect>();
+			var screen = go.AddComponent<global::LoadingScreen>();
+			screen.itemCount = 8;
+			screen.progressSpeed = 2f;
+			screen.progressList = List<Gfx2DListCtrlLite>("Progress", go.transform);
+			screen.progressItem = Rect<Gfx2DRect>("ProgressItem", go.transform);
+			Sprite(screen.progressItem.gameObject);
+			return screen;
+		}
+
+		/// <summary>The storyboard shown on a first start; it has no scenes here.</summary>
+		public static Storyboard Storyboard(GameData d)
+		{
+			GameObject go = Prefab("Storyboard");
+			go.AddComponent<Gfx2DRect>();
+			return go.AddComponent<global::Storyboard>();
+		}
+	}
+}

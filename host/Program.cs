@@ -1,0 +1,75 @@
+// The start: does Unity's part (scenes, frames, the player's taps) and lets the game's classes load the park.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	public static class Program
+	{
+		const int FrameLimit = 20000;
+
+		public static int Main(string[] args)
+		{
+			string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			if (string.IsNullOrEmpty(dataPath))
+				dataPath = Path.Combine(Path.GetTempPath(), "parkbuilder-" + Guid.NewGuid().ToString("N"));
+			Application.SetPersistentDataPath(dataPath);
+			Debug.printToConsole = false;
+
+			using (var server = new LegalServer())
+			{
+				GameSetup.Setup(server.Address);
+				SceneManager.LoadScene(GameSetup.LegalSceneName);
+
+				string state;
+				bool loaded = Run(FrameLimit, out state);
+				foreach (string line in Debug.loggedLines) Console.WriteLine(line);
+				Console.WriteLine("--- " + state + " after " + Time.frameCount + " frames (" + Time.time.ToString("0.0") + " s), data in " + Application.persistentDataPath);
+				if (!loaded) return 1;
+				PrintPark();
+				return 0;
+			}
+		}
+
+		/// <summary>Runs frames until the park is loaded or the limit, taking the player's steps on the way.</summary>
+		public static bool Run(int frameLimit, out string state)
+		{
+			for (int i = 0; i < frameLimit; i++)
+			{
+				FrameDriver.RunFrame();
+				TakePlayerSteps();
+				if (GameSetup.IsParkLoaded(out state)) return true;
+				// The legal requests go to a real local server: give it time to answer.
+				if (MainGameObject.Instance == null) System.Threading.Thread.Sleep(1);
+			}
+			GameSetup.IsParkLoaded(out state);
+			state = "not loaded within " + frameLimit + " frames: " + state;
+			return false;
+		}
+
+		/// <summary>What a player does: taps play on the EULA screen once it shows, and agree on the disclaimer.</summary>
+		public static void TakePlayerSteps()
+		{
+			Legal.LegalManager legal = Legal.LegalManager.Instance;
+			if (legal != null && legal.legalPanel != null && legal.legalPanel.gameObject.activeInHierarchy)
+				GameSetup.LegalPlayButton()?.onClick.Invoke();
+			Gfx2DButton agree = GameSetup.DisclaimerAgreeButton();
+			if (agree != null) agree.OnPressButton();
+		}
+
+		static void PrintPark()
+		{
+			TownMap map = LevelManager.Instance.townMap;
+			Console.WriteLine("Map " + LevelManager.Instance.CurrentMapId + ": " + map.Rows + " x " + map.Columns + " cells");
+			Console.WriteLine("Buildings: " + BuildingManager.Instance.buildingList.Count);
+			foreach (BuildingInstance b in BuildingManager.Instance.buildingList)
+				Console.WriteLine("  " + b.buildingAsset.name + " at " + b.transform.localPosition);
+			Console.WriteLine("Storage:");
+			foreach (StorageManager.StorageItem item in StorageManager.Instance.storageItemList)
+				Console.WriteLine("  " + item.productAmount.product.id + " " + item.productAmount.amount);
+			Console.WriteLine("Level " + GameplayManager.Instance.player.CurrentLevel);
+		}
+	}
+}
