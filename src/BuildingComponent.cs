@@ -131,17 +131,15 @@ public class BuildingComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// The new building's component takes over the saved state of the same component of the
-    /// building it replaces.
+    /// Called on the new building's component with the same component of the building it
+    /// replaces, after the new building was accepted; components that carry state over copy it.
     /// </summary>
     public virtual void OnUpgrade(BuildingComponent otherComponent)
     {
-        LoadFromString(otherComponent.SaveToString());
     }
 
     public virtual void OnDowngrade(BuildingComponent otherComponent)
     {
-        LoadFromString(otherComponent.SaveToString());
     }
 
     public virtual void PostUpgrade()

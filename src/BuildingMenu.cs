@@ -132,7 +132,7 @@ public class BuildingMenu : Gfx2DComponent
         {
             if (button.gameObject.activeSelf && button.data != null && button.data.itemId != null && button.data.itemId.Value == itemId)
             {
-                button.SetInteractive(bEnable, true);
+                button.Enable(bEnable);
             }
         }
     }

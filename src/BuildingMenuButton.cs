@@ -56,13 +56,21 @@ public class BuildingMenuButton : Gfx2DButtonFast
         data = buttonData;
         m_updateTextDelegate = updateTextDelegate;
 
-        // SetInteractive turns every child on, so the preset's parts are set after it.
-        SetInteractive(preset != PresetTypes.Locked, true);
+        Enable(true);
         ChangeButtonIcon(buttonData.sprite, buttonData.spriteColor);
         ChangeButtonBackground(buttonData.background);
+    }
+
+    /// <summary>
+    /// Makes the button pressable or not; a locked button never is.
+    /// </summary>
+    public void Enable(bool bEnable)
+    {
+        // SetInteractive turns every child on, so the preset's parts are set after it.
+        SetInteractive(bEnable && m_preset != PresetTypes.Locked, true);
         if (priceGroup != null)
         {
-            priceGroup.SetActive(preset == PresetTypes.WithPrice);
+            priceGroup.SetActive(m_preset == PresetTypes.WithPrice);
         }
         if (timerGroup != null)
         {
@@ -70,11 +78,11 @@ public class BuildingMenuButton : Gfx2DButtonFast
         }
         if (lockedGroup != null)
         {
-            lockedGroup.SetActive(preset == PresetTypes.Locked);
+            lockedGroup.SetActive(m_preset == PresetTypes.Locked);
         }
         if (text != null)
         {
-            text.gameObject.SetActive(preset == PresetTypes.Locked);
+            text.gameObject.SetActive(m_preset == PresetTypes.Locked);
         }
     }
 

@@ -9,7 +9,20 @@ public class CrowdSpawner : MonoBehaviour
     private CrowdSpawnPoint[] m_spawnPoints;
     private int m_nextPoint;
 
+    /// <summary>
+    /// Registers as soon as the character manager exists; registering twice is ignored.
+    /// </summary>
+    void Awake()
+    {
+        Register();
+    }
+
     void Start()
+    {
+        Register();
+    }
+
+    void Register()
     {
         if (CharacterManager.Instance != null)
         {

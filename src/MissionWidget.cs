@@ -93,7 +93,7 @@ public class MissionWidget : MonoBehaviour
                     // Time left is start plus duration minus now, in the units TimeManager.UtcTime
                     // uses. Example: start 1000, duration 600, now 1300 gives 300 left. It can go
                     // negative until the status changes.
-                    long timeLeft = m_mission.startTime + m_mission.duration - TimeManager.UtcTime;
+                    long timeLeft = (long)(m_mission.startTime + m_mission.duration - TimeManager.UtcTime);
                     s = Util.DurationToString((int) timeLeft);
                     break;
                 }

@@ -146,7 +146,12 @@ public class PlacementMesh : MonoBehaviour
         if (m_mesh == null)
         {
             m_mesh = new Mesh();
-            GetComponent<MeshFilter>().sharedMesh = m_mesh;
+            MeshFilter meshFilter = GetComponent<MeshFilter>();
+            if (meshFilter == null)
+            {
+                meshFilter = gameObject.AddComponent<MeshFilter>();
+            }
+            meshFilter.sharedMesh = m_mesh;
         }
 
         Vector3[] vertices = new Vector3[rows * columns * 4];

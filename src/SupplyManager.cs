@@ -35,6 +35,8 @@ public class SupplyManager : ManagerBase
         public List<VehicleData> vehicles = new List<VehicleData>();
     }
 
+    const string CreateTable = "CREATE TABLE IF NOT EXISTS Supplies (MapId TEXT PRIMARY KEY, Data TEXT);";
+
     public SupplyManagerAsset supplyManagerAsset;
     /// <summary>
     /// Fired when cargo is sent, arrives or is collected, and when vehicles change.
@@ -67,12 +69,12 @@ public class SupplyManager : ManagerBase
     }
 
     /// <summary>
-    /// Loads the vehicles of the current map, once per map.
+    /// Loads the vehicles of the current map, once per map; nothing before a map is loaded.
     /// </summary>
     public override void OnInit()
     {
-        string mapId = CurrentMapId;
-        if (m_loadedMapId != mapId)
+        string mapId = LevelManager.Instance != null ? LevelManager.Instance.CurrentMapId : null;
+        if (!string.IsNullOrEmpty(mapId) && m_loadedMapId != mapId)
         {
             m_loadedMapId = mapId;
             Load();
@@ -317,7 +319,7 @@ public class SupplyManager : ManagerBase
     /// </summary>
     public ProductAmount GetSpeedUpCost(int vehicleIndex)
     {
-        return GameplayManager.GetSpeedUpCost(supplyManagerAsset.speedUpCurrency, GetRemainingTime(vehicleIndex), supplyManagerAsset.speedUpMultiplier);
+        return GetSpeedUpCost(vehicleIndex >= 0 && vehicleIndex < m_vehicles.Count ? m_vehicles[vehicleIndex] : null);
     }
 
     /// <summary>
@@ -330,14 +332,15 @@ public class SupplyManager : ManagerBase
         {
             return;
         }
+        Vehicle vehicle = m_vehicles[vehicleIndex];
         MessageBox.OnBtnDelegate speedUp = delegate ()
         {
-            ProductAmount cost = GetSpeedUpCost(vehicleIndex);
+            ProductAmount cost = GetSpeedUpCost(vehicle);
             if (StorageManager.Instance.CanAfford(cost))
             {
                 StorageManager.Instance.DeductCost(cost);
             }
-            m_vehicles[vehicleIndex].startTime -= GetRemainingTime(vehicleIndex);
+            vehicle.startTime -= GetRemainingTime(vehicle);
             Save();
             onCourierCargoEvent.Invoke();
             if (onSpeedUp != null)
@@ -352,13 +355,13 @@ public class SupplyManager : ManagerBase
             return;
         }
 
-        MessageBox.MessageBoxData data = new MessageBox.MessageBoxData(GetSpeedUpCost(vehicleIndex), true);
-        data.vehicle = m_vehicles[vehicleIndex];
+        MessageBox.MessageBoxData data = new MessageBox.MessageBoxData(GetSpeedUpCost(vehicle), true);
+        data.vehicle = vehicle;
         data.vehicleIndex = vehicleIndex;
         data.supplyManager = this;
         data.productAsset = supplyManagerAsset.speedUpCurrency;
-        data.remainingTimeFunction = delegate () { return Mathf.CeilToInt(GetRemainingTime(vehicleIndex)); };
-        data.speedUpCostFunction = delegate () { return GetSpeedUpCost(vehicleIndex); };
+        data.remainingTimeFunction = delegate () { return Mathf.CeilToInt(GetRemainingTime(vehicle)); };
+        data.speedUpCostFunction = delegate () { return GetSpeedUpCost(vehicle); };
         WindowManager.Instance.messageBox.ShowMessageByAction(MessageBox.MessageActionType.SpeedUp, data, speedUp);
     }
 
@@ -430,14 +433,21 @@ public class SupplyManager : ManagerBase
         return supplyManagerAsset.supplySlots.Find(x => x.slotId == slotId);
     }
 
-    float GetRemainingTime(int vehicleIndex)
+    /// <summary>
+    /// Seconds until the vehicle's cargo arrives, 0 without a travelling cargo.
+    /// </summary>
+    float GetRemainingTime(Vehicle vehicle)
     {
-        if (vehicleIndex < 0 || vehicleIndex >= m_vehicles.Count || !m_vehicles[vehicleIndex].HasProducts())
+        if (vehicle == null || !vehicle.HasProducts())
         {
             return 0.0f;
         }
-        Vehicle vehicle = m_vehicles[vehicleIndex];
         return Mathf.Max(0.0f, (float)(vehicle.startTime + GetProductDuration(vehicle.productList) - TimeManager.UtcTime));
+    }
+
+    ProductAmount GetSpeedUpCost(Vehicle vehicle)
+    {
+        return GameplayManager.GetSpeedUpCost(supplyManagerAsset.speedUpCurrency, GetRemainingTime(vehicle), supplyManagerAsset.speedUpMultiplier);
     }
 
     /// <summary>
@@ -459,13 +469,12 @@ public class SupplyManager : ManagerBase
         }
     }
 
-    static string CurrentMapId
-    {
-        get { return LevelManager.Instance == null || LevelManager.Instance.CurrentMapId == null ? string.Empty : LevelManager.Instance.CurrentMapId; }
-    }
-
     void Save()
     {
+        if (m_loadedMapId == null)
+        {
+            return;
+        }
         SaveData data = new SaveData();
         foreach (Vehicle vehicle in m_vehicles)
         {
@@ -476,8 +485,8 @@ public class SupplyManager : ManagerBase
             }
             data.vehicles.Add(vehicleData);
         }
-        SerializationManager.Instance.Execute("CREATE TABLE IF NOT EXISTS Supplies (MapId TEXT PRIMARY KEY, Data TEXT);");
-        SerializationManager.Instance.Execute("INSERT OR REPLACE INTO Supplies (MapId, Data) VALUES (@p0, @p1);", CurrentMapId, JsonUtility.ToJson(data));
+        SerializationManager.Instance.Execute(CreateTable);
+        SerializationManager.Instance.Execute("INSERT OR REPLACE INTO Supplies (MapId, Data) VALUES (@p0, @p1);", m_loadedMapId, JsonUtility.ToJson(data));
     }
 
     /// <summary>
@@ -486,8 +495,8 @@ public class SupplyManager : ManagerBase
     void Load()
     {
         m_vehicles.Clear();
-        SerializationManager.Instance.Execute("CREATE TABLE IF NOT EXISTS Supplies (MapId TEXT PRIMARY KEY, Data TEXT);");
-        DataTable table = SerializationManager.Instance.Query("SELECT Data FROM Supplies WHERE MapId = @p0;", CurrentMapId);
+        SerializationManager.Instance.Execute(CreateTable);
+        DataTable table = SerializationManager.Instance.Query("SELECT Data FROM Supplies WHERE MapId = @p0;", m_loadedMapId);
         if (table.Rows.Count == 0)
         {
             for (int i = 0; i < supplyManagerAsset.startSlots && i < supplyManagerAsset.supplySlots.Count; i++)
@@ -498,7 +507,6 @@ public class SupplyManager : ManagerBase
                     AddVehicle(new Vehicle(slot.vehicles[0], slot.slotId));
                 }
             }
-            Save();
             return;
         }
 

@@ -9,11 +9,11 @@ public static class TimeManager
     static readonly DateTime ms_epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
     /// <summary>
-    /// Whole seconds since the epoch.
+    /// Seconds since the epoch, with fractions of a second.
     /// </summary>
-    public static long UtcTime
+    public static double UtcTime
     {
-        get { return (long)(DateTime.UtcNow - ms_epoch).TotalSeconds; }
+        get { return (DateTime.UtcNow - ms_epoch).TotalSeconds; }
     }
 
     /// <summary>
@@ -21,6 +21,6 @@ public static class TimeManager
     /// </summary>
     public static long EpochTime
     {
-        get { return UtcTime; }
+        get { return (long)UtcTime; }
     }
 }
