@@ -30,6 +30,7 @@ namespace Host
 		public static GameData Make(Transform prefabs)
 		{
 			var d = new GameData();
+			data = d; // the prefab builders read the font and materials through GameSetup.data
 			d.MakeGlobalValues();
 			d.spriteMaterial = new Material(new Shader("Gfx2D/Sprite"));
 			d.textMaterial = new Material(new Shader("Gfx2D/Text"));

@@ -166,6 +166,7 @@ namespace Host
 			GameObject go = Prefab("AudioManager");
 			var audio = go.AddComponent<global::AudioManager>();
 			audio.audioManagerAsset = GameSetup.Asset<AudioManagerAsset>("AudioManagerAsset");
+			audio.audioManagerAsset.sfxData.defaultSfx = GameSetup.Asset<DefaultSfx>("DefaultSfx");
 			return audio;
 		}
 

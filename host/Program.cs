@@ -24,7 +24,9 @@ namespace Host
 				SceneManager.LoadScene(GameSetup.LegalSceneName);
 
 				string state;
-				bool loaded = Run(FrameLimit, out state);
+				bool loaded;
+				try { loaded = Run(FrameLimit, out state); }
+				catch (Exception e) { loaded = false; state = "stopped by " + e; }
 				foreach (string line in Debug.loggedLines) Console.WriteLine(line);
 				Console.WriteLine("--- " + state + " after " + Time.frameCount + " frames (" + Time.time.ToString("0.0") + " s), data in " + Application.persistentDataPath);
 				if (!loaded) return 1;
