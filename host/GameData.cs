@@ -72,6 +72,10 @@ namespace Host
 		static BuildingAsset Building(string id, params ScriptableObject[] components)
 		{
 			var b = Asset<BuildingAsset>(id);
+			b.id = id;
+			b.displayName = id;
+			b.model = Prefab(id + "Model").AddComponent<BuildingModel>();
+			b.model.transformObject = Obj("Model", b.model.transform).transform;
 			b.baseBuildingAsset = b;
 			b.componentList = new List<ScriptableObject>(components);
 			foreach (ScriptableObject c in components)
@@ -122,16 +126,28 @@ namespace Host
 				new BuilderAsset.UserLevelData { xp = 100, rewards = { new ProductAmount(coins, 50) } },
 				new BuilderAsset.UserLevelData { xp = 200, rewards = { new ProductAmount(gems, 5) } },
 			};
+			// The map's terrain: grass, road and water with a blank sprite each; every cell is ground and has no blend.
 			var config = Asset<TownMapConfigAsset>("TownMapConfig");
 			config.sectorRows = 4;
 			config.sectorColumns = 4;
-			builderAsset.townMapConfigAsset = config;
+			foreach (string usage in new[] { "ground", "building", "resource" })
+				config.cellUsageList.Add(new TownMapCellUsage { tag = new UsageEnum { Value = usage }, color = Color.white });
+			config.defaultCellUsageTag.Value = "ground";
+			config.buildingCellUsageTag.Value = "building";
+			config.resourceCellUsageTag.Value = "resource";
+			foreach (string terrain in new[] { "grass", "road", "water" })
+				config.cellTypeList.Add(new TownMapCellType { tag = new TerrainTypeEnum { Value = terrain }, colorSprites = new List<Sprite> { blankSprite } });
+			config.defaultCellTypeTag.Value = "grass";
+			config.defaultSideTypeTag.Value = "grass";
+			config.defaultBlendSprite = -1;
+			config.defaultSideBlendSprite = -1;
+			builderAsset.townMapConfigAsset = Loaded(config);
 
 			// One storyline quest: the start of the quest line.
 			firstQuest = Asset<SimpleQuestAsset>("quest_first");
 			firstQuest.reward = new List<ProductAmount> { new ProductAmount(coins, 20), new ProductAmount(xp, 10) };
 			questManagerAsset = Asset<QuestManagerAsset>("QuestManagerAsset");
-			questManagerAsset.storyQuests = new List<QuestManagerAsset.QuestTreeRoot> { new QuestManagerAsset.QuestTreeRoot { startQuest = firstQuest } };
+			questManagerAsset.storyQuests = new List<QuestManagerAsset.QuestTreeRoot> { new QuestManagerAsset.QuestTreeRoot { startQuest = firstQuest, questTrigger = new QuestTrigger { triggerMode = QuestTrigger.TriggerMode.startUp } } };
 		}
 
 		// --- The request controller (legal and game requests) and the analytics object ---

@@ -65,7 +65,30 @@ namespace Host
 
 		internal static Gfx2DMesh_Sprite Sprite(GameObject go)
 		{
-			return go.AddComponent<Gfx2DMesh_Sprite>();
+			var s = go.AddComponent<Gfx2DMesh_Sprite>();
+			s.material = data.spriteMaterial;
+			SetSerialized(s, "sprite", data.blankSprite);
+			return s;
+		}
+
+		/// <summary>Sets a [SerializeField] field that is not public, as the scene file would.</summary>
+		internal static void SetSerialized(object target, string field, object value)
+		{
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(field, flags | System.Reflection.BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(target, value); return; }
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		/// <summary>An asset as Unity loads it, its fields in place before its OnEnable runs: a copy of the filled one.</summary>
+		internal static T Loaded<T>(T filled) where T : ScriptableObject
+		{
+			T a = UnityEngine.Object.Instantiate(filled);
+			a.name = filled.name;
+			return a;
 		}
 
 		internal static Gfx2DMesh_Text Text(string name, Transform parent)

@@ -46,10 +46,17 @@ namespace Host
 			characters.characterManagerAsset = GameSetup.Asset<CharacterManagerAsset>("CharacterManagerAsset");
 			characters.characterManagerAsset.heroesData.heroXpProduct = d.xp;
 			characters.characterManagerAsset.staffData.staffXPproduct = d.xp;
+			// One kind of bird crosses the view now and then.
+			var birds = characters.characterManagerAsset.flyingUnitsData;
+			birds.flyingActorList.Add(Prefab("Bird").AddComponent<FlyingActor>());
+			birds.flyingActorList[0].minMaxSpeed = new Vector2(2f, 4f);
+			birds.maxUnitsSpawned = 3;
+			birds.flightHeight = new Vector2(5f, 8f);
+			birds.minMaxSpawnTime = new Vector2(10f, 20f);
 			go.AddComponent<SupplyManager>();
-			go.AddComponent<AnimalsManager>();
+			go.AddComponent<AnimalsManager>().FaunaContainer = Obj("Fauna", go.transform);
 			go.AddComponent<LocalNotificationManager>();
-			go.AddComponent<NotificationManager>();
+			go.AddComponent<NotificationManager>().notificationSettings = GameSetup.Asset<NotificationSettings>("NotificationSettings");
 			go.AddComponent<SocialManager>();
 			var gameplay = go.AddComponent<GameplayManager>();
 			gameplay.buildingManager = buildings;
@@ -62,7 +69,7 @@ namespace Host
 			return go;
 		}
 
-		/// <summary>The map: an 8x8 grid whose cells take the config's defaults, with a road row in the middle.</summary>
+		/// <summary>The map: an 8x8 grid whose cells all take the config's defaults (grass).</summary>
 		static TownMap TownMap(GameData d)
 		{
 			GameObject go = Prefab("TownMap");
@@ -72,6 +79,8 @@ namespace Host
 			map.defaultSprite = d.blankSprite;
 			map.terrainMaterial = d.terrainMaterial;
 			map.navMeshGenerator = GameSetup.Child<NavMeshGenerator>("NavMesh", go.transform);
+			map.navMeshGenerator.gameObject.AddComponent<MeshFilter>();
+			map.navMeshGenerator.gameObject.AddComponent<MeshRenderer>();
 			map.localNavMeshBuilder = GameSetup.Child<LocalNavMeshBuilder>("LocalNavMesh", go.transform);
 			return map;
 		}

@@ -1,5 +1,6 @@
 // The start: does Unity's part (scenes, frames, the player's taps) and lets the game's classes load the park.
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,6 +13,9 @@ namespace Host
 
 		public static int Main(string[] args)
 		{
+			// As on a player's machine of any language: the game's number formats must not depend on it.
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 			if (string.IsNullOrEmpty(dataPath))
 				dataPath = Path.Combine(Path.GetTempPath(), "parkbuilder-" + Guid.NewGuid().ToString("N"));
@@ -40,11 +44,11 @@ namespace Host
 		{
 			for (int i = 0; i < frameLimit; i++)
 			{
+				// The legal requests go to a real local server: each is answered before the next frame, so runs repeat.
+				FrameDriver.WaitForWebRequests(10000);
 				FrameDriver.RunFrame();
 				TakePlayerSteps();
 				if (GameSetup.IsParkLoaded(out state)) return true;
-				// The legal requests go to a real local server: give it time to answer.
-				if (MainGameObject.Instance == null) System.Threading.Thread.Sleep(1);
 			}
 			GameSetup.IsParkLoaded(out state);
 			state = "not loaded within " + frameLimit + " frames: " + state;
@@ -69,9 +73,11 @@ namespace Host
 			foreach (BuildingInstance b in BuildingManager.Instance.buildingList)
 				Console.WriteLine("  " + b.buildingAsset.name + " at " + b.transform.localPosition);
 			Console.WriteLine("Storage:");
-			foreach (StorageManager.StorageItem item in StorageManager.Instance.storageItemList)
-				Console.WriteLine("  " + item.productAmount.product.id + " " + item.productAmount.amount);
+			foreach (ProductAsset product in GameSetup.data.builderAsset.productList)
+				Console.WriteLine("  " + product.id + " " + StorageManager.Instance.GetStorageItemAmount(product));
 			Console.WriteLine("Level " + GameplayManager.Instance.player.CurrentLevel);
+			int exceptions = Debug.loggedLines.FindAll(l => l.StartsWith("Exception: ")).Count;
+			Console.WriteLine("Exceptions logged: " + exceptions);
 		}
 	}
 }

@@ -35,6 +35,10 @@ namespace UnityEngine
 			finally { s_inFrame = false; }
 		}
 
+		/// <summary>Waits up to timeoutMs for the web requests on their way (to a server on this machine) to be answered,
+		/// so that an answer reaches the game in the same frame on every run; false if one is still on its way.</summary>
+		public static bool WaitForWebRequests(int timeoutMs) { return Networking.UnityWebRequest.WaitForRunning(timeoutMs); }
+
 		public static void RunFrames(int n)
 		{
 			for (int i = 0; i < n; i++) RunFrame();

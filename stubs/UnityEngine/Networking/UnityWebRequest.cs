@@ -13,6 +13,13 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler { UseCookies = false, AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
+        static int s_running;
+
+        /// <summary>Stand-in only: waits up to timeoutMs until no request is on its way; false if one still is.</summary>
+        internal static bool WaitForRunning(int timeoutMs)
+        {
+            return SpinWait.SpinUntil(() => Volatile.Read(ref s_running) == 0, timeoutMs);
+        }
 
         public string url;
         public string method;
@@ -99,6 +106,7 @@ namespace UnityEngine.Networking
             m_operation = new UnityWebRequestAsyncOperation(this);
             m_cancel = new CancellationTokenSource();
             if (timeout > 0) m_cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
+            Interlocked.Increment(ref s_running);
             m_task = Task.Run(() => Run(m_cancel.Token));
             return m_operation;
         }
@@ -178,7 +186,7 @@ namespace UnityEngine.Networking
             catch (Exception e) { m_error = e.Message; }
             m_networkError = failed;
             try { if (downloadHandler != null) downloadHandler.Finish(failed); }
-            finally { m_done = true; }
+            finally { m_done = true; Interlocked.Decrement(ref s_running); }
         }
     }
 
