@@ -1,5 +1,6 @@
 // The engine's part: the game's assets and prefabs, made in code as the project's asset files would hold them,
-// small: five products, two categories with a road, a storage and a farm, three xp levels, one quest, an 8x8 map.
+// small: five products, three categories with the park entrance, a road, a storage and a farm, a guest, three xp
+// levels, one quest, an 8x8 map.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -14,7 +15,9 @@ namespace Host
 		public Sprite blankSprite;
 
 		public ProductAsset coins, gems, xp, population, fruit;
-		public BuildingAsset road, storage, farm;
+		public BuildingAsset entrance, road, storage, farm;
+		public BuildingCategory entranceCategory, roadCategory, buildingCategory;
+		public TestActor guest;
 		public BuilderAsset builderAsset;
 		public QuestManagerAsset questManagerAsset;
 		public SimpleQuestAsset firstQuest;
@@ -50,6 +53,8 @@ namespace Host
 			Values(globalValues.mapIdEnumData, MapId);
 			Values(globalValues.usageEnumData, "none", "ground", "building", "resource");
 			Values(globalValues.terrainTypeEnumData, "none", "grass", "road", "water");
+			Values(globalValues.buildingStateEnumData, "normal", "temporary", "building", "move", "partial", "hazard", "disabled");
+			Values(globalValues.linkEnumData, "entrance");
 		}
 
 		static void Values<T>(GlobalValues.DynamicEnumData<T> list, params string[] values) where T : TEnumBase
@@ -69,13 +74,17 @@ namespace Host
 			return p;
 		}
 
-		static BuildingAsset Building(string id, params ScriptableObject[] components)
+		/// <summary>A building of rows x columns cells; its model's origin is the footprint's south-west corner.</summary>
+		static BuildingAsset Building(string id, int rows, int columns, params ScriptableObject[] components)
 		{
 			var b = Asset<BuildingAsset>(id);
 			b.id = id;
 			b.displayName = id;
 			b.model = Prefab(id + "Model").AddComponent<BuildingModel>();
 			b.model.transformObject = Obj("Model", b.model.transform).transform;
+			b.model.placementMesh = Child<PlacementMesh>("Placement", b.model.transform);
+			b.model.placementMesh.rows = rows;
+			b.model.placementMesh.columns = columns;
 			b.baseBuildingAsset = b;
 			b.componentList = new List<ScriptableObject>(components);
 			foreach (ScriptableObject c in components)
@@ -93,6 +102,18 @@ namespace Host
 			return c;
 		}
 
+		/// <summary>How the building joins the road network that starts at the entrance.</summary>
+		static BuildingComponentAsset_Link Link(string id, BuildingComponentAsset_Link.LinkTypeEnum type)
+		{
+			var link = Asset<BuildingComponentAsset_Link>(id);
+			link.linkType = type;
+			if (type == BuildingComponentAsset_Link.LinkTypeEnum.startPoint)
+				link.startLinkId = new LinkIdEnum { Value = "entrance" };
+			else
+				link.endLinkIdList.Add(new LinkIdEnum { Value = "entrance" });
+			return link;
+		}
+
 		void MakeBuilderData()
 		{
 			coins = Product("coins");
@@ -102,21 +123,30 @@ namespace Host
 			population.populationCurrency = true;
 			fruit = Product("fruit");
 
-			road = Building("road", Asset<BuildingComponentAsset_Build>("road_build"), Asset<BuildingComponentAsset_Road>("road_road"));
+			var entranceComponent = Asset<BuildingComponentAsset_Entrance>("entrance_entrance");
+			entranceComponent.coinProduct = coins;
+			entrance = Building("entrance", 2, 2, entranceComponent, Link("entrance_link", BuildingComponentAsset_Link.LinkTypeEnum.startPoint));
+			Prefabs.ParkEntrance(entrance.model);
+			road = Building("road", 1, 1, Asset<BuildingComponentAsset_Build>("road_build"), Asset<BuildingComponentAsset_Road>("road_road"),
+				Link("road_link", BuildingComponentAsset_Link.LinkTypeEnum.link));
 			var storageComponent = Asset<BuildingComponentAsset_Storage>("storage_storage");
-			storage = Building("storage", Asset<BuildingComponentAsset_Build>("storage_build"), storageComponent);
+			storage = Building("storage", 2, 2, Asset<BuildingComponentAsset_Build>("storage_build"), storageComponent,
+				Link("storage_link", BuildingComponentAsset_Link.LinkTypeEnum.endPoint));
+			storage.requiresRoad = true;
 			var prod = Asset<BuildingComponentAsset_ProdSimple>("farm_prod");
-			farm = Building("farm", Asset<BuildingComponentAsset_Build>("farm_build"), prod);
+			farm = Building("farm", 2, 2, Asset<BuildingComponentAsset_Build>("farm_build"), prod,
+				Link("farm_link", BuildingComponentAsset_Link.LinkTypeEnum.endPoint));
+			farm.requiresRoad = true;
 			fruit.buildingForProduction = farm;
+			guest = Prefabs.Guest(this);
 
 			builderAsset = Asset<BuilderAsset>("BuilderAsset");
 			builderAsset.productList = new List<ProductAsset> { coins, gems, xp, population, fruit };
 			builderAsset.populationCurrencyProduct = population;
-			builderAsset.categoryList = new List<BuildingCategory>
-			{
-				Category("roads", true, road),
-				Category("buildings", true, storage, farm),
-			};
+			entranceCategory = Category("entrance", false, entrance);
+			roadCategory = Category("roads", true, road);
+			buildingCategory = Category("buildings", true, storage, farm);
+			builderAsset.categoryList = new List<BuildingCategory> { entranceCategory, roadCategory, buildingCategory };
 			builderAsset.buildingComponentsOrder = Asset<BuildingComponentsOrder>("BuildingComponentsOrder");
 			builderAsset.buildingMenuAsset = Asset<BuildingMenuAsset>("BuildingMenuAsset");
 			builderAsset.buildingPlateAsset = Asset<BuildingPlateAsset>("BuildingPlateAsset");

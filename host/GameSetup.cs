@@ -24,12 +24,16 @@ namespace Host
 
 		// --- Entry points ---
 
-		/// <summary>Makes the assets and prefabs and registers both scenes; the caller then loads LegalSceneName.</summary>
+		/// <summary>
+		/// Makes the assets and prefabs, ships the original database in Application.streamingAssetsPath and registers both
+		/// scenes; the caller then loads LegalSceneName.
+		/// </summary>
 		public static void Setup(string serverAddress)
 		{
 			legalServerAddress = serverAddress;
 			MakePrefabHolder();
 			data = GameData.Make(s_prefabs);
+			OriginalDatabase.Write(data);
 			SceneManager.RegisterScene(LegalSceneName, BuildLegalScene);
 			SceneManager.RegisterScene(MainSceneName, BuildMainScene);
 		}

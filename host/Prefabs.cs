@@ -33,6 +33,15 @@ namespace Host
 			var buildings = go.AddComponent<BuildingManager>();
 			buildings.roadCellType = new TerrainTypeEnum { Value = "road" };
 			buildings.waterCellType = new TerrainTypeEnum { Value = "water" };
+			buildings.buildingPlatePrefab = BuildingPlate();
+			BuildingManager.BuildingStates states = buildings.buildingStates;
+			states.normalState.stateId.Value = "normal";
+			states.temporaryState.stateId.Value = "temporary";
+			states.buildingState.stateId.Value = "building";
+			states.moveState.stateId.Value = "move";
+			states.partialState.stateId.Value = "partial";
+			states.hazardState.stateId.Value = "hazard";
+			states.disabledState.stateId.Value = "disabled";
 			var level = go.AddComponent<LevelManager>();
 			level.townMapPrefab = TownMap(d);
 			var missions = go.AddComponent<MissionManager>();
@@ -46,6 +55,11 @@ namespace Host
 			characters.characterManagerAsset = GameSetup.Asset<CharacterManagerAsset>("CharacterManagerAsset");
 			characters.characterManagerAsset.heroesData.heroXpProduct = d.xp;
 			characters.characterManagerAsset.staffData.staffXPproduct = d.xp;
+			// One kind of guest; the park entrance lets guests in and they stay a minute or two.
+			CharacterManagerAsset.GuestsData guests = characters.characterManagerAsset.guestsData;
+			guests.guestList.Add(d.guest);
+			guests.guestTimeToLive = new Vector2(60f, 120f);
+			guests.guestUnspawnCount = new Vector2(1f, 2f);
 			// One kind of bird crosses the view now and then.
 			var birds = characters.characterManagerAsset.flyingUnitsData;
 			birds.flyingActorList.Add(Prefab("Bird").AddComponent<FlyingActor>());
@@ -67,6 +81,75 @@ namespace Host
 			gameplay.xpProduct = d.xp;
 			gameplay.mapId = new MapIdEnum { Value = MapId };
 			return go;
+		}
+
+		/// <summary>The plate floating above a building: its icon group, hidden until there is something to collect.</summary>
+		static BuildingPlate BuildingPlate()
+		{
+			GameObject go = Prefab("BuildingPlate");
+			var plate = go.AddComponent<global::BuildingPlate>();
+			plate.iconGroup = Obj("Icon", go.transform);
+			return plate;
+		}
+
+		/// <summary>
+		/// The entrance model's parts, in its own space (the footprint spans 0..2 on x and z; the road leaves north from
+		/// the west cell): a queue with a barrier on each side, the exit queue, the spawner outside and the coin template.
+		/// </summary>
+		public static void ParkEntrance(BuildingModel model)
+		{
+			var entrance = model.gameObject.AddComponent<global::ParkEntrance>();
+			Gate(entrance.leftEntrance, "Left", model.transform, 0.5f);
+			Gate(entrance.rightEntrance, "Right", model.transform, 1.5f);
+			entrance.guestExitData.queue = Queue("ExitQueue", model.transform, new Vector3(1f, 0, 2.5f), new Vector3(1f, 0, 1f), new Vector3(1f, 0, -1f), new Vector3(1f, 0, -2f));
+			var spawner = GameSetup.Child<CrowdSpawner>("Spawner", model.transform);
+			GameSetup.Child<CrowdSpawnPoint>("Point", spawner.transform).transform.localPosition = new Vector3(0.5f, 0, -3f);
+			GameSetup.Child<CrowdSpawnPoint>("Point", spawner.transform).transform.localPosition = new Vector3(1.5f, 0, -3f);
+			entrance.coinTemplate = Prefab("Coin");
+		}
+
+		/// <summary>A way in: guests queue outside, pay at the barrier and are admitted in front of it.</summary>
+		static void Gate(global::ParkEntrance.EntranceData gate, string side, Transform parent, float x)
+		{
+			gate.queue = Queue(side + "Queue", parent, new Vector3(x, 0, -1.5f), new Vector3(x, 0, 0.5f), new Vector3(x, 0, 2.5f));
+			Waypoint[] waypoints = gate.queue.GetWaypoints;
+			gate.barrier = GameSetup.Child<Animator>(side + "Barrier", parent);
+			waypoints[1].barrier = gate.barrier;
+			gate.admittedWp = waypoints[2];
+			gate.guestAnimationTrigger = "InsertCoin";
+		}
+
+		/// <summary>A queue of waypoints at the points, each leading to the next.</summary>
+		static WaypointSet Queue(string name, Transform parent, params Vector3[] points)
+		{
+			var queue = GameSetup.Child<WaypointSet>(name, parent);
+			Waypoint previous = null;
+			foreach (Vector3 point in points)
+			{
+				var wp = GameSetup.Child<Waypoint>("Waypoint", queue.transform);
+				wp.transform.localPosition = point;
+				if (previous != null) previous.nextWp = wp;
+				previous = wp;
+			}
+			return queue;
+		}
+
+		/// <summary>A guest: it roams the roads, standing now and then, on its agent, with its animator on the body.</summary>
+		public static TestActor Guest(GameData d)
+		{
+			GameObject go = Prefab("Guest");
+			var guest = go.AddComponent<TestActor>();
+			guest.mode = ActorModeEnum.roam;
+			guest.navMeshAgent = go.AddComponent<UnityEngine.AI.NavMeshAgent>();
+			guest.navMeshAgent.stoppingDistance = 0.1f;
+			guest.animator = GameSetup.Child<Animator>("Body", go.transform);
+			guest.coinHolderNode = Obj("CoinHolder", guest.animator.transform).transform;
+			guest.animatorDataList = new List<AnimatorData>
+			{
+				new AnimatorData { stateTrigger = "Idle", minMaxTime = new Vector2(2f, 4f) },
+				new AnimatorData { stateTrigger = "Walk", movingSpeed = 1f },
+			};
+			return guest;
 		}
 
 		/// <summary>The map: an 8x8 grid whose cells all take the config's defaults (grass).</summary>

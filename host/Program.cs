@@ -20,6 +20,9 @@ namespace Host
 			if (string.IsNullOrEmpty(dataPath))
 				dataPath = Path.Combine(Path.GetTempPath(), "parkbuilder-" + Guid.NewGuid().ToString("N"));
 			Application.SetPersistentDataPath(dataPath);
+			// The build's read-only files (the original database) go next to the data folder, written anew each run.
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_STREAMING_ASSETS")))
+				Application.SetStreamingAssetsPath(Application.persistentDataPath + "-StreamingAssets");
 			Debug.printToConsole = false;
 
 			using (var server = new LegalServer())
@@ -72,6 +75,7 @@ namespace Host
 			Console.WriteLine("Buildings: " + BuildingManager.Instance.buildingList.Count);
 			foreach (BuildingInstance b in BuildingManager.Instance.buildingList)
 				Console.WriteLine("  " + b.buildingAsset.name + " at " + b.transform.localPosition);
+			Console.WriteLine("Guests: " + CharacterManager.Instance.crowdList.Count);
 			Console.WriteLine("Storage:");
 			foreach (ProductAsset product in GameSetup.data.builderAsset.productList)
 				Console.WriteLine("  " + product.id + " " + StorageManager.Instance.GetStorageItemAmount(product));

@@ -79,8 +79,8 @@ public abstract class DataProvider
 /// <summary>
 /// Keeps the park in the profile database: the buildings of each map, the stored products, the
 /// heroes and the missions, beside the Event and Quests tables that Statistics, QuestManager and
-/// UnlockedManager write. The schema is made when the database is new; SerializationManager and
-/// Statistics name the same file.
+/// UnlockedManager write. A new database is a copy of the original one shipped in the streaming
+/// assets, else the empty schema; SerializationManager and Statistics name the same file.
 /// </summary>
 public class SerializationManager
 {
@@ -120,8 +120,8 @@ public class SerializationManager
     }
 
     /// <summary>
-    /// When set, the next OpenDatabase starts the save over from the original database, the empty
-    /// schema. ValidateDatabaseVersion sets it for a database of another version.
+    /// When set, the next OpenDatabase starts the save over from the original database.
+    /// ValidateDatabaseVersion sets it for a database of another version.
     /// </summary>
     public bool UseOriginalDB;
 
@@ -160,8 +160,17 @@ public class SerializationManager
     }
 
     /// <summary>
-    /// A handle on the database, whose schema is made first when the file is new (missing or
-    /// empty). With bOriginal, or UseOriginalDB set, the save is started over first.
+    /// The original database shipped with the game: the starter park a new save begins with.
+    /// </summary>
+    static string OriginalDatabasePath
+    {
+        get { return System.IO.Path.Combine(Application.streamingAssetsPath, databaseFileName); }
+    }
+
+    /// <summary>
+    /// A handle on the database. With bOriginal, or UseOriginalDB set, the save is started over
+    /// first. A new file (missing or empty) is a copy of the original database, or has only the
+    /// empty schema when the game ships none.
     /// </summary>
     public SqliteDatabase OpenDatabase(bool bOriginal)
     {
@@ -172,6 +181,11 @@ public class SerializationManager
         }
         System.IO.FileInfo file = new System.IO.FileInfo(DatabasePath);
         bool bNew = !file.Exists || file.Length == 0;
+        if (bNew && System.IO.File.Exists(OriginalDatabasePath))
+        {
+            System.IO.File.Copy(OriginalDatabasePath, DatabasePath, true);
+            bNew = false;
+        }
         SqliteDatabase db = new SqliteDatabase(databaseFileName);
         if (bNew)
         {

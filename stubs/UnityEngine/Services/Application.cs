@@ -54,6 +54,33 @@ namespace UnityEngine
             s_persistentDataPath = path;
         }
 
+        static string s_streamingAssetsPath;
+
+        /// <summary>
+        /// The read-only folder of files shipped with the build: the environment variable GAME_STREAMING_ASSETS if set,
+        /// else StreamingAssets beside the program. No trailing separator, as in Unity.
+        /// </summary>
+        public static string streamingAssetsPath
+        {
+            get
+            {
+                if (s_streamingAssetsPath == null)
+                {
+                    string path = Environment.GetEnvironmentVariable("GAME_STREAMING_ASSETS");
+                    if (string.IsNullOrEmpty(path))
+                        path = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+                    SetStreamingAssetsPath(path);
+                }
+                return s_streamingAssetsPath;
+            }
+        }
+
+        /// <summary>Stand-in only (Unity has no setter): points streamingAssetsPath at another folder, e.g. for a test.</summary>
+        public static void SetStreamingAssetsPath(string path)
+        {
+            s_streamingAssetsPath = Path.GetFullPath(path).TrimEnd('/', '\\');
+        }
+
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
