@@ -837,11 +837,8 @@ public class HttpRequest_WWW : RequestBase
 
         string strRUrl = www.url;
 
-        if (!string.IsNullOrEmpty(www.error))
-        {
-            OnError();
-        }
-        else
+        // An error is handled once, by OnRequestDone, which sees IsError.
+        if (string.IsNullOrEmpty(www.error))
         {
             responseHeaders = www.responseHeaders;
             responsePayload = www.text;

@@ -1,0 +1,18 @@
+using System.Linq;
+using Xunit;
+
+public class ParkTests
+{
+	[Fact]
+	public void ProgramLoadsTheStarterParkFromTheOriginalDatabase()
+	{
+		using (new ParkWorld())
+		{
+			Assert.Equal(new[] { "entrance", "road", "road", "road", "road", "storage", "farm" },
+				BuildingManager.Instance.buildingList.Select(b => b.buildingAsset.id));
+			Assert.Equal(100, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins")));
+			Assert.NotNull(BuildingManager.Instance.parkEntrance);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+}
