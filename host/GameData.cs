@@ -7,7 +7,7 @@ using static Host.GameSetup;
 
 namespace Host
 {
-	public class GameData
+	public partial class GameData
 	{
 		public GlobalValues globalValues;
 		public Material spriteMaterial, textMaterial, terrainMaterial;
@@ -41,6 +41,11 @@ namespace Host
 			d.font = new Font("Blank");
 			d.blankSprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 			d.MakeBuilderData();
+			d.MakeBuildingData();
+			d.MakeInterfaceData();
+			d.MakeProgressData();
+			d.MakeProductionData();
+			d.MakeTransportData();
 			d.MakeRequestAssets();
 			d.MakeMainAssets();
 			return d;

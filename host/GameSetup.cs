@@ -207,8 +207,10 @@ namespace Host
 			// The game's UI canvas: the map input under everything, then the holder the HUD and windows go into.
 			Gfx2DCanvas ui = Rect<Gfx2DCanvas>("UICanvas", root.transform);
 			ui.theCamera = main.uiCamera;
+			ui.size = new Vector2(1280f, 720f); // the canvas's reference resolution
 			main.mapInputReceiver = Rect<MapInputReceiver>("MapInput", ui.transform);
 			main.uiHolder = Rect<Gfx2DRect>("UIHolder", ui.transform);
+			main.debugObject = Prefabs.DebugObject(ui.transform);
 
 			// The loading canvas: logo, disclaimer and the holder of the loading screen.
 			Gfx2DCanvas loading = Rect<Gfx2DCanvas>("LoadingCanvas", root.transform);

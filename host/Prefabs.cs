@@ -6,7 +6,7 @@ using static Host.GameSetup;
 
 namespace Host
 {
-	public static class Prefabs
+	public static partial class Prefabs
 	{
 		/// <summary>A Gfx2D list with its item template (a prefab of its own); a full list also has its mask and content rects.</summary>
 		static T List<T>(string name, Transform parent) where T : Component
@@ -34,6 +34,7 @@ namespace Host
 			buildings.roadCellType = new TerrainTypeEnum { Value = "road" };
 			buildings.waterCellType = new TerrainTypeEnum { Value = "water" };
 			buildings.buildingPlatePrefab = BuildingPlate();
+			BuildingStates(buildings);
 			BuildingManager.BuildingStates states = buildings.buildingStates;
 			states.normalState.stateId.Value = "normal";
 			states.temporaryState.stateId.Value = "temporary";
@@ -48,7 +49,8 @@ namespace Host
 			missions.asset = GameSetup.Asset<MissionManagerAsset>("MissionManagerAsset");
 			var unlocked = go.AddComponent<UnlockedManager>();
 			var tutorial = go.AddComponent<TutorialManager>();
-			go.AddComponent<WindowManager>();
+			Windows(go.AddComponent<WindowManager>(), d);
+			BuildingMessageBoxes(go.GetComponent<WindowManager>());
 			var quests = go.AddComponent<QuestManager>();
 			quests.questManagerAsset = d.questManagerAsset;
 			var characters = go.AddComponent<CharacterManager>();
@@ -67,7 +69,7 @@ namespace Host
 			birds.maxUnitsSpawned = 3;
 			birds.flightHeight = new Vector2(5f, 8f);
 			birds.minMaxSpawnTime = new Vector2(10f, 20f);
-			go.AddComponent<SupplyManager>();
+			go.AddComponent<SupplyManager>().supplyManagerAsset = d.supplyManagerAsset;
 			go.AddComponent<AnimalsManager>().FaunaContainer = Obj("Fauna", go.transform);
 			go.AddComponent<LocalNotificationManager>();
 			go.AddComponent<NotificationManager>().notificationSettings = GameSetup.Asset<NotificationSettings>("NotificationSettings");
@@ -80,6 +82,7 @@ namespace Host
 			gameplay.unlockedManager = unlocked;
 			gameplay.xpProduct = d.xp;
 			gameplay.mapId = new MapIdEnum { Value = MapId };
+			ProgressManagers(d, go);
 			return go;
 		}
 
@@ -196,6 +199,8 @@ namespace Host
 			bar.populationText = Text("Amount", bar.populationItem.transform);
 			bar.storageTarget = Rect<Gfx2DRect>("StorageTarget", bar.transform);
 			bar.rewardHudItemHolder = Rect<Gfx2DRect>("RewardHudItems", bar.transform);
+			HudParts(hud, bar, d);
+			BuildingHud(hud);
 			return hud;
 		}
 
@@ -204,6 +209,8 @@ namespace Host
 			GameObject go = Prefab("BuildingMenu");
 			var rect = go.AddComponent<Gfx2DRect>();
 			var menu = go.AddComponent<global::BuildingMenu>();
+			MenuParts(menu);
+			PriceParts(menu);
 			menu.buttonHolder = Rect<Gfx2DRect>("Buttons", go.transform);
 			menu.previousBuildingArrow = Rect<Gfx2DRect>("PreviousArrow", go.transform).gameObject;
 			menu.nextBuildingArrow = Rect<Gfx2DRect>("NextArrow", go.transform).gameObject;
@@ -218,6 +225,7 @@ namespace Host
 			window.mainPanel.windowPanel = Sprite(Rect<Gfx2DRect>("Panel", go.transform).gameObject);
 			window.mainPanel.windowTitle = Text("Title", go.transform);
 			window.mainPanel.contentRect = Rect<Gfx2DRect>("Content", go.transform);
+			WindowParts(window);
 			return rect;
 		}
 
@@ -225,7 +233,7 @@ namespace Host
 		{
 			GameObject go = Prefab("MessageBox");
 			var rect = go.AddComponent<Gfx2DRect>();
-			go.AddComponent<global::MessageBox>();
+			MessageBoxParts(go.AddComponent<global::MessageBox>());
 			return rect;
 		}
 
@@ -233,7 +241,7 @@ namespace Host
 		{
 			GameObject go = Prefab("MinigameMessageBox");
 			var rect = go.AddComponent<Gfx2DRect>();
-			go.AddComponent<global::MinigameMessageBox>();
+			MinigameBoxParts(go.AddComponent<global::MinigameMessageBox>());
 			return rect;
 		}
 
@@ -243,6 +251,7 @@ namespace Host
 			var rect = go.AddComponent<Gfx2DRect>();
 			var widget = go.AddComponent<global::TutorialWidget>();
 			widget.tutorialSkipButton = Rect<Gfx2DButton>("SkipButton", go.transform);
+			TutorialWidgetParts(widget);
 			return rect;
 		}
 

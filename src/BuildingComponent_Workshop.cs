@@ -483,9 +483,7 @@ public class BuildingComponent_Workshop : BuildingComponent
         }
 
         order.status = BuildingComponentAsset_Workshop.OrderStatus.Unlocked;
-        // Uses the tier at level - 1 while the product tiers above use level, so the duration
-        // comes from the tier one below the product count; at level 0 this indexes -1 and throws.
-        order.duration = UnityEngine.Random.Range(workshopAsset.requirementsPerLevel[level - 1].minDuration, workshopAsset.requirementsPerLevel[level - 1].maxDuration);
+        order.duration = UnityEngine.Random.Range(workshopAsset.requirementsPerLevel[level].minDuration, workshopAsset.requirementsPerLevel[level].maxDuration);
         order.rewards = GenerateRewards(requireCount);
         foreach (ProductAmount reward in order.rewards)
         {

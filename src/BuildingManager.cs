@@ -794,6 +794,7 @@ public class BuildingManager : ManagerBase
         AddToBuildingList(buildingInstance);
 
         buildingInstance.SetState(buildingInfo.stateId);
+        buildingInstance.LoadFromString(buildingInfo.compData);
 
         // Buildings without a build component are always active and in the normal state. Those
         // with one stay suspended unless their saved state is normal or hazard. An empty saved
@@ -816,8 +817,6 @@ public class BuildingManager : ManagerBase
         }
         else
             buildingInstance.SetSuspended(true);
-
-        buildingInstance.LoadFromString(buildingInfo.compData);
 
         buildingInstance.Select(false, false);
         return buildingInstance;

@@ -100,7 +100,7 @@ public class DronesBuildingHelper : MonoBehaviour
         int droneCount = BuildingManager.Instance.droneBuilding.GetDroneCount();
         for (int i = 0; i < droneCount; i++)
         {
-            if (BuildingManager.Instance.droneBuilding.GetDroneStatus(i) == DroneStatusEnum.idle)
+            if (BuildingManager.Instance.droneBuilding.GetDroneStatus(i) == DroneStatusEnum.available)
             {
                 idleDrones.Add(BuildingManager.Instance.droneBuilding.GetDrone(i));
             }

@@ -31,13 +31,6 @@ namespace UnityEngine
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public AnimationCurve() { }
 
-		// A straight line: both keys' tangents are the slope.
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
 		public Keyframe this[int index] { get { return m_Curve[index]; } }
 
 		// A copy of the keys, sorted by time; setting stores a sorted copy.

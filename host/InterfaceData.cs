@@ -1,0 +1,369 @@
+// The engine's part for the interface: the window contents, message box presets, building menu buttons and the two
+// buildings the menu and the minigame launch need (a kiosk whose menu opens the settings window and sells it, an
+// arcade offering the gauge game), plus what the prefabs' inspector calls and animation clips would do.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		public const string StorageWindowId = "storage", SettingsWindowId = "settings", GaugeWindowId = "gauge";
+		public const string SellItemId = "sell", ProxyItemId = "proxy0";
+
+		public BuildingAsset kiosk, arcade;
+		public MinigameProperties arcadeGame;
+		public BuildingCategory gamesCategory;
+		public StorageWindowContent storageWindow;
+		public SettingsWindowContent settingsWindow;
+		public MinigamePacmanWindowContent gaugeWindow;
+		public MessageBoxContent okBox, yesNoBox;
+
+		/// <summary>Adds values to a dynamic enum list, "none" first (its default) when the list is new.</summary>
+		static void AddValues<T>(GlobalValues.DynamicEnumData<T> list, params string[] values) where T : TEnumBase
+		{
+			if (list.values == null || list.values.Count == 0) { list.values = new List<string> { "none" }; list.defaultValue = "none"; }
+			foreach (string v in values) if (!list.values.Contains(v)) list.values.Add(v);
+		}
+
+		void MakeInterfaceData()
+		{
+			// The storage window asks each stored product's behaviour for its amount.
+			population.behavior = new SubclassPropertyProductBehavior { Value = typeof(ProductBehavior_Population).Name };
+			AddValues(globalValues.windowIdEnumData, StorageWindowId, SettingsWindowId, GaugeWindowId);
+			AddValues(globalValues.menuItemIdEnumData, "accept", "reject", "rotate", "move", SellItemId, "speedup", ProxyItemId);
+
+			// The kiosk: its menu opens the settings window (window proxy) and sells it.
+			var proxy = Asset<BuildingComponentAsset_WindowProxy>("kiosk_proxy");
+			proxy.windowList.Add(new BuildingComponentAsset_WindowProxy.WindowLink { windowId = new WindowIdEnum { Value = SettingsWindowId }, icon = blankSprite });
+			kiosk = Building("kiosk", 1, 1, proxy, Asset<BuildingComponentAsset_Sell>("kiosk_sell"));
+			if (!builderAsset.buildingMenuAsset.componentMenus.Exists(x => x.componentName == typeof(BuildingComponentAsset_Sell).Name))
+				builderAsset.buildingMenuAsset.componentMenus.Add(new BuildingMenuAsset.BuildingMenuItemList
+				{
+					componentName = typeof(BuildingComponentAsset_Sell).Name,
+					buttonList = new List<MenuButtonData> { new MenuButtonData { sprite = blankSprite, itemId = new MenuItemIdEnum { Value = SellItemId } } },
+				});
+
+			// The arcade: a tap offers the gauge game for 10 coins; its model holds the game's settings.
+			arcadeGame = Asset<MinigameProperties>("arcade_game");
+			arcadeGame.minigameCost = new ProductAmount(coins, 10);
+			arcadeGame.rewards.Add(new MinigameProperties.RewardLevels { scoreLimit = 100, reward = new List<ProductAmount> { new ProductAmount(coins, 20) } });
+			arcadeGame.messageBoxProps.instructions = "Keep the cursor in the green";
+			arcadeGame.messageBoxProps.background = arcadeGame.messageBoxProps.minigameIcon = blankSprite;
+			var miniGame = Asset<BuildingComponentAsset_MiniGame>("arcade_minigame");
+			miniGame.windowId = new WindowIdEnum { Value = GaugeWindowId };
+			miniGame.minigameAsset = arcadeGame;
+			arcade = Building("arcade", 1, 1, miniGame);
+			var gauge = Asset<PacmanMinigameAsset>("arcade_gauge");
+			gauge.useCurve = true;
+			gauge.curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			gauge.curve2 = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 0.5f));
+			gauge.minigameLength = 10f;
+			gauge.conversionRate = 0.1f;
+			gauge.rewardProduct = coins;
+			arcade.model.gameObject.AddComponent<MinigameBuilding>().minigameAssets.Add(gauge);
+
+			gamesCategory = Category("games", true, kiosk, arcade);
+			builderAsset.categoryList.Add(gamesCategory);
+
+			storageWindow = Prefabs.StorageWindow(this);
+			settingsWindow = Prefabs.SettingsWindow(this);
+			gaugeWindow = Prefabs.GaugeWindow(this);
+			okBox = Prefabs.MessageBoxPreset("OkBox", "Ok");
+			yesNoBox = Prefabs.MessageBoxPreset("YesNoBox", "Yes", "No");
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		static readonly global::MessageBox.MessageActionType[] s_okMessages =
+		{
+			global::MessageBox.MessageActionType.Default, global::MessageBox.MessageActionType.InsufficientResources, global::MessageBox.MessageActionType.StorageFull,
+			global::MessageBox.MessageActionType.CurrierSlotLocked, global::MessageBox.MessageActionType.CurrierEmpty, global::MessageBox.MessageActionType.ActionLocked,
+		};
+
+		// --- Managers: the window list, the message box presets and the window proxy's menu item ids ---
+		static void Windows(WindowManager windows, GameData d)
+		{
+			windows.windowList.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = GameData.StorageWindowId }, prefab = d.storageWindow });
+			windows.windowList.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = GameData.SettingsWindowId }, prefab = d.settingsWindow });
+			windows.windowList.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = GameData.GaugeWindowId }, prefab = d.gaugeWindow });
+			// A preset per kind of message: those that only inform have an Ok button, the others ask yes or no.
+			foreach (global::MessageBox.MessageActionType type in Enum.GetValues(typeof(global::MessageBox.MessageActionType)))
+				windows.messageBoxSettings.presetList.Add(new global::MessageBox.BtnData
+				{
+					type = type, prefab = Array.IndexOf(s_okMessages, type) >= 0 ? d.okBox : d.yesNoBox,
+					defaultTitle = type.ToString(), defaultMessage = type + " {0}", defaultButtonText = "Ok", defaultPopulationRequiredText = "Not enough visitors",
+				});
+			windows.proxyItemIdList.Add(new MenuItemIdEnum { Value = GameData.ProxyItemId });
+		}
+
+		/// <summary>A button: a rect with its sprite, whose onClick calls target.method (as the inspector's call would).</summary>
+		static Gfx2DButtonFast Button(string name, Transform parent, UnityEngine.Object target, string method)
+		{
+			var button = Rect<Gfx2DButtonFast>(name, parent);
+			button.icon = Sprite(button.gameObject);
+			if (target != null) PersistentCalls.Add(button.gameObject, button, "onClick", target, method);
+			return button;
+		}
+
+		static Gfx2DButton GameButton(string name, Transform parent, UnityEngine.Object target, string method)
+		{
+			var button = Rect<Gfx2DButton>(name, parent);
+			button.icon = Sprite(button.gameObject);
+			PersistentCalls.Add(button.gameObject, button, "onClick", target, method);
+			return button;
+		}
+
+		static Gfx2DWindowContent Content<T>(string name, string title) where T : Gfx2DWindowContent
+		{
+			GameObject go = Prefab(name);
+			go.AddComponent<Gfx2DRect>();
+			var content = go.AddComponent<T>();
+			content.title = title;
+			content.backgroundSprite = data.blankSprite;
+			return content;
+		}
+
+		public static StorageWindowContent StorageWindow(GameData d)
+		{
+			var content = (StorageWindowContent)Content<StorageWindowContent>("StorageWindow", "Storage");
+			Transform t = content.transform;
+			content.productList = List<Gfx2DListCtrl>("Products", t);
+			content.capacityText = Text("Capacity", t);
+			content.popupPosRect = Rect<Gfx2DRect>("PopupArea", t);
+			content.sellPopup = Rect<SellPopup>("SellPopup", t);
+			content.sellPopup.storageWindow = content;
+			content.upgradeHud = Rect<StorageUpgradeHud>("UpgradeHud", t);
+			content.upgradeButton = Button("Upgrade", t, content, "OnUpgrade").gameObject;
+			Button("Close", t, content, "OnCloseWindow");
+			return content;
+		}
+
+		/// <summary>A toggle: its on button turns it off, its off button on, and its change calls target.method(bool).</summary>
+		static ToggleWidget Toggle(string name, Transform parent, SettingsWindowContent target, string method)
+		{
+			var toggle = Rect<ToggleWidget>(name, parent);
+			toggle.onButton = Button("On", toggle.transform, toggle, "OnToggleOff");
+			toggle.offButton = Button("Off", toggle.transform, toggle, "OnToggleOn");
+			PersistentCalls.Add(toggle.gameObject, toggle, "toggleEvent", target, method);
+			return toggle;
+		}
+
+		public static SettingsWindowContent SettingsWindow(GameData d)
+		{
+			var content = (SettingsWindowContent)Content<SettingsWindowContent>("SettingsWindow", "Settings");
+			Transform t = content.transform;
+			content.eulaSceneName = LegalSceneName;
+			content.normalLayer = Rect<Gfx2DRect>("Normal", t);
+			content.debugLayer = Rect<Gfx2DRect>("Debug", t);
+			content.aboutLayer = Rect<Gfx2DRect>("About", t);
+			Transform normal = content.normalLayer.transform;
+			content.cheatModeText = Text("CheatMode", content.debugLayer.transform);
+			content.debugModeText = Text("DebugMode", content.debugLayer.transform);
+			content.debugButton = Button("DebugButton", normal, null, null).gameObject;
+			content.toggleMusic = Toggle("Music", normal, content, "OnToggleMusic");
+			content.toggleSound = Toggle("Sound", normal, content, "OnToggleSound");
+			content.toggleNotifications = Toggle("Notifications", normal, content, "OnToggleNotifications");
+			Button("Reset", normal, content, "OnResetProgress");
+			Button("Close", normal, content, "OnBtnClose");
+			return content;
+		}
+
+		public static MinigamePacmanWindowContent GaugeWindow(GameData d)
+		{
+			var content = (MinigamePacmanWindowContent)Content<MinigamePacmanWindowContent>("GaugeWindow", "Gauge");
+			content.disableWinFrame = true;
+			content.widget = Rect<MinigameGaugeWidget>("Gauge", content.transform);
+			content.cursorHighlight = Sprite(Rect<Gfx2DRect>("CursorHighlight", content.transform).gameObject);
+			return content;
+		}
+
+		/// <summary>A message box preset: title, message and button text, and a button per answer calling the content's On{answer}.</summary>
+		public static MessageBoxContent MessageBoxPreset(string name, params string[] answers)
+		{
+			GameObject go = Prefab(name);
+			go.AddComponent<Gfx2DRect>();
+			var content = go.AddComponent<MessageBoxContent>();
+			content.titleText = Text("Title", go.transform);
+			content.messageText = Text("Message", go.transform);
+			content.buttonText = Text("ButtonText", go.transform);
+			foreach (string answer in answers)
+				content.buttonList.Add(GameButton(answer, go.transform, content, "On" + answer));
+			return content;
+		}
+
+		static void MessageBoxParts(global::MessageBox box)
+		{
+			box.verticalLayout = Rect<Gfx2DRect>("Vertical", box.transform);
+			box.horizontalLayout = Rect<Gfx2DRect>("Horizontal", box.verticalLayout.transform);
+			box.contentHolder = Rect<Gfx2DRect>("Content", box.horizontalLayout.transform);
+		}
+
+		static void MinigameBoxParts(global::MinigameMessageBox box)
+		{
+			box.contentHolder = Rect<Gfx2DRect>("Content", box.transform);
+			Transform t = box.contentHolder.transform;
+			MinigameMessageBox.Content c = box.content;
+			c.titleText = Text("Title", t);
+			c.instructionText = Text("Instructions", t);
+			c.costText = Text("Cost", t);
+			c.creditsText = Text("Credits", t);
+			c.background = Sprite(Rect<Gfx2DRect>("Background", t).gameObject);
+			c.minigameIcon = Sprite(Rect<Gfx2DRect>("Icon", t).gameObject);
+			c.tokenIcons.Add(Sprite(Rect<Gfx2DRect>("TokenIcon", t).gameObject));
+			c.rewardsList = List<Gfx2DListCtrlLite>("Rewards", t);
+			c.acceptButton = Button("Accept", t, box, "OnYes");
+			Button("Cancel", t, box, "OnCancel");
+			// The close clip ends by calling Closed.
+			box.gameObject.AddComponent<Clips>();
+		}
+
+		/// <summary>The building menu's button and its items: sell asks BuildingManager, the proxy item runs the component's function 0.</summary>
+		static void MenuParts(global::BuildingMenu menu)
+		{
+			GameObject go = Prefab("BuildingMenuButton");
+			go.AddComponent<Gfx2DRect>();
+			Sprite(go);
+			menu.buttonPrefab = go.AddComponent<BuildingMenuButton>();
+			foreach (string itemId in MenuCalls.actions.Keys)
+				menu.menuItems.Add(new global::BuildingMenu.MenuItem { itemId = new MenuItemIdEnum { Value = itemId } });
+			menu.menuItems.Add(new global::BuildingMenu.MenuItem { itemId = new MenuItemIdEnum { Value = GameData.ProxyItemId }, specificFunctionParam = 0 });
+			menu.gameObject.AddComponent<MenuCalls>();
+		}
+
+		static void WindowParts(Gfx2DWindow window)
+		{
+			foreach (Gfx2DWindow.PanelData panel in new[] { window.mainPanel, window.secondaryPanel })
+			{
+				Transform holder = Rect<Gfx2DRect>(panel == window.mainPanel ? "MainPanel" : "SecondaryPanel", window.transform).transform;
+				if (panel.windowPanel == null) panel.windowPanel = Sprite(Rect<Gfx2DRect>("Panel", holder).gameObject);
+				if (panel.windowTitle == null) panel.windowTitle = Text("Title", holder);
+				panel.panelContentWithFrameRect = Rect<Gfx2DRect>("Frame", holder);
+				if (panel.contentRect == null) panel.contentRect = Rect<Gfx2DRect>("Content", panel.panelContentWithFrameRect.transform);
+				panel.panelContentSimpleRect = Rect<Gfx2DRect>("Simple", holder);
+			}
+			window.gameObject.AddComponent<Clips>();
+		}
+
+		/// <summary>The scene's debug view (its text layers), off until debug mode is turned on.</summary>
+		public static GameObject DebugObject(Transform parent)
+		{
+			GameObject go = Rect<Gfx2DRect>("Debug", parent).gameObject;
+			go.SetActive(false);
+			return go;
+		}
+
+		static void HudParts(MainHud hud, TopBar bar, GameData d)
+		{
+			hud.storageWindowId = new WindowIdEnum { Value = GameData.StorageWindowId };
+			hud.storageDisplay = Rect<StorageDisplay>("StorageDisplay", hud.transform);
+			hud.storageDisplay.storageCapacity = Text("Capacity", hud.storageDisplay.transform);
+			bar.rewardTargetList.Add(new TopBar.TargetItem { product = d.coins, target = bar.coinsItem });
+			bar.rewardTargetList.Add(new TopBar.TargetItem { product = d.gems, target = bar.gemsItem });
+			GameObject item = Prefab("RewardHudItem");
+			item.AddComponent<Gfx2DRect>();
+			bar.rewardHudItemPrefab = item.AddComponent<RewardHudItem>();
+			bar.rewardHudItemPrefab.icon = Sprite(Rect<Gfx2DRect>("Icon", item.transform).gameObject);
+			bar.rewardHudItemPrefab.text = Text("Amount", item.transform);
+			bar.rewardHudItemPrefab.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		}
+	}
+
+	/// <summary>
+	/// Stands in for Unity's persistent calls (the inspector's event entries): on each instance, the event of source calls
+	/// target's method, with the event's bool when it has one. The references point into the instance, as Unity's do.
+	/// </summary>
+	public class PersistentCalls : MonoBehaviour
+	{
+		[Serializable]
+		public class Call
+		{
+			public UnityEngine.Object source, target;
+			public string eventName, method;
+		}
+
+		public List<Call> calls;
+
+		public static void Add(GameObject go, UnityEngine.Object source, string eventName, UnityEngine.Object target, string method)
+		{
+			PersistentCalls pc = go.GetComponent<PersistentCalls>() ?? go.AddComponent<PersistentCalls>();
+			pc.calls.Add(new Call { source = source, eventName = eventName, target = target, method = method });
+		}
+
+		void Awake()
+		{
+			foreach (Call call in calls)
+			{
+				object ev = call.source.GetType().GetField(call.eventName).GetValue(call.source);
+				UnityEngine.Object target = call.target;
+				if (ev is UnityEvent<bool> boolEvent)
+				{
+					MethodInfo m = target.GetType().GetMethod(call.method, new[] { typeof(bool) });
+					boolEvent.AddListener(b => m.Invoke(target, new object[] { b }));
+				}
+				else
+				{
+					MethodInfo m = target.GetType().GetMethod(call.method, Type.EmptyTypes);
+					((UnityEvent)ev).AddListener(() => m.Invoke(target, null));
+				}
+			}
+		}
+	}
+
+	/// <summary>The building menu items' calls into BuildingManager, which lives outside the menu's prefab.</summary>
+	public class MenuCalls : MonoBehaviour
+	{
+		public static readonly Dictionary<string, Action<BuildingManager>> actions = new Dictionary<string, Action<BuildingManager>>
+		{
+			{ "accept", m => m.OnMenuAccept() }, { "reject", m => m.OnMenuReject() }, { "rotate", m => m.OnMenuRotate() },
+			{ "move", m => m.OnMenuMove() }, { GameData.SellItemId, m => m.OnMenuSell() }, { "speedup", m => m.OnSpeedUp() },
+		};
+
+		void Awake()
+		{
+			foreach (global::BuildingMenu.MenuItem item in GetComponent<global::BuildingMenu>().menuItems)
+				if (actions.TryGetValue(item.itemId.Value, out Action<BuildingManager> action))
+					item.onClick.AddListener(() => action(BuildingManager.Instance));
+		}
+	}
+
+	/// <summary>
+	/// Stands in for the animation clips of the window and the minigame box (there is no animator): each event that starts
+	/// a clip calls the clip's events back after its length, as the clip would.
+	/// </summary>
+	public class Clips : MonoBehaviour
+	{
+		public const float Length = 0.25f;
+
+		void Awake()
+		{
+			var window = GetComponent<Gfx2DWindow>();
+			if (window != null)
+			{
+				window.openEvent.AddListener(() => Play(null, window.OnEventOpen));
+				window.closeEvent.AddListener(() => Play(null, window.OnEventClose));
+				window.pushBackEvent.AddListener(() => Play(null, window.OnEventPushBack));
+				window.pushBackEndEvent.AddListener(() => Play(null, window.OnEventOpen));
+				window.restoreEvent.AddListener(() => Play(window.OnRestoreFirstFrame, window.OnEventOpen));
+			}
+			var box = GetComponent<global::MinigameMessageBox>();
+			if (box != null) box.onClose.AddListener(() => Play(null, box.Closed));
+		}
+
+		void Play(Action firstFrame, Action end) { StartCoroutine(Clip(firstFrame, end)); }
+
+		static IEnumerator Clip(Action firstFrame, Action end)
+		{
+			yield return null;
+			firstFrame?.Invoke();
+			yield return new WaitForSeconds(Length);
+			end();
+		}
+	}
+}

@@ -1,0 +1,265 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The player's steps in building, through the game's own handlers: the building list's drop, the building menu's
+/// buttons, taps on the map and the message box's answers.
+/// </summary>
+static class Builder
+{
+	public static MainHud Hud { get { return MainGameObject.Instance.hudObject; } }
+	public static BuildingManager Buildings { get { return BuildingManager.Instance; } }
+	public static TownMap Map { get { return LevelManager.Instance.townMap; } }
+	public static int Coins { get { return StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins")); } }
+
+	/// <summary>The canvas point over the middle of map cell (row, column).</summary>
+	public static Vector2 CellPoint(int row, int column)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(Map.LocalToWorld(new Vector2(column - 4 + 0.5f, row - 4 + 0.5f)));
+		return Hud.Rect2D.canvas.ScreenToCanvas(screen);
+	}
+
+	/// <summary>Drags the building out of the building list and drops it on the cell; the building being placed, if any.</summary>
+	public static BuildingInstance Drop(BuildingAsset asset, int row, int column)
+	{
+		Hud.contentList.dragItem.data = new BuildingWidgetBuildingItemData(asset);
+		Hud.contentList.dropCoord = CellPoint(row, column);
+		Hud.OnDropBuilding();
+		return Buildings.m_tempBuilding;
+	}
+
+	/// <summary>Drags the building being placed or moved so that its corner is on the cell.</summary>
+	public static void DragTo(int row, int column) { Buildings.DragBuildingP(null, CellPoint(row, column), false); }
+
+	public static BuildingInstance Tap(int row, int column)
+	{
+		BuildingInstance building = Buildings.GetBuildingAtCanvasPos(CellPoint(row, column));
+		Buildings.TapOnBuilding(building);
+		return building;
+	}
+
+	/// <summary>Presses the shown building menu button of the item; false when there is none.</summary>
+	public static bool Press(string itemId)
+	{
+		var button = BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>(true)
+			.FirstOrDefault(b => b.gameObject.activeSelf && b.data != null && b.data.itemId.Value == itemId);
+		if (button == null) return false;
+		button.OnPressButton();
+		return true;
+	}
+
+	/// <summary>The message box shows the preset of this kind of message.</summary>
+	public static bool Showing(MessageBox.MessageActionType type)
+	{
+		MessageBox.BtnData preset = WindowManager.Instance.messageBoxSettings.GetPresetData(type);
+		return WindowManager.Instance.messageBox.gameObject.activeSelf && preset.instance != null && preset.instance.gameObject.activeSelf;
+	}
+
+	/// <summary>
+	/// A park with the drone hangar, which the game needs before anything is built: it is placed in the park's south-west
+	/// corner and the park is started again, as its drones are made when it loads.
+	/// </summary>
+	public static ParkWorld ParkWithHangar()
+	{
+		var world = new ParkWorld();
+		Drop(GameSetup.data.hangar, 0, 0);
+		Assert.True(Press("accept"));
+		world.Restart();
+		return world;
+	}
+}
+
+public class BuildingTests
+{
+	const int FarmCost = 30;
+
+	[Fact]
+	public void DroppingAFarmNextToTheRoadAndAcceptingPaysItsCostAndStartsItsConstruction()
+	{
+		using (Builder.ParkWithHangar())
+		{
+			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 5, 1);
+			Assert.NotNull(farm);
+			Assert.Equal(100, Builder.Coins);
+			Assert.True(Builder.Press("accept"));
+
+			Assert.Equal(100 - FarmCost, Builder.Coins);
+			Assert.True(Builder.Buildings.m_tempBuilding == null);
+			Assert.Contains(farm, Builder.Buildings.buildingList);
+			Assert.Equal(new Vector3(-3, 0, 1), farm.transform.localPosition);
+			Assert.True(farm.IsBuilding());
+			Assert.Same(farm, BuildingInstance.GetBuildingAtCoord(6, 2).GetComponent<BuildingInstance>());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void AFarmAwayFromTheRoadsOrOnAnotherBuildingCannotBeAcceptedUntilDraggedToAFreeCellByTheRoad()
+	{
+		using (Builder.ParkWithHangar())
+		{
+			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 6, 5);
+			Assert.True(Builder.Press("accept"));
+			Assert.Same(farm, Builder.Buildings.m_tempBuilding);
+			Builder.DragTo(3, 4);
+			Assert.True(Builder.Press("accept"));
+			Assert.Same(farm, Builder.Buildings.m_tempBuilding);
+			Assert.Equal(100, Builder.Coins);
+
+			Builder.DragTo(5, 1);
+			Assert.True(Builder.Press("accept"));
+			Assert.True(Builder.Buildings.m_tempBuilding == null);
+			Assert.Equal(new Vector3(-3, 0, 1), farm.transform.localPosition);
+		}
+	}
+
+	[Fact]
+	public void RejectingTheBuildingBeingPlacedRemovesItWithoutCharging()
+	{
+		using (Builder.ParkWithHangar())
+		{
+			int count = Builder.Buildings.buildingList.Count;
+			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 5, 1);
+			Assert.True(Builder.Press("reject"));
+			Assert.True(Builder.Buildings.m_tempBuilding == null);
+			Assert.Equal(count, Builder.Buildings.buildingList.Count);
+			Assert.True(farm == null);
+			Assert.Equal(100, Builder.Coins);
+		}
+	}
+
+	[Fact]
+	public void ABuildingThePlayerCannotPayForIsRefusedWithTheInsufficientResourcesMessage()
+	{
+		using (Builder.ParkWithHangar())
+		{
+			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), FarmCost - 1);
+			Assert.Null(Builder.Drop(GameSetup.data.farm, 5, 1));
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Assert.Equal(FarmCost - 1, Builder.Coins);
+		}
+	}
+
+	[Fact]
+	public void TheHangarsDroneFliesToTheFarmWorksUntilSpedUpThenReturnsAndATapFinishesTheFarm()
+	{
+		using (Builder.ParkWithHangar())
+		{
+			DroneLogic drone = Builder.Buildings.droneBuilding.GetDrone(0);
+			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 5, 1);
+			Builder.Press("accept");
+			Assert.Same(farm, drone.targetBuilding);
+			var build = farm.GetComponent<BuildingComponent_Build>();
+			ParkWorld.Frames(200);
+			Assert.True(build.UtcStartTime > 0.5, "the drone has not started the work");
+			Assert.Same(farm, drone.targetBuilding);
+
+			// Speeding up from the farm's menu costs a gem a minute.
+			Assert.Same(farm, Builder.Tap(6, 2));
+			Assert.True(Builder.Press("speedup"));
+			Assert.Equal(9, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("gems")));
+			ParkWorld.Frames(200);
+			Assert.Null(drone.targetBuilding);
+			Assert.False(drone.gameObject.activeSelf, "the drone has not docked");
+			Assert.True(farm.IsBuilding());
+
+			Builder.Tap(6, 2);
+			Assert.False(farm.IsBuilding());
+			Assert.Equal(10, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("xp")));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void MovingTheFarmPutsItOnTheNewCellsAndRejectingAMoveBringsItBack()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance farm = Builder.Tap(3, 4);
+			Assert.Equal("farm", farm.buildingAsset.id);
+			Assert.True(Builder.Press("move"));
+			Builder.DragTo(5, 4);
+			Assert.True(Builder.Press("accept"));
+			Assert.Equal(new Vector3(0, 0, 1), farm.transform.localPosition);
+			Assert.Null(BuildingInstance.GetBuildingAtCoord(4, 5));
+			Assert.Same(farm.gameObject, BuildingInstance.GetBuildingAtCoord(6, 5).gameObject);
+
+			Builder.Tap(5, 4);
+			Assert.True(Builder.Press("move"));
+			Builder.DragTo(0, 6);
+			Assert.True(Builder.Press("reject"));
+			Assert.Equal(new Vector3(0, 0, 1), farm.transform.localPosition);
+			Assert.Same(farm.gameObject, BuildingInstance.GetBuildingAtCoord(6, 5).gameObject);
+		}
+	}
+
+	[Fact]
+	public void SellingTheFarmAsksFirstThenRefundsHalfItsCostAndClearsItsCells()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance farm = Builder.Tap(3, 4);
+			Assert.True(Builder.Press("sell"));
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmSell));
+			Assert.Contains(farm, Builder.Buildings.buildingList);
+
+			WindowManager.Instance.messageBox.OnYes();
+			Assert.Equal(100 + FarmCost / 2, Builder.Coins);
+			Assert.DoesNotContain(farm, Builder.Buildings.buildingList);
+			Assert.Null(BuildingInstance.GetBuildingAtCoord(4, 5));
+		}
+	}
+
+	[Fact]
+	public void TheStorageBuildingGivesTheStorageItsCapacity()
+	{
+		using (new ParkWorld())
+		{
+			Assert.Equal(50, StorageManager.Instance.GetTotalStorageSpace());
+			ProductAsset fruit = ParkWorld.Product("fruit");
+			Assert.True(StorageManager.Instance.CanStore(new List<ProductAmount> { new ProductAmount(fruit, 50) }));
+			Assert.False(StorageManager.Instance.CanStore(new List<ProductAmount> { new ProductAmount(fruit, 51) }));
+		}
+	}
+
+	/// <summary>Production's saved timer runs in real time (the load's own time does not count), so it is left out.</summary>
+	static string Timeless(string compData)
+	{
+		return System.Text.RegularExpressions.Regex.Replace(compData ?? "", @"prodsimple=[^|]*", "prodsimple=");
+	}
+
+	/// <summary>Each building as the park shows it, with its saved category and component data, and every product's amount.</summary>
+	static string[] Park()
+	{
+		Dictionary<string, BuildingInfo> rows = SerializationManager.Instance.LoadBuildings(GameSetup.MapId).ToDictionary(b => b.name);
+		return Builder.Buildings.buildingList.Select(b => string.Join(" ", b.id, b.databaseId, b.name, b.buildingAsset.id, rows[b.name].categId,
+				b.transform.localPosition, b.model.GetRotation(), Timeless(rows[b.name].compData), b.currentState))
+			.OrderBy(s => s)
+			.Concat(GameSetup.data.builderAsset.productList.Select(p => p.id + " " + StorageManager.Instance.GetStorageItemAmount(p)))
+			.ToArray();
+	}
+
+	[Fact]
+	public void AParkSavedWhilePlayingReloadsWithTheSameBuildingsAndProducts()
+	{
+		using (ParkWorld world = Builder.ParkWithHangar())
+		{
+			Builder.Drop(GameSetup.data.farm, 5, 1);
+			Builder.Buildings.OnMenuRotate();
+			Builder.Press("accept");
+			Builder.Tap(3, 4);
+			Builder.Press("move");
+			Builder.DragTo(5, 4);
+			Builder.Press("accept");
+			ParkWorld.Frames(200); // the drone reaches the new farm and starts building it
+			string[] before = Park();
+			Assert.Equal(9, before.Length - GameSetup.data.builderAsset.productList.Count);
+
+			world.Restart();
+			Assert.Equal(string.Join("\n", before), string.Join("\n", Park()));
+		}
+	}
+}

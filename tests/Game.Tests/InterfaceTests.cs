@@ -1,0 +1,373 @@
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The player's reach into the loaded park's interface: placing, tapping, the window, the message boxes.</summary>
+static class Ui
+{
+	/// <summary>Places the building on the free cell (row 5 of the starter park is empty), as dropping it from the HUD and accepting does.</summary>
+	public static BuildingInstance Place(BuildingAsset asset, int cell)
+	{
+		TownMap map = LevelManager.Instance.townMap;
+		BuildingManager.Instance.CreateBuilding(Camera.main.WorldToScreenPoint(map.transform.TransformPoint(map.GetCellCoord(cell))), asset);
+		BuildingManager.Instance.OnMenuAccept();
+		ParkWorld.Frames(2);
+		return BuildingManager.Instance.buildingList.Last();
+	}
+
+	public static BuildingMenuButton[] MenuButtons() { return BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>(); }
+
+	public static Gfx2DButtonFast Button(Component root, string name)
+	{
+		return root.GetComponentsInChildren<Gfx2DButtonFast>(true).First(b => b.name == name);
+	}
+
+	/// <summary>Runs the window's clips to their end.</summary>
+	public static void Clips() { ParkWorld.Frames(30); }
+
+	public static Gfx2DWindow Window { get { return WindowManager.Instance.window; } }
+	public static MessageBox Box { get { return WindowManager.Instance.messageBox; } }
+	public static MinigameMessageBox GameBox { get { return MainGameObject.Instance.minigameMessageBoxObject.GetComponent<MinigameMessageBox>(); } }
+	public static int Coins { get { return StorageManager.Instance.GetStorageItemAmount(GameSetup.data.coins); } }
+}
+
+public class InterfaceTests
+{
+	// --- The jobs ---
+
+	[Fact]
+	public void TappingABuildingShowsItsMenuAndItsButtonRunsTheAction()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance kiosk = Ui.Place(GameSetup.data.kiosk, 45);
+			BuildingManager.Instance.TapOnBuilding(kiosk);
+			Assert.Same(kiosk, BuildingManager.Instance.m_selectedBuilding);
+			Assert.True(BuildingMenu.Instance.IsOpen);
+			Assert.Equal(new[] { GameData.ProxyItemId, GameData.SellItemId }, Ui.MenuButtons().Select(b => b.data.itemId.Value));
+
+			Ui.MenuButtons()[0].OnPressButton();
+			Ui.Clips();
+			Assert.IsType<SettingsWindowContent>(Ui.Window.GetContent());
+			Assert.True(Ui.Window.gameObject.activeSelf);
+			Assert.False(BuildingMenu.Instance.IsOpen);
+			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TappingTheStorageOpensTheStorageWindowListingWhatIsStored()
+	{
+		using (new ParkWorld())
+		{
+			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 7);
+			BuildingManager.Instance.TapOnBuilding(BuildingManager.Instance.buildingList.First(b => b.buildingAsset.id == "storage"));
+			Ui.Clips();
+			var storage = Assert.IsType<StorageWindowContent>(Ui.Window.GetContent());
+			Assert.Contains(storage.productList.itemList, item => ((ProductAmountListItemData)item.data).product == GameSetup.data.fruit);
+			Assert.Equal("Capacity: " + StorageManager.Instance.GetStoredAmount() + " / " + StorageManager.Instance.GetTotalStorageSpace(), storage.capacityText.text);
+		}
+	}
+
+	[Fact]
+	public void WindowsStackOnEachOtherAndCloseBackToTheOneBelow()
+	{
+		using (new ParkWorld())
+		{
+			WindowManager.Instance.OpenWindow(GameData.StorageWindowId);
+			Ui.Clips();
+			Gfx2DWindowContent storage = Ui.Window.GetContent();
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId, 1);
+			Ui.Clips();
+			Gfx2DWindowContent settings = Ui.Window.GetContent();
+			Assert.IsType<SettingsWindowContent>(settings);
+			Assert.False(storage.gameObject.activeSelf);
+
+			WindowManager.Instance.CloseWindow();
+			Ui.Clips();
+			Assert.Same(storage, Ui.Window.GetContent());
+			Assert.True(storage.gameObject.activeSelf);
+			Assert.False(settings.gameObject.activeSelf);
+			Assert.True(WindowManager.Instance.HasWindowOpened());
+
+			WindowManager.Instance.CloseWindow();
+			Ui.Clips();
+			Assert.False(Ui.Window.gameObject.activeSelf);
+			Assert.False(MainGameObject.Instance.windowCamera.gameObject.activeSelf);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void MessageBoxCallsTheAnswersCallbackOnceAndHides()
+	{
+		using (new ParkWorld())
+		{
+			int yes = 0, no = 0;
+			var data = new MessageBox.MessageBoxData { messageParams = { "selling" } };
+			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, data, () => yes++, () => no++);
+			Assert.True(Ui.Box.gameObject.activeSelf);
+			MessageBoxContent content = Ui.Box.GetComponentInChildren<MessageBoxContent>();
+			Assert.Equal("ConfirmAction selling", content.messageText.text);
+			Assert.Equal("ConfirmAction", content.titleText.text);
+			Ui.Button(content, "Yes").OnPressButton();
+			Assert.Equal((1, 0), (yes, no));
+			Assert.False(Ui.Box.gameObject.activeSelf);
+
+			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, null, () => yes++, () => no++);
+			Ui.Button(content, "No").OnPressButton();
+			Assert.Equal((1, 1), (yes, no));
+		}
+	}
+
+	[Fact]
+	public void TopBarShowsTheStoredCoinsAndGemsAsTheyChange()
+	{
+		using (new ParkWorld())
+		{
+			TopBar bar = MainGameObject.Instance.topBar;
+			StorageManager.Instance.StoreProduct(GameSetup.data.coins, 25);
+			Assert.True(StorageManager.Instance.DeductCost(new ProductAmount(GameSetup.data.gems, 4)));
+			Assert.Equal("125", bar.coinsText.text);
+			Assert.Equal("6", bar.gemsText.text);
+			Assert.Equal(CharacterManager.Instance.GetCrowdCap().ToString(), bar.populationText.text);
+		}
+	}
+
+	[Fact]
+	public void DisplayRewardFliesCoinsToTheCoinsAndGoodsToTheStorageDisplayWhichCountsThemIn()
+	{
+		using (new ParkWorld())
+		{
+			TopBar bar = MainGameObject.Instance.topBar;
+			StorageDisplay display = MainGameObject.Instance.hudObject.storageDisplay;
+			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 3);
+			int stored = StorageManager.Instance.GetStoredAmount(), space = StorageManager.Instance.GetTotalStorageSpace();
+			bar.DisplayReward(new ProductAmount(GameSetup.data.fruit, 3), Vector2.zero);
+			RewardHudItem item = bar.rewardHudItemHolder.GetComponentInChildren<RewardHudItem>();
+			Assert.Equal("3", item.text.text);
+			Assert.Equal(1, bar.storageTargetCount);
+			Assert.Equal((stored - 3) + "/" + space, display.storageCapacity.text);
+			ParkWorld.Frames(20);
+			Assert.False(item.gameObject.activeSelf);
+			Assert.Equal(0, bar.storageTargetCount);
+			Assert.Equal(stored + "/" + space, display.storageCapacity.text);
+			ParkWorld.Frames(100);
+			Assert.False(display.enabled);
+
+			// Coins fly to the coins of the top bar, on the same (now idle) icon.
+			bar.DisplayReward(new ProductAmount(GameSetup.data.coins, 9), Vector2.zero);
+			Assert.True(item.gameObject.activeSelf);
+			Assert.Equal(0, bar.storageTargetCount);
+			ParkWorld.Frames(10);
+			Assert.Equal(bar.coinsItem.position, item.Rect2D.position);
+		}
+	}
+
+	[Fact]
+	public void SettingsMusicAndSoundTogglesAreSavedAndShownAgainAfterARestart()
+	{
+		using (var world = new ParkWorld())
+		{
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
+			Ui.Clips();
+			var settings = (SettingsWindowContent)Ui.Window.GetContent();
+			Assert.True(settings.toggleMusic.IsOn());
+			Ui.Button(settings.toggleMusic, "On").OnPressButton();
+			Ui.Button(settings.toggleSound, "On").OnPressButton();
+			Assert.False(settings.toggleMusic.IsOn());
+			Assert.False(MainGameObject.Instance.settingsData.music);
+			Assert.False(MainGameObject.Instance.settingsData.sound);
+
+			world.Restart();
+			Assert.False(MainGameObject.Instance.settingsData.music);
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
+			Ui.Clips();
+			settings = (SettingsWindowContent)Ui.Window.GetContent();
+			Assert.False(settings.toggleMusic.IsOn());
+			Assert.False(settings.toggleSound.IsOn());
+			Ui.Button(settings.toggleMusic, "Off").OnPressButton();
+			Assert.True(MainGameObject.Instance.settingsData.music);
+			Assert.True(settings.toggleMusic.IsOn());
+		}
+	}
+
+	[Fact]
+	public void SettingsResetStartsTheParkAfreshThroughTheLegalScreen()
+	{
+		using (new ParkWorld())
+		{
+			Ui.Place(GameSetup.data.kiosk, 45);
+			StorageManager.Instance.DeductCost(new ProductAmount(GameSetup.data.coins, 30));
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
+			Ui.Clips();
+			Ui.Button(Ui.Window.GetContent(), "Reset").OnPressButton();
+			ParkWorld.Frames(60);
+			Assert.True(MainGameObject.Instance == null);
+			string state;
+			Assert.True(Program.Run(3000, out state), state);
+			Assert.Equal(100, Ui.Coins);
+			Assert.DoesNotContain(BuildingManager.Instance.buildingList, b => b.buildingAsset.id == "kiosk");
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void MinigameYesTakesItsCostAndOpensTheGaugeGame()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance arcade = Ui.Place(GameSetup.data.arcade, 47);
+			BuildingManager.Instance.TapOnBuilding(arcade);
+			MinigameMessageBox box = Ui.GameBox;
+			Assert.True(box.gameObject.activeSelf);
+			Assert.Equal("arcade", box.content.titleText.text);
+			Assert.Equal("10", box.content.costText.text);
+			Assert.Equal("100", box.content.creditsText.text);
+			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
+
+			box.content.acceptButton.OnPressButton();
+			Assert.Equal(100, Ui.Coins);
+			Ui.Clips();
+			Assert.False(box.gameObject.activeSelf);
+			Assert.Equal(90, Ui.Coins);
+			Assert.IsType<MinigamePacmanWindowContent>(Ui.Window.GetContent());
+			Assert.Same(arcade, WindowManager.currentBuilding);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void MinigameNoLeavesStorageAloneAndOpensNothing()
+	{
+		using (new ParkWorld())
+		{
+			BuildingManager.Instance.TapOnBuilding(Ui.Place(GameSetup.data.arcade, 47));
+			Ui.Button(Ui.GameBox, "Cancel").OnPressButton();
+			Ui.Clips();
+			Assert.False(Ui.GameBox.gameObject.activeSelf);
+			Assert.Equal(100, Ui.Coins);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+		}
+	}
+
+	[Fact]
+	public void MinigameIsRefusedWithoutTheCostWhenShownOrWhenAccepted()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance arcade = Ui.Place(GameSetup.data.arcade, 47);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 5);
+			BuildingManager.Instance.TapOnBuilding(arcade);
+			Ui.GameBox.content.acceptButton.OnPressButton();
+			Ui.Clips();
+			Assert.True(Ui.GameBox.gameObject.activeSelf);
+			Ui.Button(Ui.GameBox, "Cancel").OnPressButton();
+			Ui.Clips();
+
+			// Enough when offered, too little once accepted: nothing is taken and nothing opens.
+			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 10);
+			BuildingManager.Instance.TapOnBuilding(arcade);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
+			Ui.GameBox.content.acceptButton.OnPressButton();
+			Ui.Clips();
+			Assert.False(Ui.GameBox.gameObject.activeSelf);
+			Assert.Equal(9, Ui.Coins);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+		}
+	}
+
+	// --- The rules they rest on ---
+
+	[Fact]
+	public void TappingTheSelectedBuildingAgainClosesItsMenuAndEmptyGroundUnselects()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance kiosk = Ui.Place(GameSetup.data.kiosk, 45);
+			BuildingManager.Instance.TapOnBuilding(kiosk);
+			BuildingManager.Instance.TapOnBuilding(kiosk);
+			Assert.False(BuildingMenu.Instance.IsOpen);
+			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
+
+			BuildingManager.Instance.TapOnBuilding(kiosk);
+			Assert.True(BuildingMenu.Instance.IsOpen);
+			BuildingManager.Instance.TapOnBuilding(null);
+			Assert.False(BuildingMenu.Instance.IsOpen);
+			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
+		}
+	}
+
+	[Fact]
+	public void OpeningInReplaceModeDropsTheStackAndCloseAllClosesEveryWindow()
+	{
+		using (new ParkWorld())
+		{
+			WindowManager.Instance.OpenWindow(GameData.StorageWindowId);
+			Ui.Clips();
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId, 0);
+			Ui.Clips();
+			WindowManager.Instance.CloseWindow();
+			Ui.Clips();
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+			Assert.False(Ui.Window.gameObject.activeSelf);
+
+			WindowManager.Instance.OpenWindow(GameData.StorageWindowId);
+			Ui.Clips();
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId, 1);
+			Ui.Clips();
+			WindowManager.Instance.OpenWindow("nowhere");
+			Assert.IsType<SettingsWindowContent>(Ui.Window.GetContent());
+			WindowManager.Instance.CloseAllWindows();
+			Ui.Clips();
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+			Assert.False(Ui.Window.gameObject.activeSelf);
+
+			// The window opens again on a fresh content after everything closed.
+			WindowManager.Instance.OpenWindow(GameData.StorageWindowId);
+			Ui.Clips();
+			Assert.IsType<StorageWindowContent>(Ui.Window.GetContent());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void MessageBoxFallsBackToTheDefaultPresetAndAPopulationCostShowsThePopulationText()
+	{
+		using (new ParkWorld())
+		{
+			WindowManager.Instance.messageBoxSettings.presetList.RemoveAll(p => p.type == MessageBox.MessageActionType.SpeedUp);
+			bool ok = false;
+			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.SpeedUp, new MessageBox.MessageBoxData("Hurry", "Speed"), () => ok = true);
+			MessageBoxContent shown = Ui.Box.GetComponentsInChildren<MessageBoxContent>().Single();
+			Assert.Equal("Hurry", shown.messageText.text);
+			Ui.Button(shown, "Ok").OnPressButton();
+			Assert.True(ok);
+
+			var cost = new MessageBox.MessageBoxData("Pay", "Cost", new ProductAmount(GameSetup.data.population, 2));
+			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, cost);
+			shown = Ui.Box.GetComponentsInChildren<MessageBoxContent>().Single();
+			Assert.Equal("Not enough visitors", shown.messageText.text);
+		}
+	}
+
+	[Fact]
+	public void MessageBoxButtonsWaitForTheInputDelay()
+	{
+		using (new ParkWorld())
+		{
+			int yes = 0;
+			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, null, () => yes++, null, null, 0.5f);
+			Gfx2DButtonFast button = Ui.Button(Ui.Box, "Yes");
+			button.OnPressButton();
+			Assert.Equal(0, yes);
+			ParkWorld.Frames(40);
+			button.OnPressButton();
+			Assert.Equal(1, yes);
+		}
+	}
+}

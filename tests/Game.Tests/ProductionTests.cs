@@ -1,0 +1,199 @@
+using System.Text.RegularExpressions;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The production area's steps: placing a building, amounts, and time passing while the game is closed.</summary>
+static class Prod
+{
+	public static StorageManager Storage { get { return StorageManager.Instance; } }
+
+	public static int Amount(string productId) { return Storage.GetStorageItemAmount(ParkWorld.Product(productId)); }
+
+	public static BuildingInstance Building(string assetId) { return BuildingManager.Instance.buildingList.FindLast(b => b.buildingAsset.id == assetId); }
+
+	/// <summary>The player drops the building from the building list onto cell (row, column) and accepts; it costs 10 coins.</summary>
+	public static BuildingInstance Place(BuildingAsset asset, int row, int column)
+	{
+		Builder.Drop(asset, row, column);
+		ParkWorld.Frames(1);
+		Assert.True(Builder.Press("accept"));
+		ParkWorld.Frames(2);
+		return Building(asset.id);
+	}
+
+	/// <summary>The game is closed, the building's saved component data is as given (times set back), and it starts again.</summary>
+	public static BuildingInstance Reopen(ParkWorld world, string assetId, string component, string data)
+	{
+		string saved = SerializationManager.Instance.Query("SELECT CompData FROM Buildings WHERE AssetId = @p0;", assetId).Rows[0]["CompData"] as string ?? "";
+		saved = Regex.Replace(saved, component + "=[^|]*\\|", "") + component + "=" + data + "|";
+		SerializationManager.Instance.Execute("UPDATE Buildings SET CompData = @p0 WHERE AssetId = @p1;", saved, assetId);
+		world.Restart();
+		ParkWorld.Frames(2);
+		return Building(assetId);
+	}
+
+	public static string Ago(double seconds) { return (TimeManager.UtcTime - seconds).ToString(System.Globalization.CultureInfo.InvariantCulture); }
+}
+
+public class ProductionTests
+{
+	static GameData D { get { return GameSetup.data; } }
+
+	[Fact]
+	public void FarmYieldsFruitOnceItsTimeHasPassedAndATapStoresIt()
+	{
+		using (var world = new ParkWorld())
+		{
+			BuildingInstance farm = Prod.Building("farm");
+			BuildingManager.Instance.TapOnBuilding(farm);
+			Assert.Equal(0, Prod.Amount("fruit"));
+
+			// A minute passes while the game is closed (startTime, elapsed, first cycle).
+			farm = Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0");
+			Assert.True(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
+			BuildingManager.Instance.TapOnBuilding(farm);
+			Assert.Equal(5, Prod.Amount("fruit"));
+			Assert.False(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void FarmKeepsItsYieldWhenTheStorageCannotHoldIt()
+	{
+		using (var world = new ParkWorld())
+		{
+			BuildingInstance farm = Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0");
+			int space = Prod.Storage.GetAvailableStorageSpace();
+			Prod.Storage.StoreProduct(D.fruit, space - 4);
+			BuildingManager.Instance.TapOnBuilding(farm);
+			Assert.Equal(space - 4, Prod.Amount("fruit"));
+			Assert.True(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
+		}
+	}
+	[Fact]
+	public void BakeryBakesItsQueueInOrderAndASkipPaidInGemsFinishesTheRunningBread()
+	{
+		using (var world = Builder.ParkWithHangar())
+		{
+			var bakery = Prod.Place(D.bakery, 5, 4).GetComponent<BuildingComponent_Production>();
+			Prod.Storage.StoreProduct(D.fruit, 5);
+			Assert.True(bakery.EnqueueProduct(0));
+			Assert.True(bakery.EnqueueProduct(0));
+			Assert.False(bakery.EnqueueProduct(0)); // the queue is full
+			Assert.Equal(1, Prod.Amount("fruit"));
+			ParkWorld.Frames(1);
+			Assert.Equal(0, bakery.currentProduct);
+			Assert.Equal(new[] { 0, -1 }, bakery.queuedProducts);
+
+			// The bread has been baking for 10 s of its 30 when the game is opened again; the skip costs a gem.
+			bakery = Prod.Reopen(world, "bakery", "production", "0," + Prod.Ago(10) + ",2,1,-1!0,-1,!-1,").GetComponent<BuildingComponent_Production>();
+			bakery.OnSkip();
+			Assert.Equal(9, Prod.Amount("gems"));
+			Assert.Equal(new[] { 0 }, bakery.finishedProducts);
+			Assert.Equal(0, bakery.currentProduct); // the next one in the queue has started
+			Assert.True(bakery.CollectProduct(0));
+			Assert.Equal(2, Prod.Amount("bread"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void BakeryPausesWhileItsFinishedSlotIsFullAndResumesOnCollect()
+	{
+		using (var world = Builder.ParkWithHangar())
+		{
+			Prod.Place(D.bakery, 5, 4);
+			// One bread finished and one baked past its time: the finished slot is full, so the second waits.
+			var bakery = Prod.Reopen(world, "bakery", "production", "0," + Prod.Ago(40) + ",2,1,-1!-1,-1,!0,").GetComponent<BuildingComponent_Production>();
+			Assert.True(bakery.currentProductPausedTime > 0);
+			Assert.Equal(0, bakery.currentProduct);
+			Assert.True(bakery.CollectProduct(0));
+			ParkWorld.Frames(1);
+			Assert.Equal(-1, bakery.currentProduct);
+			Assert.Equal(new[] { 0 }, bakery.finishedProducts);
+		}
+	}
+
+	[Fact]
+	public void KitchenCooksAPieFromFruitAndItsSpeedUpIsConfirmedAndPaidInGems()
+	{
+		using (var world = Builder.ParkWithHangar())
+		{
+			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
+			Assert.Equal(2, kitchen.cookSlots);
+			Prod.Storage.StoreProduct(D.fruit, 3);
+			Assert.True(kitchen.AddProduct(D.pie, 0));
+			Assert.False(kitchen.AddProduct(D.pie, 1)); // 1 fruit left: can't afford
+			Assert.False(kitchen.AddProduct(D.pie, 2)); // no such slot
+			Assert.Equal(1, Prod.Amount("fruit"));
+
+			kitchen.SpeedUpProduct(0);
+			Assert.Equal(10, Prod.Amount("gems")); // nothing paid before the player confirms
+			WindowManager.Instance.messageBox.OnYes();
+			Assert.Equal(9, Prod.Amount("gems"));
+			Assert.True(kitchen.GetProductRemainingTime(0) <= 0);
+
+			Assert.True(kitchen.CollectProduct(0));
+			Assert.Equal(93, Prod.Amount("coins")); // 100 - 10 for the kitchen + 3 for the pie
+			Assert.Equal(1, Prod.Amount("pie"));
+			Assert.Equal(0, Prod.Amount("cookxp")); // cook xp goes to the cook, not to storage
+			Assert.Equal(10, kitchen.cookXp);
+			Assert.Equal(1, kitchen.GetCurrentCookLevel());
+			Assert.Null(kitchen.cookList[0].product);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void KitchenCookedPieSurvivesARestartAndIsReadyOnceItsTimeHasPassed()
+	{
+		using (var world = Builder.ParkWithHangar())
+		{
+			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
+			Prod.Storage.StoreProduct(D.fruit, 2);
+			Assert.True(kitchen.AddProduct(D.pie, 0));
+			world.Restart();
+			ParkWorld.Frames(2);
+			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
+			Assert.Equal(D.pie, kitchen.cookList[0].product);
+			Assert.True(kitchen.GetProductRemainingTime(0) > 50);
+			Assert.Equal(2, kitchen.cookSlots);
+		}
+	}
+
+	[Fact]
+	public void WorkshopStartsItsOrderOnceTheBreadIsGivenAndStoresItsRewardWhenDone()
+	{
+		using (var world = Builder.ParkWithHangar())
+		{
+			Prod.Place(D.workshop, 5, 4);
+			world.Restart(); // the workshop makes its orders when the park loads
+			var workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
+			BuildingComponent_Workshop.OrderData order = workshop.orders[0];
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, order.status);
+			Assert.Equal(D.bread, order.productsRequired[0].product);
+			workshop.TryStartOrder(0);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, order.status);
+
+			// The bread is handed in as the workshop HUD does it, and the order starts.
+			Prod.Storage.StoreProduct(D.bread, 2);
+			Prod.Storage.DeductCost(order.productsRequired[0]);
+			order.productsRequired[0].amount = 0;
+			workshop.TryStartOrder(0);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, order.status);
+			workshop.FinishOrder(0);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, order.status); // 120 s not passed
+
+			workshop.SpeedUpOrder(0);
+			workshop.FinishOrder(0);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Done, order.status);
+			Assert.True(workshop.CollectReward(0, 0));
+			Assert.Equal(1, Prod.Amount("pie"));
+			Assert.Equal(0, order.rewards[0].amount); // collected; the order stays until its other reward is taken
+			Assert.Same(order, workshop.orders[0]);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+}

@@ -1,0 +1,227 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The progress area's steps: the quest list, xp, missions and the tutorial as the player meets them.</summary>
+static class Progress
+{
+	public static GameData D { get { return GameSetup.data; } }
+
+	public static string[] StoryQuests() { return QuestManager.Instance.GetActiveStoryQuests().Select(q => q.questAsset.questId).ToArray(); }
+
+	/// <summary>What the quest window shows as collectable once it has refreshed the quests.</summary>
+	public static string[] Completable()
+	{
+		QuestManager.Instance.RefreshQuestStatusImpl();
+		return QuestManager.Instance.GetCompletableQuests().Select(q => q.questId).ToArray();
+	}
+
+	/// <summary>A minute passes while the game is closed, then the player taps the farm: 5 fruit harvested.</summary>
+	public static void HarvestFarm(ParkWorld world)
+	{
+		BuildingInstance farm = Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0");
+		BuildingManager.Instance.TapOnBuilding(farm);
+	}
+
+	/// <summary>A tap on the tutorial overlay, as the input manager hands it to the widget's receiver.</summary>
+	public static void TapTutorial()
+	{
+		var receiver = MainGameObject.Instance.tutorialWidget.GetComponent<TutorialInputReceiver>();
+		receiver.OnReceiveInput(new Gfx2DInputManager.InputChannel(), Vector2.zero, Gfx2DInputTypeEnum.click);
+		ParkWorld.Frames(2);
+	}
+
+	public static int Stage { get { return TutorialManager.Instance.GetCurrentTutorialStage(); } }
+}
+
+public class ProgressTests
+{
+	static GameData D { get { return Progress.D; } }
+
+	// --- Quests ---
+
+	[Fact]
+	public void StartUpQuestCompletesOnceItsHarvestIsDonePaysItsRewardAndUnlocksTheNextQuest()
+	{
+		using (var world = new ParkWorld())
+		{
+			Assert.Equal(new[] { "quest_fruit" }, Progress.StoryQuests());
+			Assert.Equal(new[] { "quest_fruit" }, QuestManager.Instance.GetNewQuests().Select(q => q.questId));
+			Assert.Empty(Progress.Completable());
+
+			Progress.HarvestFarm(world);
+			Assert.Equal(new[] { "quest_fruit" }, Progress.Completable());
+			int coins = Prod.Amount("coins");
+			QuestManager.Instance.OnCollectQuest(D.fruitQuest);
+
+			Assert.Equal(coins + 20, Prod.Amount("coins"));
+			Assert.Equal(10, Prod.Amount("xp"));
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Empty(Progress.Completable());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void QuestLineResumesFromTheSaveWithoutTheFinishedQuestOrItsReward()
+	{
+		using (var world = new ParkWorld())
+		{
+			Progress.HarvestFarm(world);
+			Progress.Completable();
+			QuestManager.Instance.OnCollectQuest(D.fruitQuest);
+			int coins = Prod.Amount("coins");
+
+			world.Restart();
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Equal(new[] { "quest_road" }, QuestManager.Instance.GetNewQuests().Select(q => q.questId));
+			Assert.Empty(Progress.Completable());
+			Assert.Equal(coins, Prod.Amount("coins"));
+		}
+	}
+
+	[Fact]
+	public void QuestCountsOnlyWhatWasHarvestedAfterItStarted()
+	{
+		using (var world = new ParkWorld())
+		{
+			Progress.HarvestFarm(world);
+			// The level quest (harvest 5 fruit) opens at level 1, after the first harvest.
+			StorageManager.Instance.StoreProduct(D.xp, 100);
+			Assert.Contains("quest_level", Progress.StoryQuests());
+			Assert.Equal(new[] { "quest_fruit" }, Progress.Completable());
+
+			Progress.HarvestFarm(world);
+			Assert.Equal(new[] { "quest_fruit", "quest_level" }, Progress.Completable().OrderBy(x => x));
+		}
+	}
+
+	// --- XP and levels ---
+
+	[Fact]
+	public void XpReachingTheNextLevelRaisesTheLevelPaysItsRewardUnlocksItsBuildingAndOpensItsQuest()
+	{
+		using (var world = new ParkWorld())
+		{
+			int coins = Prod.Amount("coins");
+			StorageManager.Instance.StoreProduct(D.xp, 99);
+			Assert.Equal(0, GameplayManager.Instance.player.CurrentLevel);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+
+			StorageManager.Instance.StoreProduct(D.xp, 1);
+			ParkWorld.Frames(2);
+			Assert.Equal(1, GameplayManager.Instance.player.CurrentLevel);
+			Assert.True(WindowManager.Instance.HasWindowOpened());
+			Assert.Equal(coins + 50, Prod.Amount("coins"));
+			Assert.Equal(new[] { D.fountain }, UnlockedManager.Instance.unlockedBuildings);
+			Assert.Equal(new[] { "quest_fruit", "quest_level" }, Progress.StoryQuests());
+			Assert.Equal(new[] { "levelup" }, NotificationManager.Instance.activeNotifications.Keys);
+
+			world.Restart();
+			Assert.Equal(1, GameplayManager.Instance.player.CurrentLevel);
+			Assert.Equal(new[] { D.fountain }, UnlockedManager.Instance.unlockedBuildings);
+			Assert.Equal(coins + 50, Prod.Amount("coins"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact(Skip = "Fault: StorageManager.OnLevelUp opens the level-up window once per level, but WindowManager.OpenWindow ignores the same content already on top, so the second level's OnOpen (its reward) never runs")]
+	public void XpForTwoLevelsAtOncePaysBothLevelsRewards()
+	{
+		using (new ParkWorld())
+		{
+			int coins = Prod.Amount("coins"), gems = Prod.Amount("gems");
+			StorageManager.Instance.StoreProduct(D.xp, 300);
+			ParkWorld.Frames(2);
+			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
+			Assert.Equal(coins + 50, Prod.Amount("coins"));
+			Assert.Equal(gems + 5, Prod.Amount("gems"));
+		}
+	}
+
+	[Fact]
+	public void LevelUpNoticeDismissedStaysAwayForItsCooldown()
+	{
+		using (new ParkWorld())
+		{
+			StorageManager.Instance.StoreProduct(D.xp, 100);
+			NotificationManager.Instance.DeleteNotification(NotificationManager.NotificationType.LevelUp, "levelup");
+			Assert.Empty(NotificationManager.Instance.activeNotifications);
+			StorageManager.Instance.StoreProduct(D.xp, 200);
+			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
+			Assert.Empty(NotificationManager.Instance.activeNotifications);
+		}
+	}
+
+	// --- Missions ---
+
+	[Fact]
+	public void MissionsAreGeneratedForThePlayersLevelAndKeptAcrossARestart()
+	{
+		using (var world = new ParkWorld())
+		{
+			var missions = MissionManager.Instance.GetMissionList();
+			Assert.Equal(new[] { "scout" }, missions.Select(m => m.asset.id));
+			Assert.Equal(MissionStatusEnum.available, missions[0].status);
+			int id = missions[0].id;
+
+			world.Restart();
+			missions = MissionManager.Instance.GetMissionList();
+			Assert.Equal(new[] { "scout" }, missions.Select(m => m.asset.id));
+			Assert.Equal(id, missions[0].id);
+			Assert.True(MissionManager.Instance.GetRefreshDuration() > 0);
+		}
+	}
+
+	[Fact]
+	public void ForcedMissionRefreshCostsItsPriceAndDealsNewMissions()
+	{
+		using (new ParkWorld())
+		{
+			int first = MissionManager.Instance.GetMissionList()[0].id;
+			StorageManager.Instance.StoreProduct(D.xp, 100);
+			int gems = Prod.Amount("gems");
+			MissionManager.Instance.ForceRefresh();
+			var missions = MissionManager.Instance.GetMissionList();
+			Assert.Equal(gems - 1, Prod.Amount("gems"));
+			Assert.Equal(new[] { "expert", "scout" }, missions.Select(m => m.asset.id).OrderBy(x => x));
+			Assert.DoesNotContain(first, missions.Select(m => m.id));
+		}
+	}
+
+	// --- Tutorial ---
+
+	[Fact]
+	public void TutorialStartsForANewPlayerAdvancesOnTapsAndResumesAtTheSavedPage()
+	{
+		GameData.withTutorial = true;
+		try
+		{
+			using (var world = new ParkWorld())
+			{
+				ParkWorld.Frames(120);
+				Assert.True(TutorialManager.HasActiveTutorial());
+				Assert.True(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
+				Assert.Equal(0, Progress.Stage);
+				Progress.TapTutorial();
+				Progress.TapTutorial();
+				Assert.Equal(2, Progress.Stage);
+
+				world.Restart();
+				ParkWorld.Frames(120);
+				Assert.Equal(1, Progress.Stage);
+				Progress.TapTutorial();
+				Progress.TapTutorial();
+				Assert.False(TutorialManager.HasActiveTutorial());
+				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
+
+				world.Restart();
+				ParkWorld.Frames(120);
+				Assert.False(TutorialManager.HasActiveTutorial());
+				Assert.Equal(0, ParkWorld.ExceptionsLogged);
+			}
+		}
+		finally { GameData.withTutorial = false; }
+	}
+}

@@ -1,0 +1,226 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Shared steps of the transport tests: placing a building as the building menu does, the park's guests.</summary>
+static class Transport
+{
+	/// <summary>Drops the building on the cell whose south-west corner is (x, z) in map space and accepts it.</summary>
+	public static BuildingInstance Place(BuildingAsset asset, float x, float z)
+	{
+		TownMap map = LevelManager.Instance.townMap;
+		Vector3 screen = Camera.main.WorldToScreenPoint(map.LocalToWorld(new Vector2(x + 0.5f, z + 0.5f)));
+		BuildingManager.Instance.CreateBuilding(screen, asset);
+		BuildingManager.Instance.OnMenuAccept();
+		ParkWorld.Frames(5);
+		return BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == asset);
+	}
+
+	public static BuildingComponent_Entrance Entrance { get { return BuildingManager.Instance.parkEntrance.buildingInstance.GetComponent<BuildingComponent_Entrance>(); } }
+
+	public static int Amount(string product) { return StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product(product)); }
+
+	/// <summary>The park with a supply depot north of the road, started again: the depot joins the supplies when it loads.</summary>
+	public static ParkWorld ParkWithDepot()
+	{
+		var world = new ParkWorld();
+		Place(GameSetup.data.depot, -1, 2);
+		world.Restart();
+		return world;
+	}
+
+	/// <summary>Loads the slot's vehicle and sends it, paying its run cost, as the supplies HUD's dispatch does.</summary>
+	public static Vehicle Dispatch(int slotId, params ProductWithDuration[] cargo)
+	{
+		Vehicle vehicle = SupplyManager.Instance.GetVehicle(slotId);
+		vehicle.SetProducts(cargo.ToList());
+		SupplyManager.Instance.DispatchVehicle(slotId, vehicle.vehicleAsset.runCost, null);
+		return vehicle;
+	}
+
+	public static int Count(ActorModeEnum mode) { return CharacterManager.Instance.crowdList.Count(a => a.mode == mode); }
+}
+
+public class TransportTests
+{
+	// --- Guests ---
+
+	[Fact]
+	public void LoadedParkPlacesTheEntrancesGuestsOnItsRoads()
+	{
+		using (new ParkWorld())
+		{
+			Assert.Equal(3, CharacterManager.Instance.crowdList.Count);
+			TownMap map = LevelManager.Instance.townMap;
+			foreach (Actor guest in CharacterManager.Instance.crowdList)
+				{
+					// On the road column north of the entrance (they may have started walking).
+					Vector3 at = guest.transform.localPosition;
+					Assert.Equal(-0.5f, at.x, 3);
+					Assert.InRange(at.z, -2f, 2f);
+				}
+			Assert.Equal(3, Transport.Count(ActorModeEnum.roam));
+		}
+	}
+
+	[Fact]
+	public void SpawnedGuestsQueuePayAtTheBarrierAndWalkIntoThePark()
+	{
+		using (new ParkWorld())
+		{
+			CharacterManager.Instance.SpawnGuests();
+			Assert.Equal(2, Transport.Count(ActorModeEnum.custom));
+			ParkWorld.Frames(600);
+			Assert.Equal(2, Transport.Entrance.data.coins);
+			Assert.Equal(5, Transport.Count(ActorModeEnum.roam));
+			ParkEntrance gates = BuildingManager.Instance.parkEntrance;
+			Assert.False(gates.leftEntrance.isOpen || gates.rightEntrance.isOpen);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TappingTheEntranceCollectsTheGuestsCoins()
+	{
+		using (new ParkWorld())
+		{
+			CharacterManager.Instance.SpawnGuests();
+			ParkWorld.Frames(600);
+			int coins = StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins"));
+			BuildingManager.Instance.TapOnBuilding(BuildingManager.Instance.parkEntrance.buildingInstance);
+			Assert.Equal(coins + 2, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins")));
+			Assert.Equal(0, Transport.Entrance.data.coins);
+		}
+	}
+
+	[Fact]
+	public void GuestsLeaveForTheExitQueueAfterTheirTimeInThePark()
+	{
+		using (new ParkWorld())
+		{
+			ParkWorld.Frames(121 * 30);
+			int leaving = Transport.Count(ActorModeEnum.unspawn);
+			Assert.InRange(leaving, 1, 2);
+			Waypoint[] exit = BuildingManager.Instance.parkEntrance.guestExitData.queue.GetWaypoints;
+			Assert.Equal(leaving, exit.Count(w => w.currentActor != null));
+			Assert.NotNull(exit[exit.Length - 1].currentActor);
+		}
+	}
+
+	[Fact]
+	public void TheCrowdNeverOutgrowsThePopulationAndIsRestoredOnReload()
+	{
+		using (var world = new ParkWorld())
+		{
+			CharacterManager.Instance.SpawnGuests();
+			CharacterManager.Instance.SpawnGuests();
+			Assert.Equal(5, CharacterManager.Instance.crowdList.Count);
+			Assert.Equal(5, Transport.Entrance.data.crowdSize);
+			ParkWorld.Frames(600);
+			world.Restart();
+			Assert.Equal(5, CharacterManager.Instance.crowdList.Count);
+			Assert.Equal(2, Transport.Entrance.data.coins);
+		}
+	}
+
+	// --- Supplies: the depot's slots and couriers, driven as the supplies HUD drives them ---
+
+	[Fact]
+	public void ADepotStartsWithAVanInItsFirstSlot()
+	{
+		using (ParkWorld world = Transport.ParkWithDepot())
+		{
+			Assert.Equal("depot", SupplyManager.Instance.suppliesBuildingInstance.buildingAsset.id);
+			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
+			Assert.Null(SupplyManager.Instance.GetVehicle(1));
+		}
+	}
+
+	[Fact]
+	public void BuyingASlotPaysItsCostAndKeepsItsVanOverAReload()
+	{
+		using (ParkWorld world = Transport.ParkWithDepot())
+		{
+			Assert.True(SupplyManager.Instance.CanBuySlot(1));
+			SupplyManager.Instance.OnBuySlotDelegate(1);
+			Assert.Equal(80, Transport.Amount("coins"));
+			Assert.False(SupplyManager.Instance.CanBuySlot(1));
+			world.Restart();
+			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(1).vehicleAsset);
+			Assert.Equal(1, SupplyManager.Instance.GetVehicleIndex(1));
+		}
+	}
+
+	[Fact]
+	public void ADispatchedVanBringsItsCargoIntoStorageOnceItArrives()
+	{
+		using (ParkWorld world = Transport.ParkWithDepot())
+		{
+			int fruit = Transport.Amount("fruit");
+			Vehicle van = Transport.Dispatch(0, GameSetup.data.suppliedFruit, GameSetup.data.suppliedFruit);
+			Assert.Equal(95, Transport.Amount("coins"));
+			Assert.False(SupplyManager.Instance.CollectVehicleProducts(0));
+			System.Threading.Thread.Sleep(1100);
+			ParkWorld.Frames(1);
+			Assert.True(SupplyManager.Instance.CheckHasCargoToCollect());
+			Assert.True(SupplyManager.Instance.CollectVehicleProducts(0));
+			Assert.Equal(fruit + 2, Transport.Amount("fruit"));
+			Assert.False(van.HasProducts());
+		}
+	}
+
+	[Fact]
+	public void SpeedingUpACourierChargesGemsForItsTimeLeftAndBringsItBack()
+	{
+		using (ParkWorld world = Transport.ParkWithDepot())
+		{
+			Vehicle van = Transport.Dispatch(0, GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit);
+			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(0).amount);
+			SupplyManager.Instance.SpeedUpVehicle(0, null);
+			Assert.False(van.ReadyForCollect());
+			WindowManager.Instance.messageBox.OnYes();
+			Assert.Equal(5, Transport.Amount("gems"));
+			Assert.True(van.ReadyForCollect());
+			Assert.True(SupplyManager.Instance.CollectSingleProductInVehicle(0, 0));
+			Assert.Equal(1, Transport.Amount("wood"));
+			Assert.True(van.HasProducts());
+		}
+	}
+
+	[Fact]
+	public void ACourierOnItsWaySurvivesAReload()
+	{
+		using (ParkWorld world = Transport.ParkWithDepot())
+		{
+			Transport.Dispatch(0, GameSetup.data.suppliedWood, null);
+			world.Restart();
+			Vehicle van = SupplyManager.Instance.GetVehicle(0);
+			Assert.Equal(new[] { GameSetup.data.suppliedWood, null }, van.productList);
+			Assert.True(van.startTime > 0 && !van.ReadyForCollect());
+		}
+	}
+
+	[Fact]
+	public void TheTruckUnlocksAtItsLevelAndReplacesTheVanWhenBought()
+	{
+		using (ParkWorld world = Transport.ParkWithDepot())
+		{
+			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetNextVehicleUpgrade(0));
+			Assert.False(SupplyManager.Instance.CanBuyNewSlotsForVehicle(GameSetup.data.truck));
+			StorageManager.Instance.StoreProduct(new ProductAmount(ParkWorld.Product("xp"), 100));
+			Assert.True(SupplyManager.Instance.CanBuyNewSlotsForVehicle(GameSetup.data.truck));
+			// The cargo widget's confirm: the old vehicle goes, the bought one comes.
+			Assert.True(SupplyManager.Instance.BuyVehicle(0, "truck", () =>
+			{
+				SupplyManager.Instance.DestroyVehicle(SupplyManager.Instance.GetVehicleIndex(0));
+				SupplyManager.Instance.OnBuyVehicleDelegate();
+			}));
+			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
+			WindowManager.Instance.messageBox.OnYes();
+			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
+			Assert.Equal(100 - 30 + 50, Transport.Amount("coins"));
+			Assert.Null(SupplyManager.Instance.GetNextVehicleUpgrade(0));
+		}
+	}
+}
