@@ -1,5 +1,5 @@
 // The engine's part: the data of placing, building and keeping buildings: build costs and times, moving and selling,
-// the storage's capacity, the building menu's buttons and states, the message box presets and the drone hangar.
+// the storage's capacity, the building menu's buttons and states and the drone hangar.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -21,11 +21,11 @@ namespace Host
 			return c;
 		}
 
-		internal static MenuButtonData ButtonOf(string itemId) { return new MenuButtonData { itemId = new MenuItemIdEnum { Value = itemId } }; }
+		internal static MenuButtonData ButtonOf(string itemId) { return new MenuButtonData { sprite = data.blankSprite, itemId = new MenuItemIdEnum { Value = itemId } }; }
 
 		void MakeBuildingData()
 		{
-			AddValues(globalValues.menuItemIdEnumData, "accept", "reject", "rotate", "move", "speedup");
+			AddValues(globalValues.menuItemIdEnumData, "accept", "reject", "rotate", "move", "speedup", SellItemId);
 
 			// The farm takes a drone a minute to build and gives xp; it can be moved, and sold for half its cost.
 			BuildingComponentAsset_Build farmBuild = BuildOf(farm);
@@ -51,7 +51,8 @@ namespace Host
 
 			// The menu over a building: the buttons each kind of component adds.
 			var menus = builderAsset.buildingMenuAsset.componentMenus;
-			foreach (string[] menu in new[] { new[] { "BuildingComponentAsset_Move", "move" }, new[] { "BuildingComponentAsset_DroneClient", "speedup" } })
+			foreach (string[] menu in new[] { new[] { "BuildingComponentAsset_Move", "move" }, new[] { "BuildingComponentAsset_DroneClient", "speedup" },
+				new[] { "BuildingComponentAsset_Sell", SellItemId } })
 				menus.Add(new BuildingMenuAsset.BuildingMenuItemList { componentName = menu[0], buttonList = new List<MenuButtonData> { ButtonOf(menu[1]) } });
 		}
 	}
@@ -67,18 +68,6 @@ namespace Host
 			{
 				state.useBuildingMenu = false;
 				state.menuItems = new List<MenuButtonData> { GameData.ButtonOf("accept"), GameData.ButtonOf("reject"), GameData.ButtonOf("rotate") };
-			}
-		}
-
-		/// <summary>The messages of building, each its own preset (the others show the default one).</summary>
-		static void BuildingMessageBoxes(WindowManager windows)
-		{
-			foreach (string[] box in new[] { new[] { "InsufficientResources", "Ok" }, new[] { "ConfirmSell", "Yes", "No" }, new[] { "StorageFull", "Ok" },
-				new[] { "AlternateCost", "Yes", "No" }, new[] { "RequiredProducts", "Yes", "No" }, new[] { "ActionLocked", "Ok" } })
-			{
-				var type = (global::MessageBox.MessageActionType)System.Enum.Parse(typeof(global::MessageBox.MessageActionType), box[0]);
-				windows.messageBoxSettings.presetList.Add(new global::MessageBox.BtnData { type = type, defaultTitle = box[0], defaultMessage = "",
-					prefab = MessageBoxPreset(box[0] + "Box", box[1..]) });
 			}
 		}
 
@@ -143,14 +132,8 @@ namespace Host
 		void Awake()
 		{
 			var helper = GetComponent<DronesBuildingHelper>();
-			helper.openDoorsEvent.AddListener(() => StartCoroutine(After(helper.OnDoorsOpened)));
-			helper.closeDoorsEvent.AddListener(() => StartCoroutine(After(helper.OnDoorsClosed)));
-		}
-
-		static System.Collections.IEnumerator After(System.Action atEnd)
-		{
-			yield return new WaitForSeconds(0.5f);
-			atEnd();
+			helper.openDoorsEvent.AddListener(() => StartCoroutine(Clips.After(0.5f, helper.OnDoorsOpened)));
+			helper.closeDoorsEvent.AddListener(() => StartCoroutine(Clips.After(0.5f, helper.OnDoorsClosed)));
 		}
 	}
 }

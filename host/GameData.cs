@@ -1,6 +1,6 @@
 // The engine's part: the game's assets and prefabs, made in code as the project's asset files would hold them,
 // small: five products, three categories with the park entrance, a road, a storage and a farm, a guest, three xp
-// levels, one quest, an 8x8 map.
+// levels, an 8x8 map (the other *Data.cs files add each area's part).
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -20,7 +20,6 @@ namespace Host
 		public TestActor guest;
 		public BuilderAsset builderAsset;
 		public QuestManagerAsset questManagerAsset;
-		public SimpleQuestAsset firstQuest;
 
 		public LoadingSequenceAsset devLoadingSequence, releaseLoadingSequence;
 		public MainDlcAsset mainDlcAsset;
@@ -46,8 +45,12 @@ namespace Host
 			d.MakeProgressData();
 			d.MakeProductionData();
 			d.MakeTransportData();
+			d.MakeRailData();
+			d.MakeGalagaData();
+			d.MakeStorageUpgradeData();
 			d.MakeRequestAssets();
 			d.MakeMainAssets();
+			d.MakeCharacterData();
 			return d;
 		}
 
@@ -66,6 +69,13 @@ namespace Host
 		{
 			list.values = new List<string>(values);
 			list.defaultValue = values[0];
+		}
+
+		/// <summary>Adds values to a dynamic enum list that several parts of the data fill, "none" first (its default) when the list is new.</summary>
+		static void AddValues<T>(GlobalValues.DynamicEnumData<T> list, params string[] values) where T : TEnumBase
+		{
+			if (list.values == null || list.values.Count == 0) { list.values = new List<string> { "none" }; list.defaultValue = "none"; }
+			foreach (string v in values) if (!list.values.Contains(v)) list.values.Add(v);
 		}
 
 		// --- Builder data: products, buildings, categories, xp levels, the map config ---
@@ -177,12 +187,6 @@ namespace Host
 			config.defaultBlendSprite = -1;
 			config.defaultSideBlendSprite = -1;
 			builderAsset.townMapConfigAsset = Loaded(config);
-
-			// One storyline quest: the start of the quest line.
-			firstQuest = Asset<SimpleQuestAsset>("quest_first");
-			firstQuest.reward = new List<ProductAmount> { new ProductAmount(coins, 20), new ProductAmount(xp, 10) };
-			questManagerAsset = Asset<QuestManagerAsset>("QuestManagerAsset");
-			questManagerAsset.storyQuests = new List<QuestManagerAsset.QuestTreeRoot> { new QuestManagerAsset.QuestTreeRoot { startQuest = firstQuest, questTrigger = new QuestTrigger { triggerMode = QuestTrigger.TriggerMode.startUp } } };
 		}
 
 		// --- The request controller (legal and game requests) and the analytics object ---

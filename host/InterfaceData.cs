@@ -1,4 +1,4 @@
-// The engine's part for the interface: the window contents, message box presets, building menu buttons and the two
+// The engine's part for the interface: the window contents, message box presets, building menu item calls and the two
 // buildings the menu and the minigame launch need (a kiosk whose menu opens the settings window and sells it, an
 // arcade offering the gauge game), plus what the prefabs' inspector calls and animation clips would do.
 using System;
@@ -24,30 +24,15 @@ namespace Host
 		public MinigamePacmanWindowContent gaugeWindow;
 		public MessageBoxContent okBox, yesNoBox;
 
-		/// <summary>Adds values to a dynamic enum list, "none" first (its default) when the list is new.</summary>
-		static void AddValues<T>(GlobalValues.DynamicEnumData<T> list, params string[] values) where T : TEnumBase
-		{
-			if (list.values == null || list.values.Count == 0) { list.values = new List<string> { "none" }; list.defaultValue = "none"; }
-			foreach (string v in values) if (!list.values.Contains(v)) list.values.Add(v);
-		}
-
 		void MakeInterfaceData()
 		{
-			// The storage window asks each stored product's behaviour for its amount.
-			population.behavior = new SubclassPropertyProductBehavior { Value = typeof(ProductBehavior_Population).Name };
 			AddValues(globalValues.windowIdEnumData, StorageWindowId, SettingsWindowId, GaugeWindowId);
-			AddValues(globalValues.menuItemIdEnumData, "accept", "reject", "rotate", "move", SellItemId, "speedup", ProxyItemId);
+			AddValues(globalValues.menuItemIdEnumData, ProxyItemId);
 
 			// The kiosk: its menu opens the settings window (window proxy) and sells it.
 			var proxy = Asset<BuildingComponentAsset_WindowProxy>("kiosk_proxy");
 			proxy.windowList.Add(new BuildingComponentAsset_WindowProxy.WindowLink { windowId = new WindowIdEnum { Value = SettingsWindowId }, icon = blankSprite });
 			kiosk = Building("kiosk", 1, 1, proxy, Asset<BuildingComponentAsset_Sell>("kiosk_sell"));
-			if (!builderAsset.buildingMenuAsset.componentMenus.Exists(x => x.componentName == typeof(BuildingComponentAsset_Sell).Name))
-				builderAsset.buildingMenuAsset.componentMenus.Add(new BuildingMenuAsset.BuildingMenuItemList
-				{
-					componentName = typeof(BuildingComponentAsset_Sell).Name,
-					buttonList = new List<MenuButtonData> { new MenuButtonData { sprite = blankSprite, itemId = new MenuItemIdEnum { Value = SellItemId } } },
-				});
 
 			// The arcade: a tap offers the gauge game for 10 coins; its model holds the game's settings.
 			arcadeGame = Asset<MinigameProperties>("arcade_game");
@@ -357,6 +342,13 @@ namespace Host
 		}
 
 		void Play(Action firstFrame, Action end) { StartCoroutine(Clip(firstFrame, end)); }
+
+		/// <summary>A clip of the given length that only has its end event.</summary>
+		public static IEnumerator After(float length, Action end)
+		{
+			yield return new WaitForSeconds(length);
+			end();
+		}
 
 		static IEnumerator Clip(Action firstFrame, Action end)
 		{

@@ -10,8 +10,8 @@ namespace Host
 	{
 		/// <summary>
 		/// Writes Application.streamingAssetsPath/profile.db anew: on the 8x8 map the entrance on the south edge, a road
-		/// going north from it, the storage west and the farm east of the road; three guests let in; the starting coins,
-		/// gems and population.
+		/// going north from it, the storage west and the farm east of the road, the drone hangar (which building needs) west
+		/// of the road's start; three guests let in; the starting coins, gems and population.
 		/// </summary>
 		public static void Write(GameData d)
 		{
@@ -34,6 +34,8 @@ namespace Host
 					AddBuilding(d.road, d.roadCategory, id++, row, 3, null);
 				AddBuilding(d.storage, d.buildingCategory, id++, 3, 1, null);
 				AddBuilding(d.farm, d.buildingCategory, id++, 3, 4, null);
+				var drones = new BuildingComponent_Drone.Helper(); // its drones and their slots are made when it loads
+				AddBuilding(d.hangar, d.buildingCategory, id++, 1, 1, "drone=" + Util.EncodeJson(JsonUtility.ToJson(drones)) + "|");
 				db.UpdateProduct(d.coins.id, 100, 0, d.coins.databaseId);
 				db.UpdateProduct(d.gems.id, 10, 0, d.gems.databaseId);
 				db.UpdateProduct(d.population.id, 5, 0, d.population.databaseId);

@@ -50,7 +50,6 @@ namespace Host
 			var unlocked = go.AddComponent<UnlockedManager>();
 			var tutorial = go.AddComponent<TutorialManager>();
 			Windows(go.AddComponent<WindowManager>(), d);
-			BuildingMessageBoxes(go.GetComponent<WindowManager>());
 			var quests = go.AddComponent<QuestManager>();
 			quests.questManagerAsset = d.questManagerAsset;
 			var characters = go.AddComponent<CharacterManager>();

@@ -21,13 +21,6 @@ namespace Host
 		public MissionAsset scoutMission, expertMission;
 		public TutorialAsset introTutorial;
 
-		/// <summary>Adds values to a dynamic enum's list that other data may fill too ("none" is its default).</summary>
-		static void ProgressValues<T>(GlobalValues.DynamicEnumData<T> list, params string[] values) where T : TEnumBase
-		{
-			if (list.values == null || list.values.Count == 0) { list.values = new List<string> { "none" }; list.defaultValue = "none"; }
-			foreach (string v in values) if (!list.values.Contains(v)) list.values.Add(v);
-		}
-
 		static BuildingQuestAsset BuildQuest(string id, BuildingAsset building, int count, params ProductAmount[] reward)
 		{
 			var q = Asset<BuildingQuestAsset>(id);
@@ -66,7 +59,7 @@ namespace Host
 			return m;
 		}
 
-		/// <summary>Runs after MakeBuilderData: it replaces the placeholder quest and adds to the builder data.</summary>
+		/// <summary>Runs after MakeBuilderData: the quest line, and its part of the builder data.</summary>
 		void MakeProgressData()
 		{
 			// The quest line: harvest 5 fruit, then build a road; and a second harvest that level 1 opens.
@@ -74,7 +67,7 @@ namespace Host
 			roadQuest = BuildQuest("quest_road", road, 1, new ProductAmount(coins, 30));
 			fruitQuest.unlockQuests.Add(roadQuest);
 			levelQuest = FruitQuest("quest_level", new ProductAmount(gems, 1));
-			firstQuest = fruitQuest;
+			questManagerAsset = Asset<QuestManagerAsset>("QuestManagerAsset");
 			questManagerAsset.storyQuests = new List<QuestManagerAsset.QuestTreeRoot>
 			{
 				new QuestManagerAsset.QuestTreeRoot { startQuest = fruitQuest, questTrigger = new QuestTrigger { triggerMode = QuestTrigger.TriggerMode.startUp } },
@@ -90,17 +83,17 @@ namespace Host
 			decoCategory = Category("decorations", true, fountain);
 			builderAsset.categoryList.Add(decoCategory);
 
-			ProgressValues(globalValues.windowIdEnumData, LevelUpWindowId);
+			AddValues(globalValues.windowIdEnumData, LevelUpWindowId);
 			if (withTutorial) MakeTutorial();
 		}
 
 		/// <summary>Three pages, each ended by a tap; the second is a save point.</summary>
 		void MakeTutorial()
 		{
-			ProgressValues(globalValues.tutorialAssetIdEnumData, "intro");
-			ProgressValues(globalValues.tutorialItemIdEnumData);
-			ProgressValues(globalValues.tutorialEventEnumData);
-			ProgressValues(globalValues.tutorialBuildingEnumData);
+			AddValues(globalValues.tutorialAssetIdEnumData, "intro");
+			AddValues(globalValues.tutorialItemIdEnumData);
+			AddValues(globalValues.tutorialEventEnumData);
+			AddValues(globalValues.tutorialBuildingEnumData);
 			introTutorial = Asset<TutorialAsset>("intro");
 			introTutorial.id.Value = "intro";
 			for (int i = 0; i < 3; i++)

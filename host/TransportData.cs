@@ -1,6 +1,5 @@
 // The engine's part for the park's transport: the clips of the entrance barriers and of the guest paying, the supply
 // depot with its slots, vehicles and supplied products.
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -94,14 +93,8 @@ namespace Host
 			void Awake()
 			{
 				ParkEntrance.EntranceData gate = side == "Left" ? entrance.leftEntrance : entrance.rightEntrance;
-				gate.openBarrierEvent.AddListener(() => StartCoroutine(Play("OnOpen" + side + "Barrier")));
-				gate.closeBarrierEvent.AddListener(() => StartCoroutine(Play("OnClose" + side + "Barrier")));
-			}
-
-			IEnumerator Play(string message)
-			{
-				yield return new WaitForSeconds(0.5f);
-				entrance.SendMessage(message);
+				gate.openBarrierEvent.AddListener(() => StartCoroutine(Clips.After(0.5f, () => entrance.SendMessage("OnOpen" + side + "Barrier"))));
+				gate.closeBarrierEvent.AddListener(() => StartCoroutine(Clips.After(0.5f, () => entrance.SendMessage("OnClose" + side + "Barrier"))));
 			}
 		}
 

@@ -40,6 +40,10 @@ public class BuildingComponent_EndlessUpgrade : BuildingComponent
 		return endlessUpgradeAsset.GetCostPerLevel(m_level + 1);
 	}
 
+	/// <summary>
+	/// Pays the goods held of the cost and the premium price of those missing (the player accepted
+	/// buying them when StorageManager.TestConvertProducts asked); with all goods held that is the cost.
+	/// </summary>
 	public void DoUpgrade()
 	{
 		Cost cost = GetUpgradeCost();
@@ -47,12 +51,13 @@ public class BuildingComponent_EndlessUpgrade : BuildingComponent
 		{
 			return;
 		}
-		if (!StorageManager.Instance.CanAfford(cost))
+		System.Collections.Generic.List<ProductAmount> payment = StorageManager.Instance.GetProductsAvailable(cost.mainCosts);
+		payment.Add(StorageManager.Instance.GetAlternateCost(cost.mainCosts));
+		if (!StorageManager.Instance.DeductCost(payment))
 		{
 			WindowManager.Instance.messageBox.ShowMessageByAction(MessageBox.MessageActionType.InsufficientResources, new MessageBox.MessageBoxData(cost.mainCosts));
 			return;
 		}
-		StorageManager.Instance.DeductCost(cost);
 		m_level++;
 		SaveBuilding();
 	}

@@ -242,6 +242,12 @@ public abstract class PathTool : BuildTool
     {
         TownMap townMap = GetTownMap();
         BuildingManager buildingManager = BuildingManager.Instance;
+        // The tool is no longer the active one: each piece joins the pieces accepted before it, as
+        // when they are laid one by one (a planned tile would count only at the path's ends).
+        if (ms_instance == this)
+        {
+            ms_instance = null;
+        }
         foreach (AssetTile tile in assetTiles)
         {
             if (!tile.valid || IsBuilt(townMap, tile.iCell) || m_buildingAsset == null)
@@ -264,7 +270,33 @@ public abstract class PathTool : BuildTool
             }
             building.OnAccept(townMap, m_buildingAsset.serializeObject, m_buildingAsset.serializeObject);
         }
+        SaveJoinedPieces(townMap);
         Close();
+    }
+
+    /// <summary>
+    /// A piece's saved data was written when it was accepted; the pieces on and next to the path
+    /// joined the later ones since, so they are saved again.
+    /// </summary>
+    private void SaveJoinedPieces(TownMap townMap)
+    {
+        if (m_buildingAsset == null || !m_buildingAsset.serializeObject)
+        {
+            return;
+        }
+        HashSet<GameObject> saved = new HashSet<GameObject>();
+        foreach (AssetTile tile in assetTiles)
+        {
+            foreach (int iCell in new[] { tile.iCell, tile.iCell - 1, tile.iCell + 1, tile.iCell - townMap.ColumnsEx, tile.iCell + townMap.ColumnsEx })
+            {
+                GameObject obj = iCell >= 0 && iCell < townMap.m_townMapCells.Length ? townMap.m_townMapCells[iCell].GetObjectBylayer(m_buildingAsset.buildingLayer) : null;
+                BuildingInstance piece = obj != null ? obj.GetComponent<BuildingInstance>() : null;
+                if (piece != null && piece.buildingAsset == m_buildingAsset && saved.Add(obj))
+                {
+                    piece.Save();
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -295,11 +327,8 @@ public abstract class PathTool : BuildTool
             BuildingManager buildingManager = BuildingManager.Instance;
             if (buildingManager != null)
             {
+                // m_tempBuilding stays: the menu's accept or reject that closes the tool still reads it.
                 buildingManager.buildingList.Remove(toolBuilding);
-                if (buildingManager.m_tempBuilding == toolBuilding)
-                {
-                    buildingManager.m_tempBuilding = null;
-                }
                 if (buildingManager.m_selectedBuilding == toolBuilding)
                 {
                     buildingManager.SetSelectedBuilding(null);

@@ -58,6 +58,11 @@ public class StorageManager : MonoBehaviour
 
 	static readonly ProductBehavior ms_defaultBehavior = new ProductBehavior();
 
+	/// <summary>
+	/// Set while the XP gives a higher level than the player's; OnLevelUp clears it.
+	/// </summary>
+	bool m_bLevelUpPending;
+
 	public BuilderAsset builderAsset
 	{
 		get { return MainGameObject.Instance.mainDlcAsset.builderAsset; }
@@ -492,27 +497,40 @@ public class StorageManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Raises the player's level one step at a time up to the level the XP gives, so every listener
-	/// sees each level once and in order; nothing happens when the level is unchanged.
+	/// Raises the player's level one step toward the level the XP gives and opens the level-up
+	/// window, which pays that level's rewards when it opens. While that window is open the next
+	/// step waits (Update tries again each frame), so every listener and the window see each level
+	/// once and in order; nothing happens when the level is unchanged.
 	/// </summary>
 	public void OnLevelUp()
 	{
 		Player player = GameplayManager.Instance.player;
-		while (player.CurrentLevel < builderAsset.GetLevelForXP(player.CurrentXP))
+		string windowId = GameplayManager.Instance.levelUpWindowId.Value;
+		m_bLevelUpPending = player.CurrentLevel < builderAsset.GetLevelForXP(player.CurrentXP);
+		if (!m_bLevelUpPending || WindowManager.Instance.IsWindowOpened(windowId))
 		{
-			player.CurrentLevel++;
-			GameplayManager.Instance.unlockedManager.OnLevelUp();
-			QuestManager.Instance.OnLevelUp();
-			foreach (BuildingInstance building in BuildingManager.Instance.buildingList)
+			return;
+		}
+
+		player.CurrentLevel++;
+		GameplayManager.Instance.unlockedManager.OnLevelUp();
+		QuestManager.Instance.OnLevelUp();
+		foreach (BuildingInstance building in BuildingManager.Instance.buildingList)
+		{
+			foreach (BuildingComponent_Tutorial tutorial in building.GetComponents<BuildingComponent_Tutorial>())
 			{
-				foreach (BuildingComponent_Tutorial tutorial in building.GetComponents<BuildingComponent_Tutorial>())
-				{
-					tutorial.OnLevelUp();
-				}
+				tutorial.OnLevelUp();
 			}
-			EventManager.TriggerEvent(EventManager.EventTypes.LEVELUP, player.CurrentLevel);
-			// The window grants the level's rewards when it opens.
-			WindowManager.Instance.OpenWindow(GameplayManager.Instance.levelUpWindowId.Value, 0);
+		}
+		EventManager.TriggerEvent(EventManager.EventTypes.LEVELUP, player.CurrentLevel);
+		WindowManager.Instance.OpenWindow(windowId, 0);
+	}
+
+	void Update()
+	{
+		if (m_bLevelUpPending)
+		{
+			OnLevelUp();
 		}
 	}
 

@@ -113,6 +113,15 @@ public class WindowManager : ManagerBase
 	}
 
 	/// <summary>
+	/// Whether the content of windowId is open, or still shown while the window closes.
+	/// </summary>
+	public bool IsWindowOpened(string windowId)
+	{
+		WindowData data = windowList.Find(x => x.windowId.Value == windowId);
+		return data != null && data.instance != null && (m_openList.Contains(data.instance) || data.instance.gameObject.activeSelf);
+	}
+
+	/// <summary>
 	/// With no window open, opens it on the content of windowId. While one is open, mode 0
 	/// replaces what it shows and mode 1 stacks the content on it, so that CloseWindow goes back
 	/// to the one below. An unknown id only logs a warning.

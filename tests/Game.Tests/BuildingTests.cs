@@ -57,19 +57,6 @@ static class Builder
 		MessageBox.BtnData preset = WindowManager.Instance.messageBoxSettings.GetPresetData(type);
 		return WindowManager.Instance.messageBox.gameObject.activeSelf && preset.instance != null && preset.instance.gameObject.activeSelf;
 	}
-
-	/// <summary>
-	/// A park with the drone hangar, which the game needs before anything is built: it is placed in the park's south-west
-	/// corner and the park is started again, as its drones are made when it loads.
-	/// </summary>
-	public static ParkWorld ParkWithHangar()
-	{
-		var world = new ParkWorld();
-		Drop(GameSetup.data.hangar, 0, 0);
-		Assert.True(Press("accept"));
-		world.Restart();
-		return world;
-	}
 }
 
 public class BuildingTests
@@ -79,7 +66,7 @@ public class BuildingTests
 	[Fact]
 	public void DroppingAFarmNextToTheRoadAndAcceptingPaysItsCostAndStartsItsConstruction()
 	{
-		using (Builder.ParkWithHangar())
+		using (new ParkWorld())
 		{
 			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 5, 1);
 			Assert.NotNull(farm);
@@ -99,7 +86,7 @@ public class BuildingTests
 	[Fact]
 	public void AFarmAwayFromTheRoadsOrOnAnotherBuildingCannotBeAcceptedUntilDraggedToAFreeCellByTheRoad()
 	{
-		using (Builder.ParkWithHangar())
+		using (new ParkWorld())
 		{
 			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 6, 5);
 			Assert.True(Builder.Press("accept"));
@@ -119,7 +106,7 @@ public class BuildingTests
 	[Fact]
 	public void RejectingTheBuildingBeingPlacedRemovesItWithoutCharging()
 	{
-		using (Builder.ParkWithHangar())
+		using (new ParkWorld())
 		{
 			int count = Builder.Buildings.buildingList.Count;
 			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 5, 1);
@@ -134,7 +121,7 @@ public class BuildingTests
 	[Fact]
 	public void ABuildingThePlayerCannotPayForIsRefusedWithTheInsufficientResourcesMessage()
 	{
-		using (Builder.ParkWithHangar())
+		using (new ParkWorld())
 		{
 			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), FarmCost - 1);
 			Assert.Null(Builder.Drop(GameSetup.data.farm, 5, 1));
@@ -146,7 +133,7 @@ public class BuildingTests
 	[Fact]
 	public void TheHangarsDroneFliesToTheFarmWorksUntilSpedUpThenReturnsAndATapFinishesTheFarm()
 	{
-		using (Builder.ParkWithHangar())
+		using (new ParkWorld())
 		{
 			DroneLogic drone = Builder.Buildings.droneBuilding.GetDrone(0);
 			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 5, 1);
@@ -245,7 +232,7 @@ public class BuildingTests
 	[Fact]
 	public void AParkSavedWhilePlayingReloadsWithTheSameBuildingsAndProducts()
 	{
-		using (ParkWorld world = Builder.ParkWithHangar())
+		using (var world = new ParkWorld())
 		{
 			Builder.Drop(GameSetup.data.farm, 5, 1);
 			Builder.Buildings.OnMenuRotate();

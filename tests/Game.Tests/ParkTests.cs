@@ -8,7 +8,7 @@ public class ParkTests
 	{
 		using (new ParkWorld())
 		{
-			Assert.Equal(new[] { "entrance", "road", "road", "road", "road", "storage", "farm" },
+			Assert.Equal(new[] { "entrance", "road", "road", "road", "road", "storage", "farm", "hangar" },
 				BuildingManager.Instance.buildingList.Select(b => b.buildingAsset.id));
 			Assert.Equal(100, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins")));
 			Assert.NotNull(BuildingManager.Instance.parkEntrance);

@@ -75,7 +75,7 @@ public class ProductionTests
 	[Fact]
 	public void BakeryBakesItsQueueInOrderAndASkipPaidInGemsFinishesTheRunningBread()
 	{
-		using (var world = Builder.ParkWithHangar())
+		using (var world = new ParkWorld())
 		{
 			var bakery = Prod.Place(D.bakery, 5, 4).GetComponent<BuildingComponent_Production>();
 			Prod.Storage.StoreProduct(D.fruit, 5);
@@ -102,7 +102,7 @@ public class ProductionTests
 	[Fact]
 	public void BakeryPausesWhileItsFinishedSlotIsFullAndResumesOnCollect()
 	{
-		using (var world = Builder.ParkWithHangar())
+		using (var world = new ParkWorld())
 		{
 			Prod.Place(D.bakery, 5, 4);
 			// One bread finished and one baked past its time: the finished slot is full, so the second waits.
@@ -119,7 +119,7 @@ public class ProductionTests
 	[Fact]
 	public void KitchenCooksAPieFromFruitAndItsSpeedUpIsConfirmedAndPaidInGems()
 	{
-		using (var world = Builder.ParkWithHangar())
+		using (var world = new ParkWorld())
 		{
 			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
 			Assert.Equal(2, kitchen.cookSlots);
@@ -149,7 +149,7 @@ public class ProductionTests
 	[Fact]
 	public void KitchenCookedPieSurvivesARestartAndIsReadyOnceItsTimeHasPassed()
 	{
-		using (var world = Builder.ParkWithHangar())
+		using (var world = new ParkWorld())
 		{
 			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
 			Prod.Storage.StoreProduct(D.fruit, 2);
@@ -166,7 +166,7 @@ public class ProductionTests
 	[Fact]
 	public void WorkshopStartsItsOrderOnceTheBreadIsGivenAndStoresItsRewardWhenDone()
 	{
-		using (var world = Builder.ParkWithHangar())
+		using (var world = new ParkWorld())
 		{
 			Prod.Place(D.workshop, 5, 4);
 			world.Restart(); // the workshop makes its orders when the park loads

@@ -32,6 +32,14 @@ static class Progress
 		ParkWorld.Frames(2);
 	}
 
+	/// <summary>The player closes the level-up window once it has opened; the window's clips play out.</summary>
+	public static void CloseLevelUp()
+	{
+		ParkWorld.Frames(30);
+		WindowManager.Instance.window.CloseButtonHandler();
+		ParkWorld.Frames(30);
+	}
+
 	public static int Stage { get { return TutorialManager.Instance.GetCurrentTutorialStage(); } }
 }
 
@@ -126,15 +134,21 @@ public class ProgressTests
 		}
 	}
 
-	[Fact(Skip = "Fault: StorageManager.OnLevelUp opens the level-up window once per level, but WindowManager.OpenWindow ignores the same content already on top, so the second level's OnOpen (its reward) never runs")]
-	public void XpForTwoLevelsAtOncePaysBothLevelsRewards()
+	[Fact]
+	public void XpForTwoLevelsAtOnceShowsEachLevelInTurnAndPaysBothLevelsRewards()
 	{
 		using (new ParkWorld())
 		{
 			int coins = Prod.Amount("coins"), gems = Prod.Amount("gems");
 			StorageManager.Instance.StoreProduct(D.xp, 300);
 			ParkWorld.Frames(2);
+			Assert.Equal(1, GameplayManager.Instance.player.CurrentLevel);
+			Assert.Equal(coins + 50, Prod.Amount("coins"));
+			Assert.Equal(gems, Prod.Amount("gems"));
+
+			Progress.CloseLevelUp();
 			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
+			Assert.True(WindowManager.Instance.HasWindowOpened());
 			Assert.Equal(coins + 50, Prod.Amount("coins"));
 			Assert.Equal(gems + 5, Prod.Amount("gems"));
 		}
@@ -149,6 +163,7 @@ public class ProgressTests
 			NotificationManager.Instance.DeleteNotification(NotificationManager.NotificationType.LevelUp, "levelup");
 			Assert.Empty(NotificationManager.Instance.activeNotifications);
 			StorageManager.Instance.StoreProduct(D.xp, 200);
+			Progress.CloseLevelUp();
 			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
 			Assert.Empty(NotificationManager.Instance.activeNotifications);
 		}

@@ -1,0 +1,219 @@
+// The engine's part for the park's characters (made after the main assets, into whose prefabs it adds): the ranger hero with his lodge, tasks, levels and inventory, the hero
+// tasks window, and the deer meadow whose deer walk their path.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		public const string HeroTasksWindowId = "heroTasks";
+
+		public BuildingAsset lodge, meadow;
+		public BuildingCategory characterCategory;
+		public HeroActor ranger;
+		public HeroAsset rangerAsset;
+		public ProductAsset energy, heroXp;
+		public TaskAsset patrol, expedition, rescue;
+		public AnimalActor_Deer deer;
+		public HeroTasksWindowContent heroTasksWindow;
+
+		static TaskAsset Task(string id, int duration, int minHeroLevel)
+		{
+			var t = Asset<TaskAsset>(id);
+			t.id = t.displayName = id;
+			t.duration = duration;
+			t.minHeroLevel = minHeroLevel;
+			t.animationList = new List<TaskAsset.AnimationProperties> { new TaskAsset.AnimationProperties { triggerName = "Walk" } };
+			return t;
+		}
+
+		void MakeCharacterData()
+		{
+			AddValues(globalValues.heroIdEnumData, "ranger");
+			AddValues(globalValues.windowIdEnumData, HeroTasksWindowId);
+			// The hero's own products, carried in his inventory: energy (5, one back every 10 minutes) and hero xp.
+			energy = Product("energy");
+			heroXp = Product("heroXp");
+			foreach (ProductAsset p in new[] { energy, heroXp })
+				p.behavior = new SubclassPropertyProductBehavior { Value = typeof(ProductBehavior_HeroItem).Name };
+			builderAsset.productList.AddRange(new[] { energy, heroXp });
+			var inventory = Asset<HeroInventoryAsset>("RangerInventory");
+			inventory.itemList.Add(new HeroInventoryAsset.Item { product = energy, defaultAmount = 5, defaultCapacity = 5, defaultGenTime = 600 });
+			inventory.itemList.Add(new HeroInventoryAsset.Item { product = heroXp, defaultAmount = 0, defaultCapacity = -1, defaultGenTime = 0 });
+
+			// Tasks: a one-second patrol for 2 energy (coins and hero xp, and a basket of 2-3 fruit), a five-minute
+			// expedition sped up for gems, and a rescue from hero level 1.
+			patrol = Task("patrol", 1, 0);
+			patrol.cost = new Cost { mainCosts = { new ProductAmount(energy, 2) } };
+			patrol.guaranteedReward = new List<ProductAmount> { new ProductAmount(coins, 15), new ProductAmount(heroXp, 10) };
+			patrol.randomRewards = new List<ProductRange> { new ProductRange { product = fruit, weight = 1, minAmount = 2, maxAmount = 3 } };
+			expedition = Task("expedition", 300, 0);
+			expedition.cost = new Cost { mainCosts = { new ProductAmount(energy, 1) } };
+			expedition.guaranteedReward = new List<ProductAmount> { new ProductAmount(coins, 40) };
+			expedition.speedUpMultiplier = new ProductAmountF(gems, 1f);
+			rescue = Task("rescue", 60, 1);
+			rescue.cost = new Cost();
+			rescue.guaranteedReward = new List<ProductAmount> { new ProductAmount(coins, 5) };
+
+			// Level 1 at 10 hero xp, level 2 at 30; each level raises the energy's capacity.
+			var levels = Asset<HeroAsset>("RangerAsset");
+			levels.id.Value = "ranger";
+			levels.displayName = "Ranger";
+			levels.icon = levels.portraintIcon = levels.taskDoneSprite = levels.taskAvailableSprite = blankSprite;
+			levels.taskList = new List<TaskAsset> { patrol, expedition, rescue };
+			levels.inventoryAsset = inventory;
+			foreach (int xp in new[] { 10, 20, 0 })
+				levels.heroLevelList.Add(new HeroLevelData { xp = xp, abilityValue = 1, ability = new SubclassPropertyHeroAbility { Value = typeof(HeroAbility_CapacityEnergy).Name } });
+			rangerAsset = Loaded(levels);
+			ranger = Prefabs.Hero("Ranger", rangerAsset);
+
+			// The ranger's lodge, built at once for 10 coins: finishing it unlocks him.
+			var lodgeBuild = Asset<BuildingComponentAsset_Build>("lodge_build");
+			lodgeBuild.actionTime = -1;
+			lodgeBuild.actionCost.mainCosts.Add(new ProductAmount(coins, 10));
+			var unlock = Asset<BuildingComponentAsset_HeroUnlock>("lodge_hero");
+			unlock.hero = ranger;
+			lodge = Building("lodge", 1, 1, lodgeBuild, unlock, Link("lodge_link", BuildingComponentAsset_Link.LinkTypeEnum.endPoint));
+
+			// The meadow, built at once for 10 coins: a deer walks its loop, a second path names no known animal.
+			var meadowBuild = Asset<BuildingComponentAsset_Build>("meadow_build");
+			meadowBuild.actionTime = -1;
+			meadowBuild.actionCost.mainCosts.Add(new ProductAmount(coins, 10));
+			meadow = Building("meadow", 2, 2, meadowBuild, Asset<BuildingComponentAsset_Animal>("meadow_animals"));
+			Prefabs.Meadow(meadow.model);
+			deer = Prefabs.Deer();
+
+			characterCategory = Category("characters", true, lodge, meadow);
+			builderAsset.categoryList.Add(characterCategory);
+			heroTasksWindow = Prefabs.HeroTasksWindow(this);
+			Prefabs.Characters(mainAppAsset.managersPrefab, this);
+			mainAppAsset.hudPrefab.heroTasksWindowId.Value = HeroTasksWindowId;
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		static List<AnimatorData> States() { return new List<AnimatorData> { new AnimatorData { stateTrigger = "Idle", minMaxTime = new Vector2(2f, 4f) }, new AnimatorData { stateTrigger = "Walk", movingSpeed = 1f } }; }
+
+		/// <summary>A hero: he stands and strolls the roads by his building, on his agent, and a tap opens his tasks.</summary>
+		public static HeroActor Hero(string name, HeroAsset asset)
+		{
+			GameObject go = Prefab(name);
+			var hero = go.AddComponent<HeroActor>();
+			hero.heroAsset = asset;
+			hero.navMeshAgent = go.AddComponent<UnityEngine.AI.NavMeshAgent>();
+			hero.navMeshAgent.stoppingDistance = 0.1f;
+			hero.animator = GameSetup.Child<Animator>("Body", go.transform);
+			hero.animatorDataList = States();
+			hero.defaultAnimationList = new List<TaskAsset.AnimationProperties> { new TaskAsset.AnimationProperties { triggerName = "Idle" }, new TaskAsset.AnimationProperties { triggerName = "Walk" } };
+			hero.returnAnimationList = new List<TaskAsset.AnimationProperties> { new TaskAsset.AnimationProperties { triggerName = "Walk" } };
+			go.AddComponent<InputHandler_Hero>();
+			return hero;
+		}
+
+		/// <summary>A deer: it walks its path and now and then stands.</summary>
+		public static AnimalActor_Deer Deer()
+		{
+			GameObject go = Prefab("Deer");
+			var deer = go.AddComponent<AnimalActor_Deer>();
+			deer.mode = ActorModeEnum.custom;
+			deer.animator = GameSetup.Child<Animator>("Body", go.transform);
+			deer.animatorDataList = new List<AnimatorData> { new AnimatorData { stateTrigger = "Walk", movingSpeed = 1f, minMaxTime = new Vector2(5f, 5f) } };
+			return deer;
+		}
+
+		/// <summary>The meadow's model: a square loop for a deer round its middle and a path for a boar, in its own space.</summary>
+		public static void Meadow(BuildingModel model)
+		{
+			var helper = GameSetup.Child<AnimalsBuildingHelper>("Animals", model.transform);
+			var loop = GameSetup.Child<AnimalsWaypoints>("Loop", helper.transform);
+			loop.Animals.Add(typeof(AnimalActor_Deer).Name);
+			loop.CircularPath = true;
+			loop.positions = new[] { new Vector3(0.5f, 0, 0.5f), new Vector3(1.5f, 0, 0.5f), new Vector3(1.5f, 0, 1.5f), new Vector3(0.5f, 0, 1.5f) };
+			var trail = GameSetup.Child<AnimalsWaypoints>("Trail", helper.transform);
+			trail.Animals.Add(typeof(AnimalActor_Boar).Name);
+			trail.positions = new[] { new Vector3(0.2f, 0, 0.2f), new Vector3(1.8f, 0, 1.8f) };
+			helper.Paths = new List<AnimalsWaypoints> { loop, trail };
+		}
+
+		/// <summary>Managers' part for characters: the ranger among the asset's heroes, the hero tasks window, the animals.</summary>
+		internal static void Characters(GameObject managers, GameData d)
+		{
+			CharacterManagerAsset.HeroesData heroes = managers.GetComponent<CharacterManager>().characterManagerAsset.heroesData;
+			heroes.heroList.Add(d.ranger);
+			heroes.heroXpProduct = d.heroXp;
+			heroes.heroEnergyProduct = d.energy;
+			heroes.energyRegenSpeedUpMultiplier = new ProductAmountF(d.gems, 1f);
+			managers.GetComponent<WindowManager>().windowList.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = GameData.HeroTasksWindowId }, prefab = d.heroTasksWindow });
+			var animals = managers.GetComponent<AnimalsManager>();
+			animals.GenericAnimalPrefabs.Add(d.deer.gameObject);
+			animals.AnimalWaypointPrefab = Prefab("AnimalWaypoint");
+			animals.AnimalWaypointPrefab.AddComponent<VehicleWaypoint>();
+			// A plate over a hero is a tutorial item of its own, as over a building.
+			global::BuildingPlate plate = managers.GetComponent<BuildingManager>().buildingPlatePrefab;
+			if (plate.tutorialItem == null) plate.tutorialItem = plate.gameObject.AddComponent<TutorialItem>();
+		}
+
+		/// <summary>A list's item template made an item of the given kind.</summary>
+		static T Template<T>(Gfx2DListItem template) where T : Gfx2DListItem
+		{
+			GameObject go = template.gameObject;
+			Object.DestroyImmediate(template);
+			return go.AddComponent<T>();
+		}
+
+		/// <summary>
+		/// The hero tasks window: the hero list and the selected hero's panel (level, xp bar, status) above his tasks, each
+		/// task a row with its cost, rewards and start, speed-up and collect buttons.
+		/// </summary>
+		public static HeroTasksWindowContent HeroTasksWindow(GameData d)
+		{
+			var content = (HeroTasksWindowContent)Content<HeroTasksWindowContent>("HeroTasksWindow", "Heroes");
+			Transform t = content.transform;
+			content.heroPanel = Rect<Gfx2DRect>("HeroPanel", t).gameObject;
+			content.heroPanelLocked = Rect<Gfx2DRect>("LockedPanel", t).gameObject;
+			content.heroesList = List<Gfx2DListCtrl>("Heroes", t);
+			content.taskList = List<Gfx2DListCtrl>("Tasks", t);
+			content.heroIcon = Sprite(Rect<Gfx2DRect>("HeroIcon", t).gameObject);
+			content.xpBar = Rect<UIProgressBar>("XpBar", content.heroPanel.transform);
+			content.xpBar.progressHolder = content.xpBar.Rect2D;
+			content.xpBar.progressFillItem = Rect<Gfx2DRect>("Fill", content.xpBar.transform);
+			Sprite(content.xpBar.progressFillItem.gameObject);
+			content.xpBar.progressPaddingItem = Rect<Gfx2DRect>("Padding", content.xpBar.transform);
+			content.levelText = Text("Level", content.heroPanel.transform);
+			content.statusSprite = Sprite(Rect<Gfx2DRect>("Status", content.heroPanel.transform).gameObject);
+			content.unlockDescrition = Text("UnlockText", content.heroPanelLocked.transform);
+			content.unlockBuilding = Sprite(Rect<Gfx2DRect>("UnlockBuilding", content.heroPanelLocked.transform).gameObject);
+			content.defaultRewardTarget = new TopBar.TargetItem { target = Rect<Gfx2DRect>("RewardTarget", t) };
+
+			var task = Template<HeroTaskListItem>(content.taskList.templateItem);
+			content.taskList.templateItem = task;
+			Transform r = task.transform;
+			task.taskDetails = Rect<Gfx2DRect>("Details", r).gameObject;
+			task.taskLocked = Rect<Gfx2DRect>("Locked", r).gameObject;
+			task.detailsPanel = task.taskDetails.GetComponent<Gfx2DRect>();
+			task.taskName = Text("Name", r);
+			task.durationText = Text("Duration", r);
+			task.remainingTimeText = Text("Remaining", r);
+			task.timeLockedText = Text("TimeLocked", r);
+			task.taskLockedName = Text("LockedName", task.taskLocked.transform);
+			task.taskLockedLevelUnlock = Text("LockedLevel", task.taskLocked.transform);
+			task.costList = List<Gfx2DListCtrlLite>("Cost", task.taskDetails.transform);
+			task.rewardList = List<Gfx2DListCtrlLite>("Rewards", task.taskDetails.transform);
+			var reward = Template<HeroTaskRewardListItem>(task.rewardList.templateItem);
+			task.rewardList.templateItem = reward;
+			reward.currencyIcon = Sprite(Rect<Gfx2DRect>("Currency", reward.transform).gameObject);
+			reward.amountText = Text("Amount", reward.transform);
+			task.startButton = Button("Start", task.taskDetails.transform, task, "OnStartTask").Rect2D;
+			task.speedUpButton = Button("SpeedUp", task.taskDetails.transform, task, "OnSpeedUp").Rect2D;
+			task.collectButton = Button("Collect", task.taskDetails.transform, task, "OnCollect").Rect2D;
+			task.unavailableButton = Rect<Gfx2DRect>("Unavailable", task.taskDetails.transform);
+			task.speedUpCurrency = Sprite(Rect<Gfx2DRect>("Currency", task.speedUpButton.transform).gameObject);
+			task.speedUpAmount = Text("Amount", task.speedUpButton.transform);
+			PersistentCalls.Add(content.heroesList.gameObject, content.heroesList, "onSelectionChanged", content, "OnSelectHero");
+			return content;
+		}
+	}
+}

@@ -1,0 +1,205 @@
+// The engine's part for the Galaga game: an arcade offering it (its minigame asset names the Galaga HUD prefab), the
+// game's properties (ship, bullets, a bug and a boss, the power-up, rewards, sounds) and the HUD prefab: the gameplay
+// layer with its spawn point and path, and the interface parts the manager reads, each in its plainest form. The ship,
+// bullets, enemies and power-up carry a collider for the trigger handlers (no 2D physics runs here to call them).
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		public const string GalagaId = "galaga";
+
+		public BuildingAsset galagaArcade;
+		public MinigameGalagaProperties galaga;
+
+		/// <summary>Called after MakeInterfaceData: the arcade joins the games category.</summary>
+		void MakeGalagaData()
+		{
+			AddValues(globalValues.minigameIdData, GalagaId);
+			AddValues(globalValues.audioEventIdEnumData, "galaga_start", "galaga_fire", "galaga_bug", "galaga_boss", "galaga_powerup", "galaga_dead", "galaga_over");
+			AddValues(globalValues.musicCategIdEnumData, "galaga_ambient", "galaga_win", "galaga_lose");
+
+			// A round of 4 s: waves of 3 bugs (10 points) from the right, then a boss of 2 hp (25 points); 3 lives.
+			galaga = Asset<MinigameGalagaProperties>("galaga_game");
+			galaga.minigameID.Value = GalagaId;
+			galaga.minigameCost = new ProductAmount(coins, 10);
+			galaga.minigameDuration = 4f;
+			galaga.enemiesInWave = 3;
+			galaga.bossLifetime = 10f;
+			// Speeds in world units a second (the screen is about 18 wide).
+			galaga.enemyProjectileSpeed = 8f;
+			galaga.powerUpSpeed = 3f;
+			galaga.playerStats.playerBulletSpeed = 12f;
+			galaga.defaultReward = new ProductAmount(coins, 1);
+			foreach (int[] level in new[] { new[] { 10, 5 }, new[] { 30, 10 }, new[] { 50, 20 } })
+				galaga.rewards.Add(new MinigameProperties.RewardLevels { scoreLimit = level[0], reward = new List<ProductAmount> { new ProductAmount(coins, level[1]) } });
+			galaga.messageBoxProps.instructions = "Shoot the bugs";
+			galaga.messageBoxProps.background = galaga.messageBoxProps.minigameIcon = blankSprite;
+			galaga.playerStats.playerShip = Prefabs.GalagaShip();
+			galaga.playerStats.playerBullet = Prefabs.GalagaBullet("GalagaPlayerBullet");
+			galaga.enemyProjectile = Prefabs.GalagaBullet("GalagaEnemyBullet");
+			galaga.powerUpPrefab = Prefab("GalagaPowerUp");
+			galaga.powerUpPrefab.AddComponent<GalagaPowerUp>();
+			galaga.powerUpPrefab.AddComponent<Collider2D>();
+			galaga.enemies.Add(Enemy("bug", MinigameGalagaManager.EnemyTier.First, 1, 10));
+			galaga.enemies.Add(Enemy("boss", MinigameGalagaManager.EnemyTier.Boss, 2, 25));
+			MinigameGalagaProperties.SoundProperties sounds = galaga.soundProperties;
+			sounds.playerFire.Add(new AudioEventIdEnum { Value = "galaga_fire" });
+			sounds.minigameStart.Value = "galaga_start";
+			sounds.bugsDeathSound.Value = "galaga_bug";
+			sounds.bossDeathSound.Value = "galaga_boss";
+			sounds.powerUpSound.Value = "galaga_powerup";
+			sounds.playerDead.Value = "galaga_dead";
+			sounds.gameOver.Value = "galaga_over";
+			sounds.ambient.Value = "galaga_ambient";
+			sounds.creditsMusic1.Value = "galaga_win";
+			sounds.creditsMusic2.Value = "galaga_lose";
+			galaga.hudPrefab = Prefabs.GalagaHud(galaga);
+
+			var miniGame = Asset<BuildingComponentAsset_MiniGame>("galaga_minigame");
+			miniGame.minigameAsset = galaga;
+			galagaArcade = Building("galaga", 1, 1, miniGame);
+			gamesCategory.buildingList.Add(galagaArcade);
+		}
+
+		/// <summary>An enemy of the tier: the body (hit, moved through its parent) under a root that is placed and moved.</summary>
+		MinigameGalagaProperties.GalagaEnemyProperties Enemy(string name, MinigameGalagaManager.EnemyTier tier, int hp, int points)
+		{
+			GameObject root = Prefab("Galaga_" + name);
+			GameObject body = Sprite(Rect<Gfx2DRect>("Body", root.transform).gameObject).gameObject;
+			body.AddComponent<GalagaEnemy>();
+			body.AddComponent<Collider2D>();
+			var stats = new MinigameGalagaProperties.EnemyStats { hp = hp, killPoints = points, moveSpeed = 6f, rotationSpeed = 8f, stopThreshold = 0.5f };
+			return new MinigameGalagaProperties.GalagaEnemyProperties { name = name, tier = tier, prefab = root, stats = stats };
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		public static GameObject GalagaShip()
+		{
+			GameObject go = Prefab("GalagaShip");
+			go.AddComponent<Gfx2DRect>();
+			Sprite(go);
+			go.AddComponent<Collider2D>();
+			var ship = go.AddComponent<MinigameGalagaPlayer>();
+			ship.upgradeTrail = Obj("UpgradeTrail", go.transform);
+			ship.shootPosition = Obj("ShootPosition", go.transform).transform;
+			return go;
+		}
+
+		public static GameObject GalagaBullet(string name)
+		{
+			GameObject go = Prefab(name);
+			go.AddComponent<Gfx2DRect>();
+			go.AddComponent<MinigameGalagaProjectile>();
+			go.AddComponent<Collider2D>();
+			return go;
+		}
+
+		/// <summary>
+		/// The HUD: the window and the manager on one object; its content holds the gameplay layer (input, a spawn point
+		/// off its right edge, a path across it, the ship's spawn and the view) and the two layouts of the interface.
+		/// </summary>
+		public static MinigameGalagaWindow GalagaHud(MinigameGalagaProperties properties)
+		{
+			GameObject go = Prefab("GalagaHud");
+			go.AddComponent<Gfx2DRect>();
+			var window = go.AddComponent<MinigameGalagaWindow>();
+			var manager = go.AddComponent<MinigameGalagaManager>();
+			manager.minigameProperties = properties;
+			manager.timerNormalColor = Color.white;
+			manager.timerEndColor = Color.red;
+			// The HUD covers the screen; its content keeps the ratio the window sets, inside it.
+			go.AddComponent<Gfx2DAspectRatioFilter>().mode = Gfx2DAspectRatioFilter.ModeEnum.fitToScreen;
+			window.aspectRatioFilter = Rect<Gfx2DAspectRatioFilter>("Content", go.transform);
+			window.aspectRatioFilter.mode = Gfx2DAspectRatioFilter.ModeEnum.fitInParent;
+			window.content = window.aspectRatioFilter.Rect2D;
+			Transform content = window.content.transform;
+			manager.gameplayLayer = Rect<MinigameGalagaInputReceiver>("GameplayLayer", content).Rect2D;
+			Transform layer = manager.gameplayLayer.transform;
+			manager.playerSpawn = Rect<Gfx2DRect>("PlayerSpawn", layer);
+			manager.viewRect = Rect<Gfx2DRect>("View", layer);
+			manager.spawnPoints.Add(Point("SpawnPoint", layer, 1.1f, 0.5f));
+			var path = Obj("Path", layer).AddComponent<GalagaPath>();
+			path.path.Add(Point("Point", path.transform, 0.7f, 0.8f));
+			path.path.Add(Point("Point", path.transform, 0.4f, 0.3f));
+			manager.generatedPaths.Add(path);
+			manager.uiVertical = GalagaUi("Vertical", content, manager);
+			manager.uiHorizontal = GalagaUi("Horizontal", content, manager);
+			return window;
+		}
+
+		static Transform Point(string name, Transform parent, float x, float y)
+		{
+			Transform t = Obj(name, parent).transform;
+			t.localPosition = new Vector3(x, y, 0f);
+			return t;
+		}
+
+		static MinigameGalagaManager.UI GalagaUi(string name, Transform parent, MinigameGalagaManager manager)
+		{
+			var ui = new MinigameGalagaManager.UI();
+			ui.parent = Rect<Gfx2DRect>(name, parent).gameObject;
+			Transform t = ui.parent.transform;
+			ui.startMessage = Text("StartMessage", t);
+			ui.remainingTime = Text("Time", t);
+			ui.score = Text("Score", t);
+			ui.playerHP = List<Gfx2DListCtrl>("Lives", t);
+			ui.pauseWindow = Rect<Gfx2DRect>("PauseWindow", t);
+			ui.pauseMesage = Text("Message", ui.pauseWindow.transform);
+			ui.scoreWindow = Rect<Gfx2DRect>("ScoreWindow", t);
+			ui.rewardScore = Text("Score", ui.scoreWindow.transform);
+			ui.rewardList = List<Gfx2DListCtrl>("Rewards", ui.scoreWindow.transform);
+			ui.scoreWindowCollect = Button("Collect", ui.scoreWindow.transform, manager, "OnCollect").gameObject;
+			ui.newGameWindow = Rect<Gfx2DRect>("NewGameWindow", t);
+			ui.newGame = Button("NewGame", ui.newGameWindow.transform, manager, "TryAgain");
+			Button("Close", ui.newGameWindow.transform, manager, "CloseMinigame");
+			ui.tokensAmount = GalagaCost("Tokens", ui.newGameWindow.transform);
+			ui.tokensCost = GalagaCost("Cost", ui.newGameWindow.transform);
+			ui.powerup = Rect<CircularFill>("PowerUp", t);
+			ui.powerup.fill = Rect<Gfx2DRect>("Fill", ui.powerup.transform).gameObject.AddComponent<Gfx2DMesh_SpritePie>();
+			ui.powerup.fill.material = data.spriteMaterial;
+			SetSerialized(ui.powerup.fill, "sprite", data.blankSprite);
+			ui.bossHp = Rect<GalagaHpBar>("BossHp", t);
+			ui.bossHp.fill = Rect<Gfx2DRect>("Fill", ui.bossHp.transform);
+			ui.bossHp.padding = Rect<Gfx2DRect>("Padding", ui.bossHp.transform);
+			ui.scoreBar = ScoreBar(t);
+			return ui;
+		}
+
+		static DorlaBex.UI.UICost GalagaCost(string name, Transform parent)
+		{
+			var cost = Rect<DorlaBex.UI.UICost>(name, parent);
+			cost.costIcon = Sprite(Rect<Gfx2DRect>("Icon", cost.transform).gameObject);
+			cost.costValue = Text("Amount", cost.transform);
+			return cost;
+		}
+
+		/// <summary>The score bar: its fill and empty area, the three stages' paddings and marks, and a star per stage.</summary>
+		static FillBar ScoreBar(Transform parent)
+		{
+			var bar = Rect<FillBar>("ScoreBar", parent);
+			Transform t = bar.transform;
+			bar.fill = Rect<Gfx2DRect>("Fill", t);
+			bar.emptyarea = Rect<Gfx2DRect>("Empty", t);
+			FillBar.ForegroundProps f = bar.forground;
+			f.paddingStage1 = Rect<Gfx2DRect>("Padding1", t);
+			f.paddingStage2 = Rect<Gfx2DRect>("Padding2", t);
+			f.paddingStage3 = Rect<Gfx2DRect>("Padding3", t);
+			f.stage1pos = Rect<Gfx2DRect>("Stage1", t);
+			f.stage2pos = Rect<Gfx2DRect>("Stage2", t);
+			f.starIcon1 = Rect<Gfx2DRect>("StarIcon1", t);
+			f.starIcon2 = Rect<Gfx2DRect>("StarIcon2", t);
+			f.star1 = Sprite(f.starIcon1.gameObject);
+			f.star2 = Sprite(f.starIcon2.gameObject);
+			f.star3 = Sprite(Rect<Gfx2DRect>("StarIcon3", t).gameObject);
+			f.emptyStar = data.blankSprite;
+			f.normalStar = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+			return bar;
+		}
+	}
+}

@@ -1,0 +1,304 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The player's steps with heroes and animals: building the lodge or the meadow, tapping the hero, the hero tasks window's buttons.</summary>
+static class Characters
+{
+	static GameData D { get { return GameSetup.data; } }
+
+	/// <summary>Drops the building with its south-west corner on (x, z) in map space and accepts it, as the building menu does.</summary>
+	public static BuildingInstance Place(BuildingAsset asset, float x, float z)
+	{
+		TownMap map = LevelManager.Instance.townMap;
+		BuildingManager.Instance.CreateBuilding(Camera.main.WorldToScreenPoint(map.LocalToWorld(new Vector2(x + 0.5f, z + 0.5f))), asset);
+		BuildingManager.Instance.OnMenuAccept();
+		ParkWorld.Frames(5);
+		return BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == asset);
+	}
+
+	/// <summary>The ranger's lodge east of the road's north end (cell row 5, column 4).</summary>
+	public static BuildingInstance Lodge() { return Place(D.lodge, 0, 1); }
+
+	public static HeroActor Ranger { get { return CharacterManager.Instance.GetHero("ranger"); } }
+
+	public static int Amount(ProductAsset product) { return StorageManager.Instance.GetStorageItemAmount(product); }
+
+	/// <summary>Taps the hero and lets the hero tasks window open; its rows.</summary>
+	public static HeroTaskListItem[] OpenTasks()
+	{
+		Ranger.OnTap();
+		ParkWorld.Frames(30);
+		var content = Assert.IsType<HeroTasksWindowContent>(WindowManager.Instance.window.GetContent());
+		return content.taskList.itemList.Cast<HeroTaskListItem>().ToArray();
+	}
+
+	public static HeroTaskListItem Row(string taskId) { return OpenTasksRows().First(r => r.taskAsset.id == taskId); }
+
+	static HeroTaskListItem[] OpenTasksRows() { return ((HeroTasksWindowContent)WindowManager.Instance.window.GetContent()).taskList.itemList.Cast<HeroTaskListItem>().ToArray(); }
+
+	public static void Press(Gfx2DRect button) { button.GetComponent<Gfx2DButtonFast>().OnPressButton(); }
+
+	public static void Answer(string button)
+	{
+		MessageBoxContent box = WindowManager.Instance.messageBox.GetComponentsInChildren<MessageBoxContent>().First(c => c.gameObject.activeInHierarchy);
+		box.GetComponentsInChildren<Gfx2DButtonFast>(true).First(b => b.name == button).OnPressButton();
+	}
+
+	/// <summary>The meadow north-east of the road (cells rows 6-7, columns 4-5).</summary>
+	public static BuildingInstance Meadow() { return Place(D.meadow, 0, 2); }
+
+	public static string[] Exceptions { get { return Debug.loggedLines.Where(l => l.StartsWith("Exception")).ToArray(); } }
+
+	public static AnimalActor[] Animals { get { return CharacterManager.Instance.animalActorsList.Cast<AnimalActor>().ToArray(); } }
+}
+
+public class CharacterTests
+{
+	static GameData D { get { return GameSetup.data; } }
+
+	// --- Heroes ---
+
+	[Fact]
+	public void BuildingTheLodgeUnlocksItsHeroOnTheRoadBesideIt()
+	{
+		using (new ParkWorld())
+		{
+			Assert.False(CharacterManager.Instance.IsHeroUnlocked(D.ranger));
+			int coins = Characters.Amount(D.coins);
+			BuildingInstance lodge = Characters.Lodge();
+			HeroActor ranger = Characters.Ranger;
+			Assert.NotNull(ranger);
+			Assert.NotSame(D.ranger, ranger);
+			Assert.True(CharacterManager.Instance.IsHeroUnlocked(D.ranger));
+			Assert.Equal(HeroActor.HeroStatusEnum.available, ranger.heroStatus);
+			Assert.Same(lodge, ranger.parentBuilding);
+			Assert.Empty(CharacterManager.Instance.lockedHeroList);
+			Assert.Equal(coins - 10, Characters.Amount(D.coins));
+			Assert.Equal(5, ranger.inventory.GetAmount(D.energy));
+			// Put on the road cell west of the lodge (centre -0.5, 1.5), which he may have started to leave.
+			Vector3 at = ranger.transform.localPosition;
+			Assert.InRange(Vector2.Distance(new Vector2(at.x, at.z), new Vector2(-0.5f, 1.5f)), 0f, 0.25f);
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void UnlockedHeroStrollsTheRoadsAndShowsHisTaskPlate()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Lodge();
+			HeroActor ranger = Characters.Ranger;
+			Assert.Same(ranger, ranger.plate.actor);
+			Assert.True(ranger.plate.gameObject.activeSelf);
+			var zs = new System.Collections.Generic.HashSet<int>();
+			for (int i = 0; i < 1200; i++)
+			{
+				ParkWorld.Frames(1);
+				Vector3 at = ranger.transform.localPosition;
+				Assert.Equal(-0.5f, at.x, 1);
+				Assert.InRange(at.z, -2f, 2f);
+				zs.Add(Mathf.FloorToInt(at.z));
+			}
+			Assert.True(zs.Count > 1, "the ranger never left his road cell");
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TappingTheHeroOpensHisTasksWithTheLevelLockedOneShownLocked()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Lodge();
+			HeroTaskListItem[] rows = Characters.OpenTasks();
+			Assert.Equal(new[] { "patrol", "expedition", "rescue" }, rows.Select(r => r.taskAsset.id));
+			Assert.True(rows[0].startButton.gameObject.activeSelf);
+			Assert.False(rows[0].taskLocked.activeSelf);
+			Assert.True(rows[2].taskLocked.activeSelf);
+			Assert.Equal("Unlocks at Hero level 1", rows[2].taskLockedLevelUnlock.text);
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void StartedTaskFinishesAfterItsTimeAndCollectingStoresItsRewardsAndDrop()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Lodge();
+			HeroActor ranger = Characters.Ranger;
+			int coins = Characters.Amount(D.coins), fruit = Characters.Amount(D.fruit);
+			Characters.OpenTasks();
+			Characters.Press(Characters.Row("patrol").startButton);
+			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
+			Assert.Same(D.patrol, ranger.currentTask);
+			Assert.Equal(3, ranger.inventory.GetAmount(D.energy));
+			Assert.InRange(ranger.randomDropAmount, 2, 3);
+			int drop = ranger.randomDropAmount;
+			Assert.False(Characters.Row("patrol").collectButton.gameObject.activeSelf);
+
+			System.Threading.Thread.Sleep(1100);
+			ParkWorld.Frames(2);
+			Assert.True(ranger.IsTaskDone());
+			Assert.True(MainGameObject.Instance.hudObject.IsHeroStarVisible());
+			Assert.True(Characters.Row("patrol").collectButton.gameObject.activeSelf);
+			Characters.Press(Characters.Row("patrol").collectButton);
+			Assert.Equal(coins + 15, Characters.Amount(D.coins));
+			Assert.Equal(fruit + drop, Characters.Amount(D.fruit));
+			Assert.Equal(10, ranger.inventory.GetAmount(D.heroXp));
+			Assert.Equal(1, CharacterManager.Instance.GetHeroLevel(ranger));
+			Assert.Equal(HeroActor.HeroStatusEnum.available, ranger.heroStatus);
+			Assert.Null(ranger.currentTask);
+			Assert.False(Characters.Row("rescue").taskLocked.activeSelf);
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void SpeedingUpATaskIsConfirmedPaidInGemsAndFinishesIt()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Lodge();
+			HeroActor ranger = Characters.Ranger;
+			Characters.OpenTasks();
+			Characters.Press(Characters.Row("expedition").startButton);
+			int gems = Characters.Amount(D.gems);
+			Characters.Press(Characters.Row("expedition").speedUpButton);
+			Assert.False(ranger.IsTaskDone());
+			Characters.Answer("Yes");
+			Assert.Equal(gems - 5, Characters.Amount(D.gems));
+			Assert.True(ranger.IsTaskDone());
+			ParkWorld.Frames(2);
+			Assert.True(Characters.Row("expedition").collectButton.gameObject.activeSelf);
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	// --- The rules heroes rest on ---
+
+	[Fact]
+	public void HeroOnATaskIsRestoredOnReloadWithHisTaskAndBuilding()
+	{
+		using (var world = new ParkWorld())
+		{
+			string lodge = Characters.Lodge().name;
+			Characters.OpenTasks();
+			Characters.Press(Characters.Row("patrol").startButton);
+			double started = Characters.Ranger.busyTimeStamp;
+			world.Restart();
+			HeroActor ranger = Characters.Ranger;
+			Assert.True(CharacterManager.Instance.IsHeroUnlocked(D.ranger));
+			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
+			Assert.Same(D.patrol, ranger.currentTask);
+			Assert.Equal(started, ranger.busyTimeStamp, 3);
+			Assert.Equal(lodge, ranger.parentBuilding.name);
+			Assert.Single(CharacterManager.Instance.heroList);
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void HeroTakesOneTaskAtATimeAndNoneAboveHisLevel()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Lodge();
+			HeroActor ranger = Characters.Ranger;
+			ranger.OnStartTask(D.rescue); // the rescue wants hero level 1
+			Assert.Equal(HeroActor.HeroStatusEnum.available, ranger.heroStatus);
+			Assert.Null(ranger.currentTask);
+			Characters.OpenTasks();
+			Characters.Press(Characters.Row("patrol").startButton);
+			Characters.Press(Characters.Row("expedition").startButton);
+			Assert.Same(D.patrol, ranger.currentTask);
+			Assert.Equal(3, ranger.inventory.GetAmount(D.energy));
+			HeroTaskListItem expedition = Characters.Row("expedition");
+			Assert.True(expedition.unavailableButton.gameObject.activeSelf);
+			Assert.False(expedition.startButton.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void StartingATaskWithoutEnoughEnergyShowsTheMessageAndTakesNothing()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Lodge();
+			HeroActor ranger = Characters.Ranger;
+			ranger.UpdateAmount(D.energy, -4);
+			Characters.OpenTasks();
+			Characters.Press(Characters.Row("patrol").startButton);
+			Assert.True(WindowManager.Instance.messageBox.gameObject.activeSelf);
+			Assert.Equal(HeroActor.HeroStatusEnum.available, ranger.heroStatus);
+			Assert.Equal(1, ranger.inventory.GetAmount(D.energy));
+		}
+	}
+
+	// --- Animals ---
+
+	[Fact]
+	public void BuildingTheMeadowSpawnsItsDeerWhichWalksItsLoop()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance meadow = Characters.Meadow();
+			AnimalActor deer = Assert.Single(Characters.Animals);
+			Assert.IsType<AnimalActor_Deer>(deer);
+			Assert.Same(AnimalsManager.Instance.FaunaContainer.transform, deer.transform.parent);
+			Transform loop = meadow.GetComponentInChildren<AnimalsWaypoints>().transform;
+			var seen = new System.Collections.Generic.HashSet<Vector2Int>();
+			for (int i = 0; i < 300; i++)
+			{
+				ParkWorld.Frames(1);
+				Vector3 at = loop.InverseTransformPoint(deer.transform.position);
+				Assert.InRange(at.x, 0.49f, 1.51f);
+				Assert.InRange(at.z, 0.49f, 1.51f);
+				seen.Add(new Vector2Int(Mathf.FloorToInt(at.x), Mathf.FloorToInt(at.z)));
+			}
+			Assert.Equal(4, seen.Count);
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MeadowsDeerComesBackOnceOnReloadAndLeavesWithTheMeadow()
+	{
+		using (var world = new ParkWorld())
+		{
+			Characters.Meadow();
+			world.Restart();
+			AnimalActor deer = Assert.Single(Characters.Animals);
+			Vector3 at = deer.transform.position;
+			ParkWorld.Frames(30);
+			Assert.NotEqual(at, deer.transform.position);
+			BuildingManager.Instance.RemoveBuilding(BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == D.meadow));
+			ParkWorld.Frames(2);
+			Assert.Empty(Characters.Animals);
+			Assert.True(deer == null);
+			Assert.Empty(Characters.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void HiddenAnimalsStandStillUntilShownAgain()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Meadow();
+			AnimalActor deer = Characters.Animals[0];
+			AnimalsManager.Instance.ToggleAnimalActors(false);
+			Assert.False(deer.gameObject.activeSelf);
+			Vector3 at = deer.transform.position;
+			ParkWorld.Frames(30);
+			Assert.Equal(at, deer.transform.position);
+			AnimalsManager.Instance.ToggleAnimalActors(true);
+			ParkWorld.Frames(30);
+			Assert.True(deer.gameObject.activeSelf);
+			Assert.NotEqual(at, deer.transform.position);
+		}
+	}
+}

@@ -1,0 +1,255 @@
+using System.Linq;
+using System.Reflection;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The Galaga arcade placed in the park and its game launched through the minigame box. The engine stand-in simulates
+/// no 2D physics, so Trigger calls a trigger handler with the other collider, as the physics would on contact.
+/// </summary>
+static class Galaga
+{
+	public static MinigameGalagaManager Launch()
+	{
+		BuildingManager.Instance.TapOnBuilding(Ui.Place(GameSetup.data.galagaArcade, 47));
+		Ui.GameBox.content.acceptButton.OnPressButton();
+		Ui.Clips();
+		return MinigameGalagaManager.galagaInstance;
+	}
+
+	/// <summary>A touch on the gameplay layer, as the input manager hands it to the layer's receiver.</summary>
+	public static void Touch(MinigameGalagaManager game)
+	{
+		game.gameplayLayer.GetComponent<MinigameGalagaInputReceiver>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Vector2.zero, Gfx2DInputTypeEnum.down);
+	}
+
+	public static void Trigger(Component receiver, Component other)
+	{
+		MonoBehaviour handler = receiver.GetComponents<MonoBehaviour>().First(m => m.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic) != null);
+		handler.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(handler, new object[] { other.GetComponent<Collider2D>() });
+	}
+
+	/// <summary>The enemies on screen still alive (the boss last).</summary>
+	public static GalagaEnemy[] Flying(MinigameGalagaManager game)
+	{
+		return game.gameplayLayer.GetComponentsInChildren<GalagaEnemy>().Where(e => !e.dead).ToArray();
+	}
+
+	public static MinigameGalagaManager.UI Hud(MinigameGalagaManager game) { return game.uiVertical.parent.activeSelf ? game.uiVertical : game.uiHorizontal; }
+
+	public static MinigameGalagaProjectile[] PlayerShots(MinigameGalagaManager game)
+	{
+		return game.gameplayLayer.GetComponentsInChildren<MinigameGalagaProjectile>().Where(p => p.name.StartsWith("GalagaPlayerBullet")).ToArray();
+	}
+
+	/// <summary>Starts a round of one life and loses it to a bug once the ship can be hit: the round ends there.</summary>
+	public static MinigameGalagaManager LoseTheOnlyShip()
+	{
+		GameSetup.data.galaga.playerLives = 1;
+		MinigameGalagaManager game = Launch();
+		Touch(game);
+		FramesUntil(() => !game.IsInvincible() && Flying(game).Length > 0);
+		Trigger(game.playerShip, Flying(game)[0]);
+		return game;
+	}
+
+	public static void FramesUntil(System.Func<bool> done, int max = 900)
+	{
+		for (int i = 0; i < max && !done(); i++) ParkWorld.Frames(1);
+		Assert.True(done());
+	}
+}
+
+public class GalagaTests
+{
+	// --- The job ---
+
+	[Fact]
+	public void GalagaRoundFromTheArcadeSpawnsBugsAlongThePathScoresHitsAndStoresTheRewardOnCollect()
+	{
+		using (new ParkWorld())
+		{
+			MinigameGalagaManager game = Galaga.Launch();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Assert.Equal(90, Ui.Coins);
+			Assert.True(game.gameObject.activeInHierarchy);
+			Assert.True(ui.startMessage.gameObject.activeSelf);
+			Assert.Equal(2, ui.playerHP.itemList.Count);
+
+			Galaga.Touch(game);
+			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
+			Assert.False(ui.startMessage.gameObject.activeSelf);
+			Assert.False(MainGameObject.Instance.gameplayCamera.gameObject.activeSelf);
+			ParkWorld.Frames(15);
+			GalagaEnemy[] wave = Galaga.Flying(game);
+			Assert.Equal(3, wave.Length);
+			Vector2 target = game.generatedPaths[0].GetPath()[0];
+			float before = Vector2.Distance(wave[0].transform.parent.position, target);
+			ParkWorld.Frames(5);
+			Assert.True(Vector2.Distance(wave[0].transform.parent.position, target) < before);
+
+			foreach (GalagaEnemy bug in wave) bug.Hit();
+			Assert.Empty(Galaga.Flying(game));
+			Assert.Equal("30", ui.score.text);
+
+			// The time runs out, the bugs still flying leave and the boss comes; two hits bring it down.
+			Galaga.FramesUntil(() => ui.bossHp.gameObject.activeSelf);
+			GalagaEnemy boss = Galaga.Flying(game).Last();
+			boss.Hit();
+			boss.Hit();
+			Assert.False(ui.bossHp.gameObject.activeSelf);
+			Assert.Equal("55", ui.score.text);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
+			Assert.Equal("55", ui.rewardScore.text);
+			Assert.Single(ui.rewardList.itemList);
+
+			// Above the top limit: the top reward.
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Assert.Equal(110, Ui.Coins);
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Assert.Equal(110, Ui.Coins);
+			ParkWorld.Frames(10);
+			Assert.True(ui.newGameWindow.gameObject.activeSelf);
+			Assert.Equal("110", ui.tokensAmount.costValue.text);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	// --- The rules it rests on ---
+
+	[Fact]
+	public void PlayerShotKillsTheBugItTouchesAndIsRecycledWhileEnemyShotsPassTheBlinkingShipThenCostALife()
+	{
+		using (new ParkWorld())
+		{
+			MinigameGalagaManager game = Galaga.Launch();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Galaga.Touch(game);
+			Galaga.FramesUntil(() => Galaga.PlayerShots(game).Length > 0 && Galaga.Flying(game).Length > 0);
+			MinigameGalagaProjectile shot = Galaga.PlayerShots(game)[0];
+			GalagaEnemy bug = Galaga.Flying(game)[0];
+			Assert.Equal(1, game.bulletsCount);
+			Galaga.Trigger(shot, bug);
+			Assert.True(bug.dead);
+			Assert.False(bug.gameObject.activeSelf);
+			Assert.False(shot.gameObject.activeSelf);
+			Assert.Equal(0, game.bulletsCount);
+			Assert.Equal("10", ui.score.text);
+
+			// The ship blinks, invincible, for a while after it appears: an enemy shot flies through it.
+			Assert.True(game.IsInvincible());
+			var enemyShot = game.GetBulletFromEnemyPool().GetComponent<MinigameGalagaProjectile>();
+			enemyShot.Fire(MinigameGalagaProjectile.ProjectileType.Enemy, Vector3.left, game.GetEnemyBulletSpeed());
+			Galaga.Trigger(enemyShot, game.playerShip);
+			Assert.True(enemyShot.gameObject.activeSelf);
+			Assert.True(game.playerShip.gameObject.activeSelf);
+			Assert.Equal(2, ui.playerHP.itemList.Count);
+
+			Galaga.FramesUntil(() => !game.IsInvincible());
+			enemyShot.Fire(MinigameGalagaProjectile.ProjectileType.Enemy, Vector3.left, game.GetEnemyBulletSpeed());
+			Galaga.Trigger(enemyShot, game.playerShip);
+			Assert.False(enemyShot.gameObject.activeSelf);
+			Assert.False(game.playerShip.gameObject.activeSelf);
+			Assert.Single(ui.playerHP.itemList);
+			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
+			// It comes back after the spawn delay, blinking again.
+			Galaga.FramesUntil(() => game.playerShip.gameObject.activeSelf, 90);
+			Assert.True(game.IsInvincible());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void BugsTouchingTheBlinkingShipAreIgnoredAndLosingTheLastShipEndsTheRoundWithTheDefaultReward()
+	{
+		using (new ParkWorld())
+		{
+			GameSetup.data.galaga.playerLives = 1;
+			MinigameGalagaManager game = Galaga.Launch();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Assert.Empty(ui.playerHP.itemList);
+			Galaga.Touch(game);
+			Galaga.FramesUntil(() => game.playerShip != null && game.playerShip.gameObject.activeSelf && Galaga.Flying(game).Length > 0);
+			GalagaEnemy bug = Galaga.Flying(game)[0];
+			Galaga.Trigger(game.playerShip, bug);
+			Assert.False(bug.dead);
+			Assert.True(game.playerShip.gameObject.activeSelf);
+
+			Galaga.FramesUntil(() => !game.IsInvincible());
+			bug = Galaga.Flying(game)[0];
+			Galaga.Trigger(game.playerShip, bug);
+			Assert.True(bug.dead);
+			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Assert.False(ui.bossHp.gameObject.activeSelf);
+			Assert.Equal("0", ui.rewardScore.text);
+			// Below every limit: the default reward.
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Assert.Equal(91, Ui.Coins);
+		}
+	}
+
+	[Fact]
+	public void NewGamePaysTheCostAndStartsAFreshRoundUnlessItCannotBePaidAndCloseReturnsToThePark()
+	{
+		using (new ParkWorld())
+		{
+			MinigameGalagaManager game = Galaga.LoseTheOnlyShip();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			ParkWorld.Frames(10);
+			Assert.Equal(91, Ui.Coins);
+
+			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Assert.Equal(81, Ui.Coins);
+			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
+			Assert.False(ui.newGameWindow.gameObject.activeSelf);
+			Assert.False(ui.scoreWindow.gameObject.activeSelf);
+			Assert.Equal("0", ui.score.text);
+
+			// Too few coins for another round: the button does nothing.
+			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 0);
+			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			ParkWorld.Frames(10);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
+			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Assert.Equal(9, Ui.Coins);
+			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
+
+			Ui.Button(ui.newGameWindow, "Close").OnPressButton();
+			Assert.Null(MinigameGalagaManager.galagaInstance);
+			Assert.True(MainGameObject.Instance.gameplayCamera.gameObject.activeSelf);
+			Assert.False(MainGameObject.Instance.windowCamera.gameObject.activeSelf);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void PowerUpCaughtByTheShipLastsItsDurationThenGoes()
+	{
+		using (new ParkWorld())
+		{
+			GameSetup.data.galaga.firstPowerUpAfter = 0.5f;
+			GameSetup.data.galaga.powerUpDuration = 1f;
+			MinigameGalagaManager game = Galaga.Launch();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Galaga.Touch(game);
+			Galaga.FramesUntil(() => game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>() != null && game.playerShip != null, 60);
+			GalagaPowerUp powerUp = game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>();
+			Galaga.Trigger(powerUp, game.playerShip);
+			ParkWorld.Frames(1);
+			Assert.True(powerUp == null);
+			Assert.True(ui.powerup.gameObject.activeSelf);
+			ParkWorld.Frames(20);
+			Assert.True(ui.powerup.gameObject.activeSelf);
+			ParkWorld.Frames(15);
+			Assert.False(ui.powerup.gameObject.activeSelf);
+			Assert.False(game.playerShip.upgradeTrail.activeSelf);
+		}
+	}
+}

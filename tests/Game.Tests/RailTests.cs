@@ -1,0 +1,247 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The player's steps with the path tools: a tap on a road or rail opens its tool, a finger drags the path.</summary>
+static class Rails
+{
+	static readonly Gfx2DInputManager.InputChannel s_finger = new Gfx2DInputManager.InputChannel();
+
+	/// <summary>Puts the finger down on the first cell, drags it over the others and lifts it, as the map's input does.</summary>
+	public static void Drag(params (int row, int column)[] cells)
+	{
+		BuildingManager.Instance.OnReceiveInput(s_finger, Builder.CellPoint(cells[0].row, cells[0].column), Gfx2DInputTypeEnum.down);
+		foreach (var cell in cells.Skip(1))
+			BuildingManager.Instance.OnReceiveInput(s_finger, Builder.CellPoint(cell.row, cell.column), Gfx2DInputTypeEnum.drag);
+		var last = cells[cells.Length - 1];
+		BuildingManager.Instance.OnReceiveInput(s_finger, Builder.CellPoint(last.row, last.column), Gfx2DInputTypeEnum.up);
+	}
+
+	public static int Count(BuildingAsset asset) { return BuildingManager.Instance.buildingList.Count(b => b.buildingAsset == asset); }
+
+	public static GameObject At(int row, int column) { return Builder.Map.m_townMapCells[row * Builder.Map.ColumnsEx + column].gameObject; }
+
+	public static BuildingComponent_RailRoad RailAt(int row, int column)
+	{
+		GameObject go = Builder.Map.m_townMapCells[row * Builder.Map.ColumnsEx + column].expansionObject;
+		return go == null ? null : go.GetComponent<BuildingComponent_RailRoad>();
+	}
+
+	/// <summary>Drops the rail tool on the first cell, fixes its start there with a touch and drags the rails to the last.</summary>
+	public static void LayRails(int row, int column, int toRow, int toColumn)
+	{
+		Builder.Drop(GameSetup.data.railTool, row, column);
+		Drag((row, column));
+		Drag((row, column), (toRow, toColumn));
+		Assert.True(Builder.Press("accept"));
+	}
+
+	/// <summary>
+	/// The loop of the train: rails from (5,7) west to (5,4) and north to (7,4), then from (5,7) north to (7,7) with the
+	/// tool a tap on a rail opens; the station between (7,4) and (7,7) is dropped last and accepted after a frame.
+	/// </summary>
+	public static BuildingComponent_TrainStation LoopWithStation()
+	{
+		ClearTrains();
+		LayRails(5, 7, 7, 4);
+		Builder.Tap(5, 7);
+		Drag((5, 7), (7, 7));
+		Assert.True(Builder.Press("accept"));
+		BuildingInstance station = Builder.Drop(GameSetup.data.station, 7, 5);
+		ParkWorld.Frames(1);
+		Assert.True(Builder.Press("accept"));
+		return station.GetComponent<BuildingComponent_TrainStation>();
+	}
+
+	/// <summary>The train statics as a new program starts them (the same process runs every test).</summary>
+	public static void ClearTrains()
+	{
+		BuildingComponent_TrainStation.trainStations.Clear();
+		BuildingComponent_TrainStation.trainActors.Clear();
+	}
+
+	public static string Track(int row, int column) { return RailAt(row, column).SaveToString(); }
+}
+
+public class RailTests
+{
+	[Fact]
+	public void DraggingTheRoadToolFromARoadAndAcceptingBuildsAndPaysARoadOnEachNewCell()
+	{
+		using (new ParkWorld())
+		{
+			Builder.Tap(5, 3);
+			Assert.True(BuildTool.Instance is RoadTool);
+			Rails.Drag((5, 3), (6, 3), (7, 3));
+			Assert.Equal(3, ((RoadTool)BuildTool.Instance).assetTiles.Count(t => t.valid));
+			Assert.True(Builder.Press("accept"));
+
+			Assert.Null(BuildTool.Instance);
+			Assert.Equal(6, Rails.Count(GameSetup.data.road));
+			Assert.Equal(0, Rails.Count(GameSetup.data.roadTool));
+			Assert.Equal("road", Rails.At(7, 3).GetComponent<BuildingInstance>().buildingAsset.id);
+			Assert.Equal(100 - 2 * GameData.RoadCost, Builder.Coins);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void DroppingTheRailToolAndDraggingLaysPaidRailsWhoseTrackTurnsWithThePath()
+	{
+		using (new ParkWorld())
+		{
+			Rails.LayRails(5, 7, 7, 4);
+			Assert.Null(BuildTool.Instance);
+			Assert.Equal(6, Rails.Count(GameSetup.data.rail));
+			Assert.Equal(100 - 6 * GameData.RailCost, Builder.Coins);
+			// North, south, west, east: the corner at (5,4) joins north and east, the ends one side each.
+			Assert.Equal("0010", Rails.Track(5, 7));
+			Assert.Equal("0011", Rails.Track(5, 5));
+			Assert.Equal("1001", Rails.Track(5, 4));
+			Assert.Equal("0100", Rails.Track(7, 4));
+			ParkWorld.Frames(1);
+			Transform geometry = Rails.RailAt(5, 4).buildingInstance.model.transformObject.GetChild(0);
+			Assert.Equal(1, geometry.childCount);
+			Assert.StartsWith("Track1001", geometry.GetChild(0).name);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void AStationClosingARailLoopGetsATrainThatRunsTheLoopAndStopsBackAtThePlatform()
+	{
+		using (new ParkWorld())
+		{
+			BuildingComponent_TrainStation station = Rails.LoopWithStation();
+			Assert.True(station.isLinked);
+			Assert.True(station.isActive);
+			Assert.False(station.GetComponent<BuildingComponent_ProdSimple>().disabled);
+			TrainActor train = BuildingComponent_TrainStation.GetTrainOnRail(station.railPathID);
+			Assert.NotNull(train);
+			Assert.Single(train.wagons);
+			Vector3 platform = station.GetComponentInChildren<TrainStationHelper>().railCells[0].position;
+			Assert.Equal(platform, train.transform.position);
+
+			ParkWorld.Frames(30);
+			Assert.NotEqual(platform, train.transform.position);
+			ParkWorld.Frames(600);
+			Assert.False(train.enabled);
+			Assert.Equal(platform, train.transform.position);
+			Assert.True(station.waitForConductor);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	// --- Rules ---
+
+	[Fact]
+	public void TheRoadToolRefusesCellsWithABuildingOrWaterAndBuildsAndChargesOnlyTheValidNewOnes()
+	{
+		using (new ParkWorld())
+		{
+			Builder.Map.m_townMapCells[4 * Builder.Map.ColumnsEx + 6].height = -1f; // water lies below the ground
+			Builder.Tap(4, 3);
+			Rails.Drag((4, 3), (4, 7));
+			Assert.Equal(new[] { true, false, false, false, true }, ((RoadTool)BuildTool.Instance).assetTiles.Select(t => t.valid));
+			Assert.True(Builder.Press("accept"));
+			Assert.Equal(5, Rails.Count(GameSetup.data.road));
+			Assert.Equal("farm", Rails.At(4, 5).GetComponent<BuildingInstance>().buildingAsset.id);
+			Assert.Null(Rails.At(4, 6));
+			Assert.Equal("road", Rails.At(4, 7).GetComponent<BuildingInstance>().buildingAsset.id);
+			Assert.Equal(100 - GameData.RoadCost, Builder.Coins);
+		}
+	}
+
+	[Fact]
+	public void TheRoadToolPathGoesAlongTheRowThenTheColumnAndStopsAtItsMostTiles()
+	{
+		using (new ParkWorld())
+		{
+			Builder.Tap(5, 3);
+			Rails.Drag((5, 3), (7, 7));
+			Assert.True(Builder.Press("accept"));
+			Assert.Equal(4 + 5, Rails.Count(GameSetup.data.road));
+			Assert.NotNull(Rails.At(5, 7));
+			Assert.NotNull(Rails.At(6, 7));
+			Assert.Null(Rails.At(7, 7));
+			Assert.Equal(100 - 5 * GameData.RoadCost, Builder.Coins);
+		}
+	}
+
+	[Fact]
+	public void RejectingTheRoadToolBuildsNothingChargesNothingAndClosesIt()
+	{
+		using (new ParkWorld())
+		{
+			Builder.Tap(5, 3);
+			Rails.Drag((5, 3), (7, 3));
+			Assert.True(Builder.Press("reject"));
+			Assert.Null(BuildTool.Instance);
+			Assert.Equal(4, Rails.Count(GameSetup.data.road));
+			Assert.Equal(0, Rails.Count(GameSetup.data.roadTool));
+			Assert.Null(Rails.At(6, 3));
+			Assert.Equal(100, Builder.Coins);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void RailsCrossARoadWithTheCrossingTrackButNotABuilding()
+	{
+		using (new ParkWorld())
+		{
+			Rails.LayRails(5, 1, 3, 5);
+			Assert.Equal(5, Rails.Count(GameSetup.data.rail));
+			Assert.Null(Rails.RailAt(4, 5));
+			Assert.NotNull(Rails.RailAt(5, 5));
+			Assert.Equal("farm", Rails.At(4, 5).GetComponent<BuildingInstance>().buildingAsset.id);
+			Assert.Equal("road", Rails.At(5, 3).GetComponent<BuildingInstance>().buildingAsset.id);
+			Assert.Equal("0011", Rails.Track(5, 3));
+			ParkWorld.Frames(1);
+			Assert.StartsWith("Crossing0011", Rails.RailAt(5, 3).buildingInstance.model.transformObject.GetChild(0).GetChild(0).name);
+			Assert.Equal(100 - 5 * GameData.RailCost, Builder.Coins);
+		}
+	}
+
+	[Fact]
+	public void RemovingARailOfTheLoopTakesTheTrainAwayAndStopsTheStation()
+	{
+		using (new ParkWorld())
+		{
+			BuildingComponent_TrainStation station = Rails.LoopWithStation();
+			TrainActor train = BuildingComponent_TrainStation.GetTrainOnRail(station.railPathID);
+			BuildingManager.Instance.RemoveBuilding(Rails.RailAt(5, 5).buildingInstance);
+			ParkWorld.Frames(2);
+			Assert.True(train == null);
+			Assert.False(station.isLinked);
+			Assert.True(station.GetComponent<BuildingComponent_ProdSimple>().disabled);
+			Assert.Null(BuildingComponent_TrainStation.GetTrainOnRail(0));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TheLaidRoadsAndTheRailLoopReloadWithTheirTrackAndTheStationClaimsItsPlatform()
+	{
+		using (ParkWorld world = new ParkWorld())
+		{
+			Builder.Tap(5, 3);
+			Rails.Drag((5, 3), (5, 2));
+			Assert.True(Builder.Press("accept"));
+			Rails.LoopWithStation();
+			Rails.ClearTrains();
+			world.Restart();
+			ParkWorld.Frames(2);
+
+			Assert.Equal(5, Rails.Count(GameSetup.data.road));
+			Assert.Equal(0, Rails.Count(GameSetup.data.roadTool));
+			Assert.Equal(8, Rails.Count(GameSetup.data.rail));
+			Assert.Equal("1010", Rails.Track(5, 7));
+			Assert.Equal("1001", Rails.Track(5, 4));
+			var station = BuildingManager.Instance.buildingList.Single(b => b.buildingAsset == GameSetup.data.station);
+			Assert.Same(station.gameObject, Builder.Map.m_townMapCells[7 * Builder.Map.ColumnsEx + 5].expansionObject);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+}
