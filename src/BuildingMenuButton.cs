@@ -36,11 +36,6 @@ public class BuildingMenuButton : Gfx2DButtonFast
     private PresetTypes m_preset = PresetTypes.Simple;
     private UpdateTextDelegate m_updateTextDelegate;
 
-    public PresetTypes Preset
-    {
-        get { return m_preset; }
-    }
-
     public void Init(BuildingMenu buildingMenu, MenuButtonData buttonData)
     {
         menu = buildingMenu;

@@ -36,7 +36,6 @@ public class BuildingPlate : Plate
     [SerializeField]
     private BuildingPlateAsset m_buildingPlateAsset;
 
-    private PlateStates m_plateState = PlateStates.NONE;
     private bool m_bIconVisible = false;
     private List<ProductAsset> m_products = new List<ProductAsset>();
 
@@ -53,11 +52,6 @@ public class BuildingPlate : Plate
             }
             return m_buildingPlateAsset;
         }
-    }
-
-    public PlateStates PlateState
-    {
-        get { return m_plateState; }
     }
 
     public override void OnTap()
@@ -104,7 +98,6 @@ public class BuildingPlate : Plate
 
     public void SetPlateState(PlateStates plateState)
     {
-        m_plateState = plateState;
         if (collectGroup != null)
         {
             collectGroup.SetActive(plateState == PlateStates.COLLECT);

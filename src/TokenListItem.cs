@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One row of the token shop: the tokens a package gives and its price; OnBuy buys it.
+/// One row of the token shop: the tokens a package gives and its price.
 /// </summary>
 public class TokenListItem : Gfx2DListItem
 {
@@ -37,26 +37,5 @@ public class TokenListItem : Gfx2DListItem
 		tokenIcon.SetSprite(itemData.package.tokens.product.uiSprite);
 		amountText.SetText("x" + itemData.package.tokens.amount.ToString());
 		price.Init(itemData.package.price);
-	}
-
-	/// <summary>
-	/// The price is taken and the tokens stored together; when the price can't be paid, nothing is
-	/// taken and the missing-resources message shows.
-	/// </summary>
-	public void OnBuy()
-	{
-		TokenListItemData itemData = data as TokenListItemData;
-		if (itemData == null)
-		{
-			return;
-		}
-		if (StorageManager.Instance.DeductCost(itemData.package.price))
-		{
-			StorageManager.Instance.StoreProduct(itemData.package.tokens);
-		}
-		else
-		{
-			WindowManager.Instance.messageBox.ShowMessageByAction(MessageBox.MessageActionType.InsufficientResources, new MessageBox.MessageBoxData(itemData.package.price));
-		}
 	}
 }

@@ -13,7 +13,7 @@ static class Builder
 	public static MainHud Hud { get { return MainGameObject.Instance.hudObject; } }
 	public static BuildingManager Buildings { get { return BuildingManager.Instance; } }
 	public static TownMap Map { get { return LevelManager.Instance.townMap; } }
-	public static int Coins { get { return StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins")); } }
+	public static int Coins { get { return ParkWorld.Amount("coins"); } }
 
 	/// <summary>The canvas point over the middle of map cell (row, column).</summary>
 	public static Vector2 CellPoint(int row, int column)
@@ -147,7 +147,7 @@ public class BuildingTests
 			// Speeding up from the farm's menu costs a gem a minute.
 			Assert.Same(farm, Builder.Tap(6, 2));
 			Assert.True(Builder.Press("speedup"));
-			Assert.Equal(9, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("gems")));
+			Assert.Equal(9, ParkWorld.Amount("gems"));
 			ParkWorld.Frames(200);
 			Assert.Null(drone.targetBuilding);
 			Assert.False(drone.gameObject.activeSelf, "the drone has not docked");
@@ -155,7 +155,7 @@ public class BuildingTests
 
 			Builder.Tap(6, 2);
 			Assert.False(farm.IsBuilding());
-			Assert.Equal(10, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("xp")));
+			Assert.Equal(10, ParkWorld.Amount("xp"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}

@@ -8,48 +8,28 @@ static class Characters
 {
 	static GameData D { get { return GameSetup.data; } }
 
-	/// <summary>Drops the building with its south-west corner on (x, z) in map space and accepts it, as the building menu does.</summary>
-	public static BuildingInstance Place(BuildingAsset asset, float x, float z)
-	{
-		TownMap map = LevelManager.Instance.townMap;
-		BuildingManager.Instance.CreateBuilding(Camera.main.WorldToScreenPoint(map.LocalToWorld(new Vector2(x + 0.5f, z + 0.5f))), asset);
-		BuildingManager.Instance.OnMenuAccept();
-		ParkWorld.Frames(5);
-		return BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == asset);
-	}
-
 	/// <summary>The ranger's lodge east of the road's north end (cell row 5, column 4).</summary>
-	public static BuildingInstance Lodge() { return Place(D.lodge, 0, 1); }
+	public static BuildingInstance Lodge() { return ParkWorld.Place(D.lodge, 0, 1); }
 
 	public static HeroActor Ranger { get { return CharacterManager.Instance.GetHero("ranger"); } }
-
-	public static int Amount(ProductAsset product) { return StorageManager.Instance.GetStorageItemAmount(product); }
 
 	/// <summary>Taps the hero and lets the hero tasks window open; its rows.</summary>
 	public static HeroTaskListItem[] OpenTasks()
 	{
 		Ranger.OnTap();
 		ParkWorld.Frames(30);
-		var content = Assert.IsType<HeroTasksWindowContent>(WindowManager.Instance.window.GetContent());
-		return content.taskList.itemList.Cast<HeroTaskListItem>().ToArray();
+		return Assert.IsType<HeroTasksWindowContent>(WindowManager.Instance.window.GetContent()).taskList.itemList.Cast<HeroTaskListItem>().ToArray();
 	}
 
-	public static HeroTaskListItem Row(string taskId) { return OpenTasksRows().First(r => r.taskAsset.id == taskId); }
-
-	static HeroTaskListItem[] OpenTasksRows() { return ((HeroTasksWindowContent)WindowManager.Instance.window.GetContent()).taskList.itemList.Cast<HeroTaskListItem>().ToArray(); }
+	public static HeroTaskListItem Row(string taskId)
+	{
+		return ((HeroTasksWindowContent)WindowManager.Instance.window.GetContent()).taskList.itemList.Cast<HeroTaskListItem>().First(r => r.taskAsset.id == taskId);
+	}
 
 	public static void Press(Gfx2DRect button) { button.GetComponent<Gfx2DButtonFast>().OnPressButton(); }
 
-	public static void Answer(string button)
-	{
-		MessageBoxContent box = WindowManager.Instance.messageBox.GetComponentsInChildren<MessageBoxContent>().First(c => c.gameObject.activeInHierarchy);
-		box.GetComponentsInChildren<Gfx2DButtonFast>(true).First(b => b.name == button).OnPressButton();
-	}
-
 	/// <summary>The meadow north-east of the road (cells rows 6-7, columns 4-5).</summary>
-	public static BuildingInstance Meadow() { return Place(D.meadow, 0, 2); }
-
-	public static string[] Exceptions { get { return Debug.loggedLines.Where(l => l.StartsWith("Exception")).ToArray(); } }
+	public static BuildingInstance Meadow() { return ParkWorld.Place(D.meadow, 0, 2); }
 
 	public static AnimalActor[] Animals { get { return CharacterManager.Instance.animalActorsList.Cast<AnimalActor>().ToArray(); } }
 }
@@ -66,7 +46,7 @@ public class CharacterTests
 		using (new ParkWorld())
 		{
 			Assert.False(CharacterManager.Instance.IsHeroUnlocked(D.ranger));
-			int coins = Characters.Amount(D.coins);
+			int coins = ParkWorld.Amount("coins");
 			BuildingInstance lodge = Characters.Lodge();
 			HeroActor ranger = Characters.Ranger;
 			Assert.NotNull(ranger);
@@ -75,12 +55,12 @@ public class CharacterTests
 			Assert.Equal(HeroActor.HeroStatusEnum.available, ranger.heroStatus);
 			Assert.Same(lodge, ranger.parentBuilding);
 			Assert.Empty(CharacterManager.Instance.lockedHeroList);
-			Assert.Equal(coins - 10, Characters.Amount(D.coins));
+			Assert.Equal(coins - 10, ParkWorld.Amount("coins"));
 			Assert.Equal(5, ranger.inventory.GetAmount(D.energy));
 			// Put on the road cell west of the lodge (centre -0.5, 1.5), which he may have started to leave.
 			Vector3 at = ranger.transform.localPosition;
 			Assert.InRange(Vector2.Distance(new Vector2(at.x, at.z), new Vector2(-0.5f, 1.5f)), 0f, 0.25f);
-			Assert.Empty(Characters.Exceptions);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
@@ -103,35 +83,24 @@ public class CharacterTests
 				zs.Add(Mathf.FloorToInt(at.z));
 			}
 			Assert.True(zs.Count > 1, "the ranger never left his road cell");
-			Assert.Empty(Characters.Exceptions);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
 	[Fact]
-	public void TappingTheHeroOpensHisTasksWithTheLevelLockedOneShownLocked()
+	public void TappingTheHeroOpensHisTasksAndAStartedTaskFinishesAfterItsTimeAndCollectingStoresItsRewardsAndDrop()
 	{
 		using (new ParkWorld())
 		{
 			Characters.Lodge();
+			HeroActor ranger = Characters.Ranger;
+			int coins = ParkWorld.Amount("coins"), fruit = ParkWorld.Amount("fruit");
 			HeroTaskListItem[] rows = Characters.OpenTasks();
 			Assert.Equal(new[] { "patrol", "expedition", "rescue" }, rows.Select(r => r.taskAsset.id));
 			Assert.True(rows[0].startButton.gameObject.activeSelf);
 			Assert.False(rows[0].taskLocked.activeSelf);
 			Assert.True(rows[2].taskLocked.activeSelf);
 			Assert.Equal("Unlocks at Hero level 1", rows[2].taskLockedLevelUnlock.text);
-			Assert.Empty(Characters.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void StartedTaskFinishesAfterItsTimeAndCollectingStoresItsRewardsAndDrop()
-	{
-		using (new ParkWorld())
-		{
-			Characters.Lodge();
-			HeroActor ranger = Characters.Ranger;
-			int coins = Characters.Amount(D.coins), fruit = Characters.Amount(D.fruit);
-			Characters.OpenTasks();
 			Characters.Press(Characters.Row("patrol").startButton);
 			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
 			Assert.Same(D.patrol, ranger.currentTask);
@@ -140,20 +109,20 @@ public class CharacterTests
 			int drop = ranger.randomDropAmount;
 			Assert.False(Characters.Row("patrol").collectButton.gameObject.activeSelf);
 
-			System.Threading.Thread.Sleep(1100);
+			ranger.busyTimeStamp -= D.patrol.duration + 0.1; // the patrol's time passes
 			ParkWorld.Frames(2);
 			Assert.True(ranger.IsTaskDone());
 			Assert.True(MainGameObject.Instance.hudObject.IsHeroStarVisible());
 			Assert.True(Characters.Row("patrol").collectButton.gameObject.activeSelf);
 			Characters.Press(Characters.Row("patrol").collectButton);
-			Assert.Equal(coins + 15, Characters.Amount(D.coins));
-			Assert.Equal(fruit + drop, Characters.Amount(D.fruit));
+			Assert.Equal(coins + 15, ParkWorld.Amount("coins"));
+			Assert.Equal(fruit + drop, ParkWorld.Amount("fruit"));
 			Assert.Equal(10, ranger.inventory.GetAmount(D.heroXp));
 			Assert.Equal(1, CharacterManager.Instance.GetHeroLevel(ranger));
 			Assert.Equal(HeroActor.HeroStatusEnum.available, ranger.heroStatus);
 			Assert.Null(ranger.currentTask);
 			Assert.False(Characters.Row("rescue").taskLocked.activeSelf);
-			Assert.Empty(Characters.Exceptions);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
@@ -166,15 +135,15 @@ public class CharacterTests
 			HeroActor ranger = Characters.Ranger;
 			Characters.OpenTasks();
 			Characters.Press(Characters.Row("expedition").startButton);
-			int gems = Characters.Amount(D.gems);
+			int gems = ParkWorld.Amount("gems");
 			Characters.Press(Characters.Row("expedition").speedUpButton);
 			Assert.False(ranger.IsTaskDone());
-			Characters.Answer("Yes");
-			Assert.Equal(gems - 5, Characters.Amount(D.gems));
+			Ui.Button(Ui.Shown, "Yes").OnPressButton();
+			Assert.Equal(gems - 5, ParkWorld.Amount("gems"));
 			Assert.True(ranger.IsTaskDone());
 			ParkWorld.Frames(2);
 			Assert.True(Characters.Row("expedition").collectButton.gameObject.activeSelf);
-			Assert.Empty(Characters.Exceptions);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
@@ -197,7 +166,7 @@ public class CharacterTests
 			Assert.Equal(started, ranger.busyTimeStamp, 3);
 			Assert.Equal(lodge, ranger.parentBuilding.name);
 			Assert.Single(CharacterManager.Instance.heroList);
-			Assert.Empty(Characters.Exceptions);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
@@ -260,7 +229,7 @@ public class CharacterTests
 				seen.Add(new Vector2Int(Mathf.FloorToInt(at.x), Mathf.FloorToInt(at.z)));
 			}
 			Assert.Equal(4, seen.Count);
-			Assert.Empty(Characters.Exceptions);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
@@ -279,7 +248,7 @@ public class CharacterTests
 			ParkWorld.Frames(2);
 			Assert.Empty(Characters.Animals);
 			Assert.True(deer == null);
-			Assert.Empty(Characters.Exceptions);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 

@@ -12,7 +12,7 @@ static class Galaga
 {
 	public static MinigameGalagaManager Launch()
 	{
-		BuildingManager.Instance.TapOnBuilding(Ui.Place(GameSetup.data.galagaArcade, 47));
+		BuildingManager.Instance.TapOnBuilding(ParkWorld.Place(GameSetup.data.galagaArcade, 3, 1));
 		Ui.GameBox.content.acceptButton.OnPressButton();
 		Ui.Clips();
 		return MinigameGalagaManager.galagaInstance;
@@ -54,11 +54,7 @@ static class Galaga
 		return game;
 	}
 
-	public static void FramesUntil(System.Func<bool> done, int max = 900)
-	{
-		for (int i = 0; i < max && !done(); i++) ParkWorld.Frames(1);
-		Assert.True(done());
-	}
+	public static void FramesUntil(System.Func<bool> done, int max = 900) { Assert.True(done() || ParkWorld.RunUntil(done, max)); }
 }
 
 public class GalagaTests
@@ -72,7 +68,7 @@ public class GalagaTests
 		{
 			MinigameGalagaManager game = Galaga.Launch();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
-			Assert.Equal(90, Ui.Coins);
+			Assert.Equal(90, Builder.Coins);
 			Assert.True(game.gameObject.activeInHierarchy);
 			Assert.True(ui.startMessage.gameObject.activeSelf);
 			Assert.Equal(2, ui.playerHP.itemList.Count);
@@ -107,9 +103,9 @@ public class GalagaTests
 
 			// Above the top limit: the top reward.
 			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
-			Assert.Equal(110, Ui.Coins);
+			Assert.Equal(110, Builder.Coins);
 			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
-			Assert.Equal(110, Ui.Coins);
+			Assert.Equal(110, Builder.Coins);
 			ParkWorld.Frames(10);
 			Assert.True(ui.newGameWindow.gameObject.activeSelf);
 			Assert.Equal("110", ui.tokensAmount.costValue.text);
@@ -187,7 +183,7 @@ public class GalagaTests
 			Assert.Equal("0", ui.rewardScore.text);
 			// Below every limit: the default reward.
 			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
-			Assert.Equal(91, Ui.Coins);
+			Assert.Equal(91, Builder.Coins);
 		}
 	}
 
@@ -201,10 +197,10 @@ public class GalagaTests
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
 			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
 			ParkWorld.Frames(10);
-			Assert.Equal(91, Ui.Coins);
+			Assert.Equal(91, Builder.Coins);
 
 			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
-			Assert.Equal(81, Ui.Coins);
+			Assert.Equal(81, Builder.Coins);
 			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
 			Assert.False(ui.newGameWindow.gameObject.activeSelf);
 			Assert.False(ui.scoreWindow.gameObject.activeSelf);
@@ -218,7 +214,7 @@ public class GalagaTests
 			ParkWorld.Frames(10);
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
 			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
-			Assert.Equal(9, Ui.Coins);
+			Assert.Equal(9, Builder.Coins);
 			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
 
 			Ui.Button(ui.newGameWindow, "Close").OnPressButton();

@@ -1,22 +1,11 @@
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The player's reach into the loaded park's interface: placing, tapping, the window, the message boxes.</summary>
+/// <summary>The player's reach into the loaded park's interface: the building menu, buttons, the window, the message boxes.</summary>
 static class Ui
 {
-	/// <summary>Places the building on the free cell (row 5 of the starter park is empty), as dropping it from the HUD and accepting does.</summary>
-	public static BuildingInstance Place(BuildingAsset asset, int cell)
-	{
-		TownMap map = LevelManager.Instance.townMap;
-		BuildingManager.Instance.CreateBuilding(Camera.main.WorldToScreenPoint(map.transform.TransformPoint(map.GetCellCoord(cell))), asset);
-		BuildingManager.Instance.OnMenuAccept();
-		ParkWorld.Frames(2);
-		return BuildingManager.Instance.buildingList.Last();
-	}
-
 	public static BuildingMenuButton[] MenuButtons() { return BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>(); }
 
 	public static Gfx2DButtonFast Button(Component root, string name)
@@ -29,8 +18,9 @@ static class Ui
 
 	public static Gfx2DWindow Window { get { return WindowManager.Instance.window; } }
 	public static MessageBox Box { get { return WindowManager.Instance.messageBox; } }
+	/// <summary>The message box's shown content (its preset is named for the kind of message), or null when none is up.</summary>
+	public static MessageBoxContent Shown { get { return Box.gameObject.activeSelf ? Box.GetComponentsInChildren<MessageBoxContent>().Single() : null; } }
 	public static MinigameMessageBox GameBox { get { return MainGameObject.Instance.minigameMessageBoxObject.GetComponent<MinigameMessageBox>(); } }
-	public static int Coins { get { return StorageManager.Instance.GetStorageItemAmount(GameSetup.data.coins); } }
 }
 
 public class InterfaceTests
@@ -42,7 +32,7 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			BuildingInstance kiosk = Ui.Place(GameSetup.data.kiosk, 45);
+			BuildingInstance kiosk = ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
 			BuildingManager.Instance.TapOnBuilding(kiosk);
 			Assert.Same(kiosk, BuildingManager.Instance.m_selectedBuilding);
 			Assert.True(BuildingMenu.Instance.IsOpen);
@@ -55,20 +45,6 @@ public class InterfaceTests
 			Assert.False(BuildingMenu.Instance.IsOpen);
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
-		}
-	}
-
-	[Fact]
-	public void TappingTheStorageOpensTheStorageWindowListingWhatIsStored()
-	{
-		using (new ParkWorld())
-		{
-			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 7);
-			BuildingManager.Instance.TapOnBuilding(BuildingManager.Instance.buildingList.First(b => b.buildingAsset.id == "storage"));
-			Ui.Clips();
-			var storage = Assert.IsType<StorageWindowContent>(Ui.Window.GetContent());
-			Assert.Contains(storage.productList.itemList, item => ((ProductAmountListItemData)item.data).product == GameSetup.data.fruit);
-			Assert.Equal("Capacity: " + StorageManager.Instance.GetStoredAmount() + " / " + StorageManager.Instance.GetTotalStorageSpace(), storage.capacityText.text);
 		}
 	}
 
@@ -201,7 +177,7 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			Ui.Place(GameSetup.data.kiosk, 45);
+			ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
 			StorageManager.Instance.DeductCost(new ProductAmount(GameSetup.data.coins, 30));
 			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
 			Ui.Clips();
@@ -210,7 +186,7 @@ public class InterfaceTests
 			Assert.True(MainGameObject.Instance == null);
 			string state;
 			Assert.True(Program.Run(3000, out state), state);
-			Assert.Equal(100, Ui.Coins);
+			Assert.Equal(100, Builder.Coins);
 			Assert.DoesNotContain(BuildingManager.Instance.buildingList, b => b.buildingAsset.id == "kiosk");
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
@@ -221,7 +197,7 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			BuildingInstance arcade = Ui.Place(GameSetup.data.arcade, 47);
+			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
 			BuildingManager.Instance.TapOnBuilding(arcade);
 			MinigameMessageBox box = Ui.GameBox;
 			Assert.True(box.gameObject.activeSelf);
@@ -231,10 +207,10 @@ public class InterfaceTests
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 
 			box.content.acceptButton.OnPressButton();
-			Assert.Equal(100, Ui.Coins);
+			Assert.Equal(100, Builder.Coins);
 			Ui.Clips();
 			Assert.False(box.gameObject.activeSelf);
-			Assert.Equal(90, Ui.Coins);
+			Assert.Equal(90, Builder.Coins);
 			Assert.IsType<MinigamePacmanWindowContent>(Ui.Window.GetContent());
 			Assert.Same(arcade, WindowManager.currentBuilding);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
@@ -246,11 +222,11 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			BuildingManager.Instance.TapOnBuilding(Ui.Place(GameSetup.data.arcade, 47));
+			BuildingManager.Instance.TapOnBuilding(ParkWorld.Place(GameSetup.data.arcade, 3, 1));
 			Ui.Button(Ui.GameBox, "Cancel").OnPressButton();
 			Ui.Clips();
 			Assert.False(Ui.GameBox.gameObject.activeSelf);
-			Assert.Equal(100, Ui.Coins);
+			Assert.Equal(100, Builder.Coins);
 			Assert.False(WindowManager.Instance.HasWindowOpened());
 		}
 	}
@@ -260,7 +236,7 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			BuildingInstance arcade = Ui.Place(GameSetup.data.arcade, 47);
+			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 5);
 			BuildingManager.Instance.TapOnBuilding(arcade);
 			Ui.GameBox.content.acceptButton.OnPressButton();
@@ -276,7 +252,7 @@ public class InterfaceTests
 			Ui.GameBox.content.acceptButton.OnPressButton();
 			Ui.Clips();
 			Assert.False(Ui.GameBox.gameObject.activeSelf);
-			Assert.Equal(9, Ui.Coins);
+			Assert.Equal(9, Builder.Coins);
 			Assert.False(WindowManager.Instance.HasWindowOpened());
 		}
 	}
@@ -288,7 +264,7 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			BuildingInstance kiosk = Ui.Place(GameSetup.data.kiosk, 45);
+			BuildingInstance kiosk = ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
 			BuildingManager.Instance.TapOnBuilding(kiosk);
 			BuildingManager.Instance.TapOnBuilding(kiosk);
 			Assert.False(BuildingMenu.Instance.IsOpen);
@@ -343,14 +319,14 @@ public class InterfaceTests
 			WindowManager.Instance.messageBoxSettings.presetList.RemoveAll(p => p.type == MessageBox.MessageActionType.SpeedUp);
 			bool ok = false;
 			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.SpeedUp, new MessageBox.MessageBoxData("Hurry", "Speed"), () => ok = true);
-			MessageBoxContent shown = Ui.Box.GetComponentsInChildren<MessageBoxContent>().Single();
+			MessageBoxContent shown = Ui.Shown;
 			Assert.Equal("Hurry", shown.messageText.text);
 			Ui.Button(shown, "Ok").OnPressButton();
 			Assert.True(ok);
 
 			var cost = new MessageBox.MessageBoxData("Pay", "Cost", new ProductAmount(GameSetup.data.population, 2));
 			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, cost);
-			shown = Ui.Box.GetComponentsInChildren<MessageBoxContent>().Single();
+			shown = Ui.Shown;
 			Assert.Equal("Not enough visitors", shown.messageText.text);
 		}
 	}

@@ -203,11 +203,6 @@ public class GaugeWorld
 
 public class MinigameTests
 {
-	static void AssertNoExceptionLogged()
-	{
-		Assert.DoesNotContain(Debug.loggedLines, line => line.StartsWith("Exception"));
-	}
-
 	[Fact]
 	public void PrepelixRoundSpawnsAgentsScoresAHitTimesTheSpawnerMultiplierAndStopsAtItsTime()
 	{
@@ -230,7 +225,7 @@ public class MinigameTests
 		Assert.InRange(spawned, 5, 6);
 		FrameDriver.RunFrames(60);
 		Assert.Equal(spawned, world.Agents().Count);
-		AssertNoExceptionLogged();
+		Assert.Equal(0, ParkWorld.ExceptionsLogged);
 	}
 
 	[Fact]
@@ -319,7 +314,7 @@ public class MinigameTests
 		int stored = world.Stored();
 		FrameDriver.RunFrames(30);
 		Assert.Equal(stored, world.Stored());
-		AssertNoExceptionLogged();
+		Assert.Equal(0, ParkWorld.ExceptionsLogged);
 	}
 
 	[Fact]

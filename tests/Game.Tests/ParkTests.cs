@@ -10,7 +10,7 @@ public class ParkTests
 		{
 			Assert.Equal(new[] { "entrance", "road", "road", "road", "road", "storage", "farm", "hangar" },
 				BuildingManager.Instance.buildingList.Select(b => b.buildingAsset.id));
-			Assert.Equal(100, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins")));
+			Assert.Equal(100, ParkWorld.Amount("coins"));
 			Assert.NotNull(BuildingManager.Instance.parkEntrance);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}

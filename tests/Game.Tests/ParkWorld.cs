@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,7 +8,8 @@ using Xunit;
 
 /// <summary>
 /// The program as the host starts it: the legal scene against a local legal server, then the main scene, run until the
-/// park is loaded. Each world has its own save folder; Restart starts the program again on the same save.
+/// park is loaded (AtLegalScreen: only to its legal scene). Each world has its own save folder; Restart starts the program
+/// again on the same save. The shared steps of the tests: frames, placing a building, amounts stored, exceptions logged.
 /// </summary>
 public sealed class ParkWorld : IDisposable
 {
@@ -16,15 +18,26 @@ public sealed class ParkWorld : IDisposable
 
 	public ParkWorld() { Restart(); }
 
-	public void Restart()
+	ParkWorld(string address) { Start(address); }
+
+	/// <summary>The program started only as far as loading its legal scene, against the address (the world's own server by default).</summary>
+	public static ParkWorld AtLegalScreen(string address = null) { return new ParkWorld(address); }
+
+	/// <summary>Starts the program on this world's save: the host's setup against the address, then the legal scene is loaded.</summary>
+	public void Start(string address = null)
 	{
 		FrameDriver.Reset();
 		Debug.printToConsole = false;
 		Debug.ClearLoggedLines();
 		Application.SetPersistentDataPath(Path.Combine(m_root, "data"));
 		Application.SetStreamingAssetsPath(Path.Combine(m_root, "StreamingAssets"));
-		GameSetup.Setup(server.Address);
+		GameSetup.Setup(address ?? server.Address);
 		SceneManager.LoadScene(GameSetup.LegalSceneName);
+	}
+
+	public void Restart()
+	{
+		Start();
 		string state;
 		Assert.True(Program.Run(2000, out state), state);
 	}
@@ -38,9 +51,32 @@ public sealed class ParkWorld : IDisposable
 		}
 	}
 
+	/// <summary>Frames, each after the requests on their way are answered, until done holds (false if it never does).</summary>
+	public static bool RunUntil(Func<bool> done, int frames = 100)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			Frames(1);
+			if (done()) return true;
+		}
+		return false;
+	}
+
+	/// <summary>Drops the building on the map cell whose south-west corner is (x, z) in map space and accepts it, as the building menu does.</summary>
+	public static BuildingInstance Place(BuildingAsset asset, float x, float z)
+	{
+		TownMap map = LevelManager.Instance.townMap;
+		BuildingManager.Instance.CreateBuilding(Camera.main.WorldToScreenPoint(map.LocalToWorld(new Vector2(x + 0.5f, z + 0.5f))), asset);
+		BuildingManager.Instance.OnMenuAccept();
+		Frames(5);
+		return BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == asset);
+	}
+
 	public static int ExceptionsLogged { get { return Debug.loggedLines.FindAll(l => l.StartsWith("Exception: ")).Count; } }
 
 	public static ProductAsset Product(string id) { return GameSetup.data.builderAsset.productList.Find(p => p.id == id); }
+
+	public static int Amount(string productId) { return StorageManager.Instance.GetStorageItemAmount(Product(productId)); }
 
 	public void Dispose()
 	{

@@ -8,8 +8,6 @@ static class Prod
 {
 	public static StorageManager Storage { get { return StorageManager.Instance; } }
 
-	public static int Amount(string productId) { return Storage.GetStorageItemAmount(ParkWorld.Product(productId)); }
-
 	public static BuildingInstance Building(string assetId) { return BuildingManager.Instance.buildingList.FindLast(b => b.buildingAsset.id == assetId); }
 
 	/// <summary>The player drops the building from the building list onto cell (row, column) and accepts; it costs 10 coins.</summary>
@@ -47,13 +45,13 @@ public class ProductionTests
 		{
 			BuildingInstance farm = Prod.Building("farm");
 			BuildingManager.Instance.TapOnBuilding(farm);
-			Assert.Equal(0, Prod.Amount("fruit"));
+			Assert.Equal(0, ParkWorld.Amount("fruit"));
 
 			// A minute passes while the game is closed (startTime, elapsed, first cycle).
 			farm = Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0");
 			Assert.True(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
 			BuildingManager.Instance.TapOnBuilding(farm);
-			Assert.Equal(5, Prod.Amount("fruit"));
+			Assert.Equal(5, ParkWorld.Amount("fruit"));
 			Assert.False(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
@@ -68,7 +66,7 @@ public class ProductionTests
 			int space = Prod.Storage.GetAvailableStorageSpace();
 			Prod.Storage.StoreProduct(D.fruit, space - 4);
 			BuildingManager.Instance.TapOnBuilding(farm);
-			Assert.Equal(space - 4, Prod.Amount("fruit"));
+			Assert.Equal(space - 4, ParkWorld.Amount("fruit"));
 			Assert.True(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
 		}
 	}
@@ -82,7 +80,7 @@ public class ProductionTests
 			Assert.True(bakery.EnqueueProduct(0));
 			Assert.True(bakery.EnqueueProduct(0));
 			Assert.False(bakery.EnqueueProduct(0)); // the queue is full
-			Assert.Equal(1, Prod.Amount("fruit"));
+			Assert.Equal(1, ParkWorld.Amount("fruit"));
 			ParkWorld.Frames(1);
 			Assert.Equal(0, bakery.currentProduct);
 			Assert.Equal(new[] { 0, -1 }, bakery.queuedProducts);
@@ -90,11 +88,11 @@ public class ProductionTests
 			// The bread has been baking for 10 s of its 30 when the game is opened again; the skip costs a gem.
 			bakery = Prod.Reopen(world, "bakery", "production", "0," + Prod.Ago(10) + ",2,1,-1!0,-1,!-1,").GetComponent<BuildingComponent_Production>();
 			bakery.OnSkip();
-			Assert.Equal(9, Prod.Amount("gems"));
+			Assert.Equal(9, ParkWorld.Amount("gems"));
 			Assert.Equal(new[] { 0 }, bakery.finishedProducts);
 			Assert.Equal(0, bakery.currentProduct); // the next one in the queue has started
 			Assert.True(bakery.CollectProduct(0));
-			Assert.Equal(2, Prod.Amount("bread"));
+			Assert.Equal(2, ParkWorld.Amount("bread"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
@@ -127,18 +125,18 @@ public class ProductionTests
 			Assert.True(kitchen.AddProduct(D.pie, 0));
 			Assert.False(kitchen.AddProduct(D.pie, 1)); // 1 fruit left: can't afford
 			Assert.False(kitchen.AddProduct(D.pie, 2)); // no such slot
-			Assert.Equal(1, Prod.Amount("fruit"));
+			Assert.Equal(1, ParkWorld.Amount("fruit"));
 
 			kitchen.SpeedUpProduct(0);
-			Assert.Equal(10, Prod.Amount("gems")); // nothing paid before the player confirms
+			Assert.Equal(10, ParkWorld.Amount("gems")); // nothing paid before the player confirms
 			WindowManager.Instance.messageBox.OnYes();
-			Assert.Equal(9, Prod.Amount("gems"));
+			Assert.Equal(9, ParkWorld.Amount("gems"));
 			Assert.True(kitchen.GetProductRemainingTime(0) <= 0);
 
 			Assert.True(kitchen.CollectProduct(0));
-			Assert.Equal(93, Prod.Amount("coins")); // 100 - 10 for the kitchen + 3 for the pie
-			Assert.Equal(1, Prod.Amount("pie"));
-			Assert.Equal(0, Prod.Amount("cookxp")); // cook xp goes to the cook, not to storage
+			Assert.Equal(93, ParkWorld.Amount("coins")); // 100 - 10 for the kitchen + 3 for the pie
+			Assert.Equal(1, ParkWorld.Amount("pie"));
+			Assert.Equal(0, ParkWorld.Amount("cookxp")); // cook xp goes to the cook, not to storage
 			Assert.Equal(10, kitchen.cookXp);
 			Assert.Equal(1, kitchen.GetCurrentCookLevel());
 			Assert.Null(kitchen.cookList[0].product);
@@ -147,7 +145,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void KitchenCookedPieSurvivesARestartAndIsReadyOnceItsTimeHasPassed()
+	public void KitchenPieBeingCookedSurvivesARestartWithItsTimeLeftAndItsSlots()
 	{
 		using (var world = new ParkWorld())
 		{
@@ -190,7 +188,7 @@ public class ProductionTests
 			workshop.FinishOrder(0);
 			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Done, order.status);
 			Assert.True(workshop.CollectReward(0, 0));
-			Assert.Equal(1, Prod.Amount("pie"));
+			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(0, order.rewards[0].amount); // collected; the order stays until its other reward is taken
 			Assert.Same(order, workshop.orders[0]);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);

@@ -50,7 +50,7 @@ public class ProgressTests
 	// --- Quests ---
 
 	[Fact]
-	public void StartUpQuestCompletesOnceItsHarvestIsDonePaysItsRewardAndUnlocksTheNextQuest()
+	public void StartUpQuestCompletesOnceItsHarvestIsDonePaysItsRewardUnlocksTheNextQuestAndTheLineResumesFromTheSave()
 	{
 		using (var world = new ParkWorld())
 		{
@@ -60,32 +60,21 @@ public class ProgressTests
 
 			Progress.HarvestFarm(world);
 			Assert.Equal(new[] { "quest_fruit" }, Progress.Completable());
-			int coins = Prod.Amount("coins");
+			int coins = ParkWorld.Amount("coins");
 			QuestManager.Instance.OnCollectQuest(D.fruitQuest);
 
-			Assert.Equal(coins + 20, Prod.Amount("coins"));
-			Assert.Equal(10, Prod.Amount("xp"));
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+			Assert.Equal(10, ParkWorld.Amount("xp"));
 			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
 			Assert.Empty(Progress.Completable());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
-		}
-	}
 
-	[Fact]
-	public void QuestLineResumesFromTheSaveWithoutTheFinishedQuestOrItsReward()
-	{
-		using (var world = new ParkWorld())
-		{
-			Progress.HarvestFarm(world);
-			Progress.Completable();
-			QuestManager.Instance.OnCollectQuest(D.fruitQuest);
-			int coins = Prod.Amount("coins");
-
+			// Started again: the line goes on from the next quest, without the finished one or its reward.
 			world.Restart();
 			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
 			Assert.Equal(new[] { "quest_road" }, QuestManager.Instance.GetNewQuests().Select(q => q.questId));
 			Assert.Empty(Progress.Completable());
-			Assert.Equal(coins, Prod.Amount("coins"));
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
 		}
 	}
 
@@ -112,7 +101,7 @@ public class ProgressTests
 	{
 		using (var world = new ParkWorld())
 		{
-			int coins = Prod.Amount("coins");
+			int coins = ParkWorld.Amount("coins");
 			StorageManager.Instance.StoreProduct(D.xp, 99);
 			Assert.Equal(0, GameplayManager.Instance.player.CurrentLevel);
 			Assert.False(WindowManager.Instance.HasWindowOpened());
@@ -121,7 +110,7 @@ public class ProgressTests
 			ParkWorld.Frames(2);
 			Assert.Equal(1, GameplayManager.Instance.player.CurrentLevel);
 			Assert.True(WindowManager.Instance.HasWindowOpened());
-			Assert.Equal(coins + 50, Prod.Amount("coins"));
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
 			Assert.Equal(new[] { D.fountain }, UnlockedManager.Instance.unlockedBuildings);
 			Assert.Equal(new[] { "quest_fruit", "quest_level" }, Progress.StoryQuests());
 			Assert.Equal(new[] { "levelup" }, NotificationManager.Instance.activeNotifications.Keys);
@@ -129,7 +118,7 @@ public class ProgressTests
 			world.Restart();
 			Assert.Equal(1, GameplayManager.Instance.player.CurrentLevel);
 			Assert.Equal(new[] { D.fountain }, UnlockedManager.Instance.unlockedBuildings);
-			Assert.Equal(coins + 50, Prod.Amount("coins"));
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
@@ -139,18 +128,18 @@ public class ProgressTests
 	{
 		using (new ParkWorld())
 		{
-			int coins = Prod.Amount("coins"), gems = Prod.Amount("gems");
+			int coins = ParkWorld.Amount("coins"), gems = ParkWorld.Amount("gems");
 			StorageManager.Instance.StoreProduct(D.xp, 300);
 			ParkWorld.Frames(2);
 			Assert.Equal(1, GameplayManager.Instance.player.CurrentLevel);
-			Assert.Equal(coins + 50, Prod.Amount("coins"));
-			Assert.Equal(gems, Prod.Amount("gems"));
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+			Assert.Equal(gems, ParkWorld.Amount("gems"));
 
 			Progress.CloseLevelUp();
 			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
 			Assert.True(WindowManager.Instance.HasWindowOpened());
-			Assert.Equal(coins + 50, Prod.Amount("coins"));
-			Assert.Equal(gems + 5, Prod.Amount("gems"));
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+			Assert.Equal(gems + 5, ParkWorld.Amount("gems"));
 		}
 	}
 
@@ -196,10 +185,10 @@ public class ProgressTests
 		{
 			int first = MissionManager.Instance.GetMissionList()[0].id;
 			StorageManager.Instance.StoreProduct(D.xp, 100);
-			int gems = Prod.Amount("gems");
+			int gems = ParkWorld.Amount("gems");
 			MissionManager.Instance.ForceRefresh();
 			var missions = MissionManager.Instance.GetMissionList();
-			Assert.Equal(gems - 1, Prod.Amount("gems"));
+			Assert.Equal(gems - 1, ParkWorld.Amount("gems"));
 			Assert.Equal(new[] { "expert", "scout" }, missions.Select(m => m.asset.id).OrderBy(x => x));
 			Assert.DoesNotContain(first, missions.Select(m => m.id));
 		}

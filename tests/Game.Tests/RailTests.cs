@@ -20,11 +20,13 @@ static class Rails
 
 	public static int Count(BuildingAsset asset) { return BuildingManager.Instance.buildingList.Count(b => b.buildingAsset == asset); }
 
-	public static GameObject At(int row, int column) { return Builder.Map.m_townMapCells[row * Builder.Map.ColumnsEx + column].gameObject; }
+	public static TownMapCell Cell(int row, int column) { return Builder.Map.m_townMapCells[row * Builder.Map.ColumnsEx + column]; }
+
+	public static GameObject At(int row, int column) { return Cell(row, column).gameObject; }
 
 	public static BuildingComponent_RailRoad RailAt(int row, int column)
 	{
-		GameObject go = Builder.Map.m_townMapCells[row * Builder.Map.ColumnsEx + column].expansionObject;
+		GameObject go = Cell(row, column).expansionObject;
 		return go == null ? null : go.GetComponent<BuildingComponent_RailRoad>();
 	}
 
@@ -140,7 +142,7 @@ public class RailTests
 	{
 		using (new ParkWorld())
 		{
-			Builder.Map.m_townMapCells[4 * Builder.Map.ColumnsEx + 6].height = -1f; // water lies below the ground
+			Rails.Cell(4, 6).height = -1f; // water lies below the ground
 			Builder.Tap(4, 3);
 			Rails.Drag((4, 3), (4, 7));
 			Assert.Equal(new[] { true, false, false, false, true }, ((RoadTool)BuildTool.Instance).assetTiles.Select(t => t.valid));
@@ -240,7 +242,7 @@ public class RailTests
 			Assert.Equal("1010", Rails.Track(5, 7));
 			Assert.Equal("1001", Rails.Track(5, 4));
 			var station = BuildingManager.Instance.buildingList.Single(b => b.buildingAsset == GameSetup.data.station);
-			Assert.Same(station.gameObject, Builder.Map.m_townMapCells[7 * Builder.Map.ColumnsEx + 5].expansionObject);
+			Assert.Same(station.gameObject, Rails.Cell(7, 5).expansionObject);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}

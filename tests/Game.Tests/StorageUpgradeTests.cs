@@ -2,7 +2,7 @@ using System.Linq;
 using Host;
 using Xunit;
 
-/// <summary>The storage window opened by tapping the storage, and its upgrade button; the message box it may show.</summary>
+/// <summary>The storage window opened by tapping the storage, and its upgrade button.</summary>
 static class StorageUpgrade
 {
 	public static StorageWindowContent Open()
@@ -14,12 +14,6 @@ static class StorageUpgrade
 
 	public static void Press(StorageWindowContent window) { Ui.Button(window, "Upgrade").OnPressButton(); }
 
-	/// <summary>The message box's shown content (its preset is named for the kind of message), or null when none is up.</summary>
-	public static MessageBoxContent Box()
-	{
-		return Ui.Box.gameObject.activeSelf ? Ui.Box.GetComponentsInChildren<MessageBoxContent>().Single() : null;
-	}
-
 	public static int Fruit { get { return StorageManager.Instance.GetStorageItemAmount(GameSetup.data.fruit); } }
 	public static int Gems { get { return StorageManager.Instance.GetStorageItemAmount(GameSetup.data.gems); } }
 	public static int Capacity { get { return StorageManager.Instance.GetTotalStorageSpace(); } }
@@ -30,16 +24,18 @@ public class StorageUpgradeTests
 	// --- The job ---
 
 	[Fact]
-	public void StorageUpgradeFromItsWindowPaysTheGoodsAndRaisesTheCapacityWhichIsKeptAfterARestart()
+	public void StorageWindowListsWhatIsStoredAndItsUpgradePaysTheGoodsAndRaisesTheCapacityKeptAfterARestart()
 	{
 		using (var world = new ParkWorld())
 		{
 			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 12);
 			StorageWindowContent window = StorageUpgrade.Open();
+			Assert.Contains(window.productList.itemList, item => ((ProductAmountListItemData)item.data).product == GameSetup.data.fruit);
+			Assert.Equal("Capacity: " + StorageManager.Instance.GetStoredAmount() + " / 50", window.capacityText.text);
 			Assert.Equal(50, StorageUpgrade.Capacity);
 			Assert.True(window.upgradeButton.activeSelf);
 			StorageUpgrade.Press(window);
-			Assert.Null(StorageUpgrade.Box());
+			Assert.Null(Ui.Shown);
 			Assert.Equal(2, StorageUpgrade.Fruit);
 			Assert.Equal(80, StorageUpgrade.Capacity);
 			Assert.Equal("Capacity: " + StorageManager.Instance.GetStoredAmount() + " / 80", window.capacityText.text);
@@ -59,7 +55,7 @@ public class StorageUpgradeTests
 		{
 			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 4);
 			StorageUpgrade.Press(StorageUpgrade.Open());
-			MessageBoxContent box = StorageUpgrade.Box();
+			MessageBoxContent box = Ui.Shown;
 			Assert.Equal("RequiredProducts", box.titleText.text);
 			Assert.Equal(50, StorageUpgrade.Capacity);
 			Ui.Button(box, "Yes").OnPressButton();
@@ -67,7 +63,7 @@ public class StorageUpgradeTests
 			Assert.Equal(4, StorageUpgrade.Gems);
 			Assert.Equal(0, StorageUpgrade.Fruit);
 			Assert.Equal(80, StorageUpgrade.Capacity);
-			Assert.Null(StorageUpgrade.Box());
+			Assert.Null(Ui.Shown);
 		}
 	}
 
@@ -78,7 +74,7 @@ public class StorageUpgradeTests
 		{
 			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 4);
 			StorageUpgrade.Press(StorageUpgrade.Open());
-			Ui.Button(StorageUpgrade.Box(), "No").OnPressButton();
+			Ui.Button(Ui.Shown, "No").OnPressButton();
 			Assert.Equal((4, 10, 50), (StorageUpgrade.Fruit, StorageUpgrade.Gems, StorageUpgrade.Capacity));
 		}
 	}
@@ -90,7 +86,7 @@ public class StorageUpgradeTests
 		{
 			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 4);
 			StorageUpgrade.Press(StorageUpgrade.Open());
-			MessageBoxContent offer = StorageUpgrade.Box();
+			MessageBoxContent offer = Ui.Shown;
 			StorageManager.Instance.SetAmountTo(GameSetup.data.gems, 5);
 			Ui.Button(offer, "Yes").OnPressButton();
 			Assert.Equal((4, 5, 50), (StorageUpgrade.Fruit, StorageUpgrade.Gems, StorageUpgrade.Capacity));
@@ -105,7 +101,7 @@ public class StorageUpgradeTests
 			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 4);
 			StorageManager.Instance.SetAmountTo(GameSetup.data.gems, 5);
 			StorageUpgrade.Press(StorageUpgrade.Open());
-			MessageBoxContent box = StorageUpgrade.Box();
+			MessageBoxContent box = Ui.Shown;
 			Assert.Equal("InsufficientResources", box.titleText.text);
 			Ui.Button(box, "Ok").OnPressButton();
 			Assert.Equal((4, 5, 50), (StorageUpgrade.Fruit, StorageUpgrade.Gems, StorageUpgrade.Capacity));
@@ -126,7 +122,7 @@ public class StorageUpgradeTests
 			Assert.False(window.upgradeButton.activeSelf);
 
 			BuildingManager.Instance.OnEndlessUpgrade();
-			Assert.Equal("Can not upgrade", StorageUpgrade.Box().messageText.text);
+			Assert.Equal("Can not upgrade", Ui.Shown.messageText.text);
 			Assert.Equal(110, StorageUpgrade.Capacity);
 		}
 	}

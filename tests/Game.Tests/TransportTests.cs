@@ -3,29 +3,16 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Shared steps of the transport tests: placing a building as the building menu does, the park's guests.</summary>
+/// <summary>Shared steps of the transport tests: the entrance, the supply depot and its vehicles, the park's guests.</summary>
 static class Transport
 {
-	/// <summary>Drops the building on the cell whose south-west corner is (x, z) in map space and accepts it.</summary>
-	public static BuildingInstance Place(BuildingAsset asset, float x, float z)
-	{
-		TownMap map = LevelManager.Instance.townMap;
-		Vector3 screen = Camera.main.WorldToScreenPoint(map.LocalToWorld(new Vector2(x + 0.5f, z + 0.5f)));
-		BuildingManager.Instance.CreateBuilding(screen, asset);
-		BuildingManager.Instance.OnMenuAccept();
-		ParkWorld.Frames(5);
-		return BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == asset);
-	}
-
 	public static BuildingComponent_Entrance Entrance { get { return BuildingManager.Instance.parkEntrance.buildingInstance.GetComponent<BuildingComponent_Entrance>(); } }
-
-	public static int Amount(string product) { return StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product(product)); }
 
 	/// <summary>The park with a supply depot north of the road, started again: the depot joins the supplies when it loads.</summary>
 	public static ParkWorld ParkWithDepot()
 	{
 		var world = new ParkWorld();
-		Place(GameSetup.data.depot, -1, 2);
+		ParkWorld.Place(GameSetup.data.depot, -1, 2);
 		world.Restart();
 		return world;
 	}
@@ -65,7 +52,7 @@ public class TransportTests
 	}
 
 	[Fact]
-	public void SpawnedGuestsQueuePayAtTheBarrierAndWalkIntoThePark()
+	public void SpawnedGuestsQueuePayAtTheBarrierAndWalkIntoTheParkAndATapOnTheEntranceCollectsTheirCoins()
 	{
 		using (new ParkWorld())
 		{
@@ -76,21 +63,12 @@ public class TransportTests
 			Assert.Equal(5, Transport.Count(ActorModeEnum.roam));
 			ParkEntrance gates = BuildingManager.Instance.parkEntrance;
 			Assert.False(gates.leftEntrance.isOpen || gates.rightEntrance.isOpen);
-			Assert.Equal(0, ParkWorld.ExceptionsLogged);
-		}
-	}
 
-	[Fact]
-	public void TappingTheEntranceCollectsTheGuestsCoins()
-	{
-		using (new ParkWorld())
-		{
-			CharacterManager.Instance.SpawnGuests();
-			ParkWorld.Frames(600);
-			int coins = StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins"));
-			BuildingManager.Instance.TapOnBuilding(BuildingManager.Instance.parkEntrance.buildingInstance);
-			Assert.Equal(coins + 2, StorageManager.Instance.GetStorageItemAmount(ParkWorld.Product("coins")));
+			int coins = ParkWorld.Amount("coins");
+			BuildingManager.Instance.TapOnBuilding(gates.buildingInstance);
+			Assert.Equal(coins + 2, ParkWorld.Amount("coins"));
 			Assert.Equal(0, Transport.Entrance.data.coins);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
@@ -144,7 +122,7 @@ public class TransportTests
 		{
 			Assert.True(SupplyManager.Instance.CanBuySlot(1));
 			SupplyManager.Instance.OnBuySlotDelegate(1);
-			Assert.Equal(80, Transport.Amount("coins"));
+			Assert.Equal(80, ParkWorld.Amount("coins"));
 			Assert.False(SupplyManager.Instance.CanBuySlot(1));
 			world.Restart();
 			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(1).vehicleAsset);
@@ -157,15 +135,15 @@ public class TransportTests
 	{
 		using (ParkWorld world = Transport.ParkWithDepot())
 		{
-			int fruit = Transport.Amount("fruit");
+			int fruit = ParkWorld.Amount("fruit");
 			Vehicle van = Transport.Dispatch(0, GameSetup.data.suppliedFruit, GameSetup.data.suppliedFruit);
-			Assert.Equal(95, Transport.Amount("coins"));
+			Assert.Equal(95, ParkWorld.Amount("coins"));
 			Assert.False(SupplyManager.Instance.CollectVehicleProducts(0));
-			System.Threading.Thread.Sleep(1100);
+			van.startTime -= GameSetup.data.suppliedFruit.duration; // the run's time passes
 			ParkWorld.Frames(1);
 			Assert.True(SupplyManager.Instance.CheckHasCargoToCollect());
 			Assert.True(SupplyManager.Instance.CollectVehicleProducts(0));
-			Assert.Equal(fruit + 2, Transport.Amount("fruit"));
+			Assert.Equal(fruit + 2, ParkWorld.Amount("fruit"));
 			Assert.False(van.HasProducts());
 		}
 	}
@@ -180,10 +158,10 @@ public class TransportTests
 			SupplyManager.Instance.SpeedUpVehicle(0, null);
 			Assert.False(van.ReadyForCollect());
 			WindowManager.Instance.messageBox.OnYes();
-			Assert.Equal(5, Transport.Amount("gems"));
+			Assert.Equal(5, ParkWorld.Amount("gems"));
 			Assert.True(van.ReadyForCollect());
 			Assert.True(SupplyManager.Instance.CollectSingleProductInVehicle(0, 0));
-			Assert.Equal(1, Transport.Amount("wood"));
+			Assert.Equal(1, ParkWorld.Amount("wood"));
 			Assert.True(van.HasProducts());
 		}
 	}
@@ -219,7 +197,7 @@ public class TransportTests
 			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
 			WindowManager.Instance.messageBox.OnYes();
 			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
-			Assert.Equal(100 - 30 + 50, Transport.Amount("coins"));
+			Assert.Equal(100 - 30 + 50, ParkWorld.Amount("coins"));
 			Assert.Null(SupplyManager.Instance.GetNextVehicleUpgrade(0));
 		}
 	}

@@ -27,8 +27,6 @@ namespace Facebook
 
         static FacebookUser s_current;
 
-        public static bool IsLoggedIn { get { return s_current != null; } }
-
         /// <summary>Calls back with the signed-in account, or null. Without the dialog (interactive false) only an open session counts.</summary>
         public static void LogIn(bool interactive, Action<FacebookUser> callback)
         {
@@ -57,13 +55,6 @@ namespace Facebook
         {
             if (s_current != null) dialogsShown.Add(dialog);
             callback(s_current != null);
-        }
-
-        /// <summary>Stand-in only: signed out, no test account, no dialogs (for a clean test).</summary>
-        public static void Reset()
-        {
-            s_current = testAccount = null;
-            dialogsShown.Clear();
         }
     }
 }

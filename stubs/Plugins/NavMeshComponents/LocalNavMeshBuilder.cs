@@ -1,5 +1,4 @@
-// Stands in for LocalNavMeshBuilder of Unity's NavMeshComponents: there is no navigation mesh to bake (agents walk straight), so an update only gathers the meshes it would be baked from and the bounds they cover.
-using System.Collections.Generic;
+// Stands in for LocalNavMeshBuilder of Unity's NavMeshComponents: there is no navigation mesh to bake (agents walk straight), so an update only records the area it would bake.
 using UnityEngine;
 
 public class LocalNavMeshBuilder : MonoBehaviour
@@ -8,11 +7,6 @@ public class LocalNavMeshBuilder : MonoBehaviour
     public Transform m_Tracked;
     // Size of the area to build.
     public Vector3 m_Size = new Vector3(80.0f, 20.0f, 80.0f);
-
-    readonly List<Mesh> m_Sources = new List<Mesh>();
-
-    /// <summary>Meshes gathered by the last update.</summary>
-    public List<Mesh> sources { get { return m_Sources; } }
 
     /// <summary>Area the last update covered, centred on the tracked transform.</summary>
     public Bounds bounds { get; private set; }
@@ -25,19 +19,11 @@ public class LocalNavMeshBuilder : MonoBehaviour
         UpdateNavMesh(false);
     }
 
-    /// <summary>Gathers the meshes under the tracked transform; asyncUpdate makes no difference here.</summary>
+    /// <summary>Records the area around the tracked transform; asyncUpdate makes no difference here.</summary>
     public void UpdateNavMesh(bool asyncUpdate = false)
     {
         Transform center = m_Tracked ? m_Tracked : transform;
         bounds = new Bounds(center.position, m_Size);
-        m_Sources.Clear();
-        foreach (MeshFilter filter in center.GetComponentsInChildren<MeshFilter>())
-        {
-            if (filter.sharedMesh != null)
-            {
-                m_Sources.Add(filter.sharedMesh);
-            }
-        }
         updateCount++;
     }
 }

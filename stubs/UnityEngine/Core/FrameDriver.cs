@@ -26,7 +26,6 @@ namespace UnityEngine
 				Lifecycle.RunStarts();
 				Lifecycle.RunUpdate(m => m.FixedUpdate);
 				Lifecycle.RunUpdate(m => m.Update);
-				AsyncOperation.PollCompleted();
 				CoroutineRunner.Step(false);
 				Lifecycle.RunUpdate(m => m.LateUpdate);
 				CoroutineRunner.Step(true);
@@ -44,15 +43,13 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) RunFrame();
 		}
 
-		/// <summary>Destroys every object (their OnDisable/OnDestroy run) and clears scenes, time, resources and
+		/// <summary>Destroys every object (their OnDisable/OnDestroy run) and clears scenes, time, input and
 		/// pending work, so a test starts clean.</summary>
 		public static void Reset()
 		{
 			Lifecycle.Clear();
 			CoroutineRunner.Clear();
-			AsyncOperation.ClearWatched();
 			SceneManager.Clear();
-			Resources.Clear();
 			Input.Reset();
 			Screen.width = 1280;
 			Screen.height = 720;

@@ -18,11 +18,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) { Init(name); }
-		public GameObject(string name, params Type[] components)
-		{
-			Init(name);
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		void Init(string name)
 		{
@@ -58,22 +53,6 @@ namespace UnityEngine
 			else if (was && !now) Lifecycle.Deactivate(this);
 		}
 
-		public static GameObject Find(string name)
-		{
-			string path = name.TrimStart('/');
-			int slash = path.IndexOf('/');
-			string first = slash < 0 ? path : path.Substring(0, slash);
-			foreach (GameObject go in Lifecycle.s_gameObjects)
-			{
-				if (go.m_destroyed || go.m_name != first || !go.activeInHierarchy) continue;
-				if (name.StartsWith("/") && go.m_transform.m_parent != null) continue;
-				if (slash < 0) return go;
-				Transform t = go.m_transform.Find(path.Substring(slash + 1));
-				if (t != null && t.m_gameObject.activeInHierarchy) return t.m_gameObject;
-			}
-			return null;
-		}
-
 		// --- Components ---
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType)
@@ -86,8 +65,7 @@ namespace UnityEngine
 			if (componentType == typeof(RectTransform)) MakeRectTransform();
 			if (typeof(Transform).IsAssignableFrom(componentType)) return m_transform;
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+				if (req.m_Type0 != null && !req.m_Type0.IsAbstract && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			Component c = (Component)Serializer.New(componentType);
 			c.m_gameObject = this;
 			m_components.Add(c);
@@ -125,23 +103,16 @@ namespace UnityEngine
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-		public Component[] GetComponents(Type type) { var l = new List<Component>(); Collect(type, l, false, false, false); return l.ToArray(); }
 		public T[] GetComponents<T>() { var l = new List<T>(); Collect(typeof(T), l, false, false, false); return l.ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); Collect(typeof(T), results, false, false, false); }
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive) { var l = new List<Component>(); Collect(type, l, true, includeInactive, true); return l.Count > 0 ? l[0] : null; }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { var l = new List<Component>(); Collect(type, l, true, includeInactive, false); return l.ToArray(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); Collect(typeof(T), l, true, includeInactive, false); return l.ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); Collect(typeof(T), results, true, includeInactive, false); }
 
-		public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
 		public Component GetComponentInParent(Type type, bool includeInactive)
 		{
 			for (Transform t = m_transform; t != null; t = t.m_parent)
@@ -153,15 +124,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T), false); }
-		public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var l = new List<T>();
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-				if (includeInactive || t.m_gameObject.activeInHierarchy) t.m_gameObject.Collect(typeof(T), l, false, true, false);
-			return l.ToArray();
-		}
 
 		// Depth first, this object first; without includeInactive only objects active in the hierarchy are searched (disabled components still count).
 		void Collect<T>(Type type, List<T> into, bool children, bool includeInactive, bool firstOnly)
@@ -184,10 +146,7 @@ namespace UnityEngine
 		// --- Messages by name: to every component of this object (BroadcastMessage: and its children), active objects only ---
 		public void SendMessage(string methodName) { Send(methodName, null, SendMessageOptions.RequireReceiver, false); }
 		public void SendMessage(string methodName, object value) { Send(methodName, value, SendMessageOptions.RequireReceiver, false); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, options, false); }
 		public void BroadcastMessage(string methodName) { Send(methodName, null, SendMessageOptions.RequireReceiver, true); }
-		public void BroadcastMessage(string methodName, object value) { Send(methodName, value, SendMessageOptions.RequireReceiver, true); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, options, true); }
 
 		void Send(string methodName, object value, SendMessageOptions options, bool toChildren)
 		{

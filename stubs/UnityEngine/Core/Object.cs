@@ -42,12 +42,10 @@ namespace UnityEngine
 		// --- Instantiate ---
 		public static Object Instantiate(Object original) { return Clone(original, null, false, false, default, default); }
 		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, false, default, default); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, false, default, default); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, true, position, rotation); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, false, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
@@ -85,7 +83,6 @@ namespace UnityEngine
 		}
 
 		// --- Find: only objects active in the hierarchy (plus live ScriptableObjects), subclasses included ---
-		public static Object[] FindObjectsOfType(Type type) { return Find(type, false).ToArray(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Find(typeof(T), false).ConvertAll(o => (T)o).ToArray(); }
 		public static Object FindObjectOfType(Type type) { List<Object> l = Find(type, true); return l.Count > 0 ? l[0] : null; }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Vector2 anchorMin { get { return m_anchorMin; } set { Vector2 a = anchoredPosition; m_anchorMin = value; anchoredPosition = a; } }
 		public Vector2 anchorMax { get { return m_anchorMax; } set { Vector2 a = anchoredPosition; m_anchorMax = value; anchoredPosition = a; } }
 		public Vector2 pivot { get { return m_pivot; } set { Vector2 a = anchoredPosition; m_pivot = value; anchoredPosition = a; } }
-		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
 
 		// Pivot position relative to the anchor reference point (the anchors lerped by the pivot, in the parent's rectangle).
 		public Vector2 anchoredPosition

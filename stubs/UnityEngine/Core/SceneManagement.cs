@@ -7,13 +7,6 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single, Additive }
 
-	public struct Scene
-	{
-		internal string m_name;
-		public string name { get { return m_name; } }
-		public bool IsValid() { return m_name != null; }
-	}
-
 	public class SceneManager
 	{
 		static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
@@ -24,11 +17,8 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Stand-in only (not Unity's): the code that makes the objects of a scene, run when the scene loads.</summary>
 		public static void RegisterScene(string name, Action build) { s_builders[name] = build; }
 
-		public static Scene GetActiveScene() { return new Scene { m_name = s_active }; }
-
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode, null); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			var op = new AsyncOperation();

@@ -25,21 +25,6 @@ namespace UnityEngine
 		}
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
-		// Direct children by name; "a/b" walks down a path.
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (Transform c in t.m_children)
-					if (c.m_gameObject.m_name == part) { next = c; break; }
-				if (next == null) return null;
-				t = next;
-			}
-			return t;
-		}
-
 		List<Transform> Siblings()
 		{
 			if (m_parent != null) return m_parent.m_children;
@@ -111,7 +96,6 @@ namespace UnityEngine
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -124,11 +108,8 @@ namespace UnityEngine
 			return Divide(Quaternion.Inverse(m_localRotation) * (p - m_localPosition), m_localScale);
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 dir = worldPosition - position;

@@ -38,27 +38,9 @@ namespace UnityEngine.Networking
         string m_error, m_reason;
         long m_responseCode = -1, m_downloadedBytes, m_contentLength = -1;
 
-        public UnityWebRequest(string url) : this(url, "GET") { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() }; }
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            var request = new UnityWebRequest(uri, "POST") { downloadHandler = new DownloadHandlerBuffer() };
-            request.SetUploadData(formData.data);
-            foreach (var header in formData.headers) request.SetRequestHeader(header.Key, header.Value);
-            return request;
-        }
-
-        /// <summary>As Unity: the string is URL-encoded and sent as application/x-www-form-urlencoded.</summary>
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var request = new UnityWebRequest(uri, "POST") { downloadHandler = new DownloadHandlerBuffer() };
-            request.SetUploadData(Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData ?? string.Empty)));
-            request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return request;
-        }
 
         /// <summary>The request body (what Unity's UploadHandlerRaw holds); used by WWW.</summary>
         internal void SetUploadData(byte[] data) { m_uploadData = data; }
@@ -190,7 +172,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    /// <summary>What SendWebRequest returns: done when its request is (the frame driver then raises completed on the main thread).</summary>
+    /// <summary>What SendWebRequest returns: done when its request is.</summary>
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }

@@ -18,8 +18,6 @@ namespace UnityEngine
             m_data.Append(WebUtility.UrlEncode(fieldName)).Append('=').Append(WebUtility.UrlEncode(value ?? string.Empty));
         }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-
         public byte[] data { get { return Encoding.UTF8.GetBytes(m_data.ToString()); } }
 
         public Dictionary<string, string> headers
@@ -32,8 +30,6 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly UnityWebRequest m_request;
-
-        public WWW(string url) : this(url, null, null) { }
 
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 
@@ -54,7 +50,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !m_request.isDone; } }
 
         public string url { get { return m_request.url; } }
-        public bool isDone { get { return m_request.isDone; } }
 
         /// <summary>Null on success; the network error, or "code reason" (e.g. "404 Not Found") for an HTTP error status.</summary>
         public string error
@@ -67,7 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes { get { return m_request.isDone ? m_request.downloadHandler.data : new byte[0]; } }
         public string text { get { return m_request.isDone ? m_request.downloadHandler.text : string.Empty; } }
 
         /// <summary>The response headers plus "STATUS" holding the status line (e.g. "HTTP/1.1 200 OK"); empty until done or when no answer came.</summary>

@@ -11,17 +11,10 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		readonly int m_Hash;
-		readonly float m_Time;
-		readonly float m_Length;
 
-		internal AnimatorStateInfo(string state, float time, float length) { m_Hash = Animator.StringToHash(state); m_Time = time; m_Length = length; }
+		internal AnimatorStateInfo(string state) { m_Hash = Animator.StringToHash(state); }
 
-		public int fullPathHash { get { return m_Hash; } }
 		public int shortNameHash { get { return m_Hash; } }
-		public float length { get { return m_Length; } }
-		// Time in the state over its length (0 for a state without length).
-		public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : 0f; } }
-		public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
@@ -93,17 +86,11 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
-		public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 		public void SetInteger(string name, int value) { m_Ints[name] = value; }
-		public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }
-		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
 		// A trigger stays set until a transition consumes it or it is reset.
 		public void SetTrigger(string name) { m_Triggers.Add(name); }
 		public void ResetTrigger(string name) { m_Triggers.Remove(name); }
-
-		// Goes to the state at the next animator update, as Unity.
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { m_Pending = stateName; }
 
 		// Clears parameters and state; the default state is entered again at the next update.
 		public void Rebind()
@@ -114,7 +101,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return m_State == null ? default(AnimatorStateInfo) : new AnimatorStateInfo(m_State.name, m_Time, m_State.length);
+			return m_State == null ? default(AnimatorStateInfo) : new AnimatorStateInfo(m_State.name);
 		}
 
 		// Deterministic 32-bit hash of a state or parameter name.

@@ -16,13 +16,10 @@ namespace UnityEngine
 
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
 		public TransparencySortMode transparencySortMode { get; set; }
 		public OpaqueSortMode opaqueSortMode { get; set; }
 
 		// Normalized viewport rect; pixelRect is it scaled to the Screen size.
-		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 		public Rect pixelRect { get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); } }
 
 		// Width over height of the pixel rect, unless set explicitly.
@@ -71,12 +68,6 @@ namespace UnityEngine
 			Vector2 half = HalfExtents(position.z);
 			float nx = (position.x - r.x) / r.width * 2f - 1f, ny = (position.y - r.y) / r.height * 2f - 1f;
 			return transform.position + transform.rotation * new Vector3(nx * half.x, ny * half.y, position.z);
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return ScreenToWorldPoint(new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z));
 		}
 
 		// Ray from the near plane through the screen point: along the view direction when orthographic, from the eye otherwise.

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public int maxX { get; set; }
 		public int minY { get; set; }
 		public int maxY { get; set; }
-		public int bearing { get { return minX; } set { minX = value; } }
 		public int glyphWidth { get { return maxX - minX; } set { maxX = minX + value; } }
 		public int glyphHeight { get { return maxY - minY; } set { maxY = minY + value; } }
 		public Vector2 uvBottomLeft { get; set; }
@@ -43,9 +42,6 @@ namespace UnityEngine
 
 		// Size the glyph table was made for (settable only in the stand-in, where the host makes fonts).
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-
-		// The glyph table is fixed here, so there is nothing to render on request.
-		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
 
 		// Finds the glyph for ch at the size and style; size 0 (asked or in the table) means the font's own size. False (and an empty info) when the table lacks it.
 		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal)

@@ -46,7 +46,6 @@ namespace UnityEngine
 		// An unset _Color reads white (the shader default), any other unset colour clear.
 		public Color GetColor(string name) { Color c; return m_Colors.TryGetValue(name, out c) ? c : name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f); }
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
-		public float GetFloat(string name) { float f; return m_Floats.TryGetValue(name, out f) ? f : 0f; }
 		public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
 		public Texture GetTexture(string name) { Texture t; return m_Textures.TryGetValue(name, out t) ? t : null; }
 	}

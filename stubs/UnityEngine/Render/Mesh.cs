@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Mesh: keeps vertex positions, normals, colours, UV channels and triangles, validated as Unity does, and
+// Stand-in for UnityEngine.Mesh: keeps vertex positions, colours, UV channels and triangles, validated as Unity does, and
 // computes its bounds; nothing is uploaded or drawn.
 using System;
 using System.Collections.Generic;
@@ -8,7 +8,6 @@ namespace UnityEngine
 	public sealed class Mesh : Object
 	{
 		[SerializeField] Vector3[] m_Vertices = new Vector3[0];
-		[SerializeField] Vector3[] m_Normals;
 		[SerializeField] Color[] m_Colors;
 		[SerializeField] Vector4[][] m_UVs = new Vector4[8][];
 		[SerializeField] int[] m_Triangles = new int[0];
@@ -16,7 +15,6 @@ namespace UnityEngine
 
 		public Mesh() { }
 
-		public int vertexCount { get { return m_Vertices.Length; } }
 		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
 		// Getters return copies, as Unity's do; a channel that was never set reads as an empty array.
@@ -31,7 +29,6 @@ namespace UnityEngine
 				if (n != m_Vertices.Length)
 				{
 					// Other channels follow the new vertex count, as Unity resizes the vertex buffer.
-					if (m_Normals != null) Array.Resize(ref m_Normals, n);
 					if (m_Colors != null) Array.Resize(ref m_Colors, n);
 					for (int c = 0; c < m_UVs.Length; c++)
 						if (m_UVs[c] != null) Array.Resize(ref m_UVs[c], n);
@@ -40,7 +37,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3[] normals { get { return Get(m_Normals); } set { Set(ref m_Normals, value, "normals"); } }
 		public Color[] colors { get { return Get(m_Colors); } set { Set(ref m_Colors, value, "colors"); } }
 		public Vector2[] uv { get { return GetUV(0); } set { SetUV(0, value, "uv"); } }
 		public Vector2[] uv2 { get { return GetUV(1); } set { SetUV(1, value, "uv2"); } }
@@ -76,7 +72,6 @@ namespace UnityEngine
 			Mesh m = new Mesh();
 			m.name = name;
 			m.m_Vertices = (Vector3[])m_Vertices.Clone();
-			m.m_Normals = m_Normals == null ? null : (Vector3[])m_Normals.Clone();
 			m.m_Colors = m_Colors == null ? null : (Color[])m_Colors.Clone();
 			for (int c = 0; c < m_UVs.Length; c++)
 				m.m_UVs[c] = m_UVs[c] == null ? null : (Vector4[])m_UVs[c].Clone();

@@ -29,7 +29,6 @@ namespace UnityEngine.AI
 		public float stoppingDistance { get { return m_StoppingDistance; } set { m_StoppingDistance = value; } }
 		public bool isStopped { get; set; }
 		public bool updateRotation { get; set; } = true;
-		public Vector3 destination { get { return m_Destination; } set { SetDestination(value); } }
 		public Vector3 velocity { get { return m_Velocity; } }
 		public bool hasPath { get { return m_HasPath; } }
 		// Paths are straight lines, found at once.

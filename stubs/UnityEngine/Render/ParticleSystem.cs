@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		bool m_Playing;
 
-		public bool isPlaying { get { return m_Playing; } }
-
 		public void Play(bool withChildren = true) { SetPlaying(true, withChildren); }
 		public void Stop(bool withChildren = true) { SetPlaying(false, withChildren); }
 

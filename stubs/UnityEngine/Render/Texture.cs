@@ -17,8 +17,6 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; this.depth = depth; }
-		public int depth { get; set; }
 	}
 
 	public enum SpriteMeshType { FullRect, Tight }
@@ -49,8 +47,6 @@ namespace UnityEngine
 		public Rect rect { get { return m_Rect; } }
 		// Not packed into an atlas, so the sprite's place in its texture is its own rect.
 		public Rect textureRect { get { return m_Rect; } }
-		public Vector2 pivot { get { return m_Pivot; } }
-		public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
 		public Vector4 border { get { return m_Border; } }
 
 		// Texture coordinates of the rect's corners: bottom-left, bottom-right, top-left, top-right.

@@ -82,7 +82,6 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         /// <summary>The bundle version; settable here (stand-in) so a test can act as an updated app.</summary>
         public static string version = "1.0";
@@ -94,11 +93,8 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: every URL passed to OpenURL, in order; nothing is opened.</summary>
         public static readonly List<string> openedUrls = new List<string>();
-        /// <summary>Stand-in only: true once Quit has been called; the program is not stopped.</summary>
-        public static bool quitRequested;
 
         public static void OpenURL(string url) { openedUrls.Add(url); }
-        public static void Quit() { quitRequested = true; }
 
         /// <summary>There is no advertising identifier here: calls back at once with an empty id and tracking off, and reports the request taken.</summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)

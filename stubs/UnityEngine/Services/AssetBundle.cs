@@ -24,14 +24,6 @@ namespace UnityEngine
 
         AssetBundle() { }
 
-        /// <summary>Stand-in only: makes asset loadable as assetName from the bundle file named bundleFileName (no folder).</summary>
-        public static void RegisterAsset(string bundleFileName, string assetName, Object asset)
-        {
-            List<KeyValuePair<string, Object>> list;
-            if (!s_registry.TryGetValue(bundleFileName, out list)) s_registry[bundleFileName] = list = new List<KeyValuePair<string, Object>>();
-            list.Add(new KeyValuePair<string, Object>(assetName, asset));
-        }
-
         /// <summary>Null (with an error logged) when the file is missing, is not a bundle, or is already loaded.</summary>
         public static AssetBundle LoadFromFile(string path)
         {

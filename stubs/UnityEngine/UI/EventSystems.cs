@@ -12,17 +12,12 @@ namespace UnityEngine.EventSystems
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 
-	public class EventSystem : UIBehaviour { }
-
 	public class BaseEventData
 	{
-		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
 		// Screen position of the pointer.
 		public Vector2 position { get; set; }
 		// Camera of the canvas that got the press (null for an overlay canvas); set by whoever raises the event.

@@ -24,23 +24,11 @@ namespace UnityEngine.UI
 		readonly List<int> m_Indices = new List<int>();
 
 		public int currentVertCount { get { return m_Verts.Count; } }
-		public int currentIndexCount { get { return m_Indices.Count; } }
 
 		public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
 		public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
-		public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
-		public void AddVert(UIVertex v) { m_Verts.Add(v); }
 		public void AddVert(Vector3 position, Color32 color, Vector4 uv0) { m_Verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, normal = Vector3.back }); }
 		public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
-
-		// Four vertices, clockwise from the first, as two triangles.
-		public void AddUIVertexQuad(UIVertex[] verts)
-		{
-			int start = m_Verts.Count;
-			for (int i = 0; i < 4; i++) AddVert(verts[i]);
-			AddTriangle(start, start + 1, start + 2);
-			AddTriangle(start + 2, start + 3, start);
-		}
 
 		public void Dispose() { Clear(); }
 	}
@@ -54,9 +42,6 @@ namespace UnityEngine.UI
 
 		public virtual Color color { get { return m_Color; } set { if (m_Color != value) { m_Color = value; SetVerticesDirty(); } } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-		// Stand-in only: the vertices of the last rebuild (the mesh Unity would hand to the canvas); null before the first.
-		public VertexHelper vertices { get { return m_Vertices; } }
 
 		public virtual void SetAllDirty() { SetVerticesDirty(); }
 		public virtual void SetVerticesDirty() { if (IsActive()) m_VertsDirty = true; }

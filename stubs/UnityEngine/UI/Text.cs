@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Text: holds its string and font settings and lays the string out as one quad per character (glyph
-// metrics from the font when it has them), so vertex i*4..i*4+3 belongs to character i, tags included, as Unity's generator did.
+// Stand-in for UnityEngine.UI.Text: holds its string and lays it out as one quad per character, so vertex i*4..i*4+3 belongs
+// to character i, tags included, as Unity's generator did.
 using System.Text.RegularExpressions;
 
 namespace UnityEngine.UI
@@ -8,12 +8,8 @@ namespace UnityEngine.UI
 	{
 		static readonly Regex s_Tag = new Regex(@"\G</?(b|i|size|color|material|quad)(=[^>]*)?>");
 
-		[SerializeField] Font m_Font;
 		[SerializeField] int m_FontSize = 14;
 		[SerializeField] protected string m_Text = string.Empty;
-
-		public Font font { get { return m_Font; } set { if (m_Font != value) { m_Font = value; SetAllDirty(); } } }
-		public int fontSize { get { return m_FontSize; } set { if (m_FontSize != value) { m_FontSize = value; SetVerticesDirty(); } } }
 
 		public virtual string text
 		{
@@ -28,7 +24,7 @@ namespace UnityEngine.UI
 		}
 
 		// Left-aligned lines from the top-left of the rect, broken at '\n' only. Rich-text tags take zero-width quads; a character
-		// the font lacks is drawn half the font size wide.
+		// is drawn half the font size wide.
 		protected override void OnPopulateMesh(VertexHelper toFill)
 		{
 			toFill.Clear();
@@ -45,14 +41,8 @@ namespace UnityEngine.UI
 					if (m.Success) tagEnd = i + m.Length - 1;
 				}
 				float x0 = x, x1 = x, y0 = baseline, y1 = baseline;
-				CharacterInfo ci;
 				if (i <= tagEnd) { }
 				else if (s[i] == '\n') { x = r.xMin; baseline -= m_FontSize; }
-				else if (m_Font != null && m_Font.GetCharacterInfo(s[i], out ci, m_FontSize))
-				{
-					x0 = x + ci.minX; x1 = x + ci.maxX; y0 = baseline + ci.minY; y1 = baseline + ci.maxY;
-					x += ci.advance;
-				}
 				else
 				{
 					x1 = x + m_FontSize * 0.5f; y1 = baseline + m_FontSize;
