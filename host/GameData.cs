@@ -50,7 +50,11 @@ namespace Host
 			d.MakeStorageUpgradeData();
 			d.MakeRequestAssets();
 			d.MakeMainAssets();
+			d.MakeUpkeepData();
 			d.MakeCharacterData();
+			d.MakeMissionData();
+			d.MakeAttractionData();
+			d.MakeOrderData();
 			return d;
 		}
 

@@ -73,6 +73,7 @@ namespace Host
 			go.AddComponent<LocalNotificationManager>();
 			go.AddComponent<NotificationManager>().notificationSettings = GameSetup.Asset<NotificationSettings>("NotificationSettings");
 			go.AddComponent<SocialManager>();
+			Prefabs.Hud3D(go);
 			var gameplay = go.AddComponent<GameplayManager>();
 			gameplay.buildingManager = buildings;
 			gameplay.levelManager = level;

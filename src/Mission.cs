@@ -130,6 +130,7 @@ public class Mission
 	{
 		asset = _asset;
 		id = missionInfo.missionId;
+		startTime = missionInfo.startTime;
 		var size = GetTeamSize();
 		heroArr = new HeroActor[size];
 		var reqSize = GetRequirementsSize();

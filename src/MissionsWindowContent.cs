@@ -539,11 +539,11 @@ public class MissionsWindowContent : NWPWindowContent
 
             heroesListCtrl.Clear();
 
-            // One empty roster row is added per hero that is not available; rows take their hero
+            // One empty roster row is added per unlocked hero; rows take their hero
             // from their list index.
             foreach(HeroActor hero in CharacterManager.Instance.heroList)
             {
-                if (hero.heroStatus != HeroActor.HeroStatusEnum.available)
+                if (hero.heroStatus != HeroActor.HeroStatusEnum.locked)
                 {
                     heroesListCtrl.AddItem(new Gfx2DListItemData(), false);
                 }

@@ -73,11 +73,18 @@ public class StorageManager : MonoBehaviour
 		if (ms_instance == null)
 		{
 			ms_instance = this;
+			// A cancelled build or upgrade sends its costs back as a refund.
+			EventManager.AddEventListener(EventManager.EventTypes.REFUND, OnRefund);
 		}
 		else if (ms_instance != this)
 		{
 			Destroy(this);
 		}
+	}
+
+	void OnRefund(object costs)
+	{
+		Store((List<ProductAmount>)costs);
 	}
 
 	void OnDestroy()

@@ -84,6 +84,21 @@ public class BuildingTests
 	}
 
 	[Fact]
+	public void CancellingAFarmUnderConstructionRefundsItsCost()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance farm = Builder.Drop(GameSetup.data.farm, 5, 1);
+			Assert.True(Builder.Press("accept"));
+			Assert.Equal(100 - FarmCost, Builder.Coins);
+
+			EventManager.TriggerEvent(EventManager.EventTypes.BUILDING_REMOVE_DRONE_QUEUE, farm);
+			Assert.Equal(100, Builder.Coins);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
 	public void AFarmAwayFromTheRoadsOrOnAnotherBuildingCannotBeAcceptedUntilDraggedToAFreeCellByTheRoad()
 	{
 		using (new ParkWorld())

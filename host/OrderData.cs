@@ -1,0 +1,144 @@
+// The orders area's data: visitors' orders (side quests) for honey paid in coins, and the notice board panel that shows them.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		/// <summary>Opens the visitors' orders from level 0 (the starter data keeps them shut).</summary>
+		public static bool withOrders;
+
+		public ProductAsset honey;
+		public ProceduralQuestAsset honeyOrder;
+		public BuildingAsset takeaway;
+
+		static QuestAsset.QuestValue Value(float min, float max)
+		{
+			return new QuestAsset.QuestValue { minValue = new QuestAsset.LevelValue { value = min }, maxValue = new QuestAsset.LevelValue { value = max } };
+		}
+
+		/// <summary>Runs after MakeProgressData: two orders at a time, each for 2 to 4 honey; a honey earns 2 coins; a discarded
+		/// order comes back after an hour, or at once for 3 gems.</summary>
+		void MakeOrderData()
+		{
+			honey = Product("honey");
+			honey.behavior = new SubclassPropertyProductBehavior { Value = "ProductBehavior_Ingredient" };
+			honey.unlockConditions = new List<ProductUnlockCondition> { new ProductUnlockCondition { unlockCondition = ProductUnlockCondition.UnlockCondition.Park_Level } };
+			honey.baseReward = new List<ProductAmount> { new ProductAmount(coins, 2) };
+			builderAsset.productList.Add(honey);
+
+			honeyOrder = Asset<ProceduralQuestAsset>("honeyorder");
+			honeyOrder.questId = "honeyorder";
+			honeyOrder.itemNumber = Value(1, 1);
+			honeyOrder.rewardMultiplier = new List<QuestAsset.ProductInfo> { new QuestAsset.ProductInfo { product = coins, amount = Value(1, 1) } };
+			honeyOrder.itemList = new List<ProceduralQuestAsset.ItemInfo> { new ProceduralQuestAsset.ItemInfo { product = honey, requestedProduct = Value(2, 4) } };
+
+			QuestManagerAsset.ProceduralQuestData orders = questManagerAsset.proceduralQuestsData;
+			if (withOrders) orders.unlockLevel = 0;
+			orders.sprite = orders.spriteReady = blankSprite;
+			orders.discardCooldown = Value(3600, 3600);
+			orders.speedUpCost = new QuestAsset.ProductInfo { product = gems, amount = Value(3, 3) };
+			orders.numberOfActiveQuests = Value(2, 2);
+			orders.templateQuestList = new List<ProceduralQuestAsset> { honeyOrder };
+			orders.hudPrefab = Prefabs.NoticeBoard();
+
+			// The takeaway counter serves the same orders, one card each; it stays disabled (and fixed) until they open.
+			var counter = Asset<BuildingComponentAsset_Takeaway>("takeaway_takeaway");
+			counter.disabledState = new BuildingStateEnum { Value = "disabled" };
+			var build = Asset<BuildingComponentAsset_Build>("takeaway_build");
+			build.actionTime = -1; // built at once, for 10 coins
+			build.actionCost.mainCosts.Add(new ProductAmount(coins, 10));
+			takeaway = Building("takeaway", 2, 2, build, counter);
+			AddComponent<BuildingComponentAsset_Move>(takeaway, "move");
+			takeaway.hud = Prefabs.Takeaway();
+			buildingCategory.buildingList.Add(takeaway);
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		/// <summary>The notice board: the selected order's details (goods asked, rewards, deliver and discard) and the
+		/// discarded order's cooldown with its speed-up.</summary>
+		public static NoticeBoardWindowContent NoticeBoard()
+		{
+			GameObject go = Prefab("NoticeBoard");
+			go.AddComponent<Gfx2DRect>();
+			var board = go.AddComponent<NoticeBoardWindowContent>();
+			board.backArrow = Rect<Gfx2DRect>("Back", go.transform);
+			board.forwardArrow = Rect<Gfx2DRect>("Forward", go.transform);
+			var details = board.detailsPanel = Rect<NoticeBoardDetailsPanel>("Details", go.transform);
+			details.noticeBoardWindow = board;
+			details.requirementsList = List<Gfx2DListCtrl>("Requirements", details.transform);
+			details.rewardsList = List<Gfx2DListCtrlLite>("Rewards", details.transform);
+			details.questIndex = Text("Index", details.transform);
+			details.completeQuestButton = GameButton("Deliver", details.transform, details, "OnCollect");
+			details.skipButton = GameButton("Discard", details.transform, details, "OnDiscard");
+			var discarded = board.discardedPanel = Rect<NoticeBoardDiscardedPanel>("Discarded", go.transform);
+			discarded.noticeBoardWindow = board;
+			discarded.cooldownText = Text("Cooldown", discarded.transform);
+			discarded.costText = Text("Cost", discarded.transform);
+			discarded.costIcon = Sprite(Obj("CostIcon", discarded.transform));
+			discarded.speedUpButton = GameButton("SpeedUp", discarded.transform, discarded, "OnSpeedUp");
+			return board;
+		}
+
+		/// <summary>The 3D models shown in huds (the takeaway's visitors) and the camera that draws them.</summary>
+		public static void Hud3D(GameObject managers)
+		{
+			managers.AddComponent<Hud3DManager>().hudCamera = Cam("Hud3DCamera", managers.transform, false);
+		}
+
+		/// <summary>The takeaway's hud: a scrolled row of order cards, four to a page.</summary>
+		public static TakeawayHud Takeaway()
+		{
+			GameObject go = Prefab("TakeawayHud");
+			go.AddComponent<Gfx2DRect>();
+			var hud = go.AddComponent<TakeawayHud>();
+			var orders = hud.orders = Rect<Gfx2DListCtrl>("Orders", go.transform);
+			orders.maskRect = Rect<Gfx2DRect>("Mask", orders.transform);
+			orders.contentRect = Rect<Gfx2DRect>("Content", orders.maskRect.transform);
+			hud.listlayout = orders.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			var arrows = hud.listArrows = orders.gameObject.AddComponent<Gfx2DListCtrl_ScrollHelper>();
+			arrows.scrollCurve = arrows.adjustCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			arrows.leftArrowButton = Button("Left", go.transform, arrows, "ScrollUp");
+			arrows.rightArrowButton = Button("Right", go.transform, arrows, "ScrollDown");
+			orders.templateItem = OrderCard();
+			return hud;
+		}
+
+		/// <summary>An order card: the visitor, the goods asked and the reward, deliver/discard/speed-up buttons, a container
+		/// per state and a trigger per visitor animation.</summary>
+		static TakeAwayOrderListItem OrderCard()
+		{
+			GameObject go = Prefab("TakeawayOrder");
+			go.AddComponent<Gfx2DRect>();
+			var card = go.AddComponent<TakeAwayOrderListItem>();
+			Transform t = go.transform;
+			card.visitorPivot = Rect<Gfx2DRect>("Visitor", t);
+			card.requiredProductsList = List<Gfx2DListCtrlLite>("Asked", t);
+			card.rewardProductsList = List<Gfx2DListCtrlLite>("Reward", t);
+			card.dismissTimer = Text("Timer", t);
+			card.speedUpCost = Rect<DorlaBex.UI.UICost>("SpeedUpCost", t);
+			card.speedUpCost.costIcon = Sprite(Obj("Icon", card.speedUpCost.transform));
+			card.speedUpCost.costValue = Text("Value", card.speedUpCost.transform);
+			card.onOpenBubbles = new List<Gfx2DRect> { Rect<Gfx2DRect>("Bubble", t) };
+			card.visitorIdles = 2;
+			card.visitorIdleRandomID = "idle";
+			card.visitorStateDatas = new List<AnimationCoordinator.StateData>();
+			card.statePresets = new List<TakeAwayOrderListItem.OrderStatusData>();
+			foreach (TakeAwayOrderListItem.TakeAwayOrderState state in System.Enum.GetValues(typeof(TakeAwayOrderListItem.TakeAwayOrderState)))
+				card.statePresets.Add(new TakeAwayOrderListItem.OrderStatusData { state = state, containers = new List<Gfx2DRect> { Rect<Gfx2DRect>(state.ToString(), t) } });
+			card.visitorStates = new List<TakeAwayOrderListItem.VisitorState>();
+			foreach (TakeAwayOrderListItem.VisitorAnimState state in System.Enum.GetValues(typeof(TakeAwayOrderListItem.VisitorAnimState)))
+				card.visitorStates.Add(new TakeAwayOrderListItem.VisitorState { state = state, animTrigger = state.ToString() });
+			Transform request = card.statePresets.Find(p => p.state == TakeAwayOrderListItem.TakeAwayOrderState.Fullfilled).containers[0].transform;
+			GameButton("Deliver", request, card, "OnCollect");
+			Transform dismissed = card.statePresets.Find(p => p.state == TakeAwayOrderListItem.TakeAwayOrderState.Dismised).containers[0].transform;
+			GameButton("SpeedUp", dismissed, card, "SpeedUpDiscard");
+			GameButton("Discard", t, card, "DiscardOrder");
+			return card;
+		}
+	}
+}

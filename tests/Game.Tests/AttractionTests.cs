@@ -1,0 +1,209 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The attractions of the park: rides that seat guests, the close-up view, the token shop and decoration props.</summary>
+public class AttractionTests
+{
+	static GameData Data { get { return GameSetup.data; } }
+
+	/// <summary>Taps the building and presses its menu button of the item, as the player does.</summary>
+	static void PressOn(BuildingInstance building, string itemId)
+	{
+		BuildingManager.Instance.TapOnBuilding(building);
+		Assert.True(Builder.Press(itemId));
+	}
+
+	static Transform Cam { get { return MainGameObject.Instance.gameplayCamera.transform; } }
+
+	// --- The jobs ---
+
+	[Fact]
+	public void RideSeatsAGuestOnEverySeatAndItsMenuButtonStartsTheRide()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance ride = ParkWorld.Place(Data.carousel, 1, 1);
+			var carrier = ride.model.GetComponent<PeopleCarrier>();
+			Assert.All(carrier.actorHolderList, seat => Assert.False(seat.GetComponentInChildren<Actor>().GetComponentInChildren<Animator>().enabled));
+			Assert.Equal(4, carrier.actorHolderList.Sum(seat => seat.GetComponentsInChildren<Actor>().Length));
+
+			int rides = 0;
+			carrier.startRideEvent.AddListener(() => rides++);
+			PressOn(ride, GameData.RideItemId);
+			Assert.Equal(1, rides);
+			Assert.False(BuildingMenu.Instance.IsOpen);
+			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void SwingRideFillsEachSeatTypeWithFiguresShowingOnlyTheirTypesAnimationProps()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance ride = ParkWorld.Place(Data.swings, 1, 1);
+			var carrier = ride.model.GetComponent<PeopleCarrierEvents>();
+			RideActor[] figures = carrier.carrierRoot.GetComponentsInChildren<RideActor>();
+			Assert.Equal(new[] { "RideActor_0_0", "RideActor_0_1", "RideActor_1_0" }, figures.Select(f => f.name).OrderBy(n => n));
+			// Only the second type may cheer (mandatory), so only its figure shows the cheering flag.
+			Assert.Equal(new[] { false, false, true }, figures.OrderBy(f => f.name).Select(f => f.GetComponentsInChildren<Transform>(true).First(t => t.name == "Flag").gameObject.activeSelf));
+			Assert.All(figures, f => Assert.Same(f.transform.parent.parent, carrier.carrierRoot));
+			ParkWorld.Frames(150);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void CloseUpCirclesTheBuildingWithTheHudHiddenAndATapFliesBackToTheMap()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance tower = ParkWorld.Place(Data.lookout, 1, 1);
+			Vector3 pos = Cam.localPosition;
+			float size = MainGameObject.Instance.gameplayCamera.orthographicSize;
+			PressOn(tower, GameData.CloseUpItemId);
+			Assert.True(BuildingManager.Instance.m_bCloseUpMode);
+			Assert.NotNull(BuildingComponent_CloseUp.Instance);
+			ParkWorld.Frames(60);
+			Assert.Equal(CloseUpState.stay, BuildingManager.Instance.closeUpState);
+			Assert.Equal(2f, MainGameObject.Instance.gameplayCamera.orthographicSize, 3);
+			Vector3 top = tower.model.cameraPlaceholder.position;
+			Assert.Equal(4f, new Vector2(Cam.position.x - top.x, Cam.position.z - top.z).magnitude, 1);
+
+			// A tap (up without a drag) on the map goes to the close-up, which leaves.
+			var channel = new Gfx2DInputManager.InputChannel { id = 1 };
+			MapInputReceiver map = Object.FindObjectOfType<MapInputReceiver>();
+			map.OnReceiveInput(channel, Vector2.zero, Gfx2DInputTypeEnum.down);
+			map.OnReceiveInput(channel, Vector2.zero, Gfx2DInputTypeEnum.up);
+			ParkWorld.Frames(60);
+			Assert.Null(BuildingComponent_CloseUp.Instance);
+			Assert.False(BuildingManager.Instance.m_bCloseUpMode);
+			Assert.Equal(BuildingManager.MapCameraState.State_Idle, BuildingManager.Instance.m_mapCameraState);
+			Assert.Equal(pos, Cam.localPosition);
+			Assert.Equal(size, MainGameObject.Instance.gameplayCamera.orthographicSize);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void BuyTokenPopupListsThePackagesWithTheirPricesAndClosingHidesIt()
+	{
+		using (new ParkWorld())
+		{
+			BuyTokenPopup popup = MainGameObject.Instance.topBar.buyTokenWindow;
+			popup.Open();
+			TokenListItem[] rows = popup.itemList.GetComponentsInChildren<TokenListItem>();
+			Assert.Equal(new[] { "x5", "x20" }, rows.Select(r => r.amountText.text));
+			Assert.Equal(new[] { "2", "6" }, rows.Select(r => r.price.costValue.text));
+			popup.Open();
+			ParkWorld.Frames(1);
+			Assert.Equal(2, popup.itemList.GetComponentsInChildren<TokenListItem>().Length);
+			popup.Close();
+			Assert.False(popup.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void ShopPurchaseGrantsNothingAndOnlyTheStoresAnswerReachesTheShop()
+	{
+		using (new ParkWorld())
+		{
+			int tokens = ParkWorld.Amount("tokens"), gems = ParkWorld.Amount("gems");
+			Data.iapShop.OnBuyButtonClick();
+			ParkWorld.Frames(10);
+			Assert.DoesNotContain(Debug.loggedLines, l => l.Contains("CBR OnBuyProduct"));
+
+			// The store's message of a paid purchase, as the store would send it back.
+			JalmeRex.IAPManager.Instance.gameObject.SendMessage("BuyProductCallback", "{\"szProductId\":\"com.example.app.silver\",\"szGameSpecificData\":\"{}\",\"errorCode\":0}");
+			ParkWorld.Frames(2);
+			Assert.Contains(Debug.loggedLines, l => l.Contains("CBR OnBuyProduct com.example.app.silver | {} |  | 0"));
+			Assert.Equal((tokens, gems), (ParkWorld.Amount("tokens"), ParkWorld.Amount("gems")));
+		}
+	}
+
+	[Fact]
+	public void PropScaleAndOffsetAreAppliedToTheModelAndKeptOverARestart()
+	{
+		using (var world = new ParkWorld())
+		{
+			BuildingInstance statue = ParkWorld.Place(Data.statue, 1, 1);
+			var prop = statue.GetComponent<BuildingComponent_Prop>();
+			Vector3 before = statue.model.transformObject.localScale;
+			prop.scaleFactor = new Vector3(2f, 2f, 2f);
+			prop.offset = new Vector3(0f, 0.5f, 0f);
+			ParkWorld.Frames(2);
+			Assert.Equal(before * 2f, statue.model.transformObject.localScale);
+			Vector3 placed = statue.model.transformObject.localPosition;
+			statue.Save();
+			ParkWorld.Frames(2);
+
+			world.Restart();
+			BuildingInstance loaded = BuildingManager.Instance.buildingList.Single(b => b.buildingAsset.id == "statue");
+			Assert.Equal(new Vector3(2f, 2f, 2f), loaded.GetComponent<BuildingComponent_Prop>().scaleFactor);
+			Assert.Equal(before * 2f, loaded.model.transformObject.localScale);
+			Assert.Equal(placed, loaded.model.transformObject.localPosition);
+		}
+	}
+
+	// --- The rules ---
+
+	[Fact]
+	public void SettingsPopulateModeReseatsEveryRideAndPressingItAgainGivesTheRideItsOwnAmount()
+	{
+		using (new ParkWorld())
+		{
+			var carrier = ParkWorld.Place(Data.carousel, 1, 1).model.GetComponent<PeopleCarrier>();
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
+			Ui.Clips();
+			var settings = (SettingsWindowContent)Ui.Window.GetContent();
+			settings.OnTogglePeopleCarier((int)PeopleCarrier.PassangersAmount.Half);
+			ParkWorld.Frames(1);
+			// Half of the four seats, each guest on a seat of its own, the earlier guests gone.
+			Assert.Equal(new[] { 0, 0, 1, 1 }, carrier.actorHolderList.Select(seat => seat.GetComponentsInChildren<Actor>().Length).OrderBy(n => n));
+
+			settings.OnTogglePeopleCarier((int)PeopleCarrier.PassangersAmount.Half);
+			ParkWorld.Frames(1);
+			Assert.False(MainGameObject.Instance.usePopulateMode);
+			Assert.All(carrier.actorHolderList, seat => Assert.Single(seat.GetComponentsInChildren<Actor>()));
+		}
+	}
+
+	[Fact]
+	public void CloseUpOneFingerDragCirclesWithoutLeavingAndATwoFingerPinchLeaves()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance tower = ParkWorld.Place(Data.lookout, 1, 1);
+			PressOn(tower, GameData.CloseUpItemId);
+			ParkWorld.Frames(60);
+			MapInputReceiver map = Object.FindObjectOfType<MapInputReceiver>();
+			var one = new Gfx2DInputManager.InputChannel { id = 1, position = new Vector2(200f, 0f) }; // moved 200 since the last frame
+			var two = new Gfx2DInputManager.InputChannel { id = 2, position = new Vector2(100f, 0f) };
+			Vector3 from = Cam.position;
+			foreach (Gfx2DInputTypeEnum type in new[] { Gfx2DInputTypeEnum.down, Gfx2DInputTypeEnum.beginDrag, Gfx2DInputTypeEnum.drag, Gfx2DInputTypeEnum.up })
+				map.OnReceiveInput(one, one.position, type);
+			ParkWorld.Frames(5);
+			Assert.Equal(CloseUpState.stay, BuildingManager.Instance.closeUpState);
+			Assert.NotEqual(from, Cam.position);
+
+			// Two fingers: spread 100 apart, then closing to 60 is a pinch.
+			one.position = one.lastPosition;
+			map.OnReceiveInput(one, one.position, Gfx2DInputTypeEnum.down);
+			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.down);
+			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.beginDrag);
+			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.drag);
+			two.position = new Vector2(80f, 0f);
+			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.drag);
+			Assert.Equal(CloseUpState.stay, BuildingManager.Instance.closeUpState);
+			two.position = new Vector2(60f, 0f);
+			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.drag);
+			Assert.Equal(CloseUpState.exit, BuildingManager.Instance.closeUpState);
+			ParkWorld.Frames(90);
+			Assert.Null(BuildingComponent_CloseUp.Instance);
+			Assert.False(BuildingManager.Instance.m_bCloseUpMode);
+		}
+	}
+}

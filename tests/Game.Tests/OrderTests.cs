@@ -1,0 +1,260 @@
+using System;
+using System.Linq;
+using Host;
+using Xunit;
+
+/// <summary>The orders area's steps: a park whose visitors' orders are open, and the notice board opened on the selected order.</summary>
+static class Orders
+{
+	public static GameData D { get { return GameSetup.data; } }
+
+	/// <summary>Runs the body in a fresh park whose orders open at level 0.</summary>
+	public static void InPark(Action<ParkWorld> body)
+	{
+		GameData.withOrders = true;
+		try { using (var world = new ParkWorld()) body(world); }
+		finally { GameData.withOrders = false; }
+	}
+
+	public static string[] Ids() { return QuestManager.Instance.SideQuests.Select(q => q.questId).OrderBy(x => x).ToArray(); }
+
+	/// <summary>The board opened on the first active order, as a tap on the visitor who offers it does.</summary>
+	public static NoticeBoardWindowContent OpenBoard()
+	{
+		QuestManager.Instance.currentSideQuestIdx = 0;
+		var board = (NoticeBoardWindowContent)BuildingManager.Instance.GetBuildingHud(QuestManager.Instance.questManagerAsset.proceduralQuestsData.hudPrefab);
+		BuildingManager.Instance.currentHud = board;
+		board.gameObject.SetActive(true);
+		board.Open();
+		return board;
+	}
+
+	public static void Click(Gfx2DButton button) { button.onClick.Invoke(); ParkWorld.Frames(2); }
+
+	public static BuildingInstance Takeaway() { return ParkWorld.Place(D.takeaway, 1, 1); }
+
+	/// <summary>The takeaway's cards once a tap on it has opened its hud.</summary>
+	public static TakeAwayOrderListItem[] OpenCards(BuildingInstance takeaway)
+	{
+		BuildingManager.Instance.TapOnBuilding(takeaway);
+		ParkWorld.Frames(2);
+		var hud = Assert.IsType<TakeawayHud>(BuildingManager.Instance.currentHud);
+		return hud.orders.itemList.Cast<TakeAwayOrderListItem>().ToArray();
+	}
+}
+
+public class OrderTests
+{
+	static GameData D { get { return Orders.D; } }
+
+	[Fact]
+	public void OrdersAreOfferedForTheUnlockedGoodsWithTheirRewardAndKeptAcrossARestart()
+	{
+		Orders.InPark(world =>
+		{
+			var orders = QuestManager.Instance.SideQuests;
+			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
+			foreach (var order in orders)
+			{
+				Assert.Equal(D.honey, order.requiredProducts.Single().product);
+				Assert.InRange(order.requiredProducts[0].amount, 2, 4);
+				Assert.Equal(D.coins, order.rewardProducts.Single().product);
+				Assert.Equal(2 * order.requiredProducts[0].amount, order.rewardProducts[0].amount);
+			}
+			Assert.NotEqual(orders[0].questId, orders[1].questId);
+			string[] ids = Orders.Ids();
+			int[] asked = orders.OrderBy(q => q.questId).Select(q => q.requiredProducts[0].amount).ToArray();
+
+			world.Restart();
+			Assert.Equal(ids, Orders.Ids());
+			Assert.Equal(asked, QuestManager.Instance.SideQuests.OrderBy(q => q.questId).Select(q => q.requiredProducts[0].amount));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		});
+	}
+
+	[Fact]
+	public void NoOrdersBelowTheUnlockLevel()
+	{
+		using (new ParkWorld())
+		{
+			ParkWorld.Frames(5);
+			Assert.Empty(QuestManager.Instance.SideQuests);
+			Assert.Equal(0, QuestManager.Instance.GetActiveSideQuestCount());
+		}
+	}
+
+	// --- Notice board ---
+
+	[Fact]
+	public void DeliveringAnOrderOnTheBoardTakesTheGoodsPaysTheRewardAndANewOrderTakesItsPlace()
+	{
+		Orders.InPark(world =>
+		{
+			StorageManager.Instance.StoreProduct(D.honey, 4);
+			NoticeBoardWindowContent board = Orders.OpenBoard();
+			var order = QuestManager.Instance.GetCurrentSideQuest();
+			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins");
+			Assert.Equal("#" + order.visualQuestID, board.detailsPanel.questIndex.text);
+
+			Orders.Click(board.detailsPanel.completeQuestButton);
+			Assert.Equal(4 - asked, ParkWorld.Amount("honey"));
+			Assert.Equal(coins + 2 * asked, ParkWorld.Amount("coins"));
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
+			Assert.Null(BuildingManager.Instance.currentHud);
+
+			world.Restart();
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(2, Orders.Ids().Length);
+			Assert.Equal(coins + 2 * asked, ParkWorld.Amount("coins"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		});
+	}
+
+	[Fact]
+	public void DeliveringWithoutTheGoodsTakesNothingUntilTheAlternatePriceIsAccepted()
+	{
+		Orders.InPark(world =>
+		{
+			NoticeBoardWindowContent board = Orders.OpenBoard();
+			var order = QuestManager.Instance.GetCurrentSideQuest();
+			int coins = ParkWorld.Amount("coins"), gems = ParkWorld.Amount("gems");
+			ProductAmount price = StorageManager.Instance.GetAlternateCost(order.requiredProducts);
+			Assert.Equal(D.gems, price.product);
+
+			Orders.Click(board.detailsPanel.completeQuestButton);
+			Assert.Contains(order.questId, Orders.Ids());
+			Assert.Equal(gems, ParkWorld.Amount("gems"));
+			Assert.Equal(coins, ParkWorld.Amount("coins"));
+
+			WindowManager.Instance.messageBox.OnYes();
+			ParkWorld.Frames(2);
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(gems - price.amount, ParkWorld.Amount("gems"));
+			Assert.Equal(coins + order.rewardProducts[0].amount, ParkWorld.Amount("coins"));
+		});
+	}
+
+	[Fact]
+	public void DiscardedOrderHoldsItsSlotThroughItsCooldownAcrossARestartUntilItsSpeedUpIsPaid()
+	{
+		Orders.InPark(world =>
+		{
+			NoticeBoardWindowContent board = Orders.OpenBoard();
+			var order = QuestManager.Instance.GetCurrentSideQuest();
+			Orders.Click(board.detailsPanel.skipButton);
+			Assert.True(order.bDiscarded);
+			Assert.InRange(order.discardTime - TimeManager.UtcTime, 3590, 3600);
+			Assert.Equal(1, QuestManager.Instance.GetActiveSideQuestCount());
+			Assert.Equal(2, Orders.Ids().Length);
+
+			world.Restart();
+			var kept = QuestManager.Instance.SideQuests.Single(q => q.questId == order.questId);
+			Assert.True(kept.bDiscarded);
+			Assert.Equal(order.discardTime, kept.discardTime, 0);
+			Assert.Equal(1, QuestManager.Instance.GetActiveSideQuestCount());
+
+			int gems = ParkWorld.Amount("gems");
+			board = Orders.OpenBoard();
+			board.discardedPanel.SetData(kept);
+			Orders.Click(board.discardedPanel.speedUpButton);
+			Assert.Equal(gems - 3, ParkWorld.Amount("gems"));
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
+
+			world.Restart();
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		});
+	}
+
+	[Fact]
+	public void DiscardedOrderIsDroppedAndReplacedOnceItsCooldownHasPassed()
+	{
+		Orders.InPark(world =>
+		{
+			NoticeBoardWindowContent board = Orders.OpenBoard();
+			var order = QuestManager.Instance.GetCurrentSideQuest();
+			Orders.Click(board.detailsPanel.skipButton);
+
+			// The game is closed while the hour passes: the saved cooldown ended a second ago.
+			string saved = (string)SerializationManager.Instance.Query("SELECT Params FROM Quests WHERE QuestId = @p0;", order.questId).Rows[0]["Params"];
+			Assert.StartsWith(order.discardTime.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",", saved);
+			SerializationManager.Instance.Execute("UPDATE Quests SET Params = @p0 WHERE QuestId = @p1;", Prod.Ago(1) + saved.Substring(saved.IndexOf(',')), order.questId);
+			world.Restart();
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
+		});
+	}
+
+	// --- Takeaway ---
+
+	[Fact]
+	public void TakeawayTappedWhileOrdersAreShutSaysItIsLockedAndOpensNothing()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance takeaway = Orders.Takeaway();
+			BuildingManager.Instance.TapOnBuilding(takeaway);
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked));
+			Assert.Null(BuildingManager.Instance.currentHud);
+		}
+	}
+
+	[Fact]
+	public void TakeawayShowsACardPerOrderAndDeliveringACardTakesTheGoodsAndPaysTheReward()
+	{
+		Orders.InPark(world =>
+		{
+			BuildingInstance takeaway = Orders.Takeaway();
+			Assert.False(MainGameObject.Instance.hudObject.takeawayButtonStar.gameObject.activeSelf);
+
+			StorageManager.Instance.StoreProduct(D.honey, 4);
+			ParkWorld.Frames(2);
+			Assert.True(MainGameObject.Instance.hudObject.takeawayButtonStar.gameObject.activeSelf);
+
+			TakeAwayOrderListItem[] cards = Orders.OpenCards(takeaway);
+			Assert.Equal(QuestManager.Instance.SideQuests.Select(q => q.questId).OrderBy(x => x), cards.Select(c => c.takeAwayItemData.orderData.questId).OrderBy(x => x));
+			var order = cards[0].takeAwayItemData.orderData;
+			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins");
+
+			cards[0].OnCollect();
+			ParkWorld.Frames(2);
+			Assert.Equal(4 - asked, ParkWorld.Amount("honey"));
+			Assert.Equal(coins + 2 * asked, ParkWorld.Amount("coins"));
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		});
+	}
+
+	[Fact]
+	public void TakeawayCardDiscardedIsReplacedByANewOrderOnceItsSpeedUpIsAccepted()
+	{
+		Orders.InPark(world =>
+		{
+			TakeAwayOrderListItem card = Orders.OpenCards(Orders.Takeaway())[0];
+			var order = card.takeAwayItemData.orderData;
+			card.DiscardOrder();
+			ParkWorld.Frames(2);
+			Assert.True(order.bDiscarded);
+			Assert.Equal(1, QuestManager.Instance.GetActiveSideQuestCount());
+			Assert.Same(order, card.takeAwayItemData.orderData);
+
+			card.SpeedUpDiscard();
+			Assert.Contains(order.questId, Orders.Ids());
+			WindowManager.Instance.messageBox.OnYes();
+			ParkWorld.Frames(2);
+			Assert.DoesNotContain(order.questId, Orders.Ids());
+			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
+
+			// The visitor's leaving clip ends (its animation event hides it): the card takes the new order.
+			card.HideVisitor();
+			ParkWorld.Frames(2);
+			var next = card.takeAwayItemData.orderData;
+			Assert.NotSame(order, next);
+			Assert.Contains(next.questId, Orders.Ids());
+			Assert.False(next.bDiscarded);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		});
+	}
+}

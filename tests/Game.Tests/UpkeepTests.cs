@@ -1,0 +1,281 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Keeping buildings: the hangar's drone upgrading, repairing and clearing them, through the building menu.</summary>
+static class Upkeep
+{
+	public static GameData D { get { return GameSetup.data; } }
+	public static DroneLogic Drone { get { return BuildingManager.Instance.droneBuilding.GetDrone(0); } }
+
+	/// <summary>The building placed on cell (5, 4) next to the road.</summary>
+	public static BuildingInstance Place(BuildingAsset asset) { return Prod.Place(asset, 5, 4); }
+
+	/// <summary>Taps the building on cell (5, 4) and presses the menu button.</summary>
+	public static void Press(string itemId)
+	{
+		Builder.Tap(5, 4);
+		Assert.True(Builder.Press(itemId), itemId);
+	}
+
+	public static BuildingInstance AtCell { get { return BuildingManager.Instance.GetBuildingAtCanvasPos(Builder.CellPoint(5, 4)); } }
+
+	/// <summary>The building on cell (5, 4) once the drone is back in the hangar.</summary>
+	public static BuildingInstance AfterDrone()
+	{
+		Assert.True(ParkWorld.RunUntil(() => Drone.targetBuilding == null && !Drone.gameObject.activeSelf, 400), "the drone has not come back");
+		return AtCell;
+	}
+}
+
+public class UpkeepTests
+{
+	static GameData D { get { return GameSetup.data; } }
+
+	[Fact]
+	public void UpgradingTheShedAsksFirstThenTheDroneBuildsTheBigShedInItsPlace()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance shed = Upkeep.Place(D.shed);
+			string name = shed.name;
+			Assert.Same(shed, Upkeep.AtCell);
+			Assert.Equal(90, Builder.Coins);
+			Upkeep.Press("upgrade");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmAction));
+			Assert.Equal(90, Builder.Coins);
+			WindowManager.Instance.messageBox.OnYes();
+
+			BuildingInstance big = Prod.Building("bigshed");
+			Assert.True(shed == null);
+			Assert.Equal(name, big.name);
+			Assert.Same(big, Upkeep.AtCell);
+			Assert.Equal(70, Builder.Coins);
+			Assert.True(big.IsBuilding());
+			Assert.Same(big, Upkeep.Drone.targetBuilding);
+			Assert.True(ParkWorld.RunUntil(() => big.GetComponent<BuildingComponent_Build>().UtcStartTime > 0.5, 300), "the drone has not started");
+
+			Upkeep.Press("speedup");
+			Assert.Equal(9, ParkWorld.Amount("gems"));
+			big = Upkeep.AfterDrone();
+			Builder.Tap(5, 4);
+			Assert.False(big.IsBuilding());
+			Assert.Equal(5, ParkWorld.Amount("xp"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	/// <summary>A building found on the map (as the map's buildings load): placed on cell (5, 4) and the park reloaded.</summary>
+	static BuildingInstance Found(ParkWorld world, BuildingAsset asset)
+	{
+		ParkWorld.Place(asset, 0, 1);
+		world.Restart();
+		return Upkeep.AtCell;
+	}
+
+	/// <summary>The shed upgraded and the drone sent to build the big shed.</summary>
+	static BuildingInstance Upgraded()
+	{
+		Upkeep.Place(D.shed);
+		Upkeep.Press("upgrade");
+		WindowManager.Instance.messageBox.OnYes();
+		return Prod.Building("bigshed");
+	}
+
+	[Fact]
+	public void CancellingTheBigShedsWorkDowngradesItBackToAWorkingShedAndFreesTheDrone()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance big = Upgraded();
+			string name = big.name;
+			Assert.True(ParkWorld.RunUntil(() => big.GetComponent<BuildingComponent_Build>().UtcStartTime > 0.5, 300), "the drone has not started");
+
+			EventManager.TriggerEvent(EventManager.EventTypes.BUILDING_REMOVE_DRONE_QUEUE, big);
+			BuildingInstance shed = Prod.Building("shed");
+			Assert.True(big == null);
+			Assert.Null(Prod.Building("bigshed"));
+			Assert.Same(shed, Upkeep.AtCell);
+			Assert.Equal(name, shed.name);
+			Assert.False(shed.IsBuilding());
+			Assert.Same(shed, Upkeep.AfterDrone());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TheRideBreaksDownAfterItsTimeAndATapSendsTheDroneWhoseRepairGivesXp()
+	{
+		using (var world = new ParkWorld())
+		{
+			Upkeep.Place(D.ride);
+			// Two minutes of work pass while the game is closed (state, work start, repair start).
+			var upkeep = Prod.Reopen(world, "ride", "maintenance", "0," + Prod.Ago(121) + ",0").GetComponent<BuildingComponent_Maintenance>();
+			ParkWorld.Frames(1);
+			Assert.Equal(BuildingComponent_Maintenance.RepairState.BROKEN, upkeep.repairState);
+			Assert.Equal("broken", upkeep.buildingInstance.currentState);
+
+			Builder.Tap(5, 4);
+			Assert.Equal(BuildingComponent_Maintenance.RepairState.REPAIRING, upkeep.repairState);
+			Assert.Same(upkeep.buildingInstance, Upkeep.Drone.targetBuilding);
+			Assert.True(ParkWorld.RunUntil(() => upkeep.GetReadyTime() > 30, 300), "the drone has not started");
+
+			// Speeding up the running repair costs a gem.
+			Upkeep.Press("fix");
+			Assert.Equal(9, ParkWorld.Amount("gems"));
+			Upkeep.AfterDrone();
+			Assert.Equal(BuildingComponent_Maintenance.RepairState.WORKING, upkeep.repairState);
+			Assert.Equal("normal", upkeep.buildingInstance.currentState);
+			Assert.Equal(3, ParkWorld.Amount("xp"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void RepairingTheRuinAsksFirstThenTheBuildDroneRebuildsItAsABigShed()
+	{
+		using (var world = new ParkWorld())
+		{
+			BuildingInstance ruin = Found(world, D.ruin);
+			Assert.Equal("ruin", ruin.buildingAsset.id);
+			Upkeep.Press("repair");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmAction));
+			WindowManager.Instance.messageBox.OnYes();
+
+			BuildingInstance big = Prod.Building("bigshed");
+			Assert.True(ruin == null);
+			Assert.Equal(80, Builder.Coins);
+			Assert.True(big.IsBuilding());
+			Assert.Same(big, Upkeep.Drone.targetBuilding);
+			Assert.Same(D.buildAction, Upkeep.Drone.currentAction);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void ClearingTheRockPaysTheDroneWhoseCutThenATapRemovesTheRockForXp()
+	{
+		using (var world = new ParkWorld())
+		{
+			var rock = Found(world, D.rock).GetComponent<BuildingComponent_Debris>();
+			Upkeep.Press("clear");
+			Assert.Equal(95, Builder.Coins);
+			Assert.Same(rock.buildingInstance, Upkeep.Drone.targetBuilding);
+			Assert.True(ParkWorld.RunUntil(() => rock.UtcStartTime > 0.5, 300), "the drone has not started");
+
+			Upkeep.Press("speedup");
+			Assert.Equal(9, ParkWorld.Amount("gems"));
+			Upkeep.AfterDrone();
+			Builder.Tap(5, 4);
+			ParkWorld.Frames(1);
+			Assert.True(rock == null);
+			Assert.Null(Upkeep.AtCell);
+			Assert.Equal(2, ParkWorld.Amount("xp"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TheWellBuiltByTheDroneOpensOnceItsPanelTakesTheFruitItNeeds()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance well = Upkeep.Place(D.well);
+			Assert.Equal(90, Builder.Coins);
+			Assert.True(ParkWorld.RunUntil(() => well.GetComponent<BuildingComponent_Service>().UtcStartTime > 0.5, 300), "the drone has not started");
+			Upkeep.Press("speedup");
+			Upkeep.AfterDrone();
+
+			// The drone is done: a tap opens the well's panel, whose buy-all takes the 2 fruit.
+			Prod.Storage.StoreProduct(D.fruit, 3);
+			Builder.Tap(5, 4);
+			var hud = BuildingManager.Instance.currentHud as ServiceHud;
+			Assert.True(hud != null && hud.gameObject.activeSelf);
+			Assert.True(well.IsBuilding());
+			hud.ButtonBuyAll.onClick.Invoke();
+			Assert.Equal(1, ParkWorld.Amount("fruit"));
+			Assert.False(well.IsBuilding());
+			Assert.False(well.GetComponent<BuildingComponent_Service>().IsSuspended);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void AnUpgradeThePlayerCannotPayForIsRefusedAndTheShedStays()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance shed = Upkeep.Place(D.shed);
+			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), 19);
+			Upkeep.Press("upgrade");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Assert.Same(shed, Prod.Building("shed"));
+			Assert.Null(Upkeep.Drone.targetBuilding);
+			Assert.Equal(19, Builder.Coins);
+		}
+	}
+
+	[Fact]
+	public void AnUpgradeSavedWhileTheDroneWorksReloadsStillBuildingAndFinishesAfterItsTime()
+	{
+		using (var world = new ParkWorld())
+		{
+			BuildingInstance big = Upgraded();
+			Assert.True(ParkWorld.RunUntil(() => big.GetComponent<BuildingComponent_Build>().UtcStartTime > 0.5, 300), "the drone has not started");
+			world.Restart();
+			big = Prod.Building("bigshed");
+			Assert.True(big.IsBuilding());
+			Assert.True(big.GetComponent<BuildingComponent_Build>().UtcStartTime > 0.5);
+			Assert.Null(Prod.Building("shed"));
+		}
+	}
+
+	[Fact]
+	public void TheRideKeepsWorkingUntilItsBreakDownTimeHasPassed()
+	{
+		using (var world = new ParkWorld())
+		{
+			Upkeep.Place(D.ride);
+			var upkeep = Prod.Reopen(world, "ride", "maintenance", "0," + Prod.Ago(110) + ",0").GetComponent<BuildingComponent_Maintenance>();
+			ParkWorld.Frames(2);
+			Assert.Equal(BuildingComponent_Maintenance.RepairState.WORKING, upkeep.repairState);
+			Assert.Equal("normal", upkeep.buildingInstance.currentState);
+		}
+	}
+
+	[Fact]
+	public void ABrokenRideRepairedForGemsBeforeTheDroneComesWorksAtOnceAndTheDroneGoesBack()
+	{
+		using (var world = new ParkWorld())
+		{
+			Upkeep.Place(D.ride);
+			var upkeep = Prod.Reopen(world, "ride", "maintenance", "0," + Prod.Ago(121) + ",0").GetComponent<BuildingComponent_Maintenance>();
+			ParkWorld.Frames(1);
+			Builder.Tap(5, 4);
+			Assert.Equal(BuildingComponent_Maintenance.RepairState.REPAIRING, upkeep.repairState);
+			// Before the drone has come, the menu's button repairs for the 2 gems of the alternate cost.
+			Upkeep.Press("fix");
+			Assert.Equal(8, ParkWorld.Amount("gems"));
+			ParkWorld.Frames(1);
+			Assert.Equal(BuildingComponent_Maintenance.RepairState.WORKING, upkeep.repairState);
+			Assert.Equal(3, ParkWorld.Amount("xp"));
+			Upkeep.AfterDrone();
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void ClearingARockThePlayerCannotPayForIsRefusedWithoutSendingTheDrone()
+	{
+		using (var world = new ParkWorld())
+		{
+			var rock = Found(world, D.rock).GetComponent<BuildingComponent_Debris>();
+			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), 4);
+			Upkeep.Press("clear");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Assert.Null(Upkeep.Drone.targetBuilding);
+			Assert.Equal(4, Builder.Coins);
+			Assert.True(rock.UtcStartTime == 0);
+		}
+	}
+}
