@@ -43,7 +43,7 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) RunFrame();
 		}
 
-		/// <summary>Destroys every object (their OnDisable/OnDestroy run) and clears scenes, time, input and
+		/// <summary>Destroys every object (their OnDisable/OnDestroy run) and clears scenes, time, random numbers, input and
 		/// pending work, so a test starts clean.</summary>
 		public static void Reset()
 		{
@@ -51,6 +51,7 @@ namespace UnityEngine
 			CoroutineRunner.Clear();
 			SceneManager.Clear();
 			Input.Reset();
+			Random.InitState(0);
 			Screen.width = 1280;
 			Screen.height = 720;
 			deltaTime = DefaultDeltaTime;
