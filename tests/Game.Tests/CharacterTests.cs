@@ -164,6 +164,7 @@ public class CharacterTests
 			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
 			Assert.Same(D.patrol, ranger.currentTask);
 			Assert.Equal(started, ranger.busyTimeStamp, 3);
+			Assert.Equal(3, ranger.inventory.GetAmount(D.energy));
 			Assert.Equal(lodge, ranger.parentBuilding.name);
 			Assert.Single(CharacterManager.Instance.heroList);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);

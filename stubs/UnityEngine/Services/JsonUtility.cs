@@ -258,13 +258,17 @@ namespace UnityEngine
                 {
                     if (kind == JsonValueKind.Null) { value = type.IsArray ? (object)Array.CreateInstance(element, 0) : Activator.CreateInstance(type); return true; }
                     if (kind != JsonValueKind.Array) return false;
+                    // As Unity's serializer, an existing list and its elements are read into in place.
+                    IList old = existing as IList;
                     var items = new List<object>();
                     foreach (JsonElement item in el.EnumerateArray())
                     {
                         object v;
-                        items.Add(TryReadValue(item, element, null, depth, out v) ? v : DefaultOf(element));
+                        object previous = old != null && items.Count < old.Count ? old[items.Count] : null;
+                        items.Add(TryReadValue(item, element, previous, depth, out v) ? v : DefaultOf(element));
                     }
-                    IList list = type.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(type);
+                    IList list = type.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (old ?? (IList)Activator.CreateInstance(type));
+                    if (!type.IsArray) list.Clear();
                     for (int i = 0; i < items.Count; i++)
                         if (type.IsArray) list[i] = items[i]; else list.Add(items[i]);
                     value = list;
