@@ -29,10 +29,10 @@ namespace Host
 			galaga.minigameDuration = 4f;
 			galaga.enemiesInWave = 3;
 			galaga.bossLifetime = 10f;
-			// Speeds in world units a second (the screen is about 18 wide).
-			galaga.enemyProjectileSpeed = 8f;
-			galaga.powerUpSpeed = 3f;
-			galaga.playerStats.playerBulletSpeed = 12f;
+			// Speeds in world units a second (the UI camera shows the canvas 1280 wide).
+			galaga.enemyProjectileSpeed = 576f;
+			galaga.powerUpSpeed = 216f;
+			galaga.playerStats.playerBulletSpeed = 864f;
 			galaga.defaultReward = new ProductAmount(coins, 1);
 			foreach (int[] level in new[] { new[] { 10, 5 }, new[] { 30, 10 }, new[] { 50, 20 } })
 				galaga.rewards.Add(new MinigameProperties.RewardLevels { scoreLimit = level[0], reward = new List<ProductAmount> { new ProductAmount(coins, level[1]) } });
@@ -72,7 +72,7 @@ namespace Host
 			GameObject body = Sprite(Rect<Gfx2DRect>("Body", root.transform).gameObject).gameObject;
 			body.AddComponent<GalagaEnemy>();
 			body.AddComponent<Collider2D>();
-			var stats = new MinigameGalagaProperties.EnemyStats { hp = hp, killPoints = points, moveSpeed = 6f, rotationSpeed = 8f, stopThreshold = 0.5f };
+			var stats = new MinigameGalagaProperties.EnemyStats { hp = hp, killPoints = points, moveSpeed = 432f, rotationSpeed = 8f, stopThreshold = 36f };
 			return new MinigameGalagaProperties.GalagaEnemyProperties { name = name, tier = tier, prefab = root, stats = stats };
 		}
 	}

@@ -215,6 +215,7 @@ namespace Host
 			// The loading canvas: logo, disclaimer and the holder of the loading screen.
 			Gfx2DCanvas loading = Rect<Gfx2DCanvas>("LoadingCanvas", root.transform);
 			loading.theCamera = main.loadingScreenCamera;
+			loading.size = ui.size;
 			main.loadingScreenHolder = Rect<Gfx2DRect>("LoadingScreenHolder", loading.transform);
 			main.gameLogo = Rect<GameLogoScreen>("GameLogo", loading.transform);
 			Sprite(main.gameLogo.gameObject);
@@ -229,6 +230,7 @@ namespace Host
 			// The fade: a black sprite whose animation calls OnFadeOut / OnFadeIn at its end, as the clip's events do.
 			Gfx2DCanvas fadeCanvas = Rect<Gfx2DCanvas>("FadeCanvas", root.transform);
 			fadeCanvas.theCamera = main.fadeToBlackCamera;
+			fadeCanvas.size = ui.size;
 			main.fadeToBlack = Rect<Gfx2DFadeToBlack>("FadeToBlack", fadeCanvas.transform);
 			Sprite(main.fadeToBlack.gameObject).color = Color.black;
 			main.fadeToBlack.gameObject.AddComponent<Gfx2DAnimate_Alpha>();
@@ -238,6 +240,10 @@ namespace Host
 			fade.gameObject.SetActive(false);
 
 			root.SetActive(true);
+			// What the editor does to a canvas before the scene is saved: its camera's size follows the canvas's height.
+			ui.RefreshLayout();
+			loading.RefreshLayout();
+			fadeCanvas.RefreshLayout();
 		}
 
 		/// <summary>Stands in for the fade clip: half a second of alpha, then the animation event at its end.</summary>

@@ -176,8 +176,15 @@ namespace Host
 			GameObject go = Prefab("MainHud");
 			go.AddComponent<Gfx2DRect>();
 			var hud = go.AddComponent<MainHud>();
-			hud.headerList = List<Gfx2DListCtrl>("HeaderList", go.transform);
-			hud.contentList = List<Gfx2DListCtrl>("ContentList", go.transform);
+			// The build panel along the bottom of the screen, shown while a panel state is on: the categories under the buildings.
+			Transform panel = Rect<Gfx2DRect>("BuildPanel", go.transform).transform;
+			panel.localScale = new Vector3(1f, 0.28f, 1f);
+			hud.headerList = List<Gfx2DListCtrl>("HeaderList", panel);
+			hud.contentList = List<Gfx2DListCtrl>("ContentList", panel);
+			hud.headerList.transform.localScale = new Vector3(1f, 0.3f, 1f);
+			hud.contentList.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+			hud.contentList.transform.localScale = new Vector3(1f, 0.7f, 1f);
+			HudStates.Add(hud, panel.gameObject);
 			hud.buildingsItem = Rect<Gfx2DRect>("BuildingsItem", go.transform);
 			hud.questButtonStar = Rect<Gfx2DRect>("QuestStar", go.transform);
 			hud.heroTaskButtonStar = Rect<Gfx2DRect>("HeroTaskStar", go.transform);

@@ -1,0 +1,63 @@
+// The engine's part for the main HUD: its animator controller (the states whose MainHudStateBehavior hands MainHud its
+// current state), the HUD events that set its triggers, and what the states' clips show (the build panel).
+using UnityEngine;
+
+namespace Host
+{
+	public class HudStates : MonoBehaviour
+	{
+		/// <summary>A state's clip: the build panel shown while the state is on, hidden otherwise.</summary>
+		public class PanelClip : StateMachineBehaviour
+		{
+			public bool panelShown;
+
+			public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				animator.GetComponent<HudStates>().buildPanel.SetActive(panelShown);
+			}
+		}
+
+		public GameObject buildPanel;
+
+		public static void Add(MainHud hud, GameObject buildPanel)
+		{
+			var controller = new RuntimeAnimatorController();
+			State(controller, "Default", typeof(MainHudState_Default), false);
+			State(controller, "PanelOpen", typeof(MainHudState_PanelOpen), true);
+			State(controller, "SubPanelOpen", typeof(MainHudState_SubPanelOpen), true);
+			State(controller, "Hidden", typeof(MainHudState_Hidden), false);
+			controller.AddTransition("Default", "OpenPanel", "PanelOpen");
+			controller.AddTransition("PanelOpen", "ClosePanel", "Default");
+			controller.AddTransition("PanelOpen", "OpenSubPanel", "SubPanelOpen");
+			controller.AddTransition("SubPanelOpen", "CloseSubPanel", "PanelOpen");
+			controller.AddTransition("SubPanelOpen", "CloseAll", "Default");
+			controller.AddTransition("Default", "Hide", "Hidden");
+			controller.AddTransition("Hidden", "Restore", "Default");
+			hud.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
+			hud.gameObject.AddComponent<HudStates>().buildPanel = buildPanel;
+			buildPanel.SetActive(false);
+		}
+
+		static void State(RuntimeAnimatorController controller, string name, System.Type state, bool panelShown)
+		{
+			var behaviour = ScriptableObject.CreateInstance<MainHudStateBehavior>();
+			behaviour.mainHudState.Value = state.Name;
+			var clip = ScriptableObject.CreateInstance<PanelClip>();
+			clip.panelShown = panelShown;
+			controller.AddState(name, 0f, behaviour, clip);
+		}
+
+		void Awake()
+		{
+			MainHud.Events events = GetComponent<MainHud>().events;
+			Animator animator = GetComponent<Animator>();
+			events.openPanelEvent.AddListener(() => animator.SetTrigger("OpenPanel"));
+			events.closePanelEvent.AddListener(() => animator.SetTrigger("ClosePanel"));
+			events.openSubPanelEvent.AddListener(() => animator.SetTrigger("OpenSubPanel"));
+			events.closeSubPanelEvent.AddListener(() => animator.SetTrigger("CloseSubPanel"));
+			events.closeAllEvent.AddListener(() => animator.SetTrigger("CloseAll"));
+			events.hideEvent.AddListener(() => animator.SetTrigger("Hide"));
+			events.restoreEvent.AddListener(() => animator.SetTrigger("Restore"));
+		}
+	}
+}
