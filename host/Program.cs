@@ -24,6 +24,7 @@ namespace Host
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_STREAMING_ASSETS")))
 				Application.SetStreamingAssetsPath(Application.persistentDataPath + "-StreamingAssets");
 			Debug.printToConsole = false;
+			if (args.Length > 0 && args[0] == "bundles") return Bundles.Run();
 
 			using (var server = new LegalServer())
 			{

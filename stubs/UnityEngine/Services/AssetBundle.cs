@@ -8,14 +8,13 @@ namespace UnityEngine
 {
     /// <summary>
     /// The stand-in's bundle file is JSON: {"scenes": ["Assets/Scenes/Park.unity", ...], "texts": {"assetName": "text", ...}}.
-    /// Each "texts" entry loads as a TextAsset; other assets (prefabs, ScriptableObjects, sprites...) come from a
-    /// stand-in-only registry the host fills with RegisterAsset(bundleFileName, assetName, asset). Names match
-    /// ignoring case, by the full name or by its file name without extension, as in Unity.
+    /// Each "texts" entry loads as a TextAsset (no other kinds: nothing that runs loads one from a bundle); names match
+    /// ignoring case, by the full name or by its file name without extension, as in Unity. A listed scene loads by its
+    /// path through SceneManager, whose builder the host registers.
     /// </summary>
     public sealed class AssetBundle : Object
     {
         static readonly List<AssetBundle> s_loaded = new List<AssetBundle>();
-        static readonly Dictionary<string, List<KeyValuePair<string, Object>>> s_registry = new Dictionary<string, List<KeyValuePair<string, Object>>>(StringComparer.OrdinalIgnoreCase);
 
         string m_path;
         string[] m_scenes;
@@ -59,8 +58,6 @@ namespace UnityEngine
                 DestroyImmediate(bundle);
                 return null;
             }
-            List<KeyValuePair<string, Object>> registered;
-            if (s_registry.TryGetValue(bundle.name, out registered)) bundle.m_assets.AddRange(registered);
             s_loaded.Add(bundle);
             return bundle;
         }
