@@ -67,7 +67,10 @@ namespace Host
 			go.AddComponent<Gfx2DRect>();
 			var board = go.AddComponent<NoticeBoardWindowContent>();
 			board.backArrow = Rect<Gfx2DRect>("Back", go.transform);
+			GameButton("Button", board.backArrow.transform, board, "BackVisitorQuest");
 			board.forwardArrow = Rect<Gfx2DRect>("Forward", go.transform);
+			GameButton("Button", board.forwardArrow.transform, board, "NextVisitorQuest");
+			go.AddComponent<BoardSlide>();
 			var details = board.detailsPanel = Rect<NoticeBoardDetailsPanel>("Details", go.transform);
 			details.noticeBoardWindow = board;
 			details.requirementsList = List<Gfx2DListCtrl>("Requirements", details.transform);
@@ -82,6 +85,19 @@ namespace Host
 			discarded.costIcon = Sprite(Obj("CostIcon", discarded.transform));
 			discarded.speedUpButton = GameButton("SpeedUp", discarded.transform, discarded, "OnSpeedUp");
 			return board;
+		}
+
+		/// <summary>Stands in for the notice board's paging clips: the order slides out, and once off screen the board shows
+		/// the newly selected order and its arrows again.</summary>
+		public class BoardSlide : MonoBehaviour
+		{
+			void Awake()
+			{
+				var board = GetComponent<NoticeBoardWindowContent>();
+				UnityEngine.Events.UnityAction slide = () => StartCoroutine(Clips.After(Clips.Length, () => { board.OutOfScreenRefresh(); board.UpdateNavigationArrows(); }));
+				board.exitLeft.AddListener(slide);
+				board.exitRight.AddListener(slide);
+			}
 		}
 
 		/// <summary>The 3D models shown in huds (the takeaway's visitors) and the camera that draws them.</summary>

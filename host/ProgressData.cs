@@ -73,8 +73,8 @@ namespace Host
 				new QuestManagerAsset.QuestTreeRoot { startQuest = fruitQuest, questTrigger = new QuestTrigger { triggerMode = QuestTrigger.TriggerMode.startUp } },
 				new QuestManagerAsset.QuestTreeRoot { startQuest = levelQuest, questTrigger = new QuestTrigger { triggerMode = QuestTrigger.TriggerMode.level, value = 1 } },
 			};
-			// Side quests open at a level the data never reaches.
-			questManagerAsset.proceduralQuestsData.unlockLevel = 99;
+			// Side quests (the visitors' orders) open at level 2, the last level.
+			questManagerAsset.proceduralQuestsData.unlockLevel = 2;
 
 			// A fountain that level 1 unlocks.
 			var build = Asset<BuildingComponentAsset_Build>("fountain_build");

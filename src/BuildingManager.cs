@@ -875,6 +875,7 @@ public class BuildingManager : ManagerBase
 
         MainGameObject.Instance.LoadStoryboard();
         OnAfterLoad();
+        StartCoroutine(CoSpawnGuests());
     }
 
 

@@ -78,9 +78,7 @@ public class ParkEntrance : MonoBehaviour
         {
             outActors.Clear();
             Waypoint[] wpArray = queue.GetWaypoints;
-            // The last two waypoints of the exit queue are skipped, so actors on them are not
-            // returned; fewer than three waypoints gives an empty list.
-            for (int wp = 0; wp < (wpArray.Length - 2); ++wp)
+            for (int wp = 0; wp < wpArray.Length; ++wp)
             {
                 if (wpArray[wp].currentActor != null)
                 {

@@ -2004,6 +2004,7 @@ public class QuestManager : MonoBehaviour
 		{
 			RefreshSideQuests();
 		}
+		CharacterManager.Instance.UpdateSpecialGuestList(specialGuestList, GetActiveSideQuestCount());
 	}
 
     public SideQuestData GetCurrentSideQuest()

@@ -205,6 +205,8 @@ public class TakeAwayOrderListItem : Gfx2DListItem
 
 	void OnSpeedUp()
 	{
+		StorageManager.Instance.ConsumeProduct(takeAwayItemData.orderData.speedUpProduct, takeAwayItemData.orderData.speedUpAmount);
+
 		// Zeroing the discard time makes RemainingTime negative, so any later countdown check
 		// treats the order as expired.
 		takeAwayItemData.orderData.discardTime = 0;

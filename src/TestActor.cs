@@ -319,6 +319,8 @@ public class TestActor : Actor
 				if (currentState != mainState)
 				{
 					SetState(mainState);
+					// Queued at the exit: the next batch lets the queued guests go and new ones in.
+					BuildingManager.Instance.StartCoroutine(BuildingManager.Instance.CoSpawnGuests());
 				}
 			}
 		}

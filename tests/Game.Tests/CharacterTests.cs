@@ -208,6 +208,36 @@ public class CharacterTests
 		}
 	}
 
+	// --- Guests with orders ---
+
+	[Fact]
+	public void OrdersOpenAtLevelTwoAndATapOnAGuestCarryingOneOpensTheNoticeBoardOnItsOrder()
+	{
+		using (new ParkWorld())
+		{
+			StorageManager.Instance.StoreProduct(D.xp, 300); // the player reaches the last level
+			Progress.CloseLevelUp();
+			Progress.CloseLevelUp();
+			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
+			ParkWorld.Frames(2);
+			var visitors = QuestManager.Instance.specialGuestList;
+			Assert.Equal(2, visitors.Count);
+			Assert.All(visitors, v => Assert.True(v.plate.gameObject.activeSelf && v.plate.actor == v));
+			Assert.Equal(new[] { 0, 1 }, visitors.Select(v => v.procQuestDataIdx));
+
+			// No collider is simulated, so the tap reaches the guest through his own tap handler.
+			TestActor visitor = visitors[1];
+			visitor.OnTap();
+			ParkWorld.Frames(2);
+			var board = Assert.IsType<NoticeBoardWindowContent>(BuildingManager.Instance.currentHud);
+			Assert.True(board.gameObject.activeSelf);
+			var order = QuestManager.Instance.GetActiveSideQuest(visitor.procQuestDataIdx);
+			Assert.Same(order, QuestManager.Instance.GetCurrentSideQuest());
+			Assert.Equal("#" + order.visualQuestID, board.detailsPanel.questIndex.text);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
 	// --- Animals ---
 
 	[Fact]

@@ -101,7 +101,12 @@ public class OrderTests
 			Assert.Equal(coins + 2 * asked, ParkWorld.Amount("coins"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());
 			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
-			Assert.Null(BuildingManager.Instance.currentHud);
+			// The board pages on to the next visitor's order.
+			ParkWorld.Frames(10);
+			Assert.Same(board, BuildingManager.Instance.currentHud);
+			var next = QuestManager.Instance.GetCurrentSideQuest();
+			Assert.Contains(next.questId, Orders.Ids());
+			Assert.Equal("#" + next.visualQuestID, board.detailsPanel.questIndex.text);
 
 			world.Restart();
 			Assert.DoesNotContain(order.questId, Orders.Ids());
@@ -228,7 +233,7 @@ public class OrderTests
 	}
 
 	[Fact]
-	public void TakeawayCardDiscardedIsReplacedByANewOrderOnceItsSpeedUpIsAccepted()
+	public void TakeawayCardDiscardedIsReplacedByANewOrderOnceItsSpeedUpIsPaidInGemsAndRefusedWithoutThem()
 	{
 		Orders.InPark(world =>
 		{
@@ -240,10 +245,21 @@ public class OrderTests
 			Assert.Equal(1, QuestManager.Instance.GetActiveSideQuestCount());
 			Assert.Same(order, card.takeAwayItemData.orderData);
 
+			// Without the gems the speed-up is refused.
+			int gems = ParkWorld.Amount("gems");
+			StorageManager.Instance.ConsumeProduct(D.gems, gems - 2);
+			card.SpeedUpDiscard();
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			WindowManager.Instance.messageBox.OnOk();
+			Assert.Equal(2, ParkWorld.Amount("gems"));
+			Assert.True(order.bDiscarded);
+
+			StorageManager.Instance.StoreProduct(D.gems, gems - 2);
 			card.SpeedUpDiscard();
 			Assert.Contains(order.questId, Orders.Ids());
 			WindowManager.Instance.messageBox.OnYes();
 			ParkWorld.Frames(2);
+			Assert.Equal(gems - 3, ParkWorld.Amount("gems"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());
 			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
 

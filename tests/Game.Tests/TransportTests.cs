@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -52,37 +53,42 @@ public class TransportTests
 	}
 
 	[Fact]
-	public void SpawnedGuestsQueuePayAtTheBarrierAndWalkIntoTheParkAndATapOnTheEntranceCollectsTheirCoins()
+	public void FromTheStartGuestsArrivePayAtTheBarrierLeaveByTheExitAndNewOnesComeWithinThePopulation()
 	{
 		using (new ParkWorld())
 		{
-			CharacterManager.Instance.SpawnGuests();
-			Assert.Equal(2, Transport.Count(ActorModeEnum.custom));
-			ParkWorld.Frames(600);
-			Assert.Equal(2, Transport.Entrance.data.coins);
-			Assert.Equal(5, Transport.Count(ActorModeEnum.roam));
+			var guests = new HashSet<Actor>(CharacterManager.Instance.crowdList);
+			Waypoint[] exit = BuildingManager.Instance.parkEntrance.guestExitData.queue.GetWaypoints;
+			bool queuedAtExit = false;
+			// Only frames pass: five minutes of the park, in one-second steps.
+			for (int s = 0; s < 300; s++)
+			{
+				ParkWorld.Frames(30);
+				Assert.InRange(CharacterManager.Instance.crowdList.Count, 3, 5);
+				guests.UnionWith(CharacterManager.Instance.crowdList);
+				queuedAtExit |= exit.Any(w => w.currentActor != null && w.currentActor.mode == ActorModeEnum.unspawn);
+				if (s == 20)
+				{
+					// The two the population still held came through the gates, each paying a coin.
+					Assert.Equal(5, Transport.Count(ActorModeEnum.roam));
+					Assert.Equal(2, Transport.Entrance.data.coins);
+				}
+			}
+			Assert.True(ParkWorld.RunUntil(() => Transport.Count(ActorModeEnum.roam) == 5, 600));
+			guests.UnionWith(CharacterManager.Instance.crowdList);
+			Assert.True(queuedAtExit);
+			int left = guests.Count(g => g == null);
+			Assert.InRange(left, 3, 10);              // more than one round left by the exit
+			Assert.Equal(guests.Count - 5, left);     // and as many came in their place
+			Assert.Equal(guests.Count - 3, Transport.Entrance.data.coins); // every newcomer paid once
 			ParkEntrance gates = BuildingManager.Instance.parkEntrance;
 			Assert.False(gates.leftEntrance.isOpen || gates.rightEntrance.isOpen);
 
-			int coins = ParkWorld.Amount("coins");
+			int coins = ParkWorld.Amount("coins"), paid = Transport.Entrance.data.coins;
 			BuildingManager.Instance.TapOnBuilding(gates.buildingInstance);
-			Assert.Equal(coins + 2, ParkWorld.Amount("coins"));
+			Assert.Equal(coins + paid, ParkWorld.Amount("coins"));
 			Assert.Equal(0, Transport.Entrance.data.coins);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
-		}
-	}
-
-	[Fact]
-	public void GuestsLeaveForTheExitQueueAfterTheirTimeInThePark()
-	{
-		using (new ParkWorld())
-		{
-			ParkWorld.Frames(121 * 30);
-			int leaving = Transport.Count(ActorModeEnum.unspawn);
-			Assert.InRange(leaving, 1, 2);
-			Waypoint[] exit = BuildingManager.Instance.parkEntrance.guestExitData.queue.GetWaypoints;
-			Assert.Equal(leaving, exit.Count(w => w.currentActor != null));
-			Assert.NotNull(exit[exit.Length - 1].currentActor);
 		}
 	}
 
@@ -91,11 +97,10 @@ public class TransportTests
 	{
 		using (var world = new ParkWorld())
 		{
-			CharacterManager.Instance.SpawnGuests();
-			CharacterManager.Instance.SpawnGuests();
+			ParkWorld.Frames(600);
+			CharacterManager.Instance.SpawnGuests(); // a batch more finds the park full
 			Assert.Equal(5, CharacterManager.Instance.crowdList.Count);
 			Assert.Equal(5, Transport.Entrance.data.crowdSize);
-			ParkWorld.Frames(600);
 			world.Restart();
 			Assert.Equal(5, CharacterManager.Instance.crowdList.Count);
 			Assert.Equal(2, Transport.Entrance.data.coins);
