@@ -1765,7 +1765,7 @@ public class QuestManager : MonoBehaviour
 
 	private void RemoveCurrentGuest()
 	{
-        if (currentSideQuestIdx > 0 && currentSideQuestIdx < specialGuestList.Count)
+        if (currentSideQuestIdx >= 0 && currentSideQuestIdx < specialGuestList.Count)
         {
             specialGuestList[currentSideQuestIdx].DisposeBuildingPlate();
             specialGuestList.RemoveAt(currentSideQuestIdx);

@@ -93,6 +93,7 @@ public class OrderTests
 			StorageManager.Instance.StoreProduct(D.honey, 4);
 			NoticeBoardWindowContent board = Orders.OpenBoard();
 			var order = QuestManager.Instance.GetCurrentSideQuest();
+			TestActor visitor = QuestManager.Instance.GetCurrentVisitorWithQuest();
 			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins");
 			Assert.Equal("#" + order.visualQuestID, board.detailsPanel.questIndex.text);
 
@@ -101,7 +102,9 @@ public class OrderTests
 			Assert.Equal(coins + 2 * asked, ParkWorld.Amount("coins"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());
 			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
-			// The board pages on to the next visitor's order.
+			// The served visitor has no order left; the board pages on to the next visitor's order.
+			Assert.Null(visitor.plate);
+			Assert.DoesNotContain(visitor, QuestManager.Instance.specialGuestList);
 			ParkWorld.Frames(10);
 			Assert.Same(board, BuildingManager.Instance.currentHud);
 			var next = QuestManager.Instance.GetCurrentSideQuest();
