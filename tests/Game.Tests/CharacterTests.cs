@@ -234,6 +234,12 @@ public class CharacterTests
 			var order = QuestManager.Instance.GetActiveSideQuest(visitor.procQuestDataIdx);
 			Assert.Same(order, QuestManager.Instance.GetCurrentSideQuest());
 			Assert.Equal("#" + order.visualQuestID, board.detailsPanel.questIndex.text);
+
+			// Its forward arrow pages on to the other visitor's order.
+			Orders.Click(board.forwardArrow.GetComponentInChildren<Gfx2DButton>());
+			ParkWorld.Frames(10);
+			Assert.Same(visitors[0], QuestManager.Instance.GetCurrentVisitorWithQuest());
+			Assert.Equal("#" + QuestManager.Instance.GetActiveSideQuest(0).visualQuestID, board.detailsPanel.questIndex.text);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
