@@ -39,6 +39,7 @@ namespace Host
 			d.terrainMaterial = new Material(new Shader("Terrain"));
 			d.font = new Font("Blank");
 			d.blankSprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+			d.MakeLocalizedTexts();
 			d.MakeBuilderData();
 			d.MakeBuildingData();
 			d.MakeInterfaceData();
@@ -55,6 +56,7 @@ namespace Host
 			d.MakeMissionData();
 			d.MakeAttractionData();
 			d.MakeOrderData();
+			d.MakeLocalizedTextsUsers();
 			return d;
 		}
 

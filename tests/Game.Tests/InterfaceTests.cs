@@ -173,6 +173,26 @@ public class InterfaceTests
 	}
 
 	[Fact]
+	public void SettingsLabelsShowTheirTextsInTheDeviceLanguageFallingBackToEnglish()
+	{
+		using (new ParkWorld())
+		{
+			try
+			{
+				Application.systemLanguage = SystemLanguage.German;
+				WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
+				Ui.Clips();
+				var settings = (SettingsWindowContent)Ui.Window.GetContent();
+				string Label(ToggleWidget toggle) { return toggle.GetComponentInChildren<LocalizedTextsComponent>().GetComponent<Gfx2DMesh_Text>().text; }
+				Assert.Equal("Musik", Label(settings.toggleMusic));
+				Assert.Equal("Notifications", Label(settings.toggleNotifications));
+				Assert.Equal("no_such_text", LocalizedTextsManager.Instance.GetLocalizedText("no_such_text"));
+			}
+			finally { Application.systemLanguage = SystemLanguage.English; }
+		}
+	}
+
+	[Fact]
 	public void SettingsResetStartsTheParkAfreshThroughTheLegalScreen()
 	{
 		using (new ParkWorld())
