@@ -57,6 +57,7 @@ namespace Host
 			d.MakeAttractionData();
 			d.MakeOrderData();
 			d.MakeLocalizedTextsUsers();
+			d.MakeAudioData();
 			return d;
 		}
 

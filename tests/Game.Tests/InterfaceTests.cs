@@ -193,6 +193,30 @@ public class InterfaceTests
 	}
 
 	[Fact]
+	public void SoundEventsAndMusicFollowTheGameAndTheSoundToggleSilencesThem()
+	{
+		using (new ParkWorld())
+		{
+			AudioManager audio = AudioManager.Instance;
+			Assert.Equal(GameData.MapMusic, audio.currentMusicCategId);
+			Assert.Equal(GameData.MapMusic, audio.currentMusicClip.name);
+			Builder.Drop(GameSetup.data.farm, 5, 1);
+			Assert.True(Builder.Press("accept"));
+			Assert.Equal(GameData.BuildStartSfx, audio.lastSfxEventId);
+
+			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
+			Ui.Clips();
+			Assert.Equal(GameData.WindowOpenSfx, audio.lastSfxEventId);
+			var settings = (SettingsWindowContent)Ui.Window.GetContent();
+			Ui.Button(settings.toggleSound, "On").OnPressButton();
+			Assert.Equal(GameData.ButtonSfx, audio.lastSfxEventId);
+			Ui.Button(settings, "Close").OnPressButton();
+			Ui.Clips();
+			Assert.Equal(GameData.ButtonSfx, audio.lastSfxEventId);
+		}
+	}
+
+	[Fact]
 	public void SettingsResetStartsTheParkAfreshThroughTheLegalScreen()
 	{
 		using (new ParkWorld())
