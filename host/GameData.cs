@@ -58,6 +58,7 @@ namespace Host
 			d.MakeOrderData();
 			d.MakeLocalizedTextsUsers();
 			d.MakeAudioData();
+			d.MakeTutorialPlacement();
 			return d;
 		}
 

@@ -197,14 +197,22 @@ public class ProgressTests
 	// --- Tutorial ---
 
 	[Fact]
-	public void TutorialStartsForANewPlayerAdvancesOnTapsAndResumesAtTheSavedPage()
+	public void NewPlayerTapsThroughTheStoryboardThenTheTutorialWhichResumesAtTheSavedPageAndPlacesItsStandOnlyOnThePlot()
 	{
 		GameData.withTutorial = true;
 		try
 		{
 			using (var world = new ParkWorld())
 			{
+				Storyboard story = MainGameObject.Instance.storyboard;
+				Assert.Equal(0, story.CurrentIdx);
 				ParkWorld.Frames(120);
+				Assert.Equal(GameData.StoryboardMusic, AudioManager.Instance.currentMusicCategId);
+				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
+				for (int i = 0; i < 3; i++) Ui.Button(story, "Tap").OnPressButton();
+				Assert.False(story.gameObject.activeSelf);
+				ParkWorld.Frames(120);
+				Assert.Equal(GameData.MapMusic, AudioManager.Instance.currentMusicCategId);
 				Assert.True(TutorialManager.HasActiveTutorial());
 				Assert.True(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
 				Assert.Equal(0, Progress.Stage);
@@ -212,10 +220,30 @@ public class ProgressTests
 				Progress.TapTutorial();
 				Assert.Equal(2, Progress.Stage);
 
+				// Started again: the storyboard was seen, the tutorial resumes at its save point.
 				world.Restart();
+				Assert.False(MainGameObject.Instance.storyboard.gameObject.activeSelf);
 				ParkWorld.Frames(120);
 				Assert.Equal(1, Progress.Stage);
 				Progress.TapTutorial();
+				Progress.TapTutorial();
+				Assert.Equal(3, Progress.Stage);
+				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
+
+				// The stand dropped off the plot cannot be accepted; dragged onto it, the page comes back and accepting builds it.
+				int coins = Builder.Coins;
+				BuildingInstance stand = Builder.Drop(D.tutorialStand, 6, 0);
+				Builder.Press("accept");
+				Assert.Same(stand, Builder.Buildings.m_tempBuilding);
+				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
+				Builder.DragTo(6, 5);
+				ParkWorld.Frames(2);
+				Assert.True(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
+				Assert.True(Builder.Press("accept"));
+				ParkWorld.Frames(2);
+				Assert.Equal(coins - GameData.StandCost, Builder.Coins);
+				Assert.False(stand.IsBuilding());
+				Assert.Equal(4, Progress.Stage);
 				Progress.TapTutorial();
 				Assert.False(TutorialManager.HasActiveTutorial());
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
@@ -223,6 +251,7 @@ public class ProgressTests
 				world.Restart();
 				ParkWorld.Frames(120);
 				Assert.False(TutorialManager.HasActiveTutorial());
+				Assert.Equal(new Vector3(1, 0, 2), Builder.Buildings.buildingList.Single(b => b.buildingAsset == D.tutorialStand).transform.localPosition);
 				Assert.Equal(0, ParkWorld.ExceptionsLogged);
 			}
 		}

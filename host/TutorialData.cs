@@ -1,0 +1,86 @@
+// The engine's part for the first tutorial's placement step and the storyboard before it (with the tutorial only): a
+// plot (a placeholder on the expansion layer, shipped in the starter park) whose cells the tutorial's stand may be
+// dropped on, the stand (a tutorial building whose footprint takes the tutorial placement rule), the tutorial event
+// that hides the page until the stand stands on the plot, and three storyboard scenes the player taps through.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		public const string PlotTutorialId = "plot_1", StandTutorialId = "stand_1", PlaceStandEvent = "place_stand";
+		public const int StandCost = 10;
+
+		public BuildingAsset tutorialPlot, tutorialStand;
+		public BuildingCategory plotCategory, tutorialCategory;
+
+		static BuildingComponentAsset_Tutorial TutorialBuilding(string id, string tutorialBuildingId)
+		{
+			var tutorial = Asset<BuildingComponentAsset_Tutorial>(id);
+			tutorial.tutorialBuildingId = new TutorialBuildingIdEnum { Value = tutorialBuildingId };
+			return tutorial;
+		}
+
+		/// <summary>Runs after MakeMainAssets, with the tutorial only: the plot, the stand, the placement page and the storyboard's scenes.</summary>
+		void MakeTutorialPlacement()
+		{
+			if (introTutorial == null) return;
+			AddValues(globalValues.tutorialBuildingEnumData, PlotTutorialId, StandTutorialId);
+			AddValues(globalValues.tutorialEventEnumData, PlaceStandEvent);
+
+			tutorialPlot = Building("plot", 2, 2, TutorialBuilding("plot_tutorial", PlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot_placeholder"));
+			tutorialPlot.buildingLayer = BuildingLayer.expansion;
+			plotCategory = Category("plots", false, tutorialPlot);
+			tutorialStand = Building("stand", 2, 2, InstantBuild("stand", StandCost, coins), TutorialBuilding("stand_tutorial", StandTutorialId));
+			tutorialStand.model.placementMesh.defaultRule = new SubclassPropertyPlacementRule { Value = "PlacementRule_TutorialPlacement" };
+			tutorialCategory = Category("tutorial", true, tutorialStand);
+			builderAsset.categoryList.Add(plotCategory);
+			builderAsset.categoryList.Add(tutorialCategory);
+
+			// The placement page: its load event hides it until the stand is dropped on the plot, then accepting it moves on.
+			introTutorial.pageList.Add(Page("Build the stand on the plot", TutorialAsset.InputType.acceptBuilding, PlaceStandEvent));
+			introTutorial.pageList.Add(Page("Well done", TutorialAsset.InputType.click, null));
+			var tutorial = mainAppAsset.managersPrefab.GetComponent<TutorialManager>();
+			tutorial.buildingPlacementPlaceHolderID = new TutorialBuildingIdEnum { Value = PlotTutorialId };
+			tutorial.tutorialEvents.Add(new TutorialManager.TutorialEventData
+				{ eventId = new TutorialEventIdEnum { Value = PlaceStandEvent }, trigger = TutorialManager.TriggerEnum.buildingCorrectPlacement, suspend = true });
+
+			Prefabs.StoryboardScenes(mainDlcAsset.storyboard, "Long ago, this valley was empty.", "Then came a dreamer with a plan.", "Your park starts today!");
+		}
+
+		static TutorialAsset.TutorialPage Page(string text, TutorialAsset.InputType input, string onLoadEventId)
+		{
+			var page = new TutorialAsset.TutorialPage
+			{
+				text = text, narrativeOnly = input == TutorialAsset.InputType.click, inputType = input,
+				buildingId = new TutorialBuildingIdEnum(), itemId = new TutorialItemIdEnum(), dropTargetId = new TutorialItemIdEnum(),
+				anchorItemId = new TutorialItemIdEnum(), onLoadEventId = new TutorialEventIdEnum(), gameplayEventId = new TutorialEventIdEnum(),
+				extraItems = new List<TutorialAsset.ExtraItemData>(), helperList = new List<TutorialAsset.HelperData>(),
+			};
+			if (onLoadEventId != null) page.onLoadEventId.Value = onLoadEventId;
+			return page;
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		/// <summary>The storyboard's scenes, one text each, and its buttons: a tap anywhere moves on, skip ends, back goes back.</summary>
+		public static void StoryboardScenes(global::Storyboard storyboard, params string[] texts)
+		{
+			for (int i = 0; i < texts.Length; i++)
+			{
+				GameObject go = Prefab("StoryboardScene" + i);
+				go.AddComponent<Gfx2DRect>();
+				var scene = go.AddComponent<StoryboardScene>();
+				scene.texts.Add(new StoryboardScene.SceneText { text = texts[i], textObject = Text("Text", go.transform) });
+				storyboard.prefabSceneList.Add(go);
+			}
+			Transform t = storyboard.transform;
+			Button("Tap", t, storyboard, "OnTap");
+			Button("Skip", t, storyboard, "OnSkip");
+			Button("Back", t, storyboard, "OnBack");
+		}
+	}
+}
