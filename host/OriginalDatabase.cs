@@ -37,6 +37,7 @@ namespace Host
 				var drones = new BuildingComponent_Drone.Helper(); // its drones and their slots are made when it loads
 				AddBuilding(d.hangar, d.buildingCategory, id++, 1, 1, "drone=" + Util.EncodeJson(JsonUtility.ToJson(drones)) + "|");
 				if (d.tutorialPlot != null) AddBuilding(d.tutorialPlot, d.plotCategory, id++, 6, 5, null);
+				if (d.tutorialPlot != null) AddBuilding(d.laterTutorialPlot, d.plotCategory, id++, 6, 0, null);
 				db.UpdateProduct(d.coins.id, 100, 0, d.coins.databaseId);
 				db.UpdateProduct(d.gems.id, 10, 0, d.gems.databaseId);
 				db.UpdateProduct(d.population.id, 5, 0, d.population.databaseId);

@@ -1,5 +1,5 @@
 // The engine's part for the first tutorial's placement step and the storyboard before it (with the tutorial only): a
-// plot (a placeholder on the expansion layer, shipped in the starter park) whose cells the tutorial's stand may be
+// plot (a placeholder on the expansion layer, shipped in the starter park with a later step's plot) whose cells the tutorial's stand may be
 // dropped on, the stand (a tutorial building whose footprint takes the tutorial placement rule), the tutorial event
 // that hides the page until the stand stands on the plot, and three storyboard scenes the player taps through.
 using System.Collections.Generic;
@@ -10,10 +10,10 @@ namespace Host
 {
 	public partial class GameData
 	{
-		public const string PlotTutorialId = "plot_1", StandTutorialId = "stand_1", PlaceStandEvent = "place_stand";
+		public const string PlotTutorialId = "plot_1", LaterPlotTutorialId = "plot_2", StandTutorialId = "stand_1", PlaceStandEvent = "place_stand";
 		public const int StandCost = 10;
 
-		public BuildingAsset tutorialPlot, tutorialStand;
+		public BuildingAsset tutorialPlot, laterTutorialPlot, tutorialStand;
 		public BuildingCategory plotCategory, tutorialCategory;
 
 		static BuildingComponentAsset_Tutorial TutorialBuilding(string id, string tutorialBuildingId)
@@ -27,12 +27,15 @@ namespace Host
 		void MakeTutorialPlacement()
 		{
 			if (introTutorial == null) return;
-			AddValues(globalValues.tutorialBuildingEnumData, PlotTutorialId, StandTutorialId);
+			AddValues(globalValues.tutorialBuildingEnumData, PlotTutorialId, LaterPlotTutorialId, StandTutorialId);
 			AddValues(globalValues.tutorialEventEnumData, PlaceStandEvent);
 
 			tutorialPlot = Building("plot", 2, 2, TutorialBuilding("plot_tutorial", PlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot_placeholder"));
 			tutorialPlot.buildingLayer = BuildingLayer.expansion;
-			plotCategory = Category("plots", false, tutorialPlot);
+			// A plot of a later step: its cells stay closed while the first step's plot is the placeholder.
+			laterTutorialPlot = Building("plot2", 2, 2, TutorialBuilding("plot2_tutorial", LaterPlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot2_placeholder"));
+			laterTutorialPlot.buildingLayer = BuildingLayer.expansion;
+			plotCategory = Category("plots", false, tutorialPlot, laterTutorialPlot);
 			tutorialStand = Building("stand", 2, 2, InstantBuild("stand", StandCost, coins), TutorialBuilding("stand_tutorial", StandTutorialId));
 			tutorialStand.model.placementMesh.defaultRule = new SubclassPropertyPlacementRule { Value = "PlacementRule_TutorialPlacement" };
 			tutorialCategory = Category("tutorial", true, tutorialStand);

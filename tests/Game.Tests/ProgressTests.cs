@@ -230,9 +230,13 @@ public class ProgressTests
 				Assert.Equal(3, Progress.Stage);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
 
-				// The stand dropped off the plot cannot be accepted; dragged onto it, the page comes back and accepting builds it.
+				// The stand dropped on grass or on a later step's plot cannot be accepted; dragged onto the step's plot, the
+				// page comes back and accepting builds it.
 				int coins = Builder.Coins;
-				BuildingInstance stand = Builder.Drop(D.tutorialStand, 6, 0);
+				BuildingInstance stand = Builder.Drop(D.tutorialStand, 0, 6);
+				Builder.Press("accept");
+				Assert.Same(stand, Builder.Buildings.m_tempBuilding);
+				Builder.DragTo(6, 0);
 				Builder.Press("accept");
 				Assert.Same(stand, Builder.Buildings.m_tempBuilding);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
