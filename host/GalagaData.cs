@@ -1,7 +1,7 @@
 // The engine's part for the Galaga game: an arcade offering it (its minigame asset names the Galaga HUD prefab), the
 // game's properties (ship, bullets, a bug and a boss, the power-up, rewards, sounds) and the HUD prefab: the gameplay
-// layer with its spawn point and path, and the interface parts the manager reads, each in its plainest form. The ship,
-// bullets, enemies and power-up carry a collider for the trigger handlers (no 2D physics runs here to call them).
+// layer with its spawn point and path, the scrolling decor, and the interface parts the manager reads, each in its
+// plainest form. The ship, bullets, enemies and power-up carry a trigger box whose contacts call their trigger handlers.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -43,7 +43,7 @@ namespace Host
 			galaga.enemyProjectile = Prefabs.GalagaBullet("GalagaEnemyBullet");
 			galaga.powerUpPrefab = Prefab("GalagaPowerUp");
 			galaga.powerUpPrefab.AddComponent<GalagaPowerUp>();
-			galaga.powerUpPrefab.AddComponent<Collider2D>();
+			Prefabs.Box(galaga.powerUpPrefab, 0.04f, 0.07f, false);
 			galaga.enemies.Add(Enemy("bug", MinigameGalagaManager.EnemyTier.First, 1, 10));
 			galaga.enemies.Add(Enemy("boss", MinigameGalagaManager.EnemyTier.Boss, 2, 25));
 			MinigameGalagaProperties.SoundProperties sounds = galaga.soundProperties;
@@ -71,8 +71,10 @@ namespace Host
 			GameObject root = Prefab("Galaga_" + name);
 			GameObject body = Sprite(Rect<Gfx2DRect>("Body", root.transform).gameObject).gameObject;
 			body.AddComponent<GalagaEnemy>();
-			body.AddComponent<Collider2D>();
-			var stats = new MinigameGalagaProperties.EnemyStats { hp = hp, killPoints = points, moveSpeed = 6f, rotationSpeed = 8f, stopThreshold = 0.5f };
+			// The body spans its layer (its root is a plain transform): the box is the bug's size in layer units.
+			float size = tier == MinigameGalagaManager.EnemyTier.Boss ? 0.12f : 0.06f;
+			Prefabs.Box(body, size, size * 16f / 9f, false);
+			var stats = new MinigameGalagaProperties.EnemyStats { hp = hp, killPoints = points, moveSpeed = 6f, rotationSpeed = 8f, stopThreshold = 0.5f, fireChance = 0.5f };
 			return new MinigameGalagaProperties.GalagaEnemyProperties { name = name, tier = tier, prefab = root, stats = stats };
 		}
 	}
@@ -81,23 +83,36 @@ namespace Host
 	{
 		public static GameObject GalagaShip()
 		{
+			// A rect of 6% x 10% of the gameplay layer; it fires from the middle of its right edge.
 			GameObject go = Prefab("GalagaShip");
+			go.transform.localScale = new Vector3(0.06f, 0.1f, 1f);
 			go.AddComponent<Gfx2DRect>();
 			Sprite(go);
-			go.AddComponent<Collider2D>();
+			Box(go, 1f, 1f, true);
 			var ship = go.AddComponent<MinigameGalagaPlayer>();
 			ship.upgradeTrail = Obj("UpgradeTrail", go.transform);
 			ship.shootPosition = Obj("ShootPosition", go.transform).transform;
+			ship.shootPosition.localPosition = new Vector3(1f, 0.5f, 0f);
 			return go;
 		}
 
 		public static GameObject GalagaBullet(string name)
 		{
 			GameObject go = Prefab(name);
+			go.transform.localScale = new Vector3(0.02f, 0.01f, 1f);
 			go.AddComponent<Gfx2DRect>();
 			go.AddComponent<MinigameGalagaProjectile>();
-			go.AddComponent<Collider2D>();
+			Box(go, 1f, 1f, true);
 			return go;
+		}
+
+		/// <summary>A trigger box of the size in the object's space, around its origin or (for a rect, whose origin is its corner) its middle.</summary>
+		internal static void Box(GameObject go, float width, float height, bool rect)
+		{
+			var box = go.AddComponent<BoxCollider2D>();
+			box.isTrigger = true;
+			box.size = new Vector2(width, height);
+			if (rect) box.offset = new Vector2(width / 2f, height / 2f);
 		}
 
 		/// <summary>
@@ -122,15 +137,52 @@ namespace Host
 			manager.gameplayLayer = Rect<MinigameGalagaInputReceiver>("GameplayLayer", content).Rect2D;
 			Transform layer = manager.gameplayLayer.transform;
 			manager.playerSpawn = Rect<Gfx2DRect>("PlayerSpawn", layer);
+			manager.playerSpawn.transform.localPosition = new Vector3(0f, 0.45f, 0f);
 			manager.viewRect = Rect<Gfx2DRect>("View", layer);
 			manager.spawnPoints.Add(Point("SpawnPoint", layer, 1.1f, 0.5f));
 			var path = Obj("Path", layer).AddComponent<GalagaPath>();
-			path.path.Add(Point("Point", path.transform, 0.7f, 0.8f));
-			path.path.Add(Point("Point", path.transform, 0.4f, 0.3f));
+			path.path.Add(Point("Point", path.transform, 0.8f, 0.5f));
+			path.path.Add(Point("Point", path.transform, 0.5f, 0.5f));
 			manager.generatedPaths.Add(path);
+			Decor(layer);
 			manager.uiVertical = GalagaUi("Vertical", content, manager);
 			manager.uiHorizontal = GalagaUi("Horizontal", content, manager);
 			return window;
+		}
+
+		/// <summary>
+		/// The parallax decor: three layers of sprites spawned at a point off the right edge, across its height, drifting
+		/// left (speeds in world units a second) and removed once past the left edge (distance from the spawn point, in
+		/// layer units, at any height).
+		/// </summary>
+		static void Decor(Transform layer)
+		{
+			var decor = Obj("Decor", layer).AddComponent<MinigameRandomBGObjects>();
+			Transform t = decor.transform;
+			decor.backgroundLayer = Obj("Background", t).transform;
+			decor.centerLayer = Obj("Center", t).transform;
+			decor.forgroundLayer = Obj("Foreground", t).transform;
+			decor.spawnLocation = Point("DecorSpawn", t, 1.1f, 0f);
+			decor.orientation = MinigameRandomBGObjects.moveOrientation.Horizontal;
+			decor.spawnWidth = 1f;
+			decor.maxMoveDistance = 1.7f;
+			decor.backgroundLayerSpeed = -1f;
+			decor.centerLayerSpeed = -2f;
+			decor.forgroundLayerSpeed = -4f;
+			decor.spawnBGInterval = 3f;
+			decor.spawnCGInterval = 2f;
+			decor.spawnFGInterval = 1f;
+			decor.backgroundLayerObject.Add(DecorSprite("Star"));
+			decor.backgroundLayerObject.Add(DecorSprite("Planet"));
+			decor.centerLayerObject.Add(DecorSprite("Cloud"));
+			decor.forgroundLayerObject.Add(DecorSprite("Rock"));
+		}
+
+		static GameObject DecorSprite(string name)
+		{
+			GameObject go = Prefab("GalagaDecor" + name);
+			go.AddComponent<SpriteRenderer>().sprite = data.blankSprite;
+			return go;
 		}
 
 		static Transform Point(string name, Transform parent, float x, float y)
@@ -149,8 +201,14 @@ namespace Host
 			ui.remainingTime = Text("Time", t);
 			ui.score = Text("Score", t);
 			ui.playerHP = List<Gfx2DListCtrl>("Lives", t);
+			// The strip along the top left, above the gameplay layer's input.
+			ui.playerHP.transform.localScale = new Vector3(0.2f, 0.08f, 1f);
+			ui.playerHP.transform.localPosition = new Vector3(0.02f, 0.9f, 0f);
 			ui.pauseWindow = Rect<Gfx2DRect>("PauseWindow", t);
 			ui.pauseMesage = Text("Message", ui.pauseWindow.transform);
+			// Resume: the button's call passes false, as the inspector's static argument would.
+			Gfx2DButtonFast resume = Button("Resume", ui.pauseWindow.transform, null, null);
+			PersistentCalls.Add(resume.gameObject, resume, "onClick", manager, "SetPause", false);
 			ui.scoreWindow = Rect<Gfx2DRect>("ScoreWindow", t);
 			ui.rewardScore = Text("Score", ui.scoreWindow.transform);
 			ui.rewardList = List<Gfx2DListCtrl>("Rewards", ui.scoreWindow.transform);

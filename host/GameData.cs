@@ -55,6 +55,7 @@ namespace Host
 			d.MakeMissionData();
 			d.MakeAttractionData();
 			d.MakeOrderData();
+			d.MakeMinigameData();
 			return d;
 		}
 

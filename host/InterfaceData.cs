@@ -166,6 +166,11 @@ namespace Host
 			content.disableWinFrame = true;
 			content.widget = Rect<MinigameGaugeWidget>("Gauge", content.transform);
 			content.cursorHighlight = Sprite(Rect<Gfx2DRect>("CursorHighlight", content.transform).gameObject);
+			// The highlight's pulse clip scores the cursor twice a second; a tap anywhere on the window pushes it up.
+			content.cursorHighlight.gameObject.AddComponent<MinigameCursorHighlight>().windowContent = content;
+			var beat = content.cursorHighlight.gameObject.AddComponent<LoopClip>();
+			beat.eventName = "OnAnimationEvent";
+			Button("Tap", content.transform, content, "OnAction");
 			return content;
 		}
 
@@ -262,7 +267,8 @@ namespace Host
 
 	/// <summary>
 	/// Stands in for Unity's persistent calls (the inspector's event entries): on each instance, the event of source calls
-	/// target's method, with the event's bool when it has one. The references point into the instance, as Unity's do.
+	/// target's method, with the event's bool when it has one, or a fixed bool (a static argument) when the call names one.
+	/// The references point into the instance, as Unity's do.
 	/// </summary>
 	public class PersistentCalls : MonoBehaviour
 	{
@@ -271,6 +277,7 @@ namespace Host
 		{
 			public UnityEngine.Object source, target;
 			public string eventName, method;
+			public bool hasArgument, argument;
 		}
 
 		public List<Call> calls;
@@ -279,6 +286,14 @@ namespace Host
 		{
 			PersistentCalls pc = go.GetComponent<PersistentCalls>() ?? go.AddComponent<PersistentCalls>();
 			pc.calls.Add(new Call { source = source, eventName = eventName, target = target, method = method });
+		}
+
+		public static void Add(GameObject go, UnityEngine.Object source, string eventName, UnityEngine.Object target, string method, bool argument)
+		{
+			Add(go, source, eventName, target, method);
+			Call call = go.GetComponent<PersistentCalls>().calls[^1];
+			call.hasArgument = true;
+			call.argument = argument;
 		}
 
 		void Awake()
@@ -291,6 +306,12 @@ namespace Host
 				{
 					MethodInfo m = target.GetType().GetMethod(call.method, new[] { typeof(bool) });
 					boolEvent.AddListener(b => m.Invoke(target, new object[] { b }));
+				}
+				else if (call.hasArgument)
+				{
+					MethodInfo m = target.GetType().GetMethod(call.method, new[] { typeof(bool) });
+					bool argument = call.argument;
+					((UnityEvent)ev).AddListener(() => m.Invoke(target, new object[] { argument }));
 				}
 				else
 				{

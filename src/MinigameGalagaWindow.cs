@@ -42,7 +42,7 @@ public class MinigameGalagaWindow : MinigameWindow
   {
     if ((Object) this.manager == (Object) null)
       return;
-    // Always pauses regardless of the argument; does nothing before OnOpen has found the manager.
-    this.manager.SetPause(true);
+    // Does nothing before OnOpen has found the manager.
+    this.manager.SetPause(pause);
   }
 }

@@ -18,6 +18,14 @@ static class Galaga
 		return MinigameGalagaManager.galagaInstance;
 	}
 
+	/// <summary>A finger put on (or lifted from) the middle of the rect, through the input manager, and a frame.</summary>
+	public static void Press(Gfx2DRect rect, bool down)
+	{
+		Input.mousePosition = rect.GetScreenRect().center;
+		Input.SetMouseButton(0, down);
+		ParkWorld.Frames(1);
+	}
+
 	/// <summary>A touch on the gameplay layer, as the input manager hands it to the layer's receiver.</summary>
 	public static void Touch(MinigameGalagaManager game)
 	{
@@ -49,6 +57,8 @@ static class Galaga
 		GameSetup.data.galaga.playerLives = 1;
 		MinigameGalagaManager game = Launch();
 		Touch(game);
+		// The ship holds its fire, so no shot scores.
+		game.playerFireing = false;
 		FramesUntil(() => !game.IsInvincible() && Flying(game).Length > 0);
 		Trigger(game.playerShip, Flying(game)[0]);
 		return game;
@@ -62,54 +72,56 @@ public class GalagaTests
 	// --- The job ---
 
 	[Fact]
-	public void GalagaRoundFromTheArcadeSpawnsBugsAlongThePathScoresHitsAndStoresTheRewardOnCollect()
+	public void GalagaRoundScoresRealHitsLosesALifeCatchesAPowerUpPausesAndResumesByClicks()
+	{
+		using (new ParkWorld())
+		{
+			GameSetup.data.galaga.firstPowerUpAfter = 0.5f;
+			MinigameGalagaManager game = Galaga.Launch();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Assert.Equal(90, Builder.Coins);
+			// The player holds a finger on the play area: the round starts and the ship keeps firing.
+			Galaga.Press(game.gameplayLayer, true);
+			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
+			Galaga.FramesUntil(() => ui.score.text != "0", 300);
+			Galaga.FramesUntil(() => ui.playerHP.itemList.Count < 2, 300);
+			Galaga.FramesUntil(() => ui.powerup.gameObject.activeSelf, 300);
+			Galaga.Press(game.gameplayLayer, false);
+
+			// To the background and back: paused, then running again; paused again, the pause window's button resumes.
+			FrameDriver.SendApplicationPause(true);
+			Assert.True(game.paused);
+			Assert.True(ui.pauseWindow.gameObject.activeSelf);
+			string time = ui.remainingTime.text;
+			ParkWorld.Frames(60);
+			Assert.Equal(time, ui.remainingTime.text);
+			FrameDriver.SendApplicationPause(false);
+			Assert.False(game.paused);
+			FrameDriver.SendApplicationPause(true);
+			Galaga.Press(Ui.Button(ui.pauseWindow, "Resume").Rect2D, true);
+			Galaga.Press(Ui.Button(ui.pauseWindow, "Resume").Rect2D, false);
+			Assert.False(game.paused);
+			Assert.False(ui.pauseWindow.gameObject.activeSelf);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void DecorScrollsLeftAcrossThePlayAndIsRemovedOncePastIt()
 	{
 		using (new ParkWorld())
 		{
 			MinigameGalagaManager game = Galaga.Launch();
-			MinigameGalagaManager.UI ui = Galaga.Hud(game);
-			Assert.Equal(90, Builder.Coins);
-			Assert.True(game.gameObject.activeInHierarchy);
-			Assert.True(ui.startMessage.gameObject.activeSelf);
-			Assert.Equal(2, ui.playerHP.itemList.Count);
-
-			Galaga.Touch(game);
-			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
-			Assert.False(ui.startMessage.gameObject.activeSelf);
-			Assert.False(MainGameObject.Instance.gameplayCamera.gameObject.activeSelf);
-			ParkWorld.Frames(15);
-			GalagaEnemy[] wave = Galaga.Flying(game);
-			Assert.Equal(3, wave.Length);
-			Vector2 target = game.generatedPaths[0].GetPath()[0];
-			float before = Vector2.Distance(wave[0].transform.parent.position, target);
-			ParkWorld.Frames(5);
-			Assert.True(Vector2.Distance(wave[0].transform.parent.position, target) < before);
-
-			foreach (GalagaEnemy bug in wave) bug.Hit();
-			Assert.Empty(Galaga.Flying(game));
-			Assert.Equal("30", ui.score.text);
-
-			// The time runs out, the bugs still flying leave and the boss comes; two hits bring it down.
-			Galaga.FramesUntil(() => ui.bossHp.gameObject.activeSelf);
-			GalagaEnemy boss = Galaga.Flying(game).Last();
-			boss.Hit();
-			boss.Hit();
-			Assert.False(ui.bossHp.gameObject.activeSelf);
-			Assert.Equal("55", ui.score.text);
-			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
-			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
-			Assert.Equal("55", ui.rewardScore.text);
-			Assert.Single(ui.rewardList.itemList);
-
-			// Above the top limit: the top reward.
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
-			Assert.Equal(110, Builder.Coins);
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
-			Assert.Equal(110, Builder.Coins);
-			ParkWorld.Frames(10);
-			Assert.True(ui.newGameWindow.gameObject.activeSelf);
-			Assert.Equal("110", ui.tokensAmount.costValue.text);
-			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+			Transform decor = game.GetComponentInChildren<MinigameRandomBGObjects>().transform;
+			ParkWorld.Frames(1);
+			SpriteRenderer first = decor.GetComponentsInChildren<SpriteRenderer>().First(s => s.transform.parent.name == "Foreground");
+			float x = first.transform.localPosition.x;
+			ParkWorld.Frames(30);
+			Assert.True(first.transform.localPosition.x < x);
+			// Removed only once past the left edge (x 0 of the play area).
+			Galaga.FramesUntil(() => { if (first != null) x = first.transform.localPosition.x; return first == null; }, 300);
+			Assert.InRange(x, -0.7f, 0f);
+			Assert.True(decor.GetComponentsInChildren<SpriteRenderer>().Length > 3);
 		}
 	}
 
@@ -167,6 +179,7 @@ public class GalagaTests
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
 			Assert.Empty(ui.playerHP.itemList);
 			Galaga.Touch(game);
+			game.playerFireing = false;
 			Galaga.FramesUntil(() => game.playerShip != null && game.playerShip.gameObject.activeSelf && Galaga.Flying(game).Length > 0);
 			GalagaEnemy bug = Galaga.Flying(game)[0];
 			Galaga.Trigger(game.playerShip, bug);

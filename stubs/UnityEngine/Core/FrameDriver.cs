@@ -13,7 +13,7 @@ namespace UnityEngine
 		/// <summary>Time step of each frame, in seconds.</summary>
 		public static float deltaTime = DefaultDeltaTime;
 
-		/// <summary>One frame: scene loads, pending Starts, FixedUpdate, Update, coroutines, LateUpdate,
+		/// <summary>One frame: scene loads, pending Starts, FixedUpdate, the 2D trigger contacts, Update, coroutines, LateUpdate,
 		/// end-of-frame coroutines, then the objects destroyed during the frame.</summary>
 		public static void RunFrame()
 		{
@@ -25,6 +25,7 @@ namespace UnityEngine
 				SceneManager.ProcessPending();
 				Lifecycle.RunStarts();
 				Lifecycle.RunUpdate(m => m.FixedUpdate);
+				Physics2DStep.Run();
 				Lifecycle.RunUpdate(m => m.Update);
 				CoroutineRunner.Step(false);
 				Lifecycle.RunUpdate(m => m.LateUpdate);

@@ -11,7 +11,7 @@ namespace UnityEngine
 	internal sealed class Messages
 	{
 		internal MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy,
-			OnApplicationPause, OnApplicationFocus, OnTransformParentChanged;
+			OnApplicationPause, OnApplicationFocus, OnTransformParentChanged, OnTriggerEnter2D;
 		internal bool HasFrameMessage { get { return Update != null || FixedUpdate != null || LateUpdate != null; } }
 
 		static readonly Dictionary<Type, Messages> s_cache = new Dictionary<Type, Messages>();
@@ -28,6 +28,7 @@ namespace UnityEngine
 				OnApplicationPause = Lifecycle.FindMethod(t, "OnApplicationPause", 1),
 				OnApplicationFocus = Lifecycle.FindMethod(t, "OnApplicationFocus", 1),
 				OnTransformParentChanged = Lifecycle.FindMethod(t, "OnTransformParentChanged", 0),
+				OnTriggerEnter2D = Lifecycle.FindMethod(t, "OnTriggerEnter2D", 1),
 			};
 			s_cache[t] = m;
 			return m;
@@ -76,6 +77,7 @@ namespace UnityEngine
 		internal static void Register(Component c)
 		{
 			if (Messages.Of(c.GetType()).HasFrameMessage) s_frameComponents.Add(c);
+			if (c is Collider2D collider) Physics2DStep.s_colliders.Add(collider);
 		}
 
 		// --- Activation ---
@@ -262,6 +264,7 @@ namespace UnityEngine
 			s_frameComponents.Clear();
 			s_pendingStarts.Clear();
 			s_pendingDestroys.Clear();
+			Physics2DStep.Clear();
 		}
 	}
 }
