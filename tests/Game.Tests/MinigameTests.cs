@@ -4,6 +4,7 @@ using System.Linq;
 using DorlaBex.MiniGames.Prepelix;
 using DorlaBex.MiniGames.Utils;
 using UnityEngine;
+using Host;
 using Xunit;
 
 /// <summary>
@@ -201,8 +202,61 @@ public class GaugeWorld
 	}
 }
 
+/// <summary>The minigames launched from their buildings in the park.</summary>
+static class Minigames
+{
+	/// <summary>Taps the building, accepts the game in the minigame box and lets the window open: its content.</summary>
+	public static T Launch<T>(BuildingAsset building) where T : Gfx2DWindowContent
+	{
+		BuildingManager.Instance.TapOnBuilding(ParkWorld.Place(building, 3, 1));
+		Ui.GameBox.content.acceptButton.OnPressButton();
+		Ui.Clips();
+		return (T)Ui.Window.GetContent();
+	}
+}
+
 public class MinigameTests
 {
+	[Fact]
+	public void GaugeRoundFromTheArcadeScoresTapsOnTheBeatAndStoresItsReward()
+	{
+		using (new ParkWorld())
+		{
+			var gauge = Minigames.Launch<MinigamePacmanWindowContent>(GameSetup.data.arcade);
+			Assert.Equal(90, Builder.Coins);
+			Gfx2DButtonFast tap = Ui.Button(gauge, "Tap");
+			int frames = 0;
+			while (Builder.Coins == 90 && frames++ < 200)
+			{
+				// The window's button as a click would press it (clicks on the UI canvas wait for its camera fix on main).
+				tap.OnPressButton();
+				ParkWorld.Frames(4);
+			}
+			Assert.True(gauge.widget.score > 0 && gauge.widget.cursorPos > 0f);
+			Assert.Equal(90 + gauge.widget.score / 10, Builder.Coins);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void PrepelixFromItsBuildingScoresATappedCreatureAndEndsAtItsTime()
+	{
+		using (new ParkWorld())
+		{
+			var prepelix = Minigames.Launch<MinigamePrepelixWndContent>(GameSetup.data.prepelixHouse);
+			Assert.Equal(90, Builder.Coins);
+			var calls = prepelix.GetComponent<PrepelixCalls>();
+			Galaga.FramesUntil(() => prepelix.GetComponentInChildren<DynamicAgent>() != null, 60);
+			ParkWorld.Frames(10);
+			// The creature's receiver as a click reaches it (clicks on the UI canvas wait for its camera fix on main).
+			prepelix.GetComponentInChildren<DynamicAgent>().GetComponentInChildren<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
+			Assert.Equal("10", calls.scoreText.text);
+			Galaga.FramesUntil(() => !GameManager.Instance.IsGameActve, 400);
+			Assert.Equal("0s", calls.timerText.text);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
 	[Fact]
 	public void PrepelixRoundSpawnsAgentsScoresAHitTimesTheSpawnerMultiplierAndStopsAtItsTime()
 	{
