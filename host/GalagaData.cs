@@ -29,10 +29,10 @@ namespace Host
 			galaga.minigameDuration = 4f;
 			galaga.enemiesInWave = 3;
 			galaga.bossLifetime = 10f;
-			// Speeds in world units a second (the screen is about 18 wide).
-			galaga.enemyProjectileSpeed = 8f;
-			galaga.powerUpSpeed = 3f;
-			galaga.playerStats.playerBulletSpeed = 12f;
+			// Speeds in world units a second (the UI camera shows the canvas 1280 wide).
+			galaga.enemyProjectileSpeed = 576f;
+			galaga.powerUpSpeed = 216f;
+			galaga.playerStats.playerBulletSpeed = 864f;
 			galaga.defaultReward = new ProductAmount(coins, 1);
 			foreach (int[] level in new[] { new[] { 10, 5 }, new[] { 30, 10 }, new[] { 50, 20 } })
 				galaga.rewards.Add(new MinigameProperties.RewardLevels { scoreLimit = level[0], reward = new List<ProductAmount> { new ProductAmount(coins, level[1]) } });
@@ -74,7 +74,7 @@ namespace Host
 			// The body spans its layer (its root is a plain transform): the box is the bug's size in layer units.
 			float size = tier == MinigameGalagaManager.EnemyTier.Boss ? 0.12f : 0.06f;
 			Prefabs.Box(body, size, size * 16f / 9f, false);
-			var stats = new MinigameGalagaProperties.EnemyStats { hp = hp, killPoints = points, moveSpeed = 6f, rotationSpeed = 8f, stopThreshold = 0.5f, fireChance = 0.5f };
+			var stats = new MinigameGalagaProperties.EnemyStats { hp = hp, killPoints = points, moveSpeed = 432f, rotationSpeed = 8f, stopThreshold = 36f, fireChance = 0.5f };
 			return new MinigameGalagaProperties.GalagaEnemyProperties { name = name, tier = tier, prefab = root, stats = stats };
 		}
 	}
@@ -166,9 +166,9 @@ namespace Host
 			decor.orientation = MinigameRandomBGObjects.moveOrientation.Horizontal;
 			decor.spawnWidth = 1f;
 			decor.maxMoveDistance = 1.7f;
-			decor.backgroundLayerSpeed = -1f;
-			decor.centerLayerSpeed = -2f;
-			decor.forgroundLayerSpeed = -4f;
+			decor.backgroundLayerSpeed = -72f;
+			decor.centerLayerSpeed = -144f;
+			decor.forgroundLayerSpeed = -288f;
 			decor.spawnBGInterval = 3f;
 			decor.spawnCGInterval = 2f;
 			decor.spawnFGInterval = 1f;

@@ -1765,7 +1765,7 @@ public class QuestManager : MonoBehaviour
 
 	private void RemoveCurrentGuest()
 	{
-        if (currentSideQuestIdx > 0 && currentSideQuestIdx < specialGuestList.Count)
+        if (currentSideQuestIdx >= 0 && currentSideQuestIdx < specialGuestList.Count)
         {
             specialGuestList[currentSideQuestIdx].DisposeBuildingPlate();
             specialGuestList.RemoveAt(currentSideQuestIdx);
@@ -2004,6 +2004,7 @@ public class QuestManager : MonoBehaviour
 		{
 			RefreshSideQuests();
 		}
+		CharacterManager.Instance.UpdateSpecialGuestList(specialGuestList, GetActiveSideQuestCount());
 	}
 
     public SideQuestData GetCurrentSideQuest()
