@@ -98,8 +98,7 @@ public class GalagaTests
 			FrameDriver.SendApplicationPause(false);
 			Assert.False(game.paused);
 			FrameDriver.SendApplicationPause(true);
-			Galaga.Press(Ui.Button(ui.pauseWindow, "Resume").Rect2D, true);
-			Galaga.Press(Ui.Button(ui.pauseWindow, "Resume").Rect2D, false);
+			Clicks.On(Ui.Button(ui.pauseWindow, "Resume").Rect2D);
 			Assert.False(game.paused);
 			Assert.False(ui.pauseWindow.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);

@@ -209,7 +209,7 @@ static class Minigames
 	public static T Launch<T>(BuildingAsset building) where T : Gfx2DWindowContent
 	{
 		BuildingManager.Instance.TapOnBuilding(ParkWorld.Place(building, 3, 1));
-		Ui.GameBox.content.acceptButton.OnPressButton();
+		Clicks.On(Ui.GameBox.content.acceptButton.Rect2D);
 		Ui.Clips();
 		return (T)Ui.Window.GetContent();
 	}
@@ -228,9 +228,7 @@ public class MinigameTests
 			int frames = 0;
 			while (Builder.Coins == 90 && frames++ < 200)
 			{
-				// The window's button as a click would press it (clicks on the UI canvas wait for its camera fix on main).
-				tap.OnPressButton();
-				ParkWorld.Frames(4);
+				Clicks.On(tap.Rect2D);
 			}
 			Assert.True(gauge.widget.score > 0 && gauge.widget.cursorPos > 0f);
 			Assert.Equal(90 + gauge.widget.score / 10, Builder.Coins);
@@ -248,7 +246,8 @@ public class MinigameTests
 			var calls = prepelix.GetComponent<PrepelixCalls>();
 			Galaga.FramesUntil(() => prepelix.GetComponentInChildren<DynamicAgent>() != null, 60);
 			ParkWorld.Frames(10);
-			// The creature's receiver as a click reaches it (clicks on the UI canvas wait for its camera fix on main).
+			// The creature's receiver as a click would reach it: its rect, under the agent's plain visual parent, finds no
+			// canvas to be hit-tested on (open, see the report of issue 20).
 			prepelix.GetComponentInChildren<DynamicAgent>().GetComponentInChildren<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
 			Assert.Equal("10", calls.scoreText.text);
 			Galaga.FramesUntil(() => !GameManager.Instance.IsGameActve, 400);
