@@ -1,7 +1,8 @@
 // The engine's part for the first tutorial's placement step and the storyboard before it (with the tutorial only): a
 // plot (a placeholder on the expansion layer, shipped in the starter park with a later step's plot) whose cells the tutorial's stand may be
-// dropped on, the stand (a tutorial building whose footprint takes the tutorial placement rule), the tutorial event
-// that hides the page until the stand stands on the plot, and three storyboard scenes the player taps through.
+// dropped on, the stand (a tutorial building on the expansion layer whose footprint takes the tutorial placement rule, and
+// whose acceptance launches its own tutorial from the manager's item template: a tap on it), the tutorial event that hides
+// the page until the stand stands on the plot, and three storyboard scenes the player taps through.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -10,10 +11,12 @@ namespace Host
 {
 	public partial class GameData
 	{
-		public const string PlotTutorialId = "plot_1", LaterPlotTutorialId = "plot_2", StandTutorialId = "stand_1", PlaceStandEvent = "place_stand";
+		public const string PlotTutorialId = "plot_1", LaterPlotTutorialId = "plot_2", StandTutorialId = "stand_1", PlaceStandEvent = "place_stand",
+			StandItemId = "stand_item";
 		public const int StandCost = 10;
 
 		public BuildingAsset tutorialPlot, laterTutorialPlot, tutorialStand;
+		public TutorialAsset standTutorial;
 		public BuildingCategory plotCategory, tutorialCategory;
 
 		static BuildingComponentAsset_Tutorial TutorialBuilding(string id, string tutorialBuildingId)
@@ -29,6 +32,8 @@ namespace Host
 			if (introTutorial == null) return;
 			AddValues(globalValues.tutorialBuildingEnumData, PlotTutorialId, LaterPlotTutorialId, StandTutorialId);
 			AddValues(globalValues.tutorialEventEnumData, PlaceStandEvent);
+			AddValues(globalValues.tutorialItemIdEnumData, StandItemId);
+			AddValues(globalValues.tutorialAssetIdEnumData, "stand");
 
 			tutorialPlot = Building("plot", 2, 2, TutorialBuilding("plot_tutorial", PlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot_placeholder"));
 			tutorialPlot.buildingLayer = BuildingLayer.expansion;
@@ -36,8 +41,12 @@ namespace Host
 			laterTutorialPlot = Building("plot2", 2, 2, TutorialBuilding("plot2_tutorial", LaterPlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot2_placeholder"));
 			laterTutorialPlot.buildingLayer = BuildingLayer.expansion;
 			plotCategory = Category("plots", false, tutorialPlot, laterTutorialPlot);
-			tutorialStand = Building("stand", 2, 2, InstantBuild("stand", StandCost, coins), TutorialBuilding("stand_tutorial", StandTutorialId));
+			BuildingComponentAsset_Tutorial standTutorialBuilding = TutorialBuilding("stand_tutorial", StandTutorialId);
+			tutorialStand = Building("stand", 2, 2, InstantBuild("stand", StandCost, coins), standTutorialBuilding);
 			tutorialStand.model.placementMesh.defaultRule = new SubclassPropertyPlacementRule { Value = "PlacementRule_TutorialPlacement" };
+			// A tutorial building, as the rule reads the cells' tutorial objects on the expansion layer: accepted on the plot it
+			// takes the plot's cells there (the plot stays in the park under it), so a tap there finds the stand.
+			tutorialStand.buildingLayer = BuildingLayer.expansion;
 			tutorialCategory = Category("tutorial", true, tutorialStand);
 			builderAsset.categoryList.Add(plotCategory);
 			builderAsset.categoryList.Add(tutorialCategory);
@@ -49,6 +58,16 @@ namespace Host
 			tutorial.buildingPlacementPlaceHolderID = new TutorialBuildingIdEnum { Value = PlotTutorialId };
 			tutorial.tutorialEvents.Add(new TutorialManager.TutorialEventData
 				{ eventId = new TutorialEventIdEnum { Value = PlaceStandEvent }, trigger = TutorialManager.TriggerEnum.buildingCorrectPlacement, suspend = true });
+
+			// Accepting the stand launches its own tutorial (an item made from the manager's template): a tap on the stand.
+			standTutorial = Asset<TutorialAsset>("stand");
+			standTutorial.id.Value = "stand";
+			TutorialAsset.TutorialPage tapStand = Page("Tap your stand", TutorialAsset.InputType.selectBuilding, null);
+			tapStand.buildingId.Value = StandTutorialId;
+			standTutorial.pageList.Add(tapStand);
+			standTutorialBuilding.TutorialItems.Add(new TutorialItemHelper
+				{ OnEvent = BuildingComponentEvent.ON_ACCEPT, turorialItemId = new TutorialItemIdEnum { Value = StandItemId }, asset = standTutorial });
+			tutorial.TutorialTemplate = Prefab("TutorialItem").AddComponent<TutorialItem>();
 
 			Prefabs.StoryboardScenes(mainDlcAsset.storyboard, "Long ago, this valley was empty.", "Then came a dreamer with a plan.", "Your park starts today!");
 		}

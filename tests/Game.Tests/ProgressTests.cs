@@ -24,13 +24,8 @@ static class Progress
 		BuildingManager.Instance.TapOnBuilding(farm);
 	}
 
-	/// <summary>A tap on the tutorial overlay, as the input manager hands it to the widget's receiver.</summary>
-	public static void TapTutorial()
-	{
-		var receiver = MainGameObject.Instance.tutorialWidget.GetComponent<TutorialInputReceiver>();
-		receiver.OnReceiveInput(new Gfx2DInputManager.InputChannel(), Vector2.zero, Gfx2DInputTypeEnum.click);
-		ParkWorld.Frames(2);
-	}
+	/// <summary>A click on the middle of the screen, which the tutorial overlay takes while it is shown.</summary>
+	public static void TapTutorial() { Clicks.At(new Vector2(Screen.width / 2, Screen.height / 2)); }
 
 	/// <summary>The player closes the level-up window once it has opened; the window's clips play out.</summary>
 	public static void CloseLevelUp()
@@ -249,13 +244,24 @@ public class ProgressTests
 				Assert.False(stand.IsBuilding());
 				Assert.Equal(4, Progress.Stage);
 				Progress.TapTutorial();
+
+				// The stand's own tutorial follows: a tap on the grass beside it does not move it on, a tap on
+				// the stand (which took the plot's cells) ends it.
+				ParkWorld.Frames(30);
+				Assert.True(TutorialManager.HasActiveTutorial());
+				Assert.Equal(0, Progress.Stage);
+				Clicks.OnWorld(Builder.Map.LocalToWorld(new Vector2(0.5f, 2.5f)));
+				Assert.True(TutorialManager.HasActiveTutorial());
+				Clicks.OnWorld(Builder.Map.LocalToWorld(new Vector2(1.5f, 2.5f)));
 				Assert.False(TutorialManager.HasActiveTutorial());
+				Assert.Same(stand, Builder.Buildings.GetBuildingAtCanvasPos(Builder.CellPoint(7, 6)));
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
 
 				world.Restart();
 				ParkWorld.Frames(120);
 				Assert.False(TutorialManager.HasActiveTutorial());
 				Assert.Equal(new Vector3(1, 0, 2), Builder.Buildings.buildingList.Single(b => b.buildingAsset == D.tutorialStand).transform.localPosition);
+				Assert.Same(Builder.Buildings.buildingList.Single(b => b.buildingAsset == D.tutorialStand), Builder.Buildings.GetBuildingAtCanvasPos(Builder.CellPoint(6, 5)));
 				Assert.Equal(0, ParkWorld.ExceptionsLogged);
 			}
 		}
