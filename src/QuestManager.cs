@@ -1876,13 +1876,14 @@ public class QuestManager : MonoBehaviour
 		} 
 
 		var idx = m_completableQuests.FindIndex( x => x.questId == quest.questId);
-		// FindIndex returns -1 for a quest that is not completable, and indexing with -1 throws.
-		var dbdata = m_completableQuests[idx]; // assumes completable is active
-		m_completableQuests.RemoveAt(idx);
+		// A skipped quest need not be completable; it keeps the end time its event had.
+		var dbdata = idx >= 0 ? m_completableQuests[idx] : new DbQuestData(quest.questId, endTime);
+		m_completableQuests.RemoveAll( x => x.questId == quest.questId);
 		// obsoleted quests will be handled some other day
 		m_storyLineQuests.RemoveAll( x => x.questAsset.questId == quest.questId);
 
-		// Follow-up quests inherit the end time stored when the quest became completable.
+		// Follow-up quests inherit the end time stored when the quest became completable, or,
+		// skipped, the one of its event.
 		UnlockNextQuests(quest, dbdata.endTime);
 
 		if (quest.category == QuestCategoryEnum.character)

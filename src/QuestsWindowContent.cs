@@ -115,7 +115,7 @@ public class QuestsWindowContent : NWPWindowContent
 	{
 		// Quest status is refreshed first, because the new and completable lists read below depend
 		// on it.
-		QuestManager.Instance.RefreshQuestStatus();
+		QuestManager.Instance.RefreshQuestStatusImpl();
 
 		questList.Clear();
 

@@ -41,6 +41,28 @@ static class Progress
 	}
 
 	public static int Stage { get { return TutorialManager.Instance.GetCurrentTutorialStage(); } }
+
+	/// <summary>The player taps the HUD's button (by name) and its window's clips play out.</summary>
+	public static T Open<T>(string button) where T : Gfx2DWindowContent
+	{
+		Tap(MainGameObject.Instance.hudObject.GetComponentsInChildren<CustomWidget>().First(b => b.name == button));
+		ParkWorld.Frames(30);
+		return Assert.IsType<T>(WindowManager.Instance.window.GetContent());
+	}
+
+	/// <summary>A click on the middle of the component's element.</summary>
+	public static void Tap(Component c) { Clicks.On(c.GetComponent<Gfx2DElement>()); }
+
+	public static QuestsWindowContent OpenQuests() { return Open<QuestsWindowContent>("QuestButton"); }
+
+	/// <summary>The quests the window lists, each with its mark.</summary>
+	public static string[] Listed(QuestsWindowContent w)
+	{
+		return w.questList.itemList.Select(i => ((QuestListItemData)i.data).asset.questId + ":" + ((QuestListItemData)i.data).mode).ToArray();
+	}
+
+	/// <summary>The farm's fruit ready to harvest (a minute passed while the game was closed).</summary>
+	public static void FarmReady(ParkWorld world) { Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0"); }
 }
 
 public class ProgressTests
@@ -91,6 +113,80 @@ public class ProgressTests
 
 			Progress.HarvestFarm(world);
 			Assert.Equal(new[] { "quest_fruit", "quest_level" }, Progress.Completable().OrderBy(x => x));
+		}
+	}
+
+	[Fact]
+	public void QuestButtonOpensTheWindowShowingTheQuestItsGoToHarvestsAndItsDeliverPaysAndOpensTheNextQuest()
+	{
+		using (var world = new ParkWorld())
+		{
+			Progress.FarmReady(world);
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Equal(new[] { "quest_fruit:availableQuest" }, Progress.Listed(w));
+			Assert.Empty(QuestManager.Instance.GetNewQuests());
+			Assert.Equal("0/5", ((ItemWithAmountListItem)w.productList.itemList[0]).amountText.text);
+			// Collect before the harvest: there is no deliver button to tap.
+			int coins = ParkWorld.Amount("coins");
+			Progress.Tap(w.deliverButton);
+			Assert.False(w.deliverButton.gameObject.activeSelf);
+			Assert.Equal(coins, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_fruit" }, Progress.StoryQuests());
+
+			// The go-to closes the window and taps the farm, which harvests.
+			Progress.Tap(w.goToButton);
+			ParkWorld.Frames(60);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+			Assert.Equal(5, ParkWorld.Amount("fruit"));
+
+			w = Progress.OpenQuests();
+			Assert.Equal(new[] { "quest_fruit:completedQuest" }, Progress.Listed(w));
+			Assert.True(w.deliverButton.gameObject.activeInHierarchy);
+			Progress.Tap(w.deliverButton);
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(w));
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(Progress.OpenQuests()));
+		}
+	}
+
+	[Fact]
+	public void SkippingAQuestNeedsItsGemsAndOnConfirmChargesThemOncePaysOnceAndOpensTheNextQuest()
+	{
+		using (var world = new ParkWorld())
+		{
+			// Too few gems: the skip asks nothing and changes nothing.
+			StorageManager.Instance.SetAmountTo(D.gems, GameData.SkipCost - 1);
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Equal("3", w.skipAmount.text);
+			Progress.Tap(w.skipButton);
+			Assert.Null(Ui.Shown);
+			Assert.Equal(new[] { "quest_fruit" }, Progress.StoryQuests());
+			Progress.Tap(Ui.Button(w, "Close"));
+			ParkWorld.Frames(30);
+
+			StorageManager.Instance.SetAmountTo(D.gems, 10);
+			int coins = ParkWorld.Amount("coins");
+			w = Progress.OpenQuests();
+			Progress.Tap(w.skipButton);
+			ParkWorld.Frames(30);
+			// The box's content is parented while the box is hidden and finds no canvas, so its answer is pressed directly.
+			Ui.Shown.buttonList.Single(b => b.name == "Yes").OnPressButton();
+			ParkWorld.Frames(30);
+			Assert.Equal(10 - GameData.SkipCost, ParkWorld.Amount("gems"));
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(w));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Equal(10 - GameData.SkipCost, ParkWorld.Amount("gems"));
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
 		}
 	}
 

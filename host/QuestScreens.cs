@@ -1,0 +1,195 @@
+// The engine's part for quests as the player meets them: the HUD's quest and event buttons (each opens its window by
+// its id, as the project's CustomWidget does), the quests window and the timed events window with their rows, the
+// event's vehicle, and the data the windows show: skip costs and a go-to on the quest line, a timed event, a Galaga
+// quest that level 2 opens and an achievement of two levels reached by harvesting.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		public const string QuestsWindowId = "quests", EventsWindowId = "events";
+		public const int SkipCost = 3;
+
+		public ProductQuestAsset fairQuest;
+		public MinigameQuestAsset galagaQuest;
+		public QuestManagerAsset.AchievementData harvestAchievement;
+
+		/// <summary>Runs after the managers and the Galaga data are made.</summary>
+		void MakeQuestData()
+		{
+			AddValues(globalValues.windowIdEnumData, QuestsWindowId, EventsWindowId);
+			foreach (SimpleQuestAsset q in new SimpleQuestAsset[] { fruitQuest, roadQuest, levelQuest })
+			{
+				q.skipCost = new ProductAmount(gems, SkipCost);
+				q.sprite = blankSprite;
+				q.description = q.questId;
+			}
+			// The harvest's go-to selects the farm.
+			fruitQuest.goToAction.Add(new GoToActions.ActionData { actionType = GoToActions.GoToActionType.SelectBuilding, targetBuildings = { farm } });
+
+			// Level 2 opens a Galaga quest: a round played, and a round ended with a star at least.
+			galagaQuest = Asset<MinigameQuestAsset>("quest_galaga");
+			galagaQuest.questId = galagaQuest.questTitle = galagaQuest.description = "quest_galaga";
+			galagaQuest.sprite = blankSprite;
+			galagaQuest.reward = new List<ProductAmount> { new ProductAmount(gems, 2) };
+			galagaQuest.skipCost = new ProductAmount(gems, SkipCost);
+			galagaQuest.eventList.Add(GalagaRounds(Statistics.EventOpType.minigamePlay, 0));
+			galagaQuest.eventList.Add(GalagaRounds(Statistics.EventOpType.minigameCollect, 1));
+			questManagerAsset.storyQuests.Add(new QuestManagerAsset.QuestTreeRoot { startQuest = galagaQuest, questTrigger = new QuestTrigger { triggerMode = QuestTrigger.TriggerMode.level, value = 2 } });
+
+			// A timed event of an hour: harvest 5 fruit while it runs.
+			fairQuest = FruitQuest("fair", new ProductAmount(gems, 4));
+			fairQuest.sprite = blankSprite;
+			fairQuest.eventDuration = 3600;
+			questManagerAsset.eventQuests.Add(fairQuest);
+
+			// An achievement: 5 fruit harvested, then 10, counted over the park's whole history.
+			harvestAchievement = new QuestManagerAsset.AchievementData { achievementId = "harvester" };
+			ProductQuestAsset second = FruitQuest("harvester_2", new ProductAmount(gems, 1));
+			var ten = new QuestAsset.LevelValue { value = 10 };
+			second.productList[0].amount = new QuestAsset.QuestValue { minValue = ten, maxValue = ten };
+			harvestAchievement.AchiLevelQuest = new List<SimpleQuestAsset> { FruitQuest("harvester_1", new ProductAmount(coins, 5)), second };
+			questManagerAsset.achievements.Add(harvestAchievement);
+
+			// The HUD's buttons (made with the HUD, before these window ids were known).
+			foreach (CustomWidget button in mainAppAsset.hudPrefab.GetComponentsInChildren<CustomWidget>(true))
+				button.customWindowId.Value = button.name == "QuestButton" ? QuestsWindowId : EventsWindowId;
+			GameObject managers = mainAppAsset.managersPrefab;
+			managers.GetComponent<QuestManager>().questsWindowId.Value = QuestsWindowId;
+			var vehicles = managers.AddComponent<VehicleController_Quest>();
+			vehicles.eventVehicles.Add(Obj("FairVehicle", managers.transform));
+			vehicles.eventVehicles[0].SetActive(false);
+			List<WindowManager.WindowData> windows = managers.GetComponent<WindowManager>().windowList;
+			windows.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = QuestsWindowId }, prefab = Prefabs.QuestsWindow() });
+			windows.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = EventsWindowId }, prefab = Prefabs.EventsWindow() });
+		}
+
+		static MinigameQuestAsset.MinigameEventData GalagaRounds(Statistics.EventOpType eventType, int stars)
+		{
+			return new MinigameQuestAsset.MinigameEventData { eventType = eventType, count = 1, starsNeeded = stars, minigameId = new MinigameIdEnum { Value = GalagaId } };
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		/// <summary>Gives the element its own area of its parent (fractions of the parent), so clicks land on it alone.</summary>
+		static T Area<T>(T c, float x, float y, float w, float h) where T : Component
+		{
+			c.transform.localPosition = new Vector3(x, y, 0f);
+			c.transform.localScale = new Vector3(w, h, 1f);
+			return c;
+		}
+
+		/// <summary>The HUD's quest button (the quest star its child) and events button, at the right edge; MakeQuestData names their windows.</summary>
+		static void QuestButtons(MainHud hud)
+		{
+			var quests = Area(Rect<CustomWidget>("QuestButton", hud.transform), 0.92f, 0.5f, 0.06f, 0.1f);
+			Sprite(quests.gameObject);
+			hud.questButtonStar.transform.SetParent(quests.transform, false);
+			var events = Area(Rect<CustomWidget>("EventsButton", hud.transform), 0.92f, 0.38f, 0.06f, 0.1f);
+			Sprite(events.gameObject);
+		}
+
+		static Gfx2DRect Layer(string name, Transform parent) { return Rect<Gfx2DRect>(name, parent); }
+
+		/// <summary>
+		/// The quests window: the quest list on the left; on the right the selected quest's description, its requirements
+		/// (one layer per kind of quest), its rewards with the deliver and skip buttons, and the go-to button.
+		/// </summary>
+		public static QuestsWindowContent QuestsWindow()
+		{
+			var content = (QuestsWindowContent)Content<QuestsWindowContent>("QuestsWindow", "Quests");
+			Transform t = content.transform;
+			content.filterWidget = Rect<QuestFilterWidget>("Filter", t);
+			content.questList = Area(List<Gfx2DListCtrl>("Quests", t), 0f, 0f, 0.3f, 0.9f);
+			var row = Template<QuestListItem>(content.questList.templateItem);
+			content.questList.templateItem = row;
+			row.questBkg = Sprite(row.gameObject);
+			row.questIconBkg = Sprite(Layer("IconBkg", row.transform).gameObject);
+			row.questIcon = Sprite(Layer("Icon", row.transform).gameObject);
+			row.questName = Text("Name", row.transform);
+			row.newIcon = Sprite(Layer("New", row.transform).gameObject);
+			row.completedIcon = Sprite(Layer("Completed", row.transform).gameObject);
+			row.failedIcon = Sprite(Layer("Failed", row.transform).gameObject);
+			row.questExirationTime = Text("Expiration", row.transform);
+			row.normalSprite = row.selectedSprite = data.blankSprite;
+			content.questNotAvailable = Text("NoQuests", t);
+			PersistentCalls.Add(content.questList.gameObject, content.questList, "onSelectionChanged", content, "OnChangeSelection");
+
+			content.detailsPanel = Area(Layer("Details", t), 0.3f, 0f, 0.7f, 0.9f);
+			Transform d = content.detailsPanel.transform;
+			content.questDescription = Text("Description", d);
+			content.questDefaultImageHolder = Layer("DefaultImage", d);
+			content.questDefaultImage = Sprite(content.questDefaultImageHolder.gameObject);
+			content.questRequirementsHolder = Layer("Requirements", d);
+			Transform r = content.questRequirementsHolder.transform;
+			content.productLayer = Layer("Products", r);
+			content.productList = List<Gfx2DListCtrlLite>("ProductList", content.productLayer.transform);
+			content.productList.templateItem = AmountRow(content.productList.templateItem);
+			content.buildingLayer = Layer("Buildings", r);
+			content.buildingList = List<Gfx2DListCtrlLite>("BuildingList", content.buildingLayer.transform);
+			var building = Template<BuildingListItem>(content.buildingList.templateItem);
+			content.buildingList.templateItem = building;
+			building.buildingIcon = Sprite(building.gameObject);
+			building.buildingCount = Text("Count", building.transform);
+			building.buildingName = Text("Name", building.transform);
+			building.checkIcon = Sprite(Layer("Check", building.transform).gameObject);
+			content.minigameLayer = Layer("Minigames", r);
+			content.minigameList = List<Gfx2DListCtrlLite>("MinigameList", content.minigameLayer.transform);
+			var game = Template<QuestMinigameListItem>(content.minigameList.templateItem);
+			content.minigameList.templateItem = game;
+			game.minigameIcon = Sprite(game.gameObject);
+			game.minigameCount = Text("Count", game.transform);
+			content.textLayer = Layer("Texts", r);
+			content.textItemList = List<Gfx2DListCtrlLite>("TextList", content.textLayer.transform);
+			content.heroLayer = Layer("Heroes", r);
+			content.heroTaskLayer = Layer("HeroTasks", r);
+
+			content.rewardLayer = Area(Layer("RewardLayer", d), 0f, 0f, 1f, 0.3f);
+			Transform rw = content.rewardLayer.transform;
+			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", rw), 0f, 0f, 0.4f, 1f);
+			content.rewardsList.templateItem = AmountRow(content.rewardsList.templateItem);
+			content.deliverButton = Area(GameButton("Deliver", rw, content, "OnCollectReward"), 0.5f, 0f, 0.2f, 1f);
+			content.skipButton = Area(GameButton("Skip", rw, content, "OnSkipQuest"), 0.75f, 0f, 0.2f, 1f);
+			content.skipCurrencyIcon = Sprite(Layer("Currency", content.skipButton.transform).gameObject);
+			content.skipAmount = Text("Amount", content.skipButton.transform);
+			content.statusLayer = Layer("Status", d);
+			content.goToButton = Area(GameButton("GoTo", d, content, "ExecuteGoToAction"), 0.75f, 0.4f, 0.2f, 0.2f);
+			content.tutorialTrigger = GameSetup.Child<TutorialItem>("TutorialTrigger", t);
+			Area(Button("Close", t, content, "OnBtnClose"), 0.9f, 0.9f, 0.1f, 0.1f);
+			return content;
+		}
+
+		/// <summary>A row of a product and its amount (a requirement or a reward).</summary>
+		static ItemWithAmountListItem AmountRow(Gfx2DListItem template)
+		{
+			var row = Template<ItemWithAmountListItem>(template);
+			row.productIcon = Sprite(row.gameObject);
+			row.amountText = Text("Amount", row.transform);
+			return row;
+		}
+
+		/// <summary>The timed events window: a row per event (its start button), the view button (the event's quests) and close.</summary>
+		public static EventWindowContent EventsWindow()
+		{
+			var content = (EventWindowContent)Content<EventWindowContent>("EventsWindow", "Events");
+			Transform t = content.transform;
+			content.questWindowId = new WindowIdEnum { Value = GameData.QuestsWindowId };
+			content.questList = Area(List<Gfx2DListCtrl>("Events", t), 0f, 0f, 0.7f, 0.9f);
+			var row = Template<EventListItem>(content.questList.templateItem);
+			content.questList.templateItem = row;
+			row.questIcon = Sprite(row.gameObject);
+			row.questTitle = Text("Title", row.transform);
+			row.duration = Text("Duration", row.transform);
+			row.status = Text("Status", row.transform);
+			row.startTimestamp = Text("End", row.transform);
+			row.startButton = Area(Button("Start", row.transform, row, "OnStart"), 0.8f, 0f, 0.2f, 1f);
+			Area(Button("View", t, content, "ViewQuests"), 0.75f, 0.4f, 0.2f, 0.2f);
+			Area(Button("Close", t, content, "OnCloseWindow"), 0.9f, 0.9f, 0.1f, 0.1f);
+			return content;
+		}
+	}
+}
