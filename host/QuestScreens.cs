@@ -57,6 +57,8 @@ namespace Host
 			// The HUD's buttons (made with the HUD, before these window ids were known).
 			foreach (CustomWidget button in mainAppAsset.hudPrefab.GetComponentsInChildren<CustomWidget>(true))
 				button.customWindowId.Value = button.name == "QuestButton" ? QuestsWindowId : EventsWindowId;
+			// The Galaga HUD's close clip, which hides it (else, closed, it stays in front of the park's HUD).
+			galaga.hudPrefab.gameObject.AddComponent<HudCloseClip>();
 			GameObject managers = mainAppAsset.managersPrefab;
 			managers.GetComponent<QuestManager>().questsWindowId.Value = QuestsWindowId;
 			var vehicles = managers.AddComponent<VehicleController_Quest>();
@@ -190,6 +192,15 @@ namespace Host
 			Area(Button("View", t, content, "ViewQuests"), 0.75f, 0.4f, 0.2f, 0.2f);
 			Area(Button("Close", t, content, "OnCloseWindow"), 0.9f, 0.9f, 0.1f, 0.1f);
 			return content;
+		}
+	}
+
+	/// <summary>Stands in for a building HUD's close clip: at its end the HUD is hidden, until it is opened again.</summary>
+	public class HudCloseClip : MonoBehaviour
+	{
+		void Awake()
+		{
+			GetComponent<BuildingHud>().closeEvent.AddListener(() => gameObject.SetActive(false));
 		}
 	}
 }

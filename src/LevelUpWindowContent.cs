@@ -90,9 +90,7 @@ public class LevelUpWindowContent : NWPWindowContent
 			rewardItemList.AddItem (itemData, false);
 		}
 
-		// Rewards are granted each time this window opens, so opening it twice for the same level
-		// grants them twice.
-		StorageManager.Instance.Store (productAmountRew);
+		// The rewards are only shown: StorageManager.OnLevelUp stored them once, with the level.
 		
         levelText.SetText (string.Format(newLevelText, iLevel));
 	}

@@ -1333,7 +1333,7 @@ public class QuestManager : MonoBehaviour
                 continue;
             }
             var questData = achievement.questData.AchiLevelQuest[achievement.level];
-            if (questData.CheckForCompletion())
+            if (questData.CheckForCompletion() && m_completableAchievements.Find(x => x.questId == achievement.questData.achievementId) == null)
             {
                 m_completableAchievements.Add(
                     new DbQuestData(achievement.questData.achievementId, -1));

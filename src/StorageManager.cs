@@ -504,8 +504,8 @@ public class StorageManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Raises the player's level one step toward the level the XP gives and opens the level-up
-	/// window, which pays that level's rewards when it opens. While that window is open the next
+	/// Raises the player's level one step toward the level the XP gives, opens the level-up
+	/// window and pays that level's rewards, once. While that window is open the next
 	/// step waits (Update tries again each frame), so every listener and the window see each level
 	/// once and in order; nothing happens when the level is unchanged.
 	/// </summary>
@@ -531,6 +531,7 @@ public class StorageManager : MonoBehaviour
 		}
 		EventManager.TriggerEvent(EventManager.EventTypes.LEVELUP, player.CurrentLevel);
 		WindowManager.Instance.OpenWindow(windowId, 0);
+		Store(builderAsset.xpLevels[player.CurrentLevel].rewards);
 	}
 
 	void Update()

@@ -190,6 +190,122 @@ public class ProgressTests
 		}
 	}
 
+	[Fact]
+	public void AchievementLevelIsReachedByHarvestingOfferedOnceCollectedForItsRewardAndKept()
+	{
+		using (var world = new ParkWorld())
+		{
+			QuestManager.AchievementData harvester = QuestManager.Instance.Achievements.Single();
+			Progress.Completable();
+			Assert.Empty(QuestManager.Instance.GetAvailableAchievements());
+
+			Progress.HarvestFarm(world);
+			Progress.Completable();
+			Progress.Completable();
+			Assert.Equal(new[] { "harvester" }, QuestManager.Instance.GetAvailableAchievements().Select(a => a.questId));
+			// No screen lists achievements: the collect is the manager's own call.
+			int coins = ParkWorld.Amount("coins");
+			harvester = QuestManager.Instance.Achievements.Single();
+			QuestManager.Instance.OnCollectAchievement(harvester);
+			Assert.Equal(coins + 5, ParkWorld.Amount("coins"));
+			Assert.Equal(1, harvester.level);
+			Progress.Completable();
+			Assert.Empty(QuestManager.Instance.GetAvailableAchievements());
+
+			world.Restart();
+			Assert.Equal(1, QuestManager.Instance.Achievements.Single().level);
+			Assert.Equal(coins + 5, ParkWorld.Amount("coins"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void EventsButtonOpensTheEventsWhoseStartRunsTheTimedQuestOnceAndItsViewListsItForDelivery()
+	{
+		using (var world = new ParkWorld())
+		{
+			Progress.FarmReady(world);
+			EventWindowContent events = Progress.Open<EventWindowContent>("EventsButton");
+			var row = (EventListItem)events.questList.itemList.Single();
+			Assert.Equal(("fair", "Available"), (row.questTitle.text, row.status.text));
+			Progress.Tap(row.startButton);
+			Assert.Equal("Active", row.status.text);
+			Assert.True(QuestManager.Instance.eventVehicleController.eventVehicles[0].activeSelf);
+			double end = QuestManager.Instance.GetEndTimestamp("fair");
+			// Started again: the running event is left as it is.
+			Progress.Tap(row.startButton);
+			Assert.Equal(end, QuestManager.Instance.GetEndTimestamp("fair"));
+			Assert.Single(Progress.StoryQuests(), "fair");
+
+			Progress.Tap(Ui.Button(events, "View"));
+			ParkWorld.Frames(30);
+			var quests = Assert.IsType<QuestsWindowContent>(Ui.Window.GetContent());
+			Assert.Equal(new[] { "fair:availableQuest" }, Progress.Listed(quests));
+			Assert.False(quests.deliverButton.gameObject.activeSelf);
+			WindowManager.Instance.CloseAllWindows();
+			Ui.Clips();
+
+			BuildingManager.Instance.TapOnBuilding(Prod.Building("farm"));
+			events = Progress.Open<EventWindowContent>("EventsButton");
+			Progress.Tap(Ui.Button(events, "View"));
+			ParkWorld.Frames(30);
+			quests = Assert.IsType<QuestsWindowContent>(Ui.Window.GetContent());
+			int gems = ParkWorld.Amount("gems");
+			Progress.Tap(quests.deliverButton);
+			Assert.Equal(gems + 4, ParkWorld.Amount("gems"));
+			Assert.DoesNotContain("fair", Progress.StoryQuests());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			row = (EventListItem)Progress.Open<EventWindowContent>("EventsButton").questList.itemList.Single();
+			Assert.Equal("Complete", row.status.text);
+			Assert.Equal(gems + 4, ParkWorld.Amount("gems"));
+		}
+	}
+
+	[Fact]
+	public void GalagaQuestOpensAtLevelTwoCountsRealRoundsAndNeedsARoundWithAStar()
+	{
+		using (var world = new ParkWorld())
+		{
+			StorageManager.Instance.StoreProduct(D.xp, 300);
+			Progress.CloseLevelUp();
+			Progress.CloseLevelUp();
+			Assert.Contains("quest_galaga", Progress.StoryQuests());
+
+			// A round lost without a point: played, but no star.
+			MinigameGalagaManager game = Galaga.LoseTheOnlyShip();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			ParkWorld.Frames(10);
+			Assert.Empty(Progress.Completable());
+
+			// Another round: a bug shot (a star), then the ship lost.
+			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 1);
+			Galaga.Flying(game)[0].Hit();
+			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			ParkWorld.Frames(10);
+			Ui.Button(ui.newGameWindow, "Close").OnPressButton();
+			ParkWorld.Frames(10);
+
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Contains("quest_galaga:completedQuest", Progress.Listed(w));
+			Assert.Equal(new[] { "2/1", "1/1" }, w.minigameList.itemList.Select(i => ((QuestMinigameListItem)i).minigameCount.text));
+			int gems = ParkWorld.Amount("gems");
+			Progress.Tap(w.deliverButton);
+			Assert.Equal(gems + 2, ParkWorld.Amount("gems"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			Assert.DoesNotContain("quest_galaga", Progress.StoryQuests());
+			Assert.Equal(gems + 2, ParkWorld.Amount("gems"));
+		}
+	}
+
 	// --- XP and levels ---
 
 	[Fact]
@@ -251,6 +367,30 @@ public class ProgressTests
 			Progress.CloseLevelUp();
 			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
 			Assert.Empty(NotificationManager.Instance.activeNotifications);
+		}
+	}
+
+	[Fact]
+	public void LevelUpWindowOpenedAgainShowsTheLevelsRewardsWithoutPayingThemAgain()
+	{
+		using (var world = new ParkWorld())
+		{
+			int coins = ParkWorld.Amount("coins");
+			StorageManager.Instance.StoreProduct(D.xp, 100);
+			Progress.CloseLevelUp();
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+
+			// What the level-up notice's go-to does: the window again, its rewards listed and not paid.
+			WindowManager.Instance.OpenWindow(GameData.LevelUpWindowId);
+			Progress.CloseLevelUp();
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+
+			world.Restart();
+			WindowManager.Instance.OpenWindow(GameData.LevelUpWindowId);
+			ParkWorld.Frames(30);
+			Assert.Single(((LevelUpWindowContent)Ui.Window.GetContent()).rewardItemList.itemList);
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
