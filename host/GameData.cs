@@ -60,6 +60,7 @@ namespace Host
 			d.MakeAudioData();
 			d.MakeTutorialPlacement();
 			d.MakeMinigameData();
+			d.MakeQuestData();
 			return d;
 		}
 

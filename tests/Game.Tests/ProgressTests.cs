@@ -36,6 +36,28 @@ static class Progress
 	}
 
 	public static int Stage { get { return TutorialManager.Instance.GetCurrentTutorialStage(); } }
+
+	/// <summary>The player taps the HUD's button (by name) and its window's clips play out.</summary>
+	public static T Open<T>(string button) where T : Gfx2DWindowContent
+	{
+		Tap(MainGameObject.Instance.hudObject.GetComponentsInChildren<CustomWidget>().First(b => b.name == button));
+		ParkWorld.Frames(30);
+		return Assert.IsType<T>(WindowManager.Instance.window.GetContent());
+	}
+
+	/// <summary>A click on the middle of the component's element.</summary>
+	public static void Tap(Component c) { Clicks.On(c.GetComponent<Gfx2DElement>()); }
+
+	public static QuestsWindowContent OpenQuests() { return Open<QuestsWindowContent>("QuestButton"); }
+
+	/// <summary>The quests the window lists, each with its mark.</summary>
+	public static string[] Listed(QuestsWindowContent w)
+	{
+		return w.questList.itemList.Select(i => ((QuestListItemData)i.data).asset.questId + ":" + ((QuestListItemData)i.data).mode).ToArray();
+	}
+
+	/// <summary>The farm's fruit ready to harvest (a minute passed while the game was closed).</summary>
+	public static void FarmReady(ParkWorld world) { Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0"); }
 }
 
 public class ProgressTests
@@ -86,6 +108,196 @@ public class ProgressTests
 
 			Progress.HarvestFarm(world);
 			Assert.Equal(new[] { "quest_fruit", "quest_level" }, Progress.Completable().OrderBy(x => x));
+		}
+	}
+
+	[Fact]
+	public void QuestButtonOpensTheWindowShowingTheQuestItsGoToHarvestsAndItsDeliverPaysAndOpensTheNextQuest()
+	{
+		using (var world = new ParkWorld())
+		{
+			Progress.FarmReady(world);
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Equal(new[] { "quest_fruit:availableQuest" }, Progress.Listed(w));
+			Assert.Empty(QuestManager.Instance.GetNewQuests());
+			Assert.Equal("0/5", ((ItemWithAmountListItem)w.productList.itemList[0]).amountText.text);
+			// Collect before the harvest: there is no deliver button to tap.
+			int coins = ParkWorld.Amount("coins");
+			Progress.Tap(w.deliverButton);
+			Assert.False(w.deliverButton.gameObject.activeSelf);
+			Assert.Equal(coins, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_fruit" }, Progress.StoryQuests());
+
+			// The go-to closes the window and taps the farm, which harvests.
+			Progress.Tap(w.goToButton);
+			ParkWorld.Frames(60);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+			Assert.Equal(5, ParkWorld.Amount("fruit"));
+
+			w = Progress.OpenQuests();
+			Assert.Equal(new[] { "quest_fruit:completedQuest" }, Progress.Listed(w));
+			Assert.True(w.deliverButton.gameObject.activeInHierarchy);
+			Progress.Tap(w.deliverButton);
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(w));
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(Progress.OpenQuests()));
+		}
+	}
+
+	[Fact]
+	public void SkippingAQuestNeedsItsGemsAndOnConfirmChargesThemOncePaysOnceAndOpensTheNextQuest()
+	{
+		using (var world = new ParkWorld())
+		{
+			// Too few gems: the skip asks nothing and changes nothing.
+			StorageManager.Instance.SetAmountTo(D.gems, GameData.SkipCost - 1);
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Equal("3", w.skipAmount.text);
+			Progress.Tap(w.skipButton);
+			Assert.Null(Ui.Shown);
+			Assert.Equal(new[] { "quest_fruit" }, Progress.StoryQuests());
+			Progress.Tap(Ui.Button(w, "Close"));
+			ParkWorld.Frames(30);
+
+			StorageManager.Instance.SetAmountTo(D.gems, 10);
+			int coins = ParkWorld.Amount("coins");
+			w = Progress.OpenQuests();
+			Progress.Tap(w.skipButton);
+			ParkWorld.Frames(30);
+			// The box's content is parented while the box is hidden and finds no canvas, so its answer is pressed directly.
+			Ui.Shown.buttonList.Single(b => b.name == "Yes").OnPressButton();
+			ParkWorld.Frames(30);
+			Assert.Equal(10 - GameData.SkipCost, ParkWorld.Amount("gems"));
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(w));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			Assert.Equal(10 - GameData.SkipCost, ParkWorld.Amount("gems"));
+			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
+		}
+	}
+
+	[Fact]
+	public void AchievementLevelIsReachedByHarvestingOfferedOnceCollectedForItsRewardAndKept()
+	{
+		using (var world = new ParkWorld())
+		{
+			QuestManager.AchievementData harvester = QuestManager.Instance.Achievements.Single();
+			Progress.Completable();
+			Assert.Empty(QuestManager.Instance.GetAvailableAchievements());
+
+			Progress.HarvestFarm(world);
+			Progress.Completable();
+			Progress.Completable();
+			Assert.Equal(new[] { "harvester" }, QuestManager.Instance.GetAvailableAchievements().Select(a => a.questId));
+			// No screen lists achievements: the collect is the manager's own call.
+			int coins = ParkWorld.Amount("coins");
+			harvester = QuestManager.Instance.Achievements.Single();
+			QuestManager.Instance.OnCollectAchievement(harvester);
+			Assert.Equal(coins + 5, ParkWorld.Amount("coins"));
+			Assert.Equal(1, harvester.level);
+			Progress.Completable();
+			Assert.Empty(QuestManager.Instance.GetAvailableAchievements());
+
+			world.Restart();
+			Assert.Equal(1, QuestManager.Instance.Achievements.Single().level);
+			Assert.Equal(coins + 5, ParkWorld.Amount("coins"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void EventsButtonOpensTheEventsWhoseStartRunsTheTimedQuestOnceAndItsViewListsItForDelivery()
+	{
+		using (var world = new ParkWorld())
+		{
+			Progress.FarmReady(world);
+			EventWindowContent events = Progress.Open<EventWindowContent>("EventsButton");
+			var row = (EventListItem)events.questList.itemList.Single();
+			Assert.Equal(("fair", "Available"), (row.questTitle.text, row.status.text));
+			Progress.Tap(row.startButton);
+			Assert.Equal("Active", row.status.text);
+			Assert.True(QuestManager.Instance.eventVehicleController.eventVehicles[0].activeSelf);
+			double end = QuestManager.Instance.GetEndTimestamp("fair");
+			// Started again: the running event is left as it is.
+			Progress.Tap(row.startButton);
+			Assert.Equal(end, QuestManager.Instance.GetEndTimestamp("fair"));
+			Assert.Single(Progress.StoryQuests(), "fair");
+
+			Progress.Tap(Ui.Button(events, "View"));
+			ParkWorld.Frames(30);
+			var quests = Assert.IsType<QuestsWindowContent>(Ui.Window.GetContent());
+			Assert.Equal(new[] { "fair:availableQuest" }, Progress.Listed(quests));
+			Assert.False(quests.deliverButton.gameObject.activeSelf);
+			WindowManager.Instance.CloseAllWindows();
+			Ui.Clips();
+
+			BuildingManager.Instance.TapOnBuilding(Prod.Building("farm"));
+			events = Progress.Open<EventWindowContent>("EventsButton");
+			Progress.Tap(Ui.Button(events, "View"));
+			ParkWorld.Frames(30);
+			quests = Assert.IsType<QuestsWindowContent>(Ui.Window.GetContent());
+			int gems = ParkWorld.Amount("gems");
+			Progress.Tap(quests.deliverButton);
+			Assert.Equal(gems + 4, ParkWorld.Amount("gems"));
+			Assert.DoesNotContain("fair", Progress.StoryQuests());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			row = (EventListItem)Progress.Open<EventWindowContent>("EventsButton").questList.itemList.Single();
+			Assert.Equal("Complete", row.status.text);
+			Assert.Equal(gems + 4, ParkWorld.Amount("gems"));
+		}
+	}
+
+	[Fact]
+	public void GalagaQuestOpensAtLevelTwoCountsRealRoundsAndNeedsARoundWithAStar()
+	{
+		using (var world = new ParkWorld())
+		{
+			StorageManager.Instance.StoreProduct(D.xp, 300);
+			Progress.CloseLevelUp();
+			Progress.CloseLevelUp();
+			Assert.Contains("quest_galaga", Progress.StoryQuests());
+
+			// A round lost without a point: played, but no star.
+			MinigameGalagaManager game = Galaga.LoseTheOnlyShip();
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			ParkWorld.Frames(10);
+			Assert.Empty(Progress.Completable());
+
+			// Another round: a bug shot (a star), then the ship lost.
+			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 1);
+			Galaga.Flying(game)[0].Hit();
+			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			ParkWorld.Frames(10);
+			Ui.Button(ui.newGameWindow, "Close").OnPressButton();
+			ParkWorld.Frames(10);
+
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Contains("quest_galaga:completedQuest", Progress.Listed(w));
+			Assert.Equal(new[] { "2/1", "1/1" }, w.minigameList.itemList.Select(i => ((QuestMinigameListItem)i).minigameCount.text));
+			int gems = ParkWorld.Amount("gems");
+			Progress.Tap(w.deliverButton);
+			Assert.Equal(gems + 2, ParkWorld.Amount("gems"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			Assert.DoesNotContain("quest_galaga", Progress.StoryQuests());
+			Assert.Equal(gems + 2, ParkWorld.Amount("gems"));
 		}
 	}
 
@@ -150,6 +362,30 @@ public class ProgressTests
 			Progress.CloseLevelUp();
 			Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
 			Assert.Empty(NotificationManager.Instance.activeNotifications);
+		}
+	}
+
+	[Fact]
+	public void LevelUpWindowOpenedAgainShowsTheLevelsRewardsWithoutPayingThemAgain()
+	{
+		using (var world = new ParkWorld())
+		{
+			int coins = ParkWorld.Amount("coins");
+			StorageManager.Instance.StoreProduct(D.xp, 100);
+			Progress.CloseLevelUp();
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+
+			// What the level-up notice's go-to does: the window again, its rewards listed and not paid.
+			WindowManager.Instance.OpenWindow(GameData.LevelUpWindowId);
+			Progress.CloseLevelUp();
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+
+			world.Restart();
+			WindowManager.Instance.OpenWindow(GameData.LevelUpWindowId);
+			ParkWorld.Frames(30);
+			Assert.Single(((LevelUpWindowContent)Ui.Window.GetContent()).rewardItemList.itemList);
+			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
