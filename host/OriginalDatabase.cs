@@ -11,7 +11,7 @@ namespace Host
 		/// <summary>
 		/// Writes Application.streamingAssetsPath/profile.db anew: on the 8x8 map the entrance on the south edge, a road
 		/// going north from it, the storage west and the farm east of the road, the drone hangar (which building needs) west
-		/// of the road's start; three guests let in; the starting coins, gems and population.
+		/// of the road's start, a rock and a ruin in the south-west corner; three guests let in; the starting coins, gems and population.
 		/// </summary>
 		public static void Write(GameData d)
 		{
@@ -38,6 +38,8 @@ namespace Host
 				AddBuilding(d.hangar, d.buildingCategory, id++, 1, 1, "drone=" + Util.EncodeJson(JsonUtility.ToJson(drones)) + "|");
 				if (d.tutorialPlot != null) AddBuilding(d.tutorialPlot, d.plotCategory, id++, 6, 5, null);
 				if (d.tutorialPlot != null) AddBuilding(d.laterTutorialPlot, d.plotCategory, id++, 6, 0, null);
+				AddBuilding(d.rock, d.foundCategory, id++, 0, 0, null);
+				AddBuilding(d.ruin, d.foundCategory, id++, 0, 1, null);
 				db.UpdateProduct(d.coins.id, 100, 0, d.coins.databaseId);
 				db.UpdateProduct(d.gems.id, 10, 0, d.gems.databaseId);
 				db.UpdateProduct(d.population.id, 5, 0, d.population.databaseId);

@@ -57,7 +57,7 @@ public class BuildingComponent_Build : BuildingComponent_DroneClient
                 WindowManager.Instance.messageBox.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction,
                     msgData,
                     AcceptBuild,
-                    null,
+                    CancelBuild,
                     CancelBuild);
             }
             else

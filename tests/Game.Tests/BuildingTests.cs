@@ -258,10 +258,62 @@ public class BuildingTests
 			Builder.Press("accept");
 			ParkWorld.Frames(200); // the drone reaches the new farm and starts building it
 			string[] before = Park();
-			Assert.Equal(9, before.Length - GameSetup.data.builderAsset.productList.Count);
+			Assert.Equal(11, before.Length - GameSetup.data.builderAsset.productList.Count);
 
 			world.Restart();
 			Assert.Equal(string.Join("\n", before), string.Join("\n", Park()));
+		}
+	}
+
+	[Fact]
+	public void APavilionPricedInGemsAsksFirstNoTakesItAwayYesPaysAndItStaysAfterARestart()
+	{
+		using (var world = new ParkWorld())
+		{
+			Builder.Drop(GameSetup.data.pavilion, 5, 4);
+			Clicks.On(BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().First(b => b.data.itemId.Value == "accept").Rect2D);
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmAction));
+			Ui.Button(Ui.Shown, "No").OnPressButton();
+			ParkWorld.Frames(1);
+			Assert.Null(Prod.Building("pavilion"));
+			Assert.Equal(10, ParkWorld.Amount("gems"));
+
+			Builder.Drop(GameSetup.data.pavilion, 5, 4);
+			Clicks.On(BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().First(b => b.data.itemId.Value == "accept").Rect2D);
+			Ui.Button(Ui.Shown, "Yes").OnPressButton();
+			Assert.Equal(7, ParkWorld.Amount("gems"));
+			Assert.False(Prod.Building("pavilion").IsBuilding());
+			world.Restart();
+			Assert.Equal("normal", Prod.Building("pavilion").currentState);
+			Assert.Equal(7, ParkWorld.Amount("gems"));
+
+			// Without the gems it is refused as it is dropped.
+			StorageManager.Instance.SetAmountTo(ParkWorld.Product("gems"), 2);
+			Assert.Null(Builder.Drop(GameSetup.data.pavilion, 5, 1));
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TheTokenMachineProducesOnceItsStartUpClipHasRunAndAClickCollectsTheTokenKeptAfterARestart()
+	{
+		using (var world = new ParkWorld())
+		{
+			var machine = Prod.Place(GameSetup.data.tokenMachine, 5, 4).GetComponent<BuildingComponent_ProdSimple>();
+			Assert.False(machine.canProduce);
+			Assert.True(ParkWorld.RunUntil(() => machine.canProduce, 60), "the start-up clip has not run");
+			Clicks.OnWorld(machine.buildingInstance.GetCenterPosition());
+			Assert.Equal(0, ParkWorld.Amount("tokens"));
+
+			// A minute passes while the game is closed.
+			machine = Prod.Reopen(world, "tokenmachine", "prodsimple", Prod.Ago(61) + ",0,0").GetComponent<BuildingComponent_ProdSimple>();
+			Assert.True(ParkWorld.RunUntil(() => machine.canProduce, 60), "the start-up clip has not run");
+			Clicks.OnWorld(machine.buildingInstance.GetCenterPosition());
+			Assert.Equal(1, ParkWorld.Amount("tokens"));
+			world.Restart();
+			Assert.Equal(1, ParkWorld.Amount("tokens"));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 }

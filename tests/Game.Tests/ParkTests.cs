@@ -8,7 +8,7 @@ public class ParkTests
 	{
 		using (new ParkWorld())
 		{
-			Assert.Equal(new[] { "entrance", "road", "road", "road", "road", "storage", "farm", "hangar" },
+			Assert.Equal(new[] { "entrance", "road", "road", "road", "road", "storage", "farm", "hangar", "rock", "ruin" },
 				BuildingManager.Instance.buildingList.Select(b => b.buildingAsset.id));
 			Assert.Equal(100, ParkWorld.Amount("coins"));
 			Assert.NotNull(BuildingManager.Instance.parkEntrance);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -16,6 +17,16 @@ static class Upkeep
 	{
 		Builder.Tap(5, 4);
 		Assert.True(Builder.Press(itemId), itemId);
+	}
+
+	/// <summary>Clicks the building on the map, waits while the camera moves onto it, then clicks its menu button.</summary>
+	public static void Click(BuildingInstance building, string itemId)
+	{
+		Clicks.OnWorld(building.GetCenterPosition());
+		ParkWorld.Frames(30);
+		BuildingMenuButton button = BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().FirstOrDefault(b => b.data.itemId.Value == itemId);
+		Assert.True(button != null, itemId);
+		Clicks.On(button.Rect2D);
 	}
 
 	public static BuildingInstance AtCell { get { return BuildingManager.Instance.GetBuildingAtCanvasPos(Builder.CellPoint(5, 4)); } }
@@ -63,14 +74,6 @@ public class UpkeepTests
 			Assert.Equal(5, ParkWorld.Amount("xp"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
-	}
-
-	/// <summary>A building found on the map (as the map's buildings load): placed on cell (5, 4) and the park reloaded.</summary>
-	static BuildingInstance Found(ParkWorld world, BuildingAsset asset)
-	{
-		ParkWorld.Place(asset, 0, 1);
-		world.Restart();
-		return Upkeep.AtCell;
 	}
 
 	/// <summary>The shed upgraded and the drone sent to build the big shed.</summary>
@@ -132,13 +135,12 @@ public class UpkeepTests
 	}
 
 	[Fact]
-	public void RepairingTheRuinAsksFirstThenTheBuildDroneRebuildsItAsABigShed()
+	public void RepairingTheStarterParksRuinAsksFirstThenTheBuildDroneRebuildsItAsABigShedKeptAfterARestart()
 	{
 		using (var world = new ParkWorld())
 		{
-			BuildingInstance ruin = Found(world, D.ruin);
-			Assert.Equal("ruin", ruin.buildingAsset.id);
-			Upkeep.Press("repair");
+			BuildingInstance ruin = Prod.Building("ruin");
+			Upkeep.Click(ruin, "repair");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmAction));
 			WindowManager.Instance.messageBox.OnYes();
 
@@ -148,29 +150,33 @@ public class UpkeepTests
 			Assert.True(big.IsBuilding());
 			Assert.Same(big, Upkeep.Drone.targetBuilding);
 			Assert.Same(D.buildAction, Upkeep.Drone.currentAction);
+			world.Restart();
+			Assert.Null(Prod.Building("ruin"));
+			Assert.True(Prod.Building("bigshed").IsBuilding());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
 	[Fact]
-	public void ClearingTheRockPaysTheDroneWhoseCutThenATapRemovesTheRockForXp()
+	public void ClearingTheStarterParksRockPaysTheDroneWhoseCutThenAClickRemovesTheRockForXpForGood()
 	{
 		using (var world = new ParkWorld())
 		{
-			var rock = Found(world, D.rock).GetComponent<BuildingComponent_Debris>();
-			Upkeep.Press("clear");
+			var rock = Prod.Building("rock").GetComponent<BuildingComponent_Debris>();
+			Upkeep.Click(rock.buildingInstance, "clear");
 			Assert.Equal(95, Builder.Coins);
 			Assert.Same(rock.buildingInstance, Upkeep.Drone.targetBuilding);
 			Assert.True(ParkWorld.RunUntil(() => rock.UtcStartTime > 0.5, 300), "the drone has not started");
 
-			Upkeep.Press("speedup");
+			Upkeep.Click(rock.buildingInstance, "speedup");
 			Assert.Equal(9, ParkWorld.Amount("gems"));
 			Upkeep.AfterDrone();
-			Builder.Tap(5, 4);
+			Clicks.OnWorld(rock.buildingInstance.GetCenterPosition());
 			ParkWorld.Frames(1);
 			Assert.True(rock == null);
-			Assert.Null(Upkeep.AtCell);
 			Assert.Equal(2, ParkWorld.Amount("xp"));
+			world.Restart();
+			Assert.Null(Prod.Building("rock"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
@@ -267,11 +273,11 @@ public class UpkeepTests
 	[Fact]
 	public void ClearingARockThePlayerCannotPayForIsRefusedWithoutSendingTheDrone()
 	{
-		using (var world = new ParkWorld())
+		using (new ParkWorld())
 		{
-			var rock = Found(world, D.rock).GetComponent<BuildingComponent_Debris>();
+			var rock = Prod.Building("rock").GetComponent<BuildingComponent_Debris>();
 			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), 4);
-			Upkeep.Press("clear");
+			Upkeep.Click(rock.buildingInstance, "clear");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
 			Assert.Null(Upkeep.Drone.targetBuilding);
 			Assert.Equal(4, Builder.Coins);
