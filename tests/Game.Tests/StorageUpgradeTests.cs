@@ -5,9 +5,10 @@ using Xunit;
 /// <summary>The storage window opened by tapping the storage, and its upgrade button.</summary>
 static class StorageUpgrade
 {
+	/// <summary>Clicks the storage on the map: its window opens.</summary>
 	public static StorageWindowContent Open()
 	{
-		BuildingManager.Instance.TapOnBuilding(BuildingManager.Instance.buildingList.First(b => b.buildingAsset.id == "storage"));
+		Clicks.OnWorld(BuildingManager.Instance.buildingList.First(b => b.buildingAsset.id == "storage").GetCenterPosition());
 		Ui.Clips();
 		return (StorageWindowContent)Ui.Window.GetContent();
 	}
@@ -42,6 +43,30 @@ public class StorageUpgradeTests
 
 			world.Restart();
 			Assert.Equal(80, StorageUpgrade.Capacity);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void ClickingAStoredGoodOffersItForSaleUpToTheStockAndSellingPaysItsCoinsKeptAfterARestart()
+	{
+		using (var world = new ParkWorld())
+		{
+			StorageManager.Instance.StoreProduct(GameSetup.data.honey, 3);
+			StorageWindowContent window = StorageUpgrade.Open();
+			Clicks.On(window.productList.itemList.First(i => ((ProductAmountListItemData)i.data).product == GameSetup.data.honey).Rect2D);
+			SellPopup popup = window.sellPopup;
+			Assert.True(popup.gameObject.activeSelf);
+			Assert.Equal(("honey", "x1", "2"), (popup.productName.text, popup.productAmount.text, popup.cost.text));
+			// More stops at the 3 stored.
+			for (int i = 0; i < 3; i++) Clicks.On(Ui.Button(popup, "More").Rect2D);
+			Assert.Equal(("x3", "6"), (popup.productAmount.text, popup.cost.text));
+			Clicks.On(Ui.Button(popup, "Sell").Rect2D);
+			Assert.False(popup.gameObject.activeSelf);
+			Assert.Equal((0, 106), (ParkWorld.Amount("honey"), ParkWorld.Amount("coins")));
+
+			world.Restart();
+			Assert.Equal((0, 106), (ParkWorld.Amount("honey"), ParkWorld.Amount("coins")));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
