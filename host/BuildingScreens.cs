@@ -11,6 +11,8 @@ namespace Host
 	{
 		public BuildingAsset tokenMachine, pavilion;
 		public BuildingCategory foundCategory;
+		public const string DronesWindowId = "drones";
+		public DronesWindowContent dronesWindow;
 
 		/// <summary>Called last (it adds to the windows, the menus and the data the other parts made).</summary>
 		void MakeBuildingScreens()
@@ -27,6 +29,22 @@ namespace Host
 			pavilion = Building("pavilion", 1, 1, InstantBuild("pavilion", 3, gems));
 			buildingCategory.buildingList.AddRange(new[] { tokenMachine, pavilion });
 			foundCategory = builderAsset.categoryList.Find(c => c.id == "found");
+			// The hangar: a second drone is bought for 50 coins from level 0; a tap opens its drones window.
+			AddValues(globalValues.windowIdEnumData, DronesWindowId);
+			var drones = hangar.GetSubAsset<BuildingComponentAsset_Drone>();
+			drones.expansionSlots.Add(new BuildingComponentAsset_Drone.DroneData { cost = new Cost { mainCosts = { new ProductAmount(coins, 50) } } });
+			drones.dronesWindowId = new WindowIdEnum { Value = DronesWindowId };
+			foreach (DroneAction action in drones.actionList) action.droneActionBusyText = "drones_busy";
+			var rewards = Asset<BuildingComponentAsset_CustomStorage>("hangar_storage");
+			rewards.buildingAsset = hangar;
+			hangar.componentList.Add(rewards);
+			Localized("drones_generic", "Drones build, repair and clear for you.");
+			Localized("drones_collect", "Your drones brought these.");
+			Localized("drones_busy", "Working");
+			Localized("drones_unlock_level", "Unlocks at level {0}");
+			Localized("drones_unlock_previous", "Buy the drone before first");
+			dronesWindow = Prefabs.DronesWindow();
+			mainAppAsset.managersPrefab.GetComponent<WindowManager>().windowList.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = DronesWindowId }, prefab = dronesWindow });
 			Prefabs.StorageSale(storageWindow, mainAppAsset.managersPrefab.GetComponent<StorageManager>(), coins);
 		}
 	}
@@ -69,6 +87,67 @@ namespace Host
 			Area(Button("Less", t, popup, "RemoveFromSelling"), 0f, 0f, 0.3f, 0.3f);
 			Area(Button("More", t, popup, "AddToSelling"), 0.35f, 0f, 0.3f, 0.3f);
 			Area(Button("Sell", t, popup, "SellProducts"), 0.7f, 0f, 0.3f, 0.3f);
+		}
+
+		/// <summary>A list whose item template is its own (inactive) child, so that the template's references into the window follow each copy.</summary>
+		static Gfx2DListCtrlLite LiteList<T>(string name, Transform parent, out T template) where T : Gfx2DListItem
+		{
+			var list = Rect<Gfx2DListCtrlLite>(name, parent);
+			template = Rect<T>(name + "Item", list.transform);
+			list.templateItem = template;
+			template.gameObject.SetActive(false);
+			return list;
+		}
+
+		/// <summary>
+		/// The drones window: a row of drone slots (each showing it at work or idle, or its price and buy button, or what
+		/// unlocks it, with the drone's 3D worker), the actions' row, and the popup with what the drones brought or a word
+		/// about them.
+		/// </summary>
+		public static DronesWindowContent DronesWindow()
+		{
+			var content = (DronesWindowContent)Content<DronesWindowContent>("DronesWindow", "Drones");
+			Transform t = content.transform;
+			content.txtDroneWinGeneric = "drones_generic";
+			content.txtDroneWinCollectItems = "drones_collect";
+			content.dronesList = Area(LiteList("Drones", t, out DroneListItem drone), 0.05f, 0.45f, 0.9f, 0.45f);
+			content.dronesList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			Transform d = drone.transform;
+			drone.list = content.dronesList;
+			drone.unlockLevelLocalized = "drones_unlock_level";
+			drone.unlockPreviousDroneLocalized = "drones_unlock_previous";
+			drone.idleLayer = Rect<Gfx2DRect>("Idle", d);
+			drone.busyLayer = Rect<Gfx2DRect>("Busy", d);
+			drone.txtBusy = Text("Text", drone.busyLayer.transform);
+			drone.busyTimeText = Text("Time", drone.busyLayer.transform);
+			drone.availableLayer = Rect<Gfx2DRect>("Buyable", d);
+			drone.buyCost = List<Gfx2DListCtrlLite>("Cost", drone.availableLayer.transform);
+			Area(Button("Buy", drone.availableLayer.transform, drone, "OnBuy"), 0.1f, 0.05f, 0.8f, 0.3f);
+			drone.lockedLayer = Rect<Gfx2DRect>("Locked", d);
+			drone.unlockLevel = Text("Unlock", drone.lockedLayer.transform);
+			drone.WorkerHolder = Rect<Gfx2DRect>("Worker", d);
+			content.WorkerModelPrefab = Prefab("DroneWorker");
+			var worker = content.WorkerModelPrefab.AddComponent<DroneWorkerHelper>();
+			Transform w = worker.transform;
+			worker.Idle_Gameobject = Obj("Idle", w);
+			worker.Build_Gameobject = Obj("Build", w);
+			worker.Maintenance_Gameobject = Obj("Maintenance", w);
+			worker.DryLake_Gameobject = Obj("DryLake", w);
+			worker.BreakRocks_Gameobject = Obj("BreakRocks", w);
+			worker.CutTree_Gameobject = Obj("CutTree", w);
+			worker.Upgrade_Gameobject = Obj("Upgrade", w);
+			content.actionList = Area(LiteList("Actions", t, out DroneActionItem action), 0.05f, 0.25f, 0.9f, 0.15f);
+			action.actionBkg = Sprite(Rect<Gfx2DRect>("Background", action.transform).gameObject);
+			action.actionIcon = Sprite(Rect<Gfx2DRect>("Icon", action.transform).gameObject);
+			action.txtItemLocked = Text("Locked", action.transform);
+			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", t), 0.05f, 0.05f, 0.6f, 0.15f);
+			content.popupWithCollect = Area(Rect<Gfx2DRect>("Collect", t), 0.05f, 0.05f, 0.6f, 0.15f);
+			content.popupTextCollectItems = Text("Text", content.popupWithCollect.transform);
+			content.popupWithoutCollect = Area(Rect<Gfx2DRect>("Generic", t), 0.05f, 0.05f, 0.6f, 0.15f);
+			content.popupTextGeneric = Text("Text", content.popupWithoutCollect.transform);
+			Area(Button("Collect", content.popupWithCollect.transform, content, "CollectMaintenanceRewards"), 0.7f, 0f, 0.3f, 1f);
+			Area(Button("Close", t, content, "OnCloseWindow"), 0.8f, 0.05f, 0.15f, 0.12f);
+			return content;
 		}
 
 		/// <summary>The token machine's model: its start-up clip, whose end event lets it produce.</summary>

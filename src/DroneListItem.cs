@@ -66,7 +66,7 @@ public class DroneListItem : Gfx2DListItem
         
 		switch (droneStatus)
 		{
-			case DroneStatusEnum.idle :
+			case DroneStatusEnum.available :
 				idleLayer.gameObject.SetActive(true);
 				break;
 
@@ -76,7 +76,7 @@ public class DroneListItem : Gfx2DListItem
 				UpdateBusyLayer();
 				break;
 
-			case DroneStatusEnum.available :
+			case DroneStatusEnum.buyable :
 				availableLayer.gameObject.SetActive(true);
 
 				buyCost.Clear();

@@ -316,4 +316,34 @@ public class BuildingTests
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
+
+	[Fact]
+	public void ClickingTheHangarOpensItsDronesWindowWhoseBuyButtonBuysTheSecondDroneKeptAfterARestart()
+	{
+		using (var world = new ParkWorld())
+		{
+			Clicks.OnWorld(Prod.Building("hangar").GetCenterPosition());
+			Ui.Clips();
+			var window = (DronesWindowContent)Ui.Window.GetContent();
+			var first = (DroneListItem)window.dronesList.itemList[0];
+			var second = (DroneListItem)window.dronesList.itemList[1];
+			Assert.True(first.idleLayer.gameObject.activeSelf && second.availableLayer.gameObject.activeSelf);
+			Assert.Equal("Drones build, repair and clear for you.", window.popupTextGeneric.text);
+
+			// Too few coins: refused.
+			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), 40);
+			Clicks.On(Ui.Button(second, "Buy").Rect2D);
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Assert.Equal(DroneStatusEnum.buyable, Builder.Buildings.droneBuilding.GetDroneStatus(1));
+			Ui.Button(Ui.Shown, "Ok").OnPressButton();
+
+			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), 100);
+			Clicks.On(Ui.Button(second, "Buy").Rect2D);
+			Assert.Equal(50, Builder.Coins);
+			Assert.True(second.idleLayer.gameObject.activeSelf);
+			world.Restart();
+			Assert.Equal(DroneStatusEnum.available, Builder.Buildings.droneBuilding.GetDroneStatus(1));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
 }
