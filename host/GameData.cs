@@ -61,6 +61,7 @@ namespace Host
 			d.MakeTutorialPlacement();
 			d.MakeMinigameData();
 			d.MakeQuestData();
+			d.MakeBuildingScreens();
 			return d;
 		}
 

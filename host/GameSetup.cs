@@ -67,6 +67,14 @@ namespace Host
 			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
 
+		/// <summary>Places the element on the part of its parent from (x, y), w wide and h high, in fractions of the parent.</summary>
+		internal static T Area<T>(T c, float x, float y, float w, float h) where T : Component
+		{
+			c.transform.localPosition = new Vector3(x, y, 0f);
+			c.transform.localScale = new Vector3(w, h, 1f);
+			return c;
+		}
+
 		internal static Gfx2DMesh_Sprite Sprite(GameObject go)
 		{
 			var s = go.AddComponent<Gfx2DMesh_Sprite>();

@@ -77,13 +77,6 @@ namespace Host
 
 	public static partial class Prefabs
 	{
-		/// <summary>Gives the element its own area of its parent (fractions of the parent), so clicks land on it alone.</summary>
-		static T Area<T>(T c, float x, float y, float w, float h) where T : Component
-		{
-			c.transform.localPosition = new Vector3(x, y, 0f);
-			c.transform.localScale = new Vector3(w, h, 1f);
-			return c;
-		}
 
 		/// <summary>The HUD's quest button (the quest star its child) and events button, at the right edge; MakeQuestData names their windows.</summary>
 		static void QuestButtons(MainHud hud)
