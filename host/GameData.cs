@@ -37,7 +37,7 @@ namespace Host
 			d.spriteMaterial = new Material(new Shader("Gfx2D/Sprite"));
 			d.textMaterial = new Material(new Shader("Gfx2D/Text"));
 			d.terrainMaterial = new Material(new Shader("Terrain"));
-			d.font = new Font("Blank");
+			d.font = BlankFont();
 			d.blankSprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 			d.MakeLocalizedTexts();
 			d.MakeBuilderData();

@@ -1,20 +1,33 @@
 // The engine's part for the main HUD: its animator controller (the states whose MainHudStateBehavior hands MainHud its
-// current state), the HUD events that set its triggers, and what the states' clips show (the build panel).
+// current state), the HUD events that set its triggers, and what the states' clips show (the build panel slid in).
 using UnityEngine;
 
 namespace Host
 {
 	public class HudStates : MonoBehaviour
 	{
-		/// <summary>A state's clip: the build panel shown while the state is on, hidden otherwise.</summary>
+		/// <summary>
+		/// A state's clip: the build panel slid up onto the screen while the state is on, below it otherwise (it stays
+		/// active, so its lists are set up with the HUD).
+		/// </summary>
 		public class PanelClip : StateMachineBehaviour
 		{
 			public bool panelShown;
 
 			public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 			{
-				animator.GetComponent<HudStates>().buildPanel.SetActive(panelShown);
+				Slide(animator.GetComponent<HudStates>().buildPanel, panelShown);
 			}
+		}
+
+		static void Slide(GameObject panel, bool shown)
+		{
+			Transform t = panel.transform;
+			t.localPosition = new Vector3(0f, shown ? 0f : -1f, t.localPosition.z);
+			var rect = panel.GetComponent<Gfx2DRect>();
+			if (rect._parentElement == null) return;
+			rect.UpdateFromTransform();
+			rect.RefreshLayout();
 		}
 
 		public GameObject buildPanel;
@@ -35,7 +48,7 @@ namespace Host
 			controller.AddTransition("Hidden", "Restore", "Default");
 			hud.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
 			hud.gameObject.AddComponent<HudStates>().buildPanel = buildPanel;
-			buildPanel.SetActive(false);
+			Slide(buildPanel, false);
 		}
 
 		static void State(RuntimeAnimatorController controller, string name, System.Type state, bool panelShown)

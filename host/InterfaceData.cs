@@ -83,7 +83,7 @@ namespace Host
 				windows.messageBoxSettings.presetList.Add(new global::MessageBox.BtnData
 				{
 					type = type, prefab = Array.IndexOf(s_okMessages, type) >= 0 ? d.okBox : d.yesNoBox,
-					defaultTitle = type.ToString(), defaultMessage = type + " {0}", defaultButtonText = "Ok", defaultPopulationRequiredText = "Not enough visitors",
+					defaultTitle = type.ToString(), defaultMessage = MessageText(type), defaultButtonText = "Ok", defaultPopulationRequiredText = "Not enough visitors",
 				});
 			windows.proxyItemIdList.Add(new MenuItemIdEnum { Value = GameData.ProxyItemId });
 		}

@@ -187,10 +187,7 @@ namespace Host
 			HudStates.Add(hud, panel.gameObject);
 			hud.buildingsItem = Rect<Gfx2DRect>("BuildingsItem", go.transform);
 			hud.questButtonStar = Rect<Gfx2DRect>("QuestStar", go.transform);
-			hud.heroTaskButtonStar = Rect<Gfx2DRect>("HeroTaskStar", go.transform);
-			hud.openBuildButtonStar = Rect<Gfx2DRect>("OpenBuildStar", go.transform);
-			hud.workshopButtonStar = Rect<Gfx2DRect>("WorkshopStar", go.transform);
-			hud.takeawayButtonStar = Rect<Gfx2DRect>("TakeawayStar", go.transform);
+			HudButtons(hud);
 			hud.notificationButton = Rect<Gfx2DRect>("NotificationButton", go.transform);
 
 			// The top bar: coins, gems and population, each an item with its amount text.
@@ -208,6 +205,7 @@ namespace Host
 			bar.rewardHudItemHolder = Rect<Gfx2DRect>("RewardHudItems", bar.transform);
 			HudParts(hud, bar, d);
 			BuildingHud(hud);
+			BuildLists(hud);
 			return hud;
 		}
 
@@ -218,7 +216,11 @@ namespace Host
 			var menu = go.AddComponent<global::BuildingMenu>();
 			MenuParts(menu);
 			PriceParts(menu);
+			// The buttons in a row above the build panel, in the middle of the screen.
 			menu.buttonHolder = Rect<Gfx2DRect>("Buttons", go.transform);
+			menu.buttonHolder.transform.localPosition = new Vector3(0.35f, 0.3f, 0f);
+			menu.buttonHolder.transform.localScale = new Vector3(0.3f, 0.1f, 1f);
+			menu.buttonHolder.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>().paddingSpacing = 8f;
 			menu.previousBuildingArrow = Rect<Gfx2DRect>("PreviousArrow", go.transform).gameObject;
 			menu.nextBuildingArrow = Rect<Gfx2DRect>("NextArrow", go.transform).gameObject;
 			return rect;

@@ -257,7 +257,7 @@ public class HeroTasksWindowContent : NWPWindowContent
 
     /// <summary>
     /// Refreshes the panel every frame only while the selected hero is busy and energy is
-    /// regenerating.
+    /// regenerating; a locked hero (whose inventory is not set up) is not busy.
     /// </summary>
     void Update()
     {
@@ -265,7 +265,7 @@ public class HeroTasksWindowContent : NWPWindowContent
         {
             HeroActor   heroActor = CharacterManager.Instance.GetHero (heroesList.SelectedIndex);
                 
-            if (heroActor.heroStatus != HeroActor.HeroStatusEnum.available)
+            if (heroActor.heroStatus != HeroActor.HeroStatusEnum.available && heroActor.heroStatus != HeroActor.HeroStatusEnum.locked)
             { 
                 Inventory.Item      item = heroActor.inventory.GetItem( CharacterManager.energyProduct.id );
                 if (item.timestamp > 0)

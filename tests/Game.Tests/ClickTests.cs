@@ -26,4 +26,93 @@ public class ClickTests
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
+
+	[Fact]
+	public void TheHudsButtonsOpenTheStorageAndHeroTasksWindowsAndTheBuildPanel()
+	{
+		using (new ParkWorld())
+		{
+			Hud.Press("Storage");
+			ParkWorld.Frames(30);
+			Assert.True(WindowManager.Instance.IsWindowOpened(Host.GameData.StorageWindowId));
+			WindowManager.Instance.window.CloseButtonHandler();
+			ParkWorld.Frames(30);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+
+			Hud.Press("HeroTasks");
+			ParkWorld.Frames(30);
+			Assert.True(WindowManager.Instance.IsWindowOpened(Host.GameData.HeroTasksWindowId));
+			WindowManager.Instance.window.CloseButtonHandler();
+			ParkWorld.Frames(30);
+
+			Assert.IsType<MainHudState_Default>(Hud.Main.currentState);
+			Hud.Press("Build");
+			Assert.IsType<MainHudState_PanelOpen>(Hud.Main.currentState);
+			Assert.True(Hud.Main.headerList.Rect2D.GetScreenRect().yMin >= 0f);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TheBuildMenuShowsEachBuildingsStateADraggedBuildingIsPlacedAndAcceptedANewBuildingsStarClearsOnceSeen()
+	{
+		using (new ParkWorld())
+		{
+			Hud.Press("Build");
+			Hud.Category("decorations");
+			Assert.IsType<MainHudState_SubPanelOpen>(Hud.Main.currentState);
+			Assert.Equal("Unlocks at level 1", Hud.Look("fountain").unlockText.text);
+			Assert.Equal("Locked_fountain", Hud.Look("fountain").name);
+			Hud.Category("buildings");
+			Assert.StartsWith("Available", Hud.Look("farm").name);
+			Assert.True(Hud.Look("farm").restriction.gameObject.activeSelf);
+
+			// Level 1 unlocks the fountain: the build button's star shows until its item is seen.
+			StorageManager.Instance.StoreProduct(Host.GameSetup.data.xp, 100);
+			Progress.CloseLevelUp();
+			Assert.True(Hud.Main.openBuildButtonStar.gameObject.activeSelf);
+			Hud.Category("decorations");
+			BuildingWidgetBuildingItemState fountain = Hud.Look("fountain");
+			Assert.StartsWith("Available", fountain.name);
+			Assert.True(fountain.notificationIcon.gameObject.activeSelf);
+			Assert.False(Hud.Main.openBuildButtonStar.gameObject.activeSelf);
+			Assert.Empty(UnlockedManager.Instance.unlockedBuildings);
+
+			// Dragged onto a free cell, then accepted on the building menu.
+			Vector2 cell = Camera.main.WorldToScreenPoint(LevelManager.Instance.townMap.LocalToWorld(new Vector2(0.5f, 1.5f)));
+			Clicks.Drag(Hud.Item(Hud.Main.contentList, "fountain").Rect2D.GetScreenRect().center, cell);
+			Assert.Equal("fountain", BuildingManager.Instance.m_tempBuilding.buildingAsset.id);
+			Clicks.On(BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().First(b => b.data.itemId.Value == "accept").Rect2D);
+			Assert.Null(BuildingManager.Instance.m_tempBuilding);
+			Assert.Contains(BuildingManager.Instance.buildingList, b => b.buildingAsset.id == "fountain");
+
+			Mesh mesh = fountain.titleText.GetUnityMesh;
+			Assert.Equal(8 * 4, mesh.vertices.Length);
+			Assert.All(mesh.vertices, v => Assert.True(float.IsFinite(v.x) && float.IsFinite(v.y)));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+}
+
+/// <summary>The HUD as the player reaches it: its buttons, the build panel's categories and buildings.</summary>
+static class Hud
+{
+	public static MainHud Main { get { return MainGameObject.Instance.hudObject; } }
+
+	public static void Press(string button) { Clicks.On(Main.GetComponentsInChildren<Gfx2DButton>().First(b => b.name == button + "Button").Rect2D); }
+
+	/// <summary>The item of the list whose data names the category or building.</summary>
+	public static Gfx2DListItem Item(Gfx2DListCtrl list, string id)
+	{
+		return list.itemList.First(i => i.data is BuildingWidgetCategoryItemData c ? c.category.id == id : ((BuildingWidgetBuildingItemData)i.data).building.id == id);
+	}
+
+	/// <summary>What the building's item shows: its available or locked look.</summary>
+	public static BuildingWidgetBuildingItemState Look(string building)
+	{
+		return ((BuildingWidgetBuildingItem)Item(Main.contentList, building)).currentBuildingItem.currentState;
+	}
+
+	/// <summary>A click on the category's item in the open build panel.</summary>
+	public static void Category(string id) { Clicks.On(Item(Main.headerList, id).Rect2D); }
 }

@@ -84,11 +84,11 @@ public class InterfaceTests
 		using (new ParkWorld())
 		{
 			int yes = 0, no = 0;
-			var data = new MessageBox.MessageBoxData { messageParams = { "selling" } };
+			var data = new MessageBox.MessageBoxData();
 			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, data, () => yes++, () => no++);
 			Assert.True(Ui.Box.gameObject.activeSelf);
 			MessageBoxContent content = Ui.Box.GetComponentInChildren<MessageBoxContent>();
-			Assert.Equal("ConfirmAction selling", content.messageText.text);
+			Assert.Equal("Are you sure?", content.messageText.text);
 			Assert.Equal("ConfirmAction", content.titleText.text);
 			Ui.Button(content, "Yes").OnPressButton();
 			Assert.Equal((1, 0), (yes, no));

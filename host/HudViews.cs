@@ -1,0 +1,147 @@
+// The engine's part for the main HUD's views: its buttons (a column on the right edge, each with its star), the build
+// panel's list templates, layouts and inspector-wired list events, the building menu's button row, the font's glyphs
+// and the message box presets' texts.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		/// <summary>The blank font: a plain glyph per printable ASCII character (32 px, advance 16, a 14 x 30 box).</summary>
+		static Font BlankFont()
+		{
+			var glyphs = new List<CharacterInfo>();
+			for (char c = ' '; c <= '~'; c++)
+				glyphs.Add(new CharacterInfo { index = c, advance = 16, minX = 1, maxX = 15, minY = -6, maxY = 24 });
+			return new Font("Blank") { fontSize = 32, characterInfo = glyphs.ToArray() };
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		/// <summary>The preset texts as the callers fill them: a level (or time) where they pass one, none elsewhere.</summary>
+		static string MessageText(global::MessageBox.MessageActionType type)
+		{
+			switch (type)
+			{
+				case global::MessageBox.MessageActionType.ActionLocked:
+				case global::MessageBox.MessageActionType.CurrierSlotLocked: return "Unlocks at level {0}";
+				case global::MessageBox.MessageActionType.InsufficientResources: return "Not enough resources";
+				case global::MessageBox.MessageActionType.ConfirmSell: return "Sell?";
+				case global::MessageBox.MessageActionType.SpeedUp: return "Speed up?";
+				case global::MessageBox.MessageActionType.StorageFull: return "The storage is full";
+				case global::MessageBox.MessageActionType.ConfirmAction: return "Are you sure?";
+				case global::MessageBox.MessageActionType.UpgradeStorage: return "Upgrade the storage?";
+				case global::MessageBox.MessageActionType.AlternateCost: return "Pay the missing products with gems?";
+				case global::MessageBox.MessageActionType.CurrierBuySlot: return "Buy a courier slot?";
+				case global::MessageBox.MessageActionType.CurrierEmpty: return "The courier is empty";
+				case global::MessageBox.MessageActionType.RequiredProducts: return "Products required";
+				default: return "";
+			}
+		}
+
+		/// <summary>A rect at (x, y) of its parent, w x h of it (fractions).</summary>
+		static T Part<T>(string name, Transform parent, float x, float y, float w, float h) where T : Component
+		{
+			T part = Rect<T>(name, parent);
+			part.transform.localPosition = new Vector3(x, y, 0f);
+			part.transform.localScale = new Vector3(w, h, 1f);
+			return part;
+		}
+
+		/// <summary>The HUD's buttons, a column on the right edge above the build panel, each with its star in its corner.</summary>
+		static void HudButtons(MainHud hud)
+		{
+			string[] names = { "Build", "Storage", "HeroTasks", "Workshop", "Takeaway", "Supply" };
+			string[] calls = { "OnButtonPressed", "OnOpenStorageWindow", "OnOpenHeroTasksWindow", "OnOpenWorkshopWindow", "OnOpenTakeawayWindow", "OnOpenSupplyWindow" };
+			var stars = new Gfx2DRect[names.Length];
+			for (int i = 0; i < names.Length; i++)
+			{
+				Gfx2DButton button = GameButton(names[i] + "Button", hud.transform, hud, calls[i]);
+				button.transform.localPosition = new Vector3(0.935f, 0.85f - i * 0.1f, 0f);
+				button.transform.localScale = new Vector3(0.055f, 0.09f, 1f);
+				stars[i] = Part<Gfx2DRect>("Star", button.transform, 0.7f, 0.7f, 0.3f, 0.3f);
+				Sprite(stars[i].gameObject);
+			}
+			hud.openBuildButtonStar = stars[0];
+			hud.heroTaskButtonStar = stars[2];
+			hud.workshopButtonStar = stars[3];
+			hud.takeawayButtonStar = stars[4];
+			stars[1].gameObject.SetActive(false);
+			stars[5].gameObject.SetActive(false);
+		}
+
+		/// <summary>
+		/// The build panel's lists: items laid out in a row (categories 3:1, buildings 3:2), a category's selection fills
+		/// the buildings, a building dragged out of its list drops on the map, a long press shows its tooltip.
+		/// </summary>
+		static void BuildLists(MainHud hud)
+		{
+			hud.headerList.templateItem.GetComponent<Gfx2DRect>().aspectRatio = 3f;
+			hud.contentList.templateItem = BuildingItem();
+			foreach (Gfx2DListCtrl list in new[] { hud.headerList, hud.contentList })
+				list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>().paddingSpacing = 8f;
+			hud.contentList.dragOut = true;
+			PersistentCalls.Add(hud.headerList.gameObject, hud.headerList, "onSelectionChanged", hud, "OnPanelSelectionChanged");
+			PersistentCalls.Add(hud.contentList.gameObject, hud.contentList, "onDrop", hud, "OnDropBuilding");
+			PersistentCalls.Add(hud.contentList.gameObject, hud.contentList, "onLongPress", hud, "OnLongPressBuilding");
+			PersistentCalls.Add(hud.contentList.gameObject, hud.contentList, "onPressEnd", hud, "OnLongPressEnd");
+		}
+
+		/// <summary>A building's item: a form for buildings that cost population and one for the others, each available or locked.</summary>
+		static BuildingWidgetBuildingItem BuildingItem()
+		{
+			GameObject go = Prefab("BuildingItem");
+			go.AddComponent<Gfx2DRect>().aspectRatio = 1.5f;
+			var item = go.AddComponent<BuildingWidgetBuildingItem>();
+			item.BuildingItemRequiresPopulation = ItemForm("RequiresPopulation", go.transform);
+			item.BuildingItemRewardsPopulation = ItemForm("RewardsPopulation", go.transform);
+			return item;
+		}
+
+		static BuildingWidgetBuildingItemForm ItemForm(string name, Transform parent)
+		{
+			var form = Rect<BuildingWidgetBuildingItemForm>(name, parent);
+			form.AvailableState = ItemState("Available", form.transform, name == "RequiresPopulation");
+			form.LockedState = ItemState("Locked", form.transform, name == "RequiresPopulation");
+			return form;
+		}
+
+		/// <summary>One look of an item: the name on top, the icon, the count against the maximum, the cost, the unlock text and the new-building star.</summary>
+		static BuildingWidgetBuildingItemState ItemState(string name, Transform parent, bool requiresPopulation)
+		{
+			var state = Rect<BuildingWidgetBuildingItemState>(name, parent);
+			Transform t = state.transform;
+			state.icon = Sprite(Part<Gfx2DRect>("Icon", t, 0.3f, 0.35f, 0.4f, 0.45f).gameObject);
+			state.titleText = Text("Title", t);
+			Place(state.titleText, 0f, 0.8f, 1f, 0.2f);
+			state.restriction = Text("Count", t);
+			Place(state.restriction, 0f, 0.15f, 0.5f, 0.2f);
+			state.unlockText = Text("Unlock", t);
+			Place(state.unlockText, 0f, 0f, 1f, 0.15f);
+			state.cost = Amount("Cost", t, 0.5f, 0.15f);
+			if (requiresPopulation) state.populationRequirement = Amount("Population", t, 0.7f, 0.35f);
+			else state.populationReward = Amount("Population", t, 0.7f, 0.35f);
+			state.notificationIcon = Sprite(Part<Gfx2DRect>("New", t, 0.8f, 0.6f, 0.2f, 0.2f).gameObject);
+			return state;
+		}
+
+		static void Place(Component c, float x, float y, float w, float h)
+		{
+			c.transform.localPosition = new Vector3(x, y, 0f);
+			c.transform.localScale = new Vector3(w, h, 1f);
+		}
+
+		/// <summary>A product and its amount.</summary>
+		static ItemWithAmountListItem Amount(string name, Transform parent, float x, float y)
+		{
+			var amount = Part<ItemWithAmountListItem>(name, parent, x, y, 0.3f, 0.2f);
+			amount.productIcon = Sprite(Part<Gfx2DRect>("Icon", amount.transform, 0f, 0f, 0.4f, 1f).gameObject);
+			amount.amountText = Text("Amount", amount.transform);
+			Place(amount.amountText, 0.4f, 0f, 0.6f, 1f);
+			return amount;
+		}
+	}
+}
