@@ -1,6 +1,6 @@
 // The engine's part for the main HUD's views: its buttons (a column on the right edge, each with its star), the build
-// panel's list templates, layouts and inspector-wired list events, the building menu's button row, the font's glyphs
-// and the message box presets' texts.
+// panel's list templates, layouts and inspector-wired list events, the building tooltip, the building menu's button row,
+// the font's glyphs and the message box presets' texts.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -84,10 +84,33 @@ namespace Host
 			foreach (Gfx2DListCtrl list in new[] { hud.headerList, hud.contentList })
 				list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>().paddingSpacing = 8f;
 			hud.contentList.dragOut = true;
+			hud.contentList.itemLongPress = true;
+			((BuildingWidgetCategoryItem)hud.headerList.templateItem).categoryStar.gameObject.SetActive(false);
 			PersistentCalls.Add(hud.headerList.gameObject, hud.headerList, "onSelectionChanged", hud, "OnPanelSelectionChanged");
 			PersistentCalls.Add(hud.contentList.gameObject, hud.contentList, "onDrop", hud, "OnDropBuilding");
 			PersistentCalls.Add(hud.contentList.gameObject, hud.contentList, "onLongPress", hud, "OnLongPressBuilding");
 			PersistentCalls.Add(hud.contentList.gameObject, hud.contentList, "onPressEnd", hud, "OnLongPressEnd");
+		}
+
+		/// <summary>The tooltip a long press on a producing building's item shows: the production time and the products.</summary>
+		static TooltipWidget_Building BuildingTooltip()
+		{
+			GameObject go = Prefab("BuildingTooltip");
+			go.AddComponent<Gfx2DRect>();
+			var tooltip = go.AddComponent<TooltipWidget_Building>();
+			tooltip.timeText = Text("Time", go.transform);
+			Place(tooltip.timeText, 0f, 0.7f, 1f, 0.3f);
+			tooltip.productList = Part<Gfx2DListCtrlLite>("Products", go.transform, 0f, 0f, 1f, 0.7f);
+			GameObject item = Prefab("TooltipProduct");
+			item.AddComponent<Gfx2DRect>();
+			var product = item.AddComponent<ProductListItem>();
+			product.simpleItem = true;
+			product.productIcon = Sprite(Part<Gfx2DRect>("Icon", item.transform, 0f, 0f, 0.5f, 1f).gameObject);
+			product.productCount = Text("Count", item.transform);
+			Place(product.productCount, 0.5f, 0f, 0.5f, 1f);
+			tooltip.productList.templateItem = product;
+			go.AddComponent<TooltipClip>();
+			return tooltip;
 		}
 
 		/// <summary>A building's item: a form for buildings that cost population and one for the others, each available or locked.</summary>
@@ -142,6 +165,17 @@ namespace Host
 			amount.amountText = Text("Amount", amount.transform);
 			Place(amount.amountText, 0.4f, 0f, 0.6f, 1f);
 			return amount;
+		}
+	}
+
+	/// <summary>Stands in for the tooltip's open and close clips: the tooltip shows from its open event to its close event.</summary>
+	public class TooltipClip : MonoBehaviour
+	{
+		void Awake()
+		{
+			var tooltip = GetComponent<TooltipWidget>();
+			tooltip.openEvent.AddListener(() => gameObject.SetActive(true));
+			tooltip.closeEvent.AddListener(() => gameObject.SetActive(false));
 		}
 	}
 }

@@ -86,6 +86,7 @@ namespace Host
 					defaultTitle = type.ToString(), defaultMessage = MessageText(type), defaultButtonText = "Ok", defaultPopulationRequiredText = "Not enough visitors",
 				});
 			windows.proxyItemIdList.Add(new MenuItemIdEnum { Value = GameData.ProxyItemId });
+			windows.tooltipList.Add(BuildingTooltip());
 		}
 
 		/// <summary>A button: a rect with its sprite, whose onClick calls target.method (as the inspector's call would).</summary>

@@ -66,6 +66,14 @@ public class ClickTests
 			Hud.Category("buildings");
 			Assert.StartsWith("Available", Hud.Look("farm").name);
 			Assert.True(Hud.Look("farm").restriction.gameObject.activeSelf);
+			// A long press on it shows what it produces until it is released.
+			Clicks.Hold(Hud.Item(Hud.Main.contentList, "farm").Rect2D.GetScreenRect().center, 0.5f);
+			var tooltip = (TooltipWidget_Building)WindowManager.Instance.GetTooltipWidget(typeof(TooltipWidget_Building));
+			Assert.True(tooltip.gameObject.activeInHierarchy);
+			Assert.StartsWith("in ", tooltip.timeText.text);
+			Assert.Single(tooltip.productList.itemList);
+			Clicks.Release();
+			Assert.False(tooltip.gameObject.activeSelf);
 
 			// Level 1 unlocks the fountain: the build button's star shows until its item is seen.
 			StorageManager.Instance.StoreProduct(Host.GameSetup.data.xp, 100);

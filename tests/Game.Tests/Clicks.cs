@@ -24,6 +24,22 @@ static class Clicks
 	/// <summary>A click on what the gameplay camera shows at the world point.</summary>
 	public static void OnWorld(Vector3 world) { At(Camera.main.WorldToScreenPoint(world)); }
 
+	/// <summary>Pressed at the screen point and held there for the seconds (released by Release).</summary>
+	public static void Hold(Vector2 screen, float seconds)
+	{
+		Ready();
+		Input.mousePosition = screen;
+		Input.SetMouseButton(0, true);
+		float end = Time.time + seconds;
+		while (Time.time < end) ParkWorld.Frames(1);
+	}
+
+	public static void Release()
+	{
+		Input.SetMouseButton(0, false);
+		ParkWorld.Frames(2);
+	}
+
 	/// <summary>Pressed at one screen point, moved to the other over a few frames, released there.</summary>
 	public static void Drag(Vector2 from, Vector2 to, int steps = 8)
 	{
