@@ -20,6 +20,7 @@ namespace Host
 			}
 		}
 
+		/// <summary>Puts the panel on its bottom strip or a screen height below it, and lays it out there once it is in the HUD.</summary>
 		static void Slide(GameObject panel, bool shown)
 		{
 			Transform t = panel.transform;
