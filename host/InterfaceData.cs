@@ -83,9 +83,10 @@ namespace Host
 				windows.messageBoxSettings.presetList.Add(new global::MessageBox.BtnData
 				{
 					type = type, prefab = Array.IndexOf(s_okMessages, type) >= 0 ? d.okBox : d.yesNoBox,
-					defaultTitle = type.ToString(), defaultMessage = type + " {0}", defaultButtonText = "Ok", defaultPopulationRequiredText = "Not enough visitors",
+					defaultTitle = type.ToString(), defaultMessage = MessageText(type), defaultButtonText = "Ok", defaultPopulationRequiredText = "Not enough visitors",
 				});
 			windows.proxyItemIdList.Add(new MenuItemIdEnum { Value = GameData.ProxyItemId });
+			windows.tooltipList.Add(BuildingTooltip());
 		}
 
 		/// <summary>A button: a rect with its sprite, whose onClick calls target.method (as the inspector's call would).</summary>

@@ -78,13 +78,13 @@ namespace Host
 	public static partial class Prefabs
 	{
 
-		/// <summary>The HUD's quest button (the quest star its child) and events button, at the right edge; MakeQuestData names their windows.</summary>
+		/// <summary>The HUD's quest button (the quest star its child) and events button, at the left edge; MakeQuestData names their windows.</summary>
 		static void QuestButtons(MainHud hud)
 		{
-			var quests = Area(Rect<CustomWidget>("QuestButton", hud.transform), 0.92f, 0.5f, 0.06f, 0.1f);
+			var quests = Area(Rect<CustomWidget>("QuestButton", hud.transform), 0.01f, 0.5f, 0.055f, 0.09f);
 			Sprite(quests.gameObject);
 			hud.questButtonStar.transform.SetParent(quests.transform, false);
-			var events = Area(Rect<CustomWidget>("EventsButton", hud.transform), 0.92f, 0.38f, 0.06f, 0.1f);
+			var events = Area(Rect<CustomWidget>("EventsButton", hud.transform), 0.01f, 0.4f, 0.055f, 0.09f);
 			Sprite(events.gameObject);
 		}
 
