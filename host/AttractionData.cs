@@ -132,8 +132,8 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The store's manager ([GaltanoIAPManager]) with its catalog of the token packages and its user, whose events call
-		/// the shop's handlers as the inspector's entries would; the shop's content lives beside it.
+		/// The store's manager ([GaltanoIAPManager]) with its catalog of the token packages and its user, and the shop's
+		/// window content (its test buy button), whose handlers the user's events call as the inspector's entries would.
 		/// </summary>
 		internal static IAPShopWindowContent Store(GameObject managers)
 		{
@@ -145,8 +145,9 @@ namespace Host
 				new JalmeRex.IAPProductIdentifier { productLocalId = "silver", title = "Silver", localPrice = "0.99" },
 			};
 			manager.m_user = go.AddComponent<JalmeRex.IAPManagerUser>();
-			var shop = Rect<IAPShopWindowContent>("IAPShop", go.transform);
-			go.AddComponent<StoreCalls>();
+			var shop = (IAPShopWindowContent)Content<IAPShopWindowContent>("IAPShopWindow", "Shop");
+			PlaceButton(Button("Buy", shop.transform, shop, "OnBuyButtonClick"), 0.4f, 0.4f, 0.2f, 0.2f);
+			shop.gameObject.AddComponent<StoreCalls>();
 			return shop;
 		}
 	}
@@ -166,8 +167,8 @@ namespace Host
 	{
 		void Awake()
 		{
-			var user = GetComponent<JalmeRex.IAPManagerUser>();
-			var shop = GetComponentInChildren<IAPShopWindowContent>(true);
+			var user = JalmeRex.IAPManager.Instance.m_user;
+			var shop = GetComponent<IAPShopWindowContent>();
 			user.onBuyProduct.AddListener(shop.OnBuyProduct);
 			user.onPurchaseTransaction.AddListener(shop.OnPurchaseTransaction);
 			user.onReceiptValidation.AddListener(shop.OnReceiptValidation);

@@ -55,6 +55,7 @@ namespace Host
 			d.MakeCharacterData();
 			d.MakeMissionData();
 			d.MakeAttractionData();
+			d.MakeAppScreens();
 			d.MakeOrderData();
 			d.MakeLocalizedTextsUsers();
 			d.MakeAudioData();

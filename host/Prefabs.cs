@@ -208,6 +208,7 @@ namespace Host
 			bar.rewardHudItemHolder = Rect<Gfx2DRect>("RewardHudItems", bar.transform);
 			HudParts(hud, bar, d);
 			BuildingHud(hud);
+			HudAppParts(hud);
 			return hud;
 		}
 

@@ -124,7 +124,11 @@ namespace Host
 			managers.GetComponent<WindowManager>().windowList.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = GameData.LevelUpWindowId }, prefab = LevelUpWindow() });
 
 			managers.GetComponent<NotificationManager>().notificationSettings.notificationPresets.Add(new NotificationManager.NotificationData
-				{ key = "levelup", title = "Level up", notificationType = NotificationManager.NotificationType.LevelUp, cooldown = 600, startTime = -1 });
+				{
+					key = "levelup", title = "Level up", message = "You reached a new level: new buildings to build!", notificationType = NotificationManager.NotificationType.LevelUp,
+					cooldown = 600, startTime = -1, textArgs = new string[0], conditions = new List<ConditionChecker.ConditionData>(),
+					goToActions = new List<GoToActions.ActionData> { new GoToActions.ActionData { actionType = GoToActions.GoToActionType.OpenBuildMenu } },
+				});
 
 			if (d.introTutorial == null) return;
 			var starter = GameSetup.Child<TutorialStarter>("TutorialStarter", managers.transform);

@@ -45,7 +45,7 @@ public class IngameInfoSystem : MonoBehaviour {
 		notificationsList.Add(newNotif);
 		if (notificationsList.Count == 1)
 		{
-			DisplayNextNotification();
+			notificationWidget.DisplayNotification(newNotif.icon, newNotif.message);
 		}
 	}
 

@@ -87,8 +87,8 @@ public class LoadingSequenceAsset : ScriptableObject
     }
 
     /// <summary>
-    /// Runs while the screen is black: it closes the current stage, then opens the next one, then
-    /// fades back in. This path does not skip stages already viewed.
+    /// Runs while the screen is black: it closes the current stage, then opens the next one not
+    /// viewed yet, then fades back in.
     /// </summary>
     public void OnFadeOutComplete ()
     {
@@ -100,6 +100,10 @@ public class LoadingSequenceAsset : ScriptableObject
         stageList[m_iCurrentStage].OnFadeOutComplete();
         // Moving past the last stage sets the index to Count, which IsComplete treats as done.
         m_iCurrentStage++;
+        while ( ( m_iCurrentStage < stageList.Count ) && ( MainGameObject.Instance.settingsData.loadigSequencesViewed.Contains(stageList[m_iCurrentStage].id) ) )
+        {
+            m_iCurrentStage++;
+        }
         if ( m_iCurrentStage < stageList.Count )
         {
             stageList[m_iCurrentStage].Init();

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using JalmeRex.SimpleJSON;
+using GaltanoIAP;
 
 /*
  * This class will be on the object: [GaltanoIAPManager] in the scene.
@@ -222,6 +223,7 @@ namespace JalmeRex
 
         public void BuyProduct(string szProductId, string szGameSpecificData)
         {
+            GaltanoIAPNative.BuyProduct(szProductId, szGameSpecificData);
         }
         #endregion
     }

@@ -107,24 +107,6 @@ public class AttractionTests
 	}
 
 	[Fact]
-	public void ShopPurchaseGrantsNothingAndOnlyTheStoresAnswerReachesTheShop()
-	{
-		using (new ParkWorld())
-		{
-			int tokens = ParkWorld.Amount("tokens"), gems = ParkWorld.Amount("gems");
-			Data.iapShop.OnBuyButtonClick();
-			ParkWorld.Frames(10);
-			Assert.DoesNotContain(Debug.loggedLines, l => l.Contains("CBR OnBuyProduct"));
-
-			// The store's message of a paid purchase, as the store would send it back.
-			JalmeRex.IAPManager.Instance.gameObject.SendMessage("BuyProductCallback", "{\"szProductId\":\"com.example.app.silver\",\"szGameSpecificData\":\"{}\",\"errorCode\":0}");
-			ParkWorld.Frames(2);
-			Assert.Contains(Debug.loggedLines, l => l.Contains("CBR OnBuyProduct com.example.app.silver | {} |  | 0"));
-			Assert.Equal((tokens, gems), (ParkWorld.Amount("tokens"), ParkWorld.Amount("gems")));
-		}
-	}
-
-	[Fact]
 	public void PropScaleAndOffsetAreAppliedToTheModelAndKeptOverARestart()
 	{
 		using (var world = new ParkWorld())

@@ -1,3 +1,5 @@
+using GaltanoIAP;
+using Host;
 using JalmeRex;
 using UnityEngine;
 using Xunit;
@@ -23,5 +25,26 @@ public class IAPManagerTests
 		FrameDriver.RunFrame();
 		Assert.Equal("gems_small", bought);
 		Assert.Equal(3, errorCode);
+	}
+
+	[Fact]
+	public void ShopBuyButtonGetsTheStoresUnpaidAnswerAndGrantsNothingACancelledPurchaseToo()
+	{
+		using (new ParkWorld())
+		{
+			int tokens = ParkWorld.Amount("tokens"), gems = ParkWorld.Amount("gems");
+			// No click reaches the settings' debug layer (its button is hidden on each open): its test-window call opens the shop.
+			Ui.OpenSettings().OnTestWindow();
+			Ui.Clips();
+			var shop = Assert.IsType<IAPShopWindowContent>(Ui.Window.GetContent());
+			Ui.Click(shop, "Buy");
+			Assert.Contains(Debug.loggedLines, l => l.StartsWith("CBR OnBuyProduct com.example.app.silver | {") && l.EndsWith("| Billing unavailable | 3"));
+
+			GaltanoIAPNative.AnswerNextPurchase(GaltanoIAPNative.UserCanceled, "User canceled");
+			Ui.Click(shop, "Buy");
+			Assert.Contains(Debug.loggedLines, l => l.EndsWith("| User canceled | 1"));
+			Assert.Equal((tokens, gems), (ParkWorld.Amount("tokens"), ParkWorld.Amount("gems")));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
 	}
 }

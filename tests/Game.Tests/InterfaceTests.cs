@@ -21,6 +21,21 @@ static class Ui
 	/// <summary>The message box's shown content (its preset is named for the kind of message), or null when none is up.</summary>
 	public static MessageBoxContent Shown { get { return Box.gameObject.activeSelf ? Box.GetComponentsInChildren<MessageBoxContent>().Single() : null; } }
 	public static MinigameMessageBox GameBox { get { return MainGameObject.Instance.minigameMessageBoxObject.GetComponent<MinigameMessageBox>(); } }
+
+	/// <summary>A click on the button of that name under root.</summary>
+	public static void Click(Component root, string name) { Clicks.On(Button(root, name).Rect2D); }
+
+	/// <summary>The player's way to the settings window: a kiosk placed, a click on it, a click on its window button.</summary>
+	public static SettingsWindowContent OpenSettings()
+	{
+		BuildingInstance kiosk = ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
+		ParkWorld.Frames(30); // the camera's move onto the new building
+		Clicks.OnWorld(kiosk.GetCenterPosition());
+		Assert.Same(kiosk, BuildingManager.Instance.m_selectedBuilding);
+		Clicks.On(MenuButtons()[0].GetComponent<Gfx2DRect>());
+		Clips();
+		return (SettingsWindowContent)Window.GetContent();
+	}
 }
 
 public class InterfaceTests
@@ -232,6 +247,43 @@ public class InterfaceTests
 			Assert.True(Program.Run(3000, out state), state);
 			Assert.Equal(100, Builder.Coins);
 			Assert.DoesNotContain(BuildingManager.Instance.buildingList, b => b.buildingAsset.id == "kiosk");
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void SettingsPagesOpenTheirAddressesInTheWebViewAndTheCreditsRollUntilATap()
+	{
+		using (var world = new ParkWorld())
+		{
+			SettingsWindowContent settings = Ui.OpenSettings();
+			WebView.WebViewControl View() { return Object.FindObjectOfType<WebView.WebViewControl>(); }
+			// The GDPR page's address comes from the legal server, the EULA's and privacy policy's from the saved legal data.
+			Ui.Click(settings, "Info");
+			Assert.True(ParkWorld.RunUntil(() => View().url != null), "the GDPR link never came");
+			Assert.Equal(world.server.BaseUrl + "/privacy?lang=en_US", View().url);
+			Ui.Click(settings, "Eula");
+			Assert.Equal(world.server.BaseUrl + "/eula?lang=en_US", View().url);
+			Ui.Click(settings, "Privacy");
+			Assert.Equal(world.server.BaseUrl + "/privacy?lang=en_US", View().url);
+			// No feedback address is set, and the legal server cannot be reached: the view says so.
+			Ui.Click(settings, "Feedback");
+			Assert.Equal("Invalid Facebook URL!", View().message);
+			LegalGate.PointAt(LegalGate.DeadAddress());
+			Ui.Click(settings, "Info");
+			Assert.True(ParkWorld.RunUntil(() => View().message == "Communication Error"), "no error shown");
+
+			Ui.Click(settings, "Credits");
+			CreditsWidget credits = settings.creditsWidget;
+			Assert.True(credits.gameObject.activeSelf);
+			CreditsItem first = credits.GetComponentInChildren<CreditsItem>();
+			Assert.Equal("Park Builder", first.textComp.text);
+			float y = first.Rect2D.position.y;
+			ParkWorld.Frames(20);
+			Assert.True(first.Rect2D.position.y > y, "the credits do not scroll");
+			Assert.True(credits.GetComponentsInChildren<CreditsItem>().Length > 1);
+			Clicks.On(credits.Rect2D);
+			Assert.False(credits.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}

@@ -153,6 +153,30 @@ public class LegalTests
 	}
 
 	[Fact]
+	public void DisclaimerAgreedOnTheFirstStartIsNotShownOnTheNextStartWhichGoesFromTheLogoToTheLoading()
+	{
+		using (var world = new ParkWorld())
+		{
+			Assert.Contains(GameSetup.DisclaimerStageId, MainGameObject.Instance.settingsData.loadigSequencesViewed);
+			world.Start();
+			bool logo = false, disclaimer = false;
+			string state = null;
+			Assert.True(ParkWorld.RunUntil(() =>
+			{
+				MainGameObject main = MainGameObject.Instance;
+				if (main != null)
+				{
+					logo |= main.gameLogo.gameObject.activeSelf;
+					disclaimer |= main.disclaimer.gameObject.activeSelf;
+				}
+				return GameSetup.IsParkLoaded(out state);
+			}, 2000), state);
+			Assert.True(logo, "the logo was not shown");
+			Assert.False(disclaimer, "the disclaimer was asked again");
+		}
+	}
+
+	[Fact]
 	public void DeviceLanguageWithoutALocaleStillGetsThroughWithTheFallbackLocale()
 	{
 		SystemLanguage before = Application.systemLanguage;

@@ -42,6 +42,14 @@ namespace UnityEngine
 		}
 		public bool CompareTag(string tag) { return this.tag == tag; }
 
+		/// <summary>The first object of that name active in the hierarchy, or null (Unity also takes a '/' path; no caller uses one).</summary>
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject go in Lifecycle.s_gameObjects)
+				if (!go.m_destroyed && go.activeInHierarchy && go.m_name == name) return go;
+			return null;
+		}
+
 		public void SetActive(bool value)
 		{
 			if (m_activeSelf == value) return;
