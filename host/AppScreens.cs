@@ -1,7 +1,6 @@
 // The engine's part for the app's own screens: the settings window's legal, feedback and credits pages (the web view and
 // the credits roll), the in-game toasts and notices, the notification and friends parts of the HUD, the store's shop
 // window and the minigame box's add-tokens button, with what their clips and inspector entries would call.
-using System.Collections.Generic;
 using UnityEngine;
 using WebView;
 using static Host.GameSetup;
@@ -78,10 +77,9 @@ namespace Host
 			content.creditsWidget = credits;
 		}
 
-		/// <summary>The in-game info: the toast template (hidden; copies are shown), the notice widget and the notice queue.</summary>
+		/// <summary>The in-game info: the toast template (hidden; copies are shown) and the notice widget.</summary>
 		internal static void IngameInfoParts(IngameInfoSystem info)
 		{
-			info.notificationsList = new List<IngameInfoSystem.Notification>();
 			IngameMessage message = Rect<IngameMessage>("Message", info.transform);
 			message.transform.localPosition = new Vector3(0.3f, 0.45f, 0f);
 			message.transform.localScale = new Vector3(0.4f, 0.1f, 1f);

@@ -13,7 +13,7 @@ public class IngameInfoSystem : MonoBehaviour {
 		public Sprite icon;
 		public string message;
 	}
-	public List<Notification> notificationsList;
+	public List<Notification> notificationsList = new List<Notification>();
 	public float notificationDisplayTime = 2.0f;
 	public IngameMessage messageTemplate;
 	public IngameNotificationWidget notificationWidget;

@@ -289,6 +289,63 @@ public class InterfaceTests
 	}
 
 	[Fact]
+	public void FriendsButtonOffersTheSignInWhichSignsTheTestAccountInShowingItsNameAndFriends()
+	{
+		using (new ParkWorld())
+		{
+			try
+			{
+				MainHud hud = MainGameObject.Instance.hudObject;
+				FriendsButtonWidget friends = hud.GetComponentInChildren<FriendsButtonWidget>();
+				FriendsListItem[] Rows() { return friends.friendsList.GetComponentsInChildren<FriendsListItem>(); }
+				FriendListType[] Kinds() { return Rows().Select(r => ((FriendsListItemData)r.data).friendType).ToArray(); }
+				Ui.Click(friends, "Button");
+				Assert.Equal(new[] { FriendListType.FACEBOOK_LOGIN }, Kinds());
+				// Nobody can sign in on this device: the sign-in fails and the list stays as it was.
+				Clicks.On(Rows()[0].Rect2D);
+				Assert.False(SocialManager.Instance.IsLoggedIn);
+				Assert.Equal(new[] { FriendListType.FACEBOOK_LOGIN }, Kinds());
+
+				Facebook.FacebookService.testAccount = new Facebook.FacebookUser { id = "1", name = "Ann", friends = { new Facebook.FacebookUser { id = "2", name = "Bob" } } };
+				Clicks.On(Rows()[0].Rect2D);
+				Assert.True(SocialManager.Instance.IsLoggedIn);
+				Assert.Equal("Ann", hud.GetComponentInChildren<SocialPlayerWidget>().playerName.text);
+				Assert.Equal(new[] { FriendListType.SELF, FriendListType.FRIEND, FriendListType.FACEBOOK_LOGOUT, FriendListType.FACEBOOK_ADDFRIEND, FriendListType.FACEBOOK_SHARE }, Kinds());
+				Assert.Equal("Bob", ((FriendsListItemData)Rows()[1].data).friendData.name);
+				Assert.Equal(0, ParkWorld.ExceptionsLogged);
+			}
+			finally
+			{
+				Facebook.FacebookService.LogOut();
+				Facebook.FacebookService.testAccount = null;
+			}
+		}
+	}
+
+	[Fact]
+	public void MinigameBoxAddTokensOpensTheTokenPopupAndClosingItShowsTheTokensNowStored()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
+			ParkWorld.Frames(30);
+			Clicks.OnWorld(arcade.GetCenterPosition());
+			Assert.True(Ui.GameBox.gameObject.activeSelf);
+			Ui.Click(Ui.GameBox, "AddTokens");
+			BuyTokenPopup popup = MainGameObject.Instance.topBar.buyTokenWindow;
+			Assert.True(popup.gameObject.activeSelf);
+			Assert.Equal(new[] { "x5", "x20" }, popup.itemList.GetComponentsInChildren<TokenListItem>().Select(r => r.amountText.text));
+
+			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 5);
+			Ui.Click(popup, "Close");
+			Assert.False(popup.gameObject.activeSelf);
+			Assert.True(Ui.GameBox.gameObject.activeSelf);
+			Assert.Equal("5", Ui.GameBox.content.creditsText.text);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
 	public void MinigameYesTakesItsCostAndOpensTheGaugeGame()
 	{
 		using (new ParkWorld())

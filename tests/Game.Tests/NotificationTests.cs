@@ -1,4 +1,5 @@
 using System.Linq;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,52 @@ public class NotificationTests
 			FrameDriver.SendApplicationPause(false);
 			Assert.Contains(AndroidJavaObject.calls, c => c.methodName == "CancelNotification" && (int)c.args[0] == (int)set.args[0]);
 			Assert.Contains(AndroidJavaObject.calls, c => c.methodName == "CancelAllNotifications");
+		}
+	}
+
+	[Fact]
+	public void LevelUpNoticeOpensFromItsButtonAndGoesToTheBuildPanelAndAnUnlinkedBuildingShowsAToast()
+	{
+		using (new ParkWorld())
+		{
+			MainHud hud = MainGameObject.Instance.hudObject;
+			Assert.False(hud.notificationButton.gameObject.activeSelf);
+			StorageManager.Instance.StoreProduct(GameSetup.data.xp, 100);
+			Progress.CloseLevelUp();
+			Clicks.On(hud.notificationButton);
+			var notice = Assert.IsType<NotificationHud>(BuildingManager.Instance.currentHud);
+			Assert.Equal("Level up", notice.title.text);
+			Ui.Clips();
+			Ui.Click(notice, "GoTo");
+			ParkWorld.Frames(60);
+			Assert.False(notice.gameObject.activeSelf);
+			Assert.IsType<MainHudState_PanelOpen>(hud.currentState);
+			Assert.Empty(NotificationManager.Instance.activeNotifications);
+			Assert.False(hud.notificationButton.gameObject.activeSelf);
+
+			// A lodge accepted away from the roads is cut off from the entrance: a toast says so, then goes.
+			BuildingInstance lodge = Builder.Drop(GameSetup.data.lodge, 6, 6);
+			Assert.True(Builder.Press("accept"));
+			Assert.True(lodge.IsDisabled);
+			IngameMessage toast = MainGameObject.Instance.ingameInfoSystem.GetComponentsInChildren<IngameMessage>().Single();
+			Assert.Equal("No road connection to the entrance!", toast.textItem.text);
+			ParkWorld.Frames(150);
+			Assert.False(toast.gameObject.activeSelf);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void NoticesQueuedOnTheInfoWidgetShowTheFirstThenTheNextOnceItCloses()
+	{
+		using (new ParkWorld())
+		{
+			IngameInfoSystem info = MainGameObject.Instance.ingameInfoSystem;
+			info.DisplayNotification(GameSetup.data.blankSprite, "first");
+			info.DisplayNotification(GameSetup.data.blankSprite, "second");
+			Assert.Equal("first", info.notificationWidget.textItem.text);
+			Assert.True(ParkWorld.RunUntil(() => info.notificationWidget.textItem.text == "second", 300), "the second notice never showed");
+			Assert.True(ParkWorld.RunUntil(() => info.notificationsList.Count == 0, 300), "the second notice never closed");
 		}
 	}
 }
