@@ -207,6 +207,7 @@ namespace Host
 			BuildingHud(hud);
 			QuestButtons(hud);
 			BuildLists(hud);
+			HudAppParts(hud);
 			return hud;
 		}
 

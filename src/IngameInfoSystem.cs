@@ -13,7 +13,7 @@ public class IngameInfoSystem : MonoBehaviour {
 		public Sprite icon;
 		public string message;
 	}
-	public List<Notification> notificationsList;
+	public List<Notification> notificationsList = new List<Notification>();
 	public float notificationDisplayTime = 2.0f;
 	public IngameMessage messageTemplate;
 	public IngameNotificationWidget notificationWidget;
@@ -45,7 +45,7 @@ public class IngameInfoSystem : MonoBehaviour {
 		notificationsList.Add(newNotif);
 		if (notificationsList.Count == 1)
 		{
-			DisplayNextNotification();
+			notificationWidget.DisplayNotification(newNotif.icon, newNotif.message);
 		}
 	}
 
