@@ -1,4 +1,4 @@
-// The engine's part for the park's characters (made after the main assets, into whose prefabs it adds): the ranger hero with his lodge, tasks, levels and inventory, the hero
+// The engine's part for the park's characters (made after the main assets, into whose prefabs it adds): the ranger hero (of the Galaga kind, his shoot clip's events playing his effects) with his lodge, tasks, levels and inventory, the hero
 // tasks window, and the deer meadow whose deer walk their path.
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,7 +12,7 @@ namespace Host
 
 		public BuildingAsset lodge, meadow;
 		public BuildingCategory characterCategory;
-		public HeroActor ranger;
+		public HeroActor_Galaga ranger;
 		public HeroAsset rangerAsset;
 		public ProductAsset energy, heroXp;
 		public TaskAsset patrol, expedition, rescue;
@@ -46,6 +46,8 @@ namespace Host
 			// Tasks: a one-second patrol for 2 energy (coins and hero xp, and a basket of 2-3 fruit), a five-minute
 			// expedition sped up for gems, and a rescue from hero level 1.
 			patrol = Task("patrol", 1, 0);
+			// The patrol opens with the ranger's shot (his Galaga effects), then he walks.
+			patrol.animationList.Insert(0, new TaskAsset.AnimationProperties { triggerName = "Shoot" });
 			patrol.cost = new Cost { mainCosts = { new ProductAmount(energy, 2) } };
 			patrol.guaranteedReward = new List<ProductAmount> { new ProductAmount(coins, 15), new ProductAmount(heroXp, 10) };
 			patrol.randomRewards = new List<ProductRange> { new ProductRange { product = fruit, weight = 1, minAmount = 2, maxAmount = 3 } };
@@ -95,22 +97,60 @@ namespace Host
 
 	public static partial class Prefabs
 	{
-		static List<AnimatorData> States() { return new List<AnimatorData> { new AnimatorData { stateTrigger = "Idle", minMaxTime = new Vector2(2f, 4f) }, new AnimatorData { stateTrigger = "Walk", movingSpeed = 1f } }; }
+		static List<AnimatorData> States() { return new List<AnimatorData> { new AnimatorData { stateTrigger = "Idle", minMaxTime = new Vector2(2f, 4f) }, new AnimatorData { stateTrigger = "Walk", movingSpeed = 1f }, new AnimatorData { stateTrigger = "Shoot", minMaxTime = new Vector2(1f, 1f) } }; }
 
-		/// <summary>A hero: he stands and strolls the roads by his building, on his agent, and a tap opens his tasks.</summary>
-		public static HeroActor Hero(string name, HeroAsset asset)
+		/// <summary>
+		/// A hero of the Galaga kind: he stands and strolls the roads by his building, on his agent, and a tap opens his tasks;
+		/// his body's states follow the triggers, and its Shoot clip's events play his shot and show his bugs, then stop them.
+		/// </summary>
+		public static HeroActor_Galaga Hero(string name, HeroAsset asset)
 		{
 			GameObject go = Prefab(name);
-			var hero = go.AddComponent<HeroActor>();
+			var hero = go.AddComponent<HeroActor_Galaga>();
+			hero.shootFx = GameSetup.Child<ParticleSystem>("ShootFx", go.transform).gameObject;
+			hero.shootFx.SetActive(false);
+			hero.bugs = GameSetup.Obj("Bugs", go.transform);
+			hero.bugs.SetActive(false);
 			hero.heroAsset = asset;
 			hero.navMeshAgent = go.AddComponent<UnityEngine.AI.NavMeshAgent>();
 			hero.navMeshAgent.stoppingDistance = 0.1f;
 			hero.animator = GameSetup.Child<Animator>("Body", go.transform);
+			var body = new RuntimeAnimatorController { name = name };
+			body.AddState("Idle");
+			body.AddState("Walk");
+			body.AddState("Shoot", 0f, ClipEvents(new[] { "PlayShootFx", "SpawnBugs" }, new[] { "StopShootFx", "DespawnBugs" }));
+			foreach (RuntimeAnimatorController.State state in body.states)
+				body.AddTransition(null, state.name, state.name);
+			hero.animator.runtimeAnimatorController = body;
 			hero.animatorDataList = States();
 			hero.defaultAnimationList = new List<TaskAsset.AnimationProperties> { new TaskAsset.AnimationProperties { triggerName = "Idle" }, new TaskAsset.AnimationProperties { triggerName = "Walk" } };
 			hero.returnAnimationList = new List<TaskAsset.AnimationProperties> { new TaskAsset.AnimationProperties { triggerName = "Walk" } };
 			go.AddComponent<InputHandler_Hero>();
 			return hero;
+		}
+
+		/// <summary>Stands in for a clip's animation events at its start and end: sent to the object the animated part belongs to.</summary>
+		public class ClipEventsAtEnds : StateMachineBehaviour
+		{
+			public string[] onEnter, onExit;
+
+			public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				foreach (string message in onEnter) animator.transform.parent.SendMessage(message);
+			}
+
+			public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				foreach (string message in onExit) animator.transform.parent.SendMessage(message);
+			}
+		}
+
+		static ClipEventsAtEnds ClipEvents(string[] onEnter, string[] onExit)
+		{
+			var e = ScriptableObject.CreateInstance<ClipEventsAtEnds>();
+			e.onEnter = onEnter;
+			e.onExit = onExit;
+			return e;
 		}
 
 		/// <summary>A deer: it walks its path and now and then stands.</summary>

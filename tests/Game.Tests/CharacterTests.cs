@@ -147,6 +147,29 @@ public class CharacterTests
 		}
 	}
 
+	[Fact]
+	public void ThePatrolOpensWithTheRangersShotAndBugsWhichStopWhenHeIsCalledBack()
+	{
+		using (new ParkWorld())
+		{
+			Characters.Lodge();
+			var ranger = Assert.IsType<HeroActor_Galaga>(Characters.Ranger);
+			Characters.OpenTasks();
+			Assert.False(ranger.bugs.activeSelf);
+			Clicks.On(Characters.Row("patrol").startButton);
+			Assert.Same(D.patrol, ranger.currentTask);
+			ParkWorld.Frames(2);
+			Assert.True(ranger.shootFx.activeSelf);
+			Assert.True(ranger.bugs.activeSelf);
+			ranger.busyTimeStamp -= D.patrol.duration + 0.1; // the patrol's time passes
+			ParkWorld.Frames(2);
+			Clicks.On(Characters.Row("patrol").collectButton);
+			Assert.Null(ranger.currentTask);
+			Assert.False(ranger.bugs.activeSelf);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
 	// --- The rules heroes rest on ---
 
 	[Fact]
