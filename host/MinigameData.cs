@@ -96,13 +96,16 @@ namespace Host
 			spawner.gameObject.AddComponent<ScoreMultiplierComponent>().scoreMultiplier = 1f;
 		}
 
-		/// <summary>The agent: its rect, score and move, and the visual's parent; the spawner config adds the visual.</summary>
+		/// <summary>
+		/// The agent: its rect, score and move, and the visual's parent (a rect covering the agent, so that the visual finds its
+		/// canvas and takes clicks); the spawner config adds the visual.
+		/// </summary>
 		public static GameObject PrepelixAgent()
 		{
 			GameObject go = Prefab("PrepelixAgent");
 			go.AddComponent<Gfx2DRect>();
 			var agent = go.AddComponent<DynamicAgent>();
-			agent.visualParent = Obj("Visual", go.transform);
+			agent.visualParent = Rect<Gfx2DRect>("Visual", go.transform).gameObject;
 			go.AddComponent<ScoreComponent>();
 			go.AddComponent<DynamicAgentMoveComponent>().scaleRootObject = agent.visualParent;
 			go.AddComponent<PrepelixAgentCalls>();

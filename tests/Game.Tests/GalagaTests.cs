@@ -12,9 +12,7 @@ static class Galaga
 {
 	public static MinigameGalagaManager Launch()
 	{
-		BuildingManager.Instance.TapOnBuilding(ParkWorld.Place(GameSetup.data.galagaArcade, 3, 1));
-		Ui.GameBox.content.acceptButton.OnPressButton();
-		Ui.Clips();
+		Minigames.Launch<Gfx2DWindowContent>(GameSetup.data.galagaArcade);
 		return MinigameGalagaManager.galagaInstance;
 	}
 

@@ -205,10 +205,12 @@ public class GaugeWorld
 /// <summary>The minigames launched from their buildings in the park.</summary>
 static class Minigames
 {
-	/// <summary>Taps the building, accepts the game in the minigame box and lets the window open: its content.</summary>
+	/// <summary>Places the building and clicks it, accepts the game in the minigame box and lets the window open: its content.</summary>
 	public static T Launch<T>(BuildingAsset building) where T : Gfx2DWindowContent
 	{
-		BuildingManager.Instance.TapOnBuilding(ParkWorld.Place(building, 3, 1));
+		BuildingInstance placed = ParkWorld.Place(building, 3, 1);
+		ParkWorld.Frames(30); // the camera's move onto the new building
+		Clicks.OnWorld(placed.GetCenterPosition());
 		Clicks.On(Ui.GameBox.content.acceptButton.Rect2D);
 		Ui.Clips();
 		return (T)Ui.Window.GetContent();
@@ -246,9 +248,7 @@ public class MinigameTests
 			var calls = prepelix.GetComponent<PrepelixCalls>();
 			Galaga.FramesUntil(() => prepelix.GetComponentInChildren<DynamicAgent>() != null, 60);
 			ParkWorld.Frames(10);
-			// The creature's receiver as a click would reach it: its rect, under the agent's plain visual parent, finds no
-			// canvas to be hit-tested on (open, see the report of issue 20).
-			prepelix.GetComponentInChildren<DynamicAgent>().GetComponentInChildren<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
+			Clicks.On(prepelix.GetComponentInChildren<DynamicAgent>().GetComponentInChildren<Gfx2DInputReceiverGeneric>().GetComponent<Gfx2DRect>());
 			Assert.Equal("10", calls.scoreText.text);
 			Galaga.FramesUntil(() => !GameManager.Instance.IsGameActve, 400);
 			Assert.Equal("0s", calls.timerText.text);
