@@ -59,6 +59,7 @@ namespace Host
 			d.MakeLocalizedTextsUsers();
 			d.MakeAudioData();
 			d.MakeTutorialPlacement();
+			d.MakeProductionScreens();
 			return d;
 		}
 

@@ -65,6 +65,7 @@ namespace Host
 		{
 			GameObject go = Prefab("NoticeBoard");
 			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
 			var board = go.AddComponent<NoticeBoardWindowContent>();
 			board.backArrow = Rect<Gfx2DRect>("Back", go.transform);
 			GameButton("Button", board.backArrow.transform, board, "BackVisitorQuest");
@@ -111,6 +112,7 @@ namespace Host
 		{
 			GameObject go = Prefab("TakeawayHud");
 			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
 			var hud = go.AddComponent<TakeawayHud>();
 			var orders = hud.orders = Rect<Gfx2DListCtrl>("Orders", go.transform);
 			orders.maskRect = Rect<Gfx2DRect>("Mask", orders.transform);

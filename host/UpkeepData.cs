@@ -108,6 +108,7 @@ namespace Host
 		{
 			GameObject go = Prefab("ServiceHud");
 			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
 			var hud = go.AddComponent<global::ServiceHud>();
 			hud.titleText = Text("Title", go.transform);
 			var list = hud.requiredProductsList = Rect<Gfx2DListCtrl>("Required", go.transform);

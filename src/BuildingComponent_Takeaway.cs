@@ -120,6 +120,12 @@ public class BuildingComponent_Takeaway : BuildingComponent {
 		SetDisabledModel(isMovingEnabled);
 	}
 
+	// A counter placed in this session is registered as a loaded one is.
+	public override void OnAccept(TownMap townMap) {
+		base.OnAccept(townMap);
+		AfterLoad();
+	}
+
 	public override string SaveToString() {
 		string _ret = string.Empty;
 		if (buildingComponent_Move == null) {

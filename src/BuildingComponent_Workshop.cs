@@ -99,6 +99,13 @@ public class BuildingComponent_Workshop : BuildingComponent
         CheckStarGiveProductNotification(null);
 	}
 
+    // A workshop placed in this session gets its asset, orders and registration as a loaded one does.
+    public override void OnAccept(TownMap townMap)
+    {
+        base.OnAccept(townMap);
+        AfterLoad();
+    }
+
     public void CheckStarGiveProductNotification(System.Object arg0 = null)
     {
         bool value = false;

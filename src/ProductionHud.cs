@@ -70,16 +70,16 @@ public class ProductionHud : BuildingHud
     public void UpdateNavigationArrows()
     {
         // With one or no production buildings there is nothing to cycle to, so both arrows are
-        // disabled.
+        // disabled. The arrows are still hidden while the HUD opens, so inactive buttons count.
         if (BuildingManager.Instance.productionBuildingInstances.Count <= 1)
         {
-            BuildingMenu.Instance.previousBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>().SetInteractive(false, true);
-            BuildingMenu.Instance.nextBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>().SetInteractive(false, true);
+            BuildingMenu.Instance.previousBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>(true).SetInteractive(false, true);
+            BuildingMenu.Instance.nextBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>(true).SetInteractive(false, true);
         }
         else
         {
-            BuildingMenu.Instance.previousBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>().SetInteractive(true, true);
-            BuildingMenu.Instance.nextBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>().SetInteractive(true, true);
+            BuildingMenu.Instance.previousBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>(true).SetInteractive(true, true);
+            BuildingMenu.Instance.nextBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>(true).SetInteractive(true, true);
         }
     }
 

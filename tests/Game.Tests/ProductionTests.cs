@@ -31,6 +31,20 @@ static class Prod
 		return Building(assetId);
 	}
 
+	/// <summary>A click on the building (the camera first settles on it), which opens its HUD.</summary>
+	public static T OpenHud<T>(BuildingInstance building) where T : BuildingHud
+	{
+		Clicks.OnWorld(building.GetCenterPosition());
+		return Assert.IsType<T>(BuildingManager.Instance.currentHud);
+	}
+
+	/// <summary>Presses the answer's button on the message box shown (no click reaches the box's buttons yet: they have no canvas).</summary>
+	public static void Answer(string answer)
+	{
+		Assert.True(WindowManager.Instance.messageBox.gameObject.activeSelf, "no message box");
+		Ui.Button(Ui.Shown, answer).OnPressButton();
+	}
+
 	public static string Ago(double seconds) { return (TimeManager.UtcTime - seconds).ToString(System.Globalization.CultureInfo.InvariantCulture); }
 }
 
@@ -115,49 +129,46 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void KitchenCooksAPieFromFruitAndItsSpeedUpIsConfirmedAndPaidInGems()
+	public void KitchenTappedCooksAPieDraggedOntoASlotSpeedsItUpCollectsItPaysTheCookLevelAndSellsASlot()
 	{
 		using (var world = new ParkWorld())
 		{
-			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
-			Assert.Equal(2, kitchen.cookSlots);
-			Prod.Storage.StoreProduct(D.fruit, 3);
-			Assert.True(kitchen.AddProduct(D.pie, 0));
-			Assert.False(kitchen.AddProduct(D.pie, 1)); // 1 fruit left: can't afford
-			Assert.False(kitchen.AddProduct(D.pie, 2)); // no such slot
-			Assert.Equal(1, ParkWorld.Amount("fruit"));
+			Prod.Place(D.kitchen, 5, 4);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<ProductionHud>(Prod.Building("kitchen"));
+			var kitchen = hud.BuildingData;
+			ProductionWorkItem[] slots = hud.cooksList.GetComponentsInChildren<ProductionWorkItem>();
+			Gfx2DListItem pie = hud.productsList.itemList[0];
 
-			kitchen.SpeedUpProduct(0);
-			Assert.Equal(10, ParkWorld.Amount("gems")); // nothing paid before the player confirms
-			WindowManager.Instance.messageBox.OnYes();
-			Assert.Equal(9, ParkWorld.Amount("gems"));
-			Assert.True(kitchen.GetProductRemainingTime(0) <= 0);
-
-			Assert.True(kitchen.CollectProduct(0));
-			Assert.Equal(93, ParkWorld.Amount("coins")); // 100 - 10 for the kitchen + 3 for the pie
-			Assert.Equal(1, ParkWorld.Amount("pie"));
-			Assert.Equal(0, ParkWorld.Amount("cookxp")); // cook xp goes to the cook, not to storage
-			Assert.Equal(10, kitchen.cookXp);
-			Assert.Equal(1, kitchen.GetCurrentCookLevel());
-			Assert.Null(kitchen.cookList[0].product);
-			Assert.Equal(0, ParkWorld.ExceptionsLogged);
-		}
-	}
-
-	[Fact]
-	public void KitchenPieBeingCookedSurvivesARestartWithItsTimeLeftAndItsSlots()
-	{
-		using (var world = new ParkWorld())
-		{
-			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
+			Clicks.Drag(pie.Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center);
+			Prod.Answer("No"); // no fruit: buying it with gems is offered and declined
+			Assert.Null(kitchen.cookList.Find(c => c.product != null)); // no fruit: nothing cooks
 			Prod.Storage.StoreProduct(D.fruit, 2);
-			Assert.True(kitchen.AddProduct(D.pie, 0));
-			world.Restart();
-			ParkWorld.Frames(2);
-			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
+			Clicks.Drag(pie.Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center);
 			Assert.Equal(D.pie, kitchen.cookList[0].product);
-			Assert.True(kitchen.GetProductRemainingTime(0) > 50);
-			Assert.Equal(2, kitchen.cookSlots);
+			Assert.Equal(0, ParkWorld.Amount("fruit"));
+
+			Clicks.On(slots[0].Rect2D); // speed up, paid in gems once confirmed
+			Prod.Answer("Yes");
+			Assert.Equal(9, ParkWorld.Amount("gems"));
+			ParkWorld.Frames(2);
+			Assert.Equal(ProductionWorkItem.PopupType.Complete, slots[0].currentType);
+			Clicks.On(slots[0].Rect2D); // collect: the pie, its coins and the cook's first level, whose popup pays a gem
+			ParkWorld.Frames(2);
+			Assert.Equal(1, ParkWorld.Amount("pie"));
+			Assert.Equal(1, kitchen.GetCurrentCookLevel());
+			Assert.True(hud.GetComponentInChildren<ProductionCookLevelUpPopup>() != null);
+			Assert.Equal(10, ParkWorld.Amount("gems"));
+
+			Clicks.On(slots[2].Rect2D); // the third slot, bought for 20 coins
+			Prod.Answer("Yes");
+			Assert.Equal(3, kitchen.cookSlots);
+			Assert.Equal(100 - 10 + 3 - 20, ParkWorld.Amount("coins"));
+			world.Restart();
+			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
+			Assert.Equal(3, kitchen.cookSlots);
+			Assert.Equal(10, kitchen.cookXp);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 

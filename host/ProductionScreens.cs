@@ -1,0 +1,185 @@
+// The engine's part for the production buildings' screens: the kitchen's HUD (its products, cook slots and the cook
+// level-up popup), the bakery's production window (opened from its menu) and the workshop's HUD with its orders, each
+// holding what its code looks up; and the building HUDs' roots, sized to the screen as the HUD is parented.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		public const string ProductionWindowId = "production";
+
+		/// <summary>Runs last: the screens go into the production buildings' data, the window list and the building menu.</summary>
+		void MakeProductionScreens()
+		{
+			// Pies and bread can be made from the start (a product with no unlock condition stays locked).
+			foreach (ProductAsset made in new[] { pie, bread })
+				made.unlockConditions = new List<ProductUnlockCondition> { new ProductUnlockCondition { unlockCondition = ProductUnlockCondition.UnlockCondition.Park_Level } };
+			// The kitchen's third cook slot is bought for 20 coins.
+			kitchen.GetSubAsset<BuildingComponentAsset_ProdAdvanced>().cookExpansionSlotCost.Add(new ProductAmount(coins, 20));
+			kitchen.hud = Prefabs.ProductionHud();
+
+			// The bakery's menu opens its production window.
+			AddValues(globalValues.windowIdEnumData, ProductionWindowId);
+			var proxy = Asset<BuildingComponentAsset_WindowProxy>("bakery_proxy");
+			proxy.buildingAsset = bakery;
+			proxy.windowList.Add(new BuildingComponentAsset_WindowProxy.WindowLink { windowId = new WindowIdEnum { Value = ProductionWindowId }, icon = blankSprite });
+			bakery.componentList.Add(proxy);
+			mainAppAsset.managersPrefab.GetComponent<WindowManager>().windowList.Add(
+				new WindowManager.WindowData { windowId = new WindowIdEnum { Value = ProductionWindowId }, prefab = Prefabs.ProductionWindow() });
+
+			Prefabs.CycleArrows(mainAppAsset.buildingMenuPrefab.GetComponent<global::BuildingMenu>());
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		/// <summary>A building HUD's root: it covers the screen once parented (the HUD is instantiated on its own, 1 x 1).</summary>
+		internal static void FitToScreen(GameObject root)
+		{
+			root.AddComponent<Gfx2DAspectRatioFilter>().mode = Gfx2DAspectRatioFilter.ModeEnum.fitToScreen;
+		}
+
+		/// <summary>Puts the rect at (x, y) of its parent, w x h of its size (fractions).</summary>
+		static T At<T>(T c, float x, float y, float w, float h) where T : Component
+		{
+			c.transform.localPosition = new Vector3(x, y, 0f);
+			c.transform.localScale = new Vector3(w, h, 1f);
+			return c;
+		}
+
+		static Gfx2DMesh_Sprite Icon(string name, Transform parent) { return Sprite(Rect<Gfx2DRect>(name, parent).gameObject); }
+
+		/// <summary>
+		/// The kitchen's HUD: its products on the left (dragged onto the cook slots), three cook slots (locked, cooking with
+		/// its timer and speed-up price, or done) and the cook level-up popup, which its level-up event opens and fills.
+		/// </summary>
+		public static ProductionHud ProductionHud()
+		{
+			GameObject go = Prefab("ProductionHud");
+			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
+			var hud = go.AddComponent<global::ProductionHud>();
+			PersistentCalls.Add(go, hud, "openEvent", hud, "ForceRefresh");
+
+			var cooks = hud.cooksList = At(Rect<ProductionCookWidget>("Cooks", go.transform), 0.35f, 0.3f, 0.6f, 0.3f);
+			cooks.pointerDown = cooks.drag = true; // a tap buys, speeds up or collects a slot; a swipe collects
+			for (int i = 0; i < 3; i++) At(WorkSlot(cooks.transform), i / 3f, 0f, 1f / 3f, 1f);
+
+			var products = hud.productsList = At(Rect<ProductionProductWidget>("Products", go.transform), 0.05f, 0.3f, 0.2f, 0.3f);
+			products.maskRect = Rect<Gfx2DRect>("Mask", products.transform);
+			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
+			GameObject item = Prefab("ProductionProduct");
+			item.AddComponent<Gfx2DRect>();
+			var product = item.AddComponent<ProductionProductItem>();
+			product.productIconAvailable = Icon("Available", item.transform);
+			product.productIconLocked = Icon("Locked", item.transform);
+			products.templateItem = product;
+			products.dragOut = true;
+			products.dragItem = Rect<Gfx2DListItem>("DragItem", go.transform);
+			Sprite(products.dragItem.gameObject);
+			products.dragItem.gameObject.SetActive(false);
+			products.dropTarget = cooks.Rect2D;
+			PersistentCalls.Add(go, products, "onDrop", products, "OnDropItem");
+
+			var popup = At(Rect<ProductionCookLevelUpPopup>("CookLevelUp", go.transform), 0.3f, 0.65f, 0.4f, 0.3f);
+			popup.gameObject.AddComponent<TooltipWidget>();
+			popup.cookCrtLevelTxt = Rect<GfxMeshTextWithFormat>("Level", popup.transform);
+			popup.cookCrtLevelTxt.font = data.font;
+			popup.rewardItemsList = List<Gfx2DListCtrlLite>("Rewards", popup.transform);
+			popup.unlockedItemsList = List<Gfx2DListCtrl>("Unlocked", popup.transform);
+			At(Button("Close", popup.transform, popup, "Close"), 0.8f, 0.8f, 0.2f, 0.2f);
+			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "Open");
+			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "RefreshContent");
+			go.AddComponent<PopupClip>().popup = popup.GetComponent<TooltipWidget>();
+			popup.gameObject.SetActive(false);
+			return hud;
+		}
+
+		/// <summary>The building menu's arrows, which cycle through the production buildings, are buttons at its sides.</summary>
+		internal static void CycleArrows(global::BuildingMenu menu)
+		{
+			At(menu.previousBuildingArrow.transform, 0f, 0.45f, 0.05f, 0.1f);
+			At(menu.nextBuildingArrow.transform, 0.95f, 0.45f, 0.05f, 0.1f);
+			Button("Button", menu.previousBuildingArrow.transform, null, null);
+			Button("Button", menu.nextBuildingArrow.transform, null, null);
+		}
+
+		/// <summary>
+		/// The production window: the products (dragged onto the queue), the queue, the finished slots (a tap collects), the
+		/// product being made with its time, and the skip, queue-slot and finished-slot buttons with their prices.
+		/// </summary>
+		public static ProductionWindowContent ProductionWindow()
+		{
+			var content = (ProductionWindowContent)Content<ProductionWindowContent>("ProductionWindow", "Production");
+			Transform t = content.transform;
+			var available = content.availableProducts = At(List<Gfx2DListCtrl>("Products", t), 0.05f, 0.4f, 0.25f, 0.5f);
+			content.queuedProducts = At(List<Gfx2DListCtrl>("Queue", t), 0.375f, 0.4f, 0.25f, 0.5f);
+			content.finishedProducts = At(List<Gfx2DListCtrl>("Finished", t), 0.7f, 0.4f, 0.25f, 0.5f);
+			GameObject item = Prefab("AvailableProduct");
+			item.AddComponent<Gfx2DRect>();
+			var product = item.AddComponent<AvailableProductListItem>();
+			product.itemBkg = Sprite(item);
+			product.productIcon = Icon("Icon", item.transform);
+			product.lockIcon = Icon("Lock", item.transform);
+			product.match3Icon = Icon("Match3", item.transform);
+			product.unlockIcon = Icon("Unlock", item.transform);
+			product.productName = Text("Name", item.transform);
+			product.productTime = Text("Time", item.transform);
+			product.productList = List<Gfx2DListCtrlLite>("Cost", item.transform);
+			product.lockSprite = product.unavailableSprite = data.blankSprite;
+			available.templateItem = product;
+			available.dragOut = true;
+			available.dragItem = Rect<Gfx2DListItem>("DragItem", t);
+			available.dragItem.gameObject.SetActive(false);
+			available.dropTarget = content.queuedProducts.Rect2D;
+			PersistentCalls.Add(content.gameObject, available, "onDrop", content, "OnDropProduct");
+			PersistentCalls.Add(content.gameObject, content.finishedProducts, "onTap", content, "OnCollectFinishedProduct");
+
+			content.currentProductIcon = At(Icon("Current", t), 0.05f, 0.2f, 0.1f, 0.15f);
+			content.currentProductAmount = Text("Amount", content.currentProductIcon.transform);
+			content.currentProductTime = At(Text("Time", t), 0.15f, 0.2f, 0.15f, 0.15f);
+			content.skipButton = At(GameButton("Skip", t, content, "OnSkip"), 0.375f, 0.05f, 0.15f, 0.2f);
+			content.skipCostCurrencyIcon = Icon("Currency", content.skipButton.transform);
+			content.skipCostText = Text("Price", content.skipButton.transform);
+			content.expandQueueButton = At(GameButton("ExpandQueue", t, content, "OnPurchaseQueueSlot"), 0.55f, 0.05f, 0.15f, 0.2f);
+			content.queueCostCurrencyIcon = Icon("Currency", content.expandQueueButton.transform);
+			content.queueCostText = Text("Price", content.expandQueueButton.transform);
+			content.expandFinishListButton = At(GameButton("ExpandFinished", t, content, "OnPurchaseFinishedSlot"), 0.75f, 0.05f, 0.15f, 0.2f);
+			content.finishCostCurrencyIcon = Icon("Currency", content.expandFinishListButton.transform);
+			content.finishCostText = Text("Price", content.expandFinishListButton.transform);
+			content.tutorialTrigger = Rect<TutorialItem>("TutorialTrigger", t);
+			content.tutorialTrigger.gameObject.SetActive(false);
+			return content;
+		}
+
+		/// <summary>A cook slot: a layer per state (the cooking one with the product, its timer and speed-up price).</summary>
+		static ProductionWorkItem WorkSlot(Transform parent)
+		{
+			var slot = Rect<ProductionWorkItem>("Slot", parent);
+			foreach (ProductionWorkItem.PopupType type in System.Enum.GetValues(typeof(ProductionWorkItem.PopupType)))
+				slot.popupLayers.Add(new ProductionWorkItem.LayerDefinitionHelper { type = type, layerObject = Rect<Gfx2DRect>(type.ToString(), slot.transform).gameObject });
+			Transform cooking = slot.popupLayers[(int)ProductionWorkItem.PopupType.Available].layerObject.transform;
+			slot.slotFullLayerObject = Rect<Gfx2DRect>("Cooking", cooking).gameObject;
+			Transform full = slot.slotFullLayerObject.transform;
+			slot.productIcons = new List<Gfx2DMesh_Sprite> { Icon("Product", full), Icon("Product", slot.popupLayers[(int)ProductionWorkItem.PopupType.Complete].layerObject.transform) };
+			slot.orderTimeText = Text("Time", full);
+			slot.orderSpeedUpCost = GalagaCost("SpeedUpCost", full);
+			return slot;
+		}
+	}
+
+	/// <summary>Stands in for a popup's open and close clips: the popup shows while open.</summary>
+	public class PopupClip : MonoBehaviour
+	{
+		public TooltipWidget popup;
+
+		void Awake()
+		{
+			popup.openEvent.AddListener(() => popup.gameObject.SetActive(true));
+			popup.closeEvent.AddListener(() => popup.gameObject.SetActive(false));
+		}
+	}
+}
