@@ -118,6 +118,8 @@ namespace Host
 			var available = content.availableProducts = At(List<Gfx2DListCtrl>("Products", t), 0.05f, 0.4f, 0.25f, 0.5f);
 			content.queuedProducts = At(List<Gfx2DListCtrl>("Queue", t), 0.375f, 0.4f, 0.25f, 0.5f);
 			content.finishedProducts = At(List<Gfx2DListCtrl>("Finished", t), 0.7f, 0.4f, 0.25f, 0.5f);
+			foreach (Gfx2DListCtrl list in new[] { available, content.queuedProducts, content.finishedProducts })
+				list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // items one under the other, square
 			GameObject item = Prefab("AvailableProduct");
 			item.AddComponent<Gfx2DRect>();
 			var product = item.AddComponent<AvailableProductListItem>();

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Host;
 using UnityEngine;
@@ -85,27 +86,38 @@ public class ProductionTests
 		}
 	}
 	[Fact]
-	public void BakeryBakesItsQueueInOrderAndASkipPaidInGemsFinishesTheRunningBread()
+	public void BakeryWindowFromItsMenuQueuesDraggedBreadSkipsCollectsAndBuysAQueueSlot()
 	{
 		using (var world = new ParkWorld())
 		{
 			var bakery = Prod.Place(D.bakery, 5, 4).GetComponent<BuildingComponent_Production>();
-			Prod.Storage.StoreProduct(D.fruit, 5);
-			Assert.True(bakery.EnqueueProduct(0));
-			Assert.True(bakery.EnqueueProduct(0));
-			Assert.False(bakery.EnqueueProduct(0)); // the queue is full
-			Assert.Equal(1, ParkWorld.Amount("fruit"));
-			ParkWorld.Frames(1);
+			Prod.Storage.StoreProduct(D.fruit, 4);
+			ParkWorld.Frames(30);
+			Clicks.OnWorld(bakery.buildingInstance.GetCenterPosition());
+			Clicks.On(Ui.MenuButtons().Single(b => b.data.itemId.Value == GameData.ProxyItemId).Rect2D);
+			Ui.Clips();
+			var window = Assert.IsType<ProductionWindowContent>(Ui.Window.GetContent());
+
+			Vector2 bread = window.availableProducts.itemList[0].Rect2D.GetScreenRect().center, queue = window.queuedProducts.Rect2D.GetScreenRect().center;
+			for (int i = 0; i < 3; i++) Clicks.Drag(bread, queue); // the third finds no fruit left
+			Assert.Equal(0, ParkWorld.Amount("fruit"));
 			Assert.Equal(0, bakery.currentProduct);
 			Assert.Equal(new[] { 0, -1 }, bakery.queuedProducts);
 
-			// The bread has been baking for 10 s of its 30 when the game is opened again; the skip costs a gem.
-			bakery = Prod.Reopen(world, "bakery", "production", "0," + Prod.Ago(10) + ",2,1,-1!0,-1,!-1,").GetComponent<BuildingComponent_Production>();
-			bakery.OnSkip();
+			Clicks.On(window.skipButton.Rect2D);
+			Prod.Answer("Yes");
 			Assert.Equal(9, ParkWorld.Amount("gems"));
-			Assert.Equal(new[] { 0 }, bakery.finishedProducts);
-			Assert.Equal(0, bakery.currentProduct); // the next one in the queue has started
-			Assert.True(bakery.CollectProduct(0));
+			System.Threading.Thread.Sleep(1000); // the skip leaves the bread's last second (of the clock's time)
+			Assert.True(ParkWorld.RunUntil(() => bakery.finishedProducts[0] == 0));
+			Clicks.On(window.finishedProducts.itemList[0].Rect2D);
+			Assert.Equal(2, ParkWorld.Amount("bread"));
+
+			Clicks.On(window.expandQueueButton.Rect2D);
+			Prod.Answer("Yes");
+			Assert.Equal(3, bakery.queueSize);
+			Assert.Equal(80, ParkWorld.Amount("coins"));
+			world.Restart();
+			Assert.Equal(3, Prod.Building("bakery").GetComponent<BuildingComponent_Production>().queueSize);
 			Assert.Equal(2, ParkWorld.Amount("bread"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
