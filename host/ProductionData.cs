@@ -76,10 +76,10 @@ namespace Host
 			order.requiredProducts.Add(new BuildingComponent_Workshop.RequiredProductData { product = bread, amount = 2 });
 			order.rewardedProducts.AddRange(new[] { pie, coins });
 			shop.customOrders.Add(order);
-			// Later orders ask for 2 bread each, done in one to two minutes, and reward a pie.
+			// Later orders ask for a product a kitchen makes: 2 pies, done in one to two minutes, for a bread.
 			shop.requirementsPerLevel.Add(new BuildingComponent_Workshop.ProductsRequirementsData { minProducts = 1, maxProducts = 2, minDuration = 60, maxDuration = 120 });
-			shop.productsAvailable.Add(new BuildingComponent_Workshop.ProductData { product = bread, amountPerLevel = { 2 } });
-			shop.rewards.Add(new BuildingComponent_Workshop.RewardProduct { product = pie, dropChance = 1f });
+			shop.productsAvailable.Add(new BuildingComponent_Workshop.ProductData { product = pie, amountPerLevel = { 2 } });
+			shop.rewards.Add(new BuildingComponent_Workshop.RewardProduct { product = bread, dropChance = 1f });
 			workshop = Building("workshop", 1, 1, InstantBuild("workshop", 10, coins), shop);
 			workshop.model.productionAnimator = Child<Animator>("Animator", workshop.model.transform);
 

@@ -30,6 +30,7 @@ namespace Host
 			mainAppAsset.managersPrefab.GetComponent<WindowManager>().windowList.Add(
 				new WindowManager.WindowData { windowId = new WindowIdEnum { Value = ProductionWindowId }, prefab = Prefabs.ProductionWindow() });
 
+			workshop.hud = Prefabs.WorkshopHud();
 			Prefabs.CycleArrows(mainAppAsset.buildingMenuPrefab.GetComponent<global::BuildingMenu>());
 		}
 	}
@@ -155,6 +156,111 @@ namespace Host
 			content.tutorialTrigger = Rect<TutorialItem>("TutorialTrigger", t);
 			content.tutorialTrigger.gameObject.SetActive(false);
 			return content;
+		}
+
+		/// <summary>A list whose items sit on anchors (one per item), each sizing its item to itself.</summary>
+		static WorkshopCustomList AnchoredList(string name, Transform parent, Gfx2DListItem template, int anchors)
+		{
+			var list = Rect<WorkshopCustomList>(name, parent);
+			list.maskRect = Rect<Gfx2DRect>("Mask", list.transform);
+			list.contentRect = Rect<Gfx2DRect>("Content", list.maskRect.transform);
+			for (int i = 0; i < anchors; i++)
+			{
+				var anchor = At(Rect<Gfx2DRect>("Anchor", list.contentRect.transform), (float)i / anchors, 0f, 1f / anchors, 1f);
+				anchor.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
+				list.predefinePosition.Add(anchor);
+			}
+			list.templateItem = template;
+			return list;
+		}
+
+		/// <summary>
+		/// The workshop's HUD: its title, a row of order cards and the popup that gives a required product. A card shows, by
+		/// its order's state, the unlock level or slot price, the products asked (a tap opens the popup), the timer with its
+		/// speed-up and the open button, or the rewards (a tap collects one).
+		/// </summary>
+		public static WorkshopHud WorkshopHud()
+		{
+			GameObject go = Prefab("WorkshopHud");
+			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
+			var hud = go.AddComponent<global::WorkshopHud>();
+			hud.title = At(Text("Title", go.transform), 0.3f, 0.85f, 0.4f, 0.1f);
+			var orders = hud.orderList = At(Rect<Gfx2DListCtrl>("Orders", go.transform), 0.05f, 0.2f, 0.6f, 0.6f);
+			orders.maskRect = Rect<Gfx2DRect>("Mask", orders.transform);
+			orders.contentRect = Rect<Gfx2DRect>("Content", orders.maskRect.transform);
+			orders.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			orders.templateItem = WorkshopOrder();
+			hud.buyPopup = At(Rect<Gfx2DRect>("GivePopup", go.transform), 0.5f, 0.4f, 0.5f, 0.3f);
+			hud.productIcon = Icon("Product", hud.buyPopup.transform);
+			hud.productAmount = Text("Amount", hud.buyPopup.transform);
+			// The popup opens on the product tapped; its buttons are at its right, clear of the order card.
+			At(GameButton("Give", hud.buyPopup.transform, hud, "GiveItems"), 0.75f, 0f, 0.25f, 0.5f);
+			At(GameButton("Close", hud.buyPopup.transform, hud, "ClosePopup"), 0.75f, 0.5f, 0.25f, 0.5f);
+			return hud;
+		}
+
+		static WorkshopOrderListItem WorkshopOrder()
+		{
+			GameObject go = Prefab("WorkshopOrder");
+			go.AddComponent<Gfx2DRect>();
+			var card = go.AddComponent<WorkshopOrderListItem>();
+			Transform t = go.transform;
+			card.lockedMessage = "Opens at level {0}";
+			card.objectBackground = Sprite(Rect<Gfx2DRect>("Background", t).gameObject).gameObject;
+			card.object3dPosition = Rect<Gfx2DRect>("Peep", t);
+			card.peepModel = Prefab("WorkshopPeep");
+			Child<Animator>("Body", card.peepModel.transform);
+			foreach (BuildingComponentAsset_Workshop.OrderStatus status in new[] { BuildingComponentAsset_Workshop.OrderStatus.Locked,
+				BuildingComponentAsset_Workshop.OrderStatus.Unlocked, BuildingComponentAsset_Workshop.OrderStatus.Bussy, BuildingComponentAsset_Workshop.OrderStatus.Done })
+				card.orderStates.Add(new WorkshopOrderListItem.OrderStatusData { status = status, container = Rect<Gfx2DRect>(status.ToString(), t) });
+			Transform locked = card.orderStates[0].container.transform, bussy = card.orderStates[2].container.transform;
+			card.lockedText = Text("Text", Rect<Gfx2DRect>("LockedPanel", locked).transform);
+			card.buyButton = At(GameButton("Buy", Rect<Gfx2DRect>("BuyPanel", locked).transform, card, "BuyOrderSlot"), 0f, 0f, 0.3f, 0.2f).Rect2D;
+			card.buyAmount = Text("Amount", card.buyButton.transform);
+			card.buyProduct = Icon("Product", card.buyButton.transform);
+			card.requiredProductsList = At(AnchoredList("Required", card.orderStates[1].container.transform, RequiredItem(), 2), 0f, 0.3f, 1f, 0.5f);
+			card.finishTimer = Obj("Timer", bussy);
+			card.remainingTime = Text("Time", card.finishTimer.transform);
+			card.speedUpButton = At(GameButton("SpeedUp", bussy, card, "SpeedUpOrder"), 0f, 0f, 0.45f, 0.25f).gameObject;
+			card.speedupCost = GalagaCost("Cost", card.speedUpButton.transform);
+			card.openButton = At(GameButton("Open", bussy, card, "OpenChest"), 0.55f, 0f, 0.45f, 0.25f).gameObject;
+			card.rewardProductsList = At(AnchoredList("Rewards", card.orderStates[3].container.transform, RewardItem(), 2), 0f, 0.3f, 1f, 0.5f);
+			return card;
+		}
+
+		/// <summary>A product asked for: its price (icon and amount) on a background; a tap on it offers to give it.</summary>
+		static WorkshopProductRequiredListItem RequiredItem()
+		{
+			GameObject go = Prefab("WorkshopRequired");
+			go.AddComponent<Gfx2DRect>();
+			var item = go.AddComponent<WorkshopProductRequiredListItem>();
+			item.backgroundImage = Sprite(go);
+			item.content = Rect<Gfx2DRect>("Content", go.transform);
+			item.cost = GalagaCost("Cost", item.content.transform);
+			GameButton("Tap", go.transform, item, "OnTap");
+			ShowHideClips(go, item);
+			return item;
+		}
+
+		/// <summary>A reward: its product and amount while it waits, a panel once collected.</summary>
+		static WorkshopRewardListItem RewardItem()
+		{
+			GameObject go = Prefab("WorkshopReward");
+			go.AddComponent<Gfx2DRect>();
+			var item = go.AddComponent<WorkshopRewardListItem>();
+			foreach (WorkshopRewardListItem.RewardStatus status in System.Enum.GetValues(typeof(WorkshopRewardListItem.RewardStatus)))
+				item.statusData.Add(new WorkshopRewardListItem.RewardStatusData { type = status, content = Rect<Gfx2DRect>(status.ToString(), go.transform) });
+			item.reward = GalagaCost("Reward", item.statusData[0].content.transform);
+			ShowHideClips(go, item);
+			return item;
+		}
+
+		/// <summary>Stands in for a card item's show and hide clips: each ends at once with its done event.</summary>
+		static void ShowHideClips(GameObject go, Component item)
+		{
+			PersistentCalls.Add(go, item, "onHide", item, "OnHideDone");
+			PersistentCalls.Add(go, item, "onShow", item, "OnShowDone");
 		}
 
 		/// <summary>A cook slot: a layer per state (the cooking one with the product, its timer and speed-up price).</summary>

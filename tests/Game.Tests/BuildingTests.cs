@@ -227,6 +227,31 @@ public class BuildingTests
 		}
 	}
 
+	[Fact]
+	public void ADepotWorkshopAndTakeawayPlacedThisSessionAreRegisteredAsLoadedOnesSoTheHudsButtonsReachThem()
+	{
+		using (new ParkWorld())
+		{
+			BuildingInstance depot = ParkWorld.Place(GameSetup.data.depot, -1, 2);
+			BuildingInstance workshop = ParkWorld.Place(GameSetup.data.workshop, 1, 0);
+			BuildingInstance takeaway = ParkWorld.Place(GameSetup.data.takeaway, 1, 1);
+			Assert.Same(depot, SupplyManager.Instance.suppliesBuildingInstance);
+			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
+			Assert.Same(workshop, Builder.Buildings.workshopBuildingInstance);
+			Assert.Same(takeaway, Builder.Buildings.takeawayBuildingInstance);
+
+			// The HUD's buttons' handlers (the HUD holds no such buttons yet).
+			Builder.Hud.OnOpenSupplyWindow();
+			Builder.Hud.OnOpenTakeawayWindow();
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked)); // orders open at a later level
+			WindowManager.Instance.messageBox.OnOk();
+			Builder.Buildings.TapOnBuilding(null);
+			Builder.Hud.OnOpenWorkshopWindow();
+			Assert.IsType<WorkshopHud>(Builder.Buildings.currentHud);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
 	/// <summary>Production's saved timer runs in real time (the load's own time does not count), so it is left out.</summary>
 	static string Timeless(string compData)
 	{

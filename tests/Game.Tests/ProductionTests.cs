@@ -185,35 +185,46 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void WorkshopStartsItsOrderOnceTheBreadIsGivenAndStoresItsRewardWhenDone()
+	public void WorkshopTappedTakesTheBreadAskedStartsItsOrderSpeedsItUpPaysItsRewardsAndMakesTheNextOrder()
 	{
 		using (var world = new ParkWorld())
 		{
+			Prod.Place(D.kitchen, 5, 5); // later orders ask for what a kitchen makes
 			Prod.Place(D.workshop, 5, 4);
-			world.Restart(); // the workshop makes its orders when the park loads
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<WorkshopHud>(Prod.Building("workshop"));
 			var workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
-			BuildingComponent_Workshop.OrderData order = workshop.orders[0];
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, order.status);
-			Assert.Equal(D.bread, order.productsRequired[0].product);
-			workshop.TryStartOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, order.status);
+			var card = (WorkshopOrderListItem)hud.orderList.itemList[0];
+			Gfx2DButtonFast give = Ui.Button(hud.buyPopup, "Give");
 
-			// The bread is handed in as the workshop HUD does it, and the order starts.
+			Clicks.On(Ui.Button(card.requiredProductsList.itemList[0], "Tap").Rect2D);
+			Clicks.On(give.Rect2D);
+			Prod.Answer("No"); // no bread: buying it is offered and declined
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status);
 			Prod.Storage.StoreProduct(D.bread, 2);
-			Prod.Storage.DeductCost(order.productsRequired[0]);
-			order.productsRequired[0].amount = 0;
-			workshop.TryStartOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, order.status);
-			workshop.FinishOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, order.status); // 120 s not passed
+			Clicks.On(Ui.Button(card.requiredProductsList.itemList[0], "Tap").Rect2D);
+			Clicks.On(give.Rect2D);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, workshop.orders[0].status);
+			Assert.Equal(0, ParkWorld.Amount("bread"));
 
-			workshop.SpeedUpOrder(0);
-			workshop.FinishOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Done, order.status);
-			Assert.True(workshop.CollectReward(0, 0));
+			ParkWorld.Frames(5);
+			Clicks.On(card.speedUpButton.GetComponent<Gfx2DRect>());
+			Prod.Answer("Yes");
+			ParkWorld.Frames(5);
+			Clicks.On(card.openButton.GetComponent<Gfx2DRect>());
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Done, workshop.orders[0].status);
+			ParkWorld.Frames(10);
+			Clicks.On(card.rewardProductsList.itemList[0].Rect2D);
+			Clicks.On(card.rewardProductsList.itemList[1].Rect2D);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
-			Assert.Equal(0, order.rewards[0].amount); // collected; the order stays until its other reward is taken
-			Assert.Same(order, workshop.orders[0]);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status); // the next order
+			Assert.Equal(D.pie, workshop.orders[0].productsRequired[0].product);
+
+			world.Restart();
+			workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status);
+			Assert.Equal(2, workshop.orders[0].productsRequired[0].amount);
+			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
