@@ -63,6 +63,7 @@ namespace Host
 			d.MakeMinigameData();
 			d.MakeQuestData();
 			d.MakeBuildingScreens();
+			d.MakeProductionScreens();
 			return d;
 		}
 

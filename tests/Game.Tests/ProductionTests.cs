@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Host;
 using UnityEngine;
@@ -29,6 +30,20 @@ static class Prod
 		world.Restart();
 		ParkWorld.Frames(2);
 		return Building(assetId);
+	}
+
+	/// <summary>A click on the building (the camera first settles on it), which opens its HUD.</summary>
+	public static T OpenHud<T>(BuildingInstance building) where T : BuildingHud
+	{
+		Clicks.OnWorld(building.GetCenterPosition());
+		return Assert.IsType<T>(BuildingManager.Instance.currentHud);
+	}
+
+	/// <summary>Presses the answer's button on the message box shown (no click reaches the box's buttons yet: they have no canvas).</summary>
+	public static void Answer(string answer)
+	{
+		Assert.True(WindowManager.Instance.messageBox.gameObject.activeSelf, "no message box");
+		Ui.Button(Ui.Shown, answer).OnPressButton();
 	}
 
 	public static string Ago(double seconds) { return (TimeManager.UtcTime - seconds).ToString(System.Globalization.CultureInfo.InvariantCulture); }
@@ -71,27 +86,38 @@ public class ProductionTests
 		}
 	}
 	[Fact]
-	public void BakeryBakesItsQueueInOrderAndASkipPaidInGemsFinishesTheRunningBread()
+	public void BakeryWindowFromItsMenuQueuesDraggedBreadSkipsCollectsAndBuysAQueueSlot()
 	{
 		using (var world = new ParkWorld())
 		{
 			var bakery = Prod.Place(D.bakery, 5, 4).GetComponent<BuildingComponent_Production>();
-			Prod.Storage.StoreProduct(D.fruit, 5);
-			Assert.True(bakery.EnqueueProduct(0));
-			Assert.True(bakery.EnqueueProduct(0));
-			Assert.False(bakery.EnqueueProduct(0)); // the queue is full
-			Assert.Equal(1, ParkWorld.Amount("fruit"));
-			ParkWorld.Frames(1);
+			Prod.Storage.StoreProduct(D.fruit, 4);
+			ParkWorld.Frames(30);
+			Clicks.OnWorld(bakery.buildingInstance.GetCenterPosition());
+			Clicks.On(Ui.MenuButtons().Single(b => b.data.itemId.Value == GameData.ProxyItemId).Rect2D);
+			Ui.Clips();
+			var window = Assert.IsType<ProductionWindowContent>(Ui.Window.GetContent());
+
+			Vector2 bread = window.availableProducts.itemList[0].Rect2D.GetScreenRect().center, queue = window.queuedProducts.Rect2D.GetScreenRect().center;
+			for (int i = 0; i < 3; i++) Clicks.Drag(bread, queue); // the third finds no fruit left
+			Assert.Equal(0, ParkWorld.Amount("fruit"));
 			Assert.Equal(0, bakery.currentProduct);
 			Assert.Equal(new[] { 0, -1 }, bakery.queuedProducts);
 
-			// The bread has been baking for 10 s of its 30 when the game is opened again; the skip costs a gem.
-			bakery = Prod.Reopen(world, "bakery", "production", "0," + Prod.Ago(10) + ",2,1,-1!0,-1,!-1,").GetComponent<BuildingComponent_Production>();
-			bakery.OnSkip();
+			Clicks.On(window.skipButton.Rect2D);
+			Prod.Answer("Yes");
 			Assert.Equal(9, ParkWorld.Amount("gems"));
-			Assert.Equal(new[] { 0 }, bakery.finishedProducts);
-			Assert.Equal(0, bakery.currentProduct); // the next one in the queue has started
-			Assert.True(bakery.CollectProduct(0));
+			System.Threading.Thread.Sleep(1000); // the skip leaves the bread's last second (of the clock's time)
+			Assert.True(ParkWorld.RunUntil(() => bakery.finishedProducts[0] == 0));
+			Clicks.On(window.finishedProducts.itemList[0].Rect2D);
+			Assert.Equal(2, ParkWorld.Amount("bread"));
+
+			Clicks.On(window.expandQueueButton.Rect2D);
+			Prod.Answer("Yes");
+			Assert.Equal(3, bakery.queueSize);
+			Assert.Equal(80, ParkWorld.Amount("coins"));
+			world.Restart();
+			Assert.Equal(3, Prod.Building("bakery").GetComponent<BuildingComponent_Production>().queueSize);
 			Assert.Equal(2, ParkWorld.Amount("bread"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
@@ -115,82 +141,90 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void KitchenCooksAPieFromFruitAndItsSpeedUpIsConfirmedAndPaidInGems()
+	public void KitchenTappedCooksAPieDraggedOntoASlotSpeedsItUpCollectsItPaysTheCookLevelAndSellsASlot()
 	{
 		using (var world = new ParkWorld())
 		{
-			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
-			Assert.Equal(2, kitchen.cookSlots);
-			Prod.Storage.StoreProduct(D.fruit, 3);
-			Assert.True(kitchen.AddProduct(D.pie, 0));
-			Assert.False(kitchen.AddProduct(D.pie, 1)); // 1 fruit left: can't afford
-			Assert.False(kitchen.AddProduct(D.pie, 2)); // no such slot
-			Assert.Equal(1, ParkWorld.Amount("fruit"));
+			Prod.Place(D.kitchen, 5, 4);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<ProductionHud>(Prod.Building("kitchen"));
+			var kitchen = hud.BuildingData;
+			ProductionWorkItem[] slots = hud.cooksList.GetComponentsInChildren<ProductionWorkItem>();
+			Gfx2DListItem pie = hud.productsList.itemList[0];
 
-			kitchen.SpeedUpProduct(0);
-			Assert.Equal(10, ParkWorld.Amount("gems")); // nothing paid before the player confirms
-			WindowManager.Instance.messageBox.OnYes();
+			Clicks.Drag(pie.Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center);
+			Prod.Answer("No"); // no fruit: buying it with gems is offered and declined
+			Assert.Null(kitchen.cookList.Find(c => c.product != null)); // no fruit: nothing cooks
+			Prod.Storage.StoreProduct(D.fruit, 2);
+			Clicks.Drag(pie.Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center);
+			Assert.Equal(D.pie, kitchen.cookList[0].product);
+			Assert.Equal(0, ParkWorld.Amount("fruit"));
+
+			Clicks.On(slots[0].Rect2D); // speed up, paid in gems once confirmed
+			Prod.Answer("Yes");
 			Assert.Equal(9, ParkWorld.Amount("gems"));
-			Assert.True(kitchen.GetProductRemainingTime(0) <= 0);
-
-			Assert.True(kitchen.CollectProduct(0));
-			Assert.Equal(93, ParkWorld.Amount("coins")); // 100 - 10 for the kitchen + 3 for the pie
+			ParkWorld.Frames(2);
+			Assert.Equal(ProductionWorkItem.PopupType.Complete, slots[0].currentType);
+			Clicks.On(slots[0].Rect2D); // collect: the pie, its coins and the cook's first level, whose popup pays a gem
+			ParkWorld.Frames(2);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
-			Assert.Equal(0, ParkWorld.Amount("cookxp")); // cook xp goes to the cook, not to storage
-			Assert.Equal(10, kitchen.cookXp);
 			Assert.Equal(1, kitchen.GetCurrentCookLevel());
-			Assert.Null(kitchen.cookList[0].product);
+			Assert.True(hud.GetComponentInChildren<ProductionCookLevelUpPopup>() != null);
+			Assert.Equal(10, ParkWorld.Amount("gems"));
+
+			Clicks.On(slots[2].Rect2D); // the third slot, bought for 20 coins
+			Prod.Answer("Yes");
+			Assert.Equal(3, kitchen.cookSlots);
+			Assert.Equal(100 - 10 + 3 - 20, ParkWorld.Amount("coins"));
+			world.Restart();
+			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
+			Assert.Equal(3, kitchen.cookSlots);
+			Assert.Equal(10, kitchen.cookXp);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
 	[Fact]
-	public void KitchenPieBeingCookedSurvivesARestartWithItsTimeLeftAndItsSlots()
+	public void WorkshopTappedTakesTheBreadAskedStartsItsOrderSpeedsItUpPaysItsRewardsAndMakesTheNextOrder()
 	{
 		using (var world = new ParkWorld())
 		{
-			var kitchen = Prod.Place(D.kitchen, 5, 4).GetComponent<BuildingComponent_ProdAdvanced>();
-			Prod.Storage.StoreProduct(D.fruit, 2);
-			Assert.True(kitchen.AddProduct(D.pie, 0));
-			world.Restart();
-			ParkWorld.Frames(2);
-			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
-			Assert.Equal(D.pie, kitchen.cookList[0].product);
-			Assert.True(kitchen.GetProductRemainingTime(0) > 50);
-			Assert.Equal(2, kitchen.cookSlots);
-		}
-	}
-
-	[Fact]
-	public void WorkshopStartsItsOrderOnceTheBreadIsGivenAndStoresItsRewardWhenDone()
-	{
-		using (var world = new ParkWorld())
-		{
+			Prod.Place(D.kitchen, 5, 5); // later orders ask for what a kitchen makes
 			Prod.Place(D.workshop, 5, 4);
-			world.Restart(); // the workshop makes its orders when the park loads
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<WorkshopHud>(Prod.Building("workshop"));
 			var workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
-			BuildingComponent_Workshop.OrderData order = workshop.orders[0];
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, order.status);
-			Assert.Equal(D.bread, order.productsRequired[0].product);
-			workshop.TryStartOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, order.status);
+			var card = (WorkshopOrderListItem)hud.orderList.itemList[0];
+			Gfx2DButtonFast give = Ui.Button(hud.buyPopup, "Give");
 
-			// The bread is handed in as the workshop HUD does it, and the order starts.
+			Clicks.On(Ui.Button(card.requiredProductsList.itemList[0], "Tap").Rect2D);
+			Clicks.On(give.Rect2D);
+			Prod.Answer("No"); // no bread: buying it is offered and declined
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status);
 			Prod.Storage.StoreProduct(D.bread, 2);
-			Prod.Storage.DeductCost(order.productsRequired[0]);
-			order.productsRequired[0].amount = 0;
-			workshop.TryStartOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, order.status);
-			workshop.FinishOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, order.status); // 120 s not passed
+			Clicks.On(Ui.Button(card.requiredProductsList.itemList[0], "Tap").Rect2D);
+			Clicks.On(give.Rect2D);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Bussy, workshop.orders[0].status);
+			Assert.Equal(0, ParkWorld.Amount("bread"));
 
-			workshop.SpeedUpOrder(0);
-			workshop.FinishOrder(0);
-			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Done, order.status);
-			Assert.True(workshop.CollectReward(0, 0));
+			ParkWorld.Frames(5);
+			Clicks.On(card.speedUpButton.GetComponent<Gfx2DRect>());
+			Prod.Answer("Yes");
+			ParkWorld.Frames(5);
+			Clicks.On(card.openButton.GetComponent<Gfx2DRect>());
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Done, workshop.orders[0].status);
+			ParkWorld.Frames(10);
+			Clicks.On(card.rewardProductsList.itemList[0].Rect2D);
+			Clicks.On(card.rewardProductsList.itemList[1].Rect2D);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
-			Assert.Equal(0, order.rewards[0].amount); // collected; the order stays until its other reward is taken
-			Assert.Same(order, workshop.orders[0]);
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status); // the next order
+			Assert.Equal(D.pie, workshop.orders[0].productsRequired[0].product);
+
+			world.Restart();
+			workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
+			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status);
+			Assert.Equal(2, workshop.orders[0].productsRequired[0].amount);
+			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}

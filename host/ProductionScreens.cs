@@ -1,0 +1,286 @@
+// The engine's part for the production buildings' screens: the kitchen's HUD (its products, cook slots and the cook
+// level-up popup), the bakery's production window (opened from its menu) and the workshop's HUD with its orders, each
+// holding what its code looks up; and the building HUDs' roots, sized to the screen as the HUD is parented.
+using System.Collections.Generic;
+using UnityEngine;
+using static Host.GameSetup;
+
+namespace Host
+{
+	public partial class GameData
+	{
+		public const string ProductionWindowId = "production";
+
+		/// <summary>Runs last: the screens go into the production buildings' data, the window list and the building menu.</summary>
+		void MakeProductionScreens()
+		{
+			// Pies and bread can be made from the start (a product with no unlock condition stays locked).
+			foreach (ProductAsset made in new[] { pie, bread })
+				made.unlockConditions = new List<ProductUnlockCondition> { new ProductUnlockCondition { unlockCondition = ProductUnlockCondition.UnlockCondition.Park_Level } };
+			// The kitchen's third cook slot is bought for 20 coins.
+			kitchen.GetSubAsset<BuildingComponentAsset_ProdAdvanced>().cookExpansionSlotCost.Add(new ProductAmount(coins, 20));
+			kitchen.hud = Prefabs.ProductionHud();
+
+			// The bakery's menu opens its production window.
+			AddValues(globalValues.windowIdEnumData, ProductionWindowId);
+			var proxy = Asset<BuildingComponentAsset_WindowProxy>("bakery_proxy");
+			proxy.buildingAsset = bakery;
+			proxy.windowList.Add(new BuildingComponentAsset_WindowProxy.WindowLink { windowId = new WindowIdEnum { Value = ProductionWindowId }, icon = blankSprite });
+			bakery.componentList.Add(proxy);
+			mainAppAsset.managersPrefab.GetComponent<WindowManager>().windowList.Add(
+				new WindowManager.WindowData { windowId = new WindowIdEnum { Value = ProductionWindowId }, prefab = Prefabs.ProductionWindow() });
+
+			workshop.hud = Prefabs.WorkshopHud();
+			Prefabs.CycleArrows(mainAppAsset.buildingMenuPrefab.GetComponent<global::BuildingMenu>());
+		}
+	}
+
+	public static partial class Prefabs
+	{
+		/// <summary>A building HUD's root: it covers the screen once parented (the HUD is instantiated on its own, 1 x 1).</summary>
+		internal static void FitToScreen(GameObject root)
+		{
+			root.AddComponent<Gfx2DAspectRatioFilter>().mode = Gfx2DAspectRatioFilter.ModeEnum.fitToScreen;
+		}
+
+
+		static Gfx2DMesh_Sprite Icon(string name, Transform parent) { return Sprite(Rect<Gfx2DRect>(name, parent).gameObject); }
+
+		/// <summary>
+		/// The kitchen's HUD: its products on the left (dragged onto the cook slots), three cook slots (locked, cooking with
+		/// its timer and speed-up price, or done) and the cook level-up popup, which its level-up event opens and fills.
+		/// </summary>
+		public static ProductionHud ProductionHud()
+		{
+			GameObject go = Prefab("ProductionHud");
+			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
+			var hud = go.AddComponent<global::ProductionHud>();
+			PersistentCalls.Add(go, hud, "openEvent", hud, "ForceRefresh");
+
+			var cooks = hud.cooksList = Area(Rect<ProductionCookWidget>("Cooks", go.transform), 0.35f, 0.3f, 0.6f, 0.3f);
+			cooks.pointerDown = cooks.drag = true; // a tap buys, speeds up or collects a slot; a swipe collects
+			for (int i = 0; i < 3; i++) Area(WorkSlot(cooks.transform), i / 3f, 0f, 1f / 3f, 1f);
+
+			var products = hud.productsList = Area(Rect<ProductionProductWidget>("Products", go.transform), 0.05f, 0.3f, 0.2f, 0.3f);
+			products.maskRect = Rect<Gfx2DRect>("Mask", products.transform);
+			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
+			GameObject item = Prefab("ProductionProduct");
+			item.AddComponent<Gfx2DRect>();
+			var product = item.AddComponent<ProductionProductItem>();
+			product.productIconAvailable = Icon("Available", item.transform);
+			product.productIconLocked = Icon("Locked", item.transform);
+			products.templateItem = product;
+			products.dragOut = true;
+			products.dragItem = Rect<Gfx2DListItem>("DragItem", go.transform);
+			Sprite(products.dragItem.gameObject);
+			products.dragItem.gameObject.SetActive(false);
+			products.dropTarget = cooks.Rect2D;
+			PersistentCalls.Add(go, products, "onDrop", products, "OnDropItem");
+
+			var popup = Area(Rect<ProductionCookLevelUpPopup>("CookLevelUp", go.transform), 0.3f, 0.65f, 0.4f, 0.3f);
+			popup.gameObject.AddComponent<TooltipWidget>();
+			popup.cookCrtLevelTxt = Rect<GfxMeshTextWithFormat>("Level", popup.transform);
+			popup.cookCrtLevelTxt.font = data.font;
+			popup.rewardItemsList = List<Gfx2DListCtrlLite>("Rewards", popup.transform);
+			popup.unlockedItemsList = List<Gfx2DListCtrl>("Unlocked", popup.transform);
+			Area(Button("Close", popup.transform, popup, "Close"), 0.8f, 0.8f, 0.2f, 0.2f);
+			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "Open");
+			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "RefreshContent");
+			go.AddComponent<PopupClip>().popup = popup.GetComponent<TooltipWidget>();
+			popup.gameObject.SetActive(false);
+			return hud;
+		}
+
+		/// <summary>The building menu's arrows, which cycle through the production buildings, are buttons at its sides (inside the HUD's button columns).</summary>
+		internal static void CycleArrows(global::BuildingMenu menu)
+		{
+			Area(menu.previousBuildingArrow.transform, 0.075f, 0.45f, 0.05f, 0.1f);
+			Area(menu.nextBuildingArrow.transform, 0.875f, 0.45f, 0.05f, 0.1f);
+			Button("Button", menu.previousBuildingArrow.transform, null, null);
+			Button("Button", menu.nextBuildingArrow.transform, null, null);
+		}
+
+		/// <summary>
+		/// The production window: the products (dragged onto the queue), the queue, the finished slots (a tap collects), the
+		/// product being made with its time, and the skip, queue-slot and finished-slot buttons with their prices.
+		/// </summary>
+		public static ProductionWindowContent ProductionWindow()
+		{
+			var content = (ProductionWindowContent)Content<ProductionWindowContent>("ProductionWindow", "Production");
+			Transform t = content.transform;
+			var available = content.availableProducts = Area(List<Gfx2DListCtrl>("Products", t), 0.05f, 0.4f, 0.25f, 0.5f);
+			content.queuedProducts = Area(List<Gfx2DListCtrl>("Queue", t), 0.375f, 0.4f, 0.25f, 0.5f);
+			content.finishedProducts = Area(List<Gfx2DListCtrl>("Finished", t), 0.7f, 0.4f, 0.25f, 0.5f);
+			foreach (Gfx2DListCtrl list in new[] { available, content.queuedProducts, content.finishedProducts })
+				list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // items one under the other, square
+			GameObject item = Prefab("AvailableProduct");
+			item.AddComponent<Gfx2DRect>();
+			var product = item.AddComponent<AvailableProductListItem>();
+			product.itemBkg = Sprite(item);
+			product.productIcon = Icon("Icon", item.transform);
+			product.lockIcon = Icon("Lock", item.transform);
+			product.match3Icon = Icon("Match3", item.transform);
+			product.unlockIcon = Icon("Unlock", item.transform);
+			product.productName = Text("Name", item.transform);
+			product.productTime = Text("Time", item.transform);
+			product.productList = List<Gfx2DListCtrlLite>("Cost", item.transform);
+			product.lockSprite = product.unavailableSprite = data.blankSprite;
+			available.templateItem = product;
+			available.dragOut = true;
+			available.dragItem = Rect<Gfx2DListItem>("DragItem", t);
+			available.dragItem.gameObject.SetActive(false);
+			available.dropTarget = content.queuedProducts.Rect2D;
+			PersistentCalls.Add(content.gameObject, available, "onDrop", content, "OnDropProduct");
+			PersistentCalls.Add(content.gameObject, content.finishedProducts, "onTap", content, "OnCollectFinishedProduct");
+
+			content.currentProductIcon = Area(Icon("Current", t), 0.05f, 0.2f, 0.1f, 0.15f);
+			content.currentProductAmount = Text("Amount", content.currentProductIcon.transform);
+			content.currentProductTime = Area(Text("Time", t), 0.15f, 0.2f, 0.15f, 0.15f);
+			content.skipButton = Area(GameButton("Skip", t, content, "OnSkip"), 0.375f, 0.05f, 0.15f, 0.2f);
+			content.skipCostCurrencyIcon = Icon("Currency", content.skipButton.transform);
+			content.skipCostText = Text("Price", content.skipButton.transform);
+			content.expandQueueButton = Area(GameButton("ExpandQueue", t, content, "OnPurchaseQueueSlot"), 0.55f, 0.05f, 0.15f, 0.2f);
+			content.queueCostCurrencyIcon = Icon("Currency", content.expandQueueButton.transform);
+			content.queueCostText = Text("Price", content.expandQueueButton.transform);
+			content.expandFinishListButton = Area(GameButton("ExpandFinished", t, content, "OnPurchaseFinishedSlot"), 0.75f, 0.05f, 0.15f, 0.2f);
+			content.finishCostCurrencyIcon = Icon("Currency", content.expandFinishListButton.transform);
+			content.finishCostText = Text("Price", content.expandFinishListButton.transform);
+			content.tutorialTrigger = Rect<TutorialItem>("TutorialTrigger", t);
+			content.tutorialTrigger.gameObject.SetActive(false);
+			return content;
+		}
+
+		/// <summary>A list whose items sit on anchors (one per item), each sizing its item to itself.</summary>
+		static WorkshopCustomList AnchoredList(string name, Transform parent, Gfx2DListItem template, int anchors)
+		{
+			var list = Rect<WorkshopCustomList>(name, parent);
+			list.maskRect = Rect<Gfx2DRect>("Mask", list.transform);
+			list.contentRect = Rect<Gfx2DRect>("Content", list.maskRect.transform);
+			for (int i = 0; i < anchors; i++)
+			{
+				var anchor = Area(Rect<Gfx2DRect>("Anchor", list.contentRect.transform), (float)i / anchors, 0f, 1f / anchors, 1f);
+				anchor.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
+				list.predefinePosition.Add(anchor);
+			}
+			list.templateItem = template;
+			return list;
+		}
+
+		/// <summary>
+		/// The workshop's HUD: its title, a row of order cards and the popup that gives a required product. A card shows, by
+		/// its order's state, the unlock level or slot price, the products asked (a tap opens the popup), the timer with its
+		/// speed-up and the open button, or the rewards (a tap collects one).
+		/// </summary>
+		public static WorkshopHud WorkshopHud()
+		{
+			GameObject go = Prefab("WorkshopHud");
+			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
+			var hud = go.AddComponent<global::WorkshopHud>();
+			hud.title = Area(Text("Title", go.transform), 0.3f, 0.85f, 0.4f, 0.1f);
+			var orders = hud.orderList = Area(Rect<Gfx2DListCtrl>("Orders", go.transform), 0.05f, 0.2f, 0.6f, 0.6f);
+			orders.maskRect = Rect<Gfx2DRect>("Mask", orders.transform);
+			orders.contentRect = Rect<Gfx2DRect>("Content", orders.maskRect.transform);
+			orders.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			orders.templateItem = WorkshopOrder();
+			hud.buyPopup = Area(Rect<Gfx2DRect>("GivePopup", go.transform), 0.5f, 0.4f, 0.5f, 0.3f);
+			hud.productIcon = Icon("Product", hud.buyPopup.transform);
+			hud.productAmount = Text("Amount", hud.buyPopup.transform);
+			// The popup opens on the product tapped; its buttons are at its right, clear of the order card.
+			Area(GameButton("Give", hud.buyPopup.transform, hud, "GiveItems"), 0.75f, 0f, 0.25f, 0.5f);
+			Area(GameButton("Close", hud.buyPopup.transform, hud, "ClosePopup"), 0.75f, 0.5f, 0.25f, 0.5f);
+			return hud;
+		}
+
+		static WorkshopOrderListItem WorkshopOrder()
+		{
+			GameObject go = Prefab("WorkshopOrder");
+			go.AddComponent<Gfx2DRect>();
+			var card = go.AddComponent<WorkshopOrderListItem>();
+			Transform t = go.transform;
+			card.lockedMessage = "Opens at level {0}";
+			card.objectBackground = Sprite(Rect<Gfx2DRect>("Background", t).gameObject).gameObject;
+			card.object3dPosition = Rect<Gfx2DRect>("Peep", t);
+			card.peepModel = Prefab("WorkshopPeep");
+			Child<Animator>("Body", card.peepModel.transform);
+			foreach (BuildingComponentAsset_Workshop.OrderStatus status in new[] { BuildingComponentAsset_Workshop.OrderStatus.Locked,
+				BuildingComponentAsset_Workshop.OrderStatus.Unlocked, BuildingComponentAsset_Workshop.OrderStatus.Bussy, BuildingComponentAsset_Workshop.OrderStatus.Done })
+				card.orderStates.Add(new WorkshopOrderListItem.OrderStatusData { status = status, container = Rect<Gfx2DRect>(status.ToString(), t) });
+			Transform locked = card.orderStates[0].container.transform, bussy = card.orderStates[2].container.transform;
+			card.lockedText = Text("Text", Rect<Gfx2DRect>("LockedPanel", locked).transform);
+			card.buyButton = Area(GameButton("Buy", Rect<Gfx2DRect>("BuyPanel", locked).transform, card, "BuyOrderSlot"), 0f, 0f, 0.3f, 0.2f).Rect2D;
+			card.buyAmount = Text("Amount", card.buyButton.transform);
+			card.buyProduct = Icon("Product", card.buyButton.transform);
+			card.requiredProductsList = Area(AnchoredList("Required", card.orderStates[1].container.transform, RequiredItem(), 2), 0f, 0.3f, 1f, 0.5f);
+			card.finishTimer = Obj("Timer", bussy);
+			card.remainingTime = Text("Time", card.finishTimer.transform);
+			card.speedUpButton = Area(GameButton("SpeedUp", bussy, card, "SpeedUpOrder"), 0f, 0f, 0.45f, 0.25f).gameObject;
+			card.speedupCost = GalagaCost("Cost", card.speedUpButton.transform);
+			card.openButton = Area(GameButton("Open", bussy, card, "OpenChest"), 0.55f, 0f, 0.45f, 0.25f).gameObject;
+			card.rewardProductsList = Area(AnchoredList("Rewards", card.orderStates[3].container.transform, RewardItem(), 2), 0f, 0.3f, 1f, 0.5f);
+			return card;
+		}
+
+		/// <summary>A product asked for: its price (icon and amount) on a background; a tap on it offers to give it.</summary>
+		static WorkshopProductRequiredListItem RequiredItem()
+		{
+			GameObject go = Prefab("WorkshopRequired");
+			go.AddComponent<Gfx2DRect>();
+			var item = go.AddComponent<WorkshopProductRequiredListItem>();
+			item.backgroundImage = Sprite(go);
+			item.content = Rect<Gfx2DRect>("Content", go.transform);
+			item.cost = GalagaCost("Cost", item.content.transform);
+			GameButton("Tap", go.transform, item, "OnTap");
+			ShowHideClips(go, item);
+			return item;
+		}
+
+		/// <summary>A reward: its product and amount while it waits, a panel once collected.</summary>
+		static WorkshopRewardListItem RewardItem()
+		{
+			GameObject go = Prefab("WorkshopReward");
+			go.AddComponent<Gfx2DRect>();
+			var item = go.AddComponent<WorkshopRewardListItem>();
+			foreach (WorkshopRewardListItem.RewardStatus status in System.Enum.GetValues(typeof(WorkshopRewardListItem.RewardStatus)))
+				item.statusData.Add(new WorkshopRewardListItem.RewardStatusData { type = status, content = Rect<Gfx2DRect>(status.ToString(), go.transform) });
+			item.reward = GalagaCost("Reward", item.statusData[0].content.transform);
+			ShowHideClips(go, item);
+			return item;
+		}
+
+		/// <summary>Stands in for a card item's show and hide clips: each ends at once with its done event.</summary>
+		static void ShowHideClips(GameObject go, Component item)
+		{
+			PersistentCalls.Add(go, item, "onHide", item, "OnHideDone");
+			PersistentCalls.Add(go, item, "onShow", item, "OnShowDone");
+		}
+
+		/// <summary>A cook slot: a layer per state (the cooking one with the product, its timer and speed-up price).</summary>
+		static ProductionWorkItem WorkSlot(Transform parent)
+		{
+			var slot = Rect<ProductionWorkItem>("Slot", parent);
+			foreach (ProductionWorkItem.PopupType type in System.Enum.GetValues(typeof(ProductionWorkItem.PopupType)))
+				slot.popupLayers.Add(new ProductionWorkItem.LayerDefinitionHelper { type = type, layerObject = Rect<Gfx2DRect>(type.ToString(), slot.transform).gameObject });
+			Transform cooking = slot.popupLayers[(int)ProductionWorkItem.PopupType.Available].layerObject.transform;
+			slot.slotFullLayerObject = Rect<Gfx2DRect>("Cooking", cooking).gameObject;
+			Transform full = slot.slotFullLayerObject.transform;
+			slot.productIcons = new List<Gfx2DMesh_Sprite> { Icon("Product", full), Icon("Product", slot.popupLayers[(int)ProductionWorkItem.PopupType.Complete].layerObject.transform) };
+			slot.orderTimeText = Text("Time", full);
+			slot.orderSpeedUpCost = GalagaCost("SpeedUpCost", full);
+			return slot;
+		}
+	}
+
+	/// <summary>Stands in for a popup's open and close clips: the popup shows while open.</summary>
+	public class PopupClip : MonoBehaviour
+	{
+		public TooltipWidget popup;
+
+		void Awake()
+		{
+			popup.openEvent.AddListener(() => popup.gameObject.SetActive(true));
+			popup.closeEvent.AddListener(() => popup.gameObject.SetActive(false));
+		}
+	}
+}
