@@ -180,12 +180,15 @@ namespace Host
 		{
 			GameObject go = Prefab(name);
 			go.AddComponent<Gfx2DRect>();
+			// Instantiated at the root, a rect is 1 x 1: the filter sizes it to the screen (as the building HUDs' roots).
+			go.AddComponent<Gfx2DAspectRatioFilter>().mode = Gfx2DAspectRatioFilter.ModeEnum.fitToScreen;
 			var content = go.AddComponent<MessageBoxContent>();
 			content.titleText = Text("Title", go.transform);
 			content.messageText = Text("Message", go.transform);
 			content.buttonText = Text("ButtonText", go.transform);
-			foreach (string answer in answers)
-				content.buttonList.Add(GameButton(answer, go.transform, content, "On" + answer));
+			// The answers side by side along the bottom.
+			for (int i = 0; i < answers.Length; i++)
+				content.buttonList.Add(Area(GameButton(answers[i], go.transform, content, "On" + answers[i]), (float)i / answers.Length, 0f, 1f / answers.Length, 0.2f));
 			return content;
 		}
 

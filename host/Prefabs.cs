@@ -244,6 +244,7 @@ namespace Host
 		{
 			GameObject go = Prefab("MessageBox");
 			var rect = go.AddComponent<Gfx2DRect>();
+			rect.zOffset = -10f; // in front of the HUDs and windows, as the prefab's depth puts it
 			MessageBoxParts(go.AddComponent<global::MessageBox>());
 			return rect;
 		}

@@ -208,7 +208,7 @@ public class BuildingTests
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmSell));
 			Assert.Contains(farm, Builder.Buildings.buildingList);
 
-			WindowManager.Instance.messageBox.OnYes();
+			Ui.Click(Ui.Shown, "Yes");
 			Assert.Equal(100 + FarmCost / 2, Builder.Coins);
 			Assert.DoesNotContain(farm, Builder.Buildings.buildingList);
 			Assert.Null(BuildingInstance.GetBuildingAtCoord(4, 5));
@@ -244,7 +244,7 @@ public class BuildingTests
 			Builder.Hud.OnOpenSupplyWindow();
 			Builder.Hud.OnOpenTakeawayWindow();
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked)); // orders open at a later level
-			WindowManager.Instance.messageBox.OnOk();
+			Ui.Click(Ui.Shown, "Ok");
 			Builder.Buildings.TapOnBuilding(null);
 			Builder.Hud.OnOpenWorkshopWindow();
 			Assert.IsType<WorkshopHud>(Builder.Buildings.currentHud);
@@ -298,14 +298,14 @@ public class BuildingTests
 			Builder.Drop(GameSetup.data.pavilion, 5, 4);
 			Clicks.On(BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().First(b => b.data.itemId.Value == "accept").Rect2D);
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmAction));
-			Ui.Button(Ui.Shown, "No").OnPressButton();
+			Ui.Click(Ui.Shown, "No");
 			ParkWorld.Frames(1);
 			Assert.Null(Prod.Building("pavilion"));
 			Assert.Equal(10, ParkWorld.Amount("gems"));
 
 			Builder.Drop(GameSetup.data.pavilion, 5, 4);
 			Clicks.On(BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().First(b => b.data.itemId.Value == "accept").Rect2D);
-			Ui.Button(Ui.Shown, "Yes").OnPressButton();
+			Ui.Click(Ui.Shown, "Yes");
 			Assert.Equal(7, ParkWorld.Amount("gems"));
 			Assert.False(Prod.Building("pavilion").IsBuilding());
 			world.Restart();
@@ -360,7 +360,7 @@ public class BuildingTests
 			Clicks.On(Ui.Button(second, "Buy").Rect2D);
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
 			Assert.Equal(DroneStatusEnum.buyable, Builder.Buildings.droneBuilding.GetDroneStatus(1));
-			Ui.Button(Ui.Shown, "Ok").OnPressButton();
+			Ui.Click(Ui.Shown, "Ok");
 
 			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), 100);
 			Clicks.On(Ui.Button(second, "Buy").Rect2D);

@@ -138,7 +138,7 @@ public class CharacterTests
 			int gems = ParkWorld.Amount("gems");
 			Characters.Press(Characters.Row("expedition").speedUpButton);
 			Assert.False(ranger.IsTaskDone());
-			Ui.Button(Ui.Shown, "Yes").OnPressButton();
+			Ui.Click(Ui.Shown, "Yes");
 			Assert.Equal(gems - 5, ParkWorld.Amount("gems"));
 			Assert.True(ranger.IsTaskDone());
 			ParkWorld.Frames(2);

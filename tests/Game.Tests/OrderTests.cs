@@ -135,7 +135,7 @@ public class OrderTests
 			Assert.Equal(gems, ParkWorld.Amount("gems"));
 			Assert.Equal(coins, ParkWorld.Amount("coins"));
 
-			WindowManager.Instance.messageBox.OnYes();
+			Ui.Click(Ui.Shown, "Yes");
 			ParkWorld.Frames(2);
 			Assert.DoesNotContain(order.questId, Orders.Ids());
 			Assert.Equal(gems - price.amount, ParkWorld.Amount("gems"));
@@ -253,14 +253,14 @@ public class OrderTests
 			StorageManager.Instance.ConsumeProduct(D.gems, gems - 2);
 			card.SpeedUpDiscard();
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
-			WindowManager.Instance.messageBox.OnOk();
+			Ui.Click(Ui.Shown, "Ok");
 			Assert.Equal(2, ParkWorld.Amount("gems"));
 			Assert.True(order.bDiscarded);
 
 			StorageManager.Instance.StoreProduct(D.gems, gems - 2);
 			card.SpeedUpDiscard();
 			Assert.Contains(order.questId, Orders.Ids());
-			WindowManager.Instance.messageBox.OnYes();
+			Ui.Click(Ui.Shown, "Yes");
 			ParkWorld.Frames(2);
 			Assert.Equal(gems - 3, ParkWorld.Amount("gems"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());

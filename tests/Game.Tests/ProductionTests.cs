@@ -39,11 +39,11 @@ static class Prod
 		return Assert.IsType<T>(BuildingManager.Instance.currentHud);
 	}
 
-	/// <summary>Presses the answer's button on the message box shown (no click reaches the box's buttons yet: they have no canvas).</summary>
+	/// <summary>A click on the answer's button of the message box shown.</summary>
 	public static void Answer(string answer)
 	{
 		Assert.True(WindowManager.Instance.messageBox.gameObject.activeSelf, "no message box");
-		Ui.Button(Ui.Shown, answer).OnPressButton();
+		Ui.Click(Ui.Shown, answer);
 	}
 
 	public static string Ago(double seconds) { return (TimeManager.UtcTime - seconds).ToString(System.Globalization.CultureInfo.InvariantCulture); }

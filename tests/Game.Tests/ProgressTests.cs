@@ -169,8 +169,7 @@ public class ProgressTests
 			w = Progress.OpenQuests();
 			Progress.Tap(w.skipButton);
 			ParkWorld.Frames(30);
-			// The box's content is parented while the box is hidden and finds no canvas, so its answer is pressed directly.
-			Ui.Shown.buttonList.Single(b => b.name == "Yes").OnPressButton();
+			Ui.Click(Ui.Shown, "Yes");
 			ParkWorld.Frames(30);
 			Assert.Equal(10 - GameData.SkipCost, ParkWorld.Amount("gems"));
 			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));

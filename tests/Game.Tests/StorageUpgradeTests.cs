@@ -99,7 +99,7 @@ public class StorageUpgradeTests
 		{
 			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 4);
 			StorageUpgrade.Press(StorageUpgrade.Open());
-			Ui.Button(Ui.Shown, "No").OnPressButton();
+			Ui.Click(Ui.Shown, "No");
 			Assert.Equal((4, 10, 50), (StorageUpgrade.Fruit, StorageUpgrade.Gems, StorageUpgrade.Capacity));
 		}
 	}

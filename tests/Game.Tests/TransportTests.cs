@@ -162,7 +162,7 @@ public class TransportTests
 			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(0).amount);
 			SupplyManager.Instance.SpeedUpVehicle(0, null);
 			Assert.False(van.ReadyForCollect());
-			WindowManager.Instance.messageBox.OnYes();
+			Ui.Click(Ui.Shown, "Yes");
 			Assert.Equal(5, ParkWorld.Amount("gems"));
 			Assert.True(van.ReadyForCollect());
 			Assert.True(SupplyManager.Instance.CollectSingleProductInVehicle(0, 0));
@@ -200,7 +200,7 @@ public class TransportTests
 				SupplyManager.Instance.OnBuyVehicleDelegate();
 			}));
 			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
-			WindowManager.Instance.messageBox.OnYes();
+			Ui.Click(Ui.Shown, "Yes");
 			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
 			Assert.Equal(100 - 30 + 50, ParkWorld.Amount("coins"));
 			Assert.Null(SupplyManager.Instance.GetNextVehicleUpgrade(0));

@@ -55,7 +55,7 @@ public class UpkeepTests
 			Upkeep.Press("upgrade");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmAction));
 			Assert.Equal(90, Builder.Coins);
-			WindowManager.Instance.messageBox.OnYes();
+			Ui.Click(Ui.Shown, "Yes");
 
 			BuildingInstance big = Prod.Building("bigshed");
 			Assert.True(shed == null);
@@ -81,7 +81,7 @@ public class UpkeepTests
 	{
 		Upkeep.Place(D.shed);
 		Upkeep.Press("upgrade");
-		WindowManager.Instance.messageBox.OnYes();
+		Ui.Click(Ui.Shown, "Yes");
 		return Prod.Building("bigshed");
 	}
 
@@ -142,7 +142,7 @@ public class UpkeepTests
 			BuildingInstance ruin = Prod.Building("ruin");
 			Upkeep.Click(ruin, "repair");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ConfirmAction));
-			WindowManager.Instance.messageBox.OnYes();
+			Ui.Click(Ui.Shown, "Yes");
 
 			BuildingInstance big = Prod.Building("bigshed");
 			Assert.True(ruin == null);

@@ -148,6 +148,15 @@ namespace UnityEngine
 				SendToActiveTree(child.m_gameObject, message, arg);
 		}
 
+		// To every awoken component of the tree, active or not (as Unity sends the transform's parent change).
+		internal static void SendToTree(GameObject go, Func<Messages, MethodInfo> message)
+		{
+			foreach (Component c in go.m_components.ToArray())
+				if (c.m_awoken && !c.m_destroyed) Call(c, message(Messages.Of(c.GetType())), null);
+			foreach (Transform child in go.m_transform.m_children.ToArray())
+				SendToTree(child.m_gameObject, message);
+		}
+
 		internal static void SendToAll(Func<Messages, MethodInfo> message, object arg)
 		{
 			foreach (GameObject go in s_gameObjects.ToArray())
