@@ -126,6 +126,7 @@ namespace Host
 			hero.defaultAnimationList = new List<TaskAsset.AnimationProperties> { new TaskAsset.AnimationProperties { triggerName = "Idle" }, new TaskAsset.AnimationProperties { triggerName = "Walk" } };
 			hero.returnAnimationList = new List<TaskAsset.AnimationProperties> { new TaskAsset.AnimationProperties { triggerName = "Walk" } };
 			go.AddComponent<InputHandler_Hero>();
+			Body(go);
 			return hero;
 		}
 

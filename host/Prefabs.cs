@@ -92,6 +92,12 @@ namespace Host
 			GameObject go = Prefab("BuildingPlate");
 			var plate = go.AddComponent<global::BuildingPlate>();
 			plate.iconGroup = Obj("Icon", go.transform);
+			// The face an actor's plate shows (its collect state): a tap on it goes through the plate to the actor.
+			var face = GameSetup.Child<Plate>("Collect", go.transform);
+			face.parentPlate = plate;
+			face.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+			plate.collectGroup = face.gameObject;
+			plate.collectGroup.SetActive(false);
 			return plate;
 		}
 
@@ -152,7 +158,19 @@ namespace Host
 				new AnimatorData { stateTrigger = "Idle", minMaxTime = new Vector2(2f, 4f) },
 				new AnimatorData { stateTrigger = "Walk", movingSpeed = 1f },
 			};
+			// The body's collider passes a tap on to the order plate; the guest enables it while he carries one.
+			guest.additionalPlateCollision = GameSetup.Child<Plate>("PlateCollision", go.transform);
+			Body(guest.additionalPlateCollision.gameObject).enabled = false;
 			return guest;
+		}
+
+		/// <summary>A character's body as a tap finds it: half a cell wide, a cell high, standing on the object's origin.</summary>
+		public static BoxCollider Body(GameObject go)
+		{
+			var body = go.AddComponent<BoxCollider>();
+			body.center = new Vector3(0, 0.5f, 0);
+			body.size = new Vector3(0.5f, 1f, 0.5f);
+			return body;
 		}
 
 		/// <summary>The map: an 8x8 grid whose cells all take the config's defaults (grass).</summary>

@@ -62,11 +62,7 @@ public class BuildingPlate : Plate
         }
         else if (actor != null)
         {
-            InputHandler inputHandler = actor.GetComponent<InputHandler>();
-            if (inputHandler != null)
-            {
-                inputHandler.OnTap();
-            }
+            actor.OnTap();
         }
     }
 

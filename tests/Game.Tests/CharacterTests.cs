@@ -13,10 +13,11 @@ static class Characters
 
 	public static HeroActor Ranger { get { return CharacterManager.Instance.GetHero("ranger"); } }
 
-	/// <summary>Taps the hero and lets the hero tasks window open; its rows.</summary>
+	/// <summary>Taps the hero's body and lets the hero tasks window open; its rows.</summary>
 	public static HeroTaskListItem[] OpenTasks()
 	{
-		Ranger.OnTap();
+		ParkWorld.Frames(30); // the camera settles after a building is placed
+		Clicks.OnWorld(Ranger.transform.position + Vector3.up * 0.5f);
 		ParkWorld.Frames(30);
 		return Assert.IsType<HeroTasksWindowContent>(WindowManager.Instance.window.GetContent()).taskList.itemList.Cast<HeroTaskListItem>().ToArray();
 	}
@@ -248,10 +249,8 @@ public class CharacterTests
 			Assert.All(visitors, v => Assert.True(v.plate.gameObject.activeSelf && v.plate.actor == v));
 			Assert.Equal(new[] { 0, 1 }, visitors.Select(v => v.procQuestDataIdx));
 
-			// No collider is simulated, so the tap reaches the guest through his own tap handler.
 			TestActor visitor = visitors[1];
-			visitor.OnTap();
-			ParkWorld.Frames(2);
+			Clicks.OnWorld(visitor.transform.position + Vector3.up * 0.5f); // his body, which passes the tap on to his order plate
 			var board = Assert.IsType<NoticeBoardWindowContent>(BuildingManager.Instance.currentHud);
 			Assert.True(board.gameObject.activeSelf);
 			var order = QuestManager.Instance.GetActiveSideQuest(visitor.procQuestDataIdx);

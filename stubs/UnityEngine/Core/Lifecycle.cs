@@ -78,6 +78,7 @@ namespace UnityEngine
 		{
 			if (Messages.Of(c.GetType()).HasFrameMessage) s_frameComponents.Add(c);
 			if (c is Collider2D collider) Physics2DStep.s_colliders.Add(collider);
+			if (c is Collider collider3D) Physics.s_colliders.Add(collider3D);
 		}
 
 		// --- Activation ---
@@ -265,6 +266,7 @@ namespace UnityEngine
 			s_pendingStarts.Clear();
 			s_pendingDestroys.Clear();
 			Physics2DStep.Clear();
+			Physics.s_colliders.Clear();
 		}
 	}
 }

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Physics, Collider, RaycastHit, Collider2D, BoxCollider2D and the 2D trigger contacts: no 3D
-// collider shapes are simulated, so a raycast hits nothing; a collider keeps its enabled state. In 2D, boxes (size and
-// offset in the object's space, placed by its transform) are tested each frame, and each new overlap of a trigger with
+// Stand-in for UnityEngine.Physics, Collider, BoxCollider, RaycastHit, Collider2D, BoxCollider2D and the 2D trigger
+// contacts. In 3D, a raycast returns the nearest enabled box collider (center and size in the object's space, placed by
+// its transform) on an active object that the ray passes through; a collider keeps its enabled state. In 2D, boxes (size
+// and offset in the object's space, placed by its transform) are tested each frame, and each new overlap of a trigger with
 // another collider sends OnTriggerEnter2D to the scripts of both objects. There are no rigid bodies or forces.
 using System.Collections.Generic;
 
@@ -16,14 +17,59 @@ namespace UnityEngine
 		[SerializeField] bool m_Enabled = true;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+
+		// The distance along the ray at which it enters the shape, or a negative value if it misses.
+		internal virtual float Enter(Ray ray) { return -1f; }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public Vector3 size = Vector3.one;
+
+		// Slabs in the object's space: the ray is carried there (a point maps to the point at the same distance).
+		internal override float Enter(Ray ray)
+		{
+			Vector3 lo = transform.InverseTransformPoint(ray.origin) - center;
+			Vector3 ld = transform.InverseTransformPoint(ray.origin + ray.direction) - center - lo;
+			float[] o = { lo.x, lo.y, lo.z }, d = { ld.x, ld.y, ld.z }, h = { Mathf.Abs(size.x) * 0.5f, Mathf.Abs(size.y) * 0.5f, Mathf.Abs(size.z) * 0.5f };
+			float near = 0f, far = float.MaxValue;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Mathf.Abs(d[i]) < 1e-9f)
+				{
+					if (o[i] < -h[i] || o[i] > h[i]) return -1f;
+					continue;
+				}
+				float t1 = (-h[i] - o[i]) / d[i], t2 = (h[i] - o[i]) / d[i];
+				near = Mathf.Max(near, Mathf.Min(t1, t2));
+				far = Mathf.Min(far, Mathf.Max(t1, t2));
+				if (near > far) return -1f;
+			}
+			return near;
+		}
 	}
 
 	public static class Physics
 	{
+		internal static readonly List<Collider> s_colliders = new List<Collider>();
+
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = default(RaycastHit);
-			return false;
+			s_colliders.RemoveAll(c => c.m_destroyed);
+			float nearest = float.MaxValue;
+			foreach (Collider c in s_colliders)
+			{
+				if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
+				float distance = c.Enter(ray);
+				if (distance >= 0f && distance < nearest)
+				{
+					nearest = distance;
+					hitInfo.transform = c.transform;
+				}
+			}
+			return hitInfo.transform != null;
 		}
 	}
 
