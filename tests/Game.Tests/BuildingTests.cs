@@ -240,13 +240,16 @@ public class BuildingTests
 			Assert.Same(workshop, Builder.Buildings.workshopBuildingInstance);
 			Assert.Same(takeaway, Builder.Buildings.takeawayBuildingInstance);
 
-			// The HUD's buttons' handlers (the HUD holds no such buttons yet).
-			Builder.Hud.OnOpenSupplyWindow();
-			Builder.Hud.OnOpenTakeawayWindow();
+			// The HUD's buttons.
+			ParkWorld.Frames(30);
+			Ui.Click(Builder.Hud, "SupplyButton");
+			Assert.Same(depot, Builder.Buildings.m_selectedBuilding);
+			Builder.Buildings.TapOnBuilding(null);
+			Ui.Click(Builder.Hud, "TakeawayButton");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked)); // orders open at a later level
 			Ui.Click(Ui.Shown, "Ok");
 			Builder.Buildings.TapOnBuilding(null);
-			Builder.Hud.OnOpenWorkshopWindow();
+			Ui.Click(Builder.Hud, "WorkshopButton");
 			Assert.IsType<WorkshopHud>(Builder.Buildings.currentHud);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
