@@ -64,6 +64,7 @@ namespace Host
 			d.MakeQuestData();
 			d.MakeBuildingScreens();
 			d.MakeProductionScreens();
+			d.MakeSupplyScreens();
 			return d;
 		}
 

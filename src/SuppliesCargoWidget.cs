@@ -174,7 +174,7 @@ public class SuppliesCargoWidget : SwipeHandler
             for (int i = 0; i < len; i++)
             {
                 SuppliesProductCargoItem item = GameObject.Instantiate(templateItem) as SuppliesProductCargoItem;
-                item.Rect2D.SetParent(templateItem.Rect2D._parentElement);
+                item.Rect2D.SetParent(cargoLayoutItem.Rect2D);
                 itemList.Add(item);
                 item.SetItem(SuppliesProductCargoItem.ItemState.State_Empty, null);
             }

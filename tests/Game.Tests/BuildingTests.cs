@@ -242,6 +242,8 @@ public class BuildingTests
 
 			// The HUD's buttons' handlers (the HUD holds no such buttons yet).
 			Builder.Hud.OnOpenSupplyWindow();
+			Assert.IsType<SuppliesHud>(Builder.Buildings.currentHud);
+			Builder.Buildings.TapOnBuilding(null); // backs out of it
 			Builder.Hud.OnOpenTakeawayWindow();
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked)); // orders open at a later level
 			WindowManager.Instance.messageBox.OnOk();

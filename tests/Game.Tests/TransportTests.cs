@@ -18,13 +18,13 @@ static class Transport
 		return world;
 	}
 
-	/// <summary>Loads the slot's vehicle and sends it, paying its run cost, as the supplies HUD's dispatch does.</summary>
-	public static Vehicle Dispatch(int slotId, params ProductWithDuration[] cargo)
+	/// <summary>The cargo grid's cells of the selected vehicle.</summary>
+	public static SuppliesProductCargoItem[] Cells(SuppliesHud hud) { return hud.cargoWidget.GetComponentsInChildren<SuppliesProductCargoItem>(); }
+
+	/// <summary>Where the supplied product shows in the depot's product list (on screen).</summary>
+	public static Vector2 Product(SuppliesHud hud, ProductWithDuration product)
 	{
-		Vehicle vehicle = SupplyManager.Instance.GetVehicle(slotId);
-		vehicle.SetProducts(cargo.ToList());
-		SupplyManager.Instance.DispatchVehicle(slotId, vehicle.vehicleAsset.runCost, null);
-		return vehicle;
+		return hud.productWidget.itemList.Single(i => ((SuppliesProductItemData)i.data).product == product).Rect2D.GetScreenRect().center;
 	}
 
 	public static int Count(ActorModeEnum mode) { return CharacterManager.Instance.crowdList.Count(a => a.mode == mode); }
@@ -136,51 +136,50 @@ public class TransportTests
 	}
 
 	[Fact]
-	public void ADispatchedVanBringsItsCargoIntoStorageOnceItArrives()
+	public void DepotTappedLoadsDraggedGoodsDispatchesItsVanSpeedsItUpForGemsAndCollectsTheDeliveryKeptOverARestart()
 	{
-		using (ParkWorld world = Transport.ParkWithDepot())
+		using (var world = new ParkWorld())
 		{
-			int fruit = ParkWorld.Amount("fruit");
-			Vehicle van = Transport.Dispatch(0, GameSetup.data.suppliedFruit, GameSetup.data.suppliedFruit);
-			Assert.Equal(95, ParkWorld.Amount("coins"));
-			Assert.False(SupplyManager.Instance.CollectVehicleProducts(0));
-			van.startTime -= GameSetup.data.suppliedFruit.duration; // the run's time passes
-			ParkWorld.Frames(1);
-			Assert.True(SupplyManager.Instance.CheckHasCargoToCollect());
-			Assert.True(SupplyManager.Instance.CollectVehicleProducts(0));
-			Assert.Equal(fruit + 2, ParkWorld.Amount("fruit"));
-			Assert.False(van.HasProducts());
-		}
-	}
+			BuildingInstance depot = ParkWorld.Place(GameSetup.data.depot, -1, 2);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<SuppliesHud>(depot);
+			Assert.Equal(2, hud.fleetWidget.itemList.Count); // the van's slot and one for sale
+			Ui.Click(hud, "Dispatch");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.CurrierEmpty));
+			WindowManager.Instance.messageBox.OnOk();
 
-	[Fact]
-	public void SpeedingUpACourierChargesGemsForItsTimeLeftAndBringsItBack()
-	{
-		using (ParkWorld world = Transport.ParkWithDepot())
-		{
-			Vehicle van = Transport.Dispatch(0, GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit);
-			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(0).amount);
-			SupplyManager.Instance.SpeedUpVehicle(0, null);
-			Assert.False(van.ReadyForCollect());
-			WindowManager.Instance.messageBox.OnYes();
-			Assert.Equal(5, ParkWorld.Amount("gems"));
-			Assert.True(van.ReadyForCollect());
-			Assert.True(SupplyManager.Instance.CollectSingleProductInVehicle(0, 0));
-			Assert.Equal(1, ParkWorld.Amount("wood"));
-			Assert.True(van.HasProducts());
-		}
-	}
-
-	[Fact]
-	public void ACourierOnItsWaySurvivesAReload()
-	{
-		using (ParkWorld world = Transport.ParkWithDepot())
-		{
-			Transport.Dispatch(0, GameSetup.data.suppliedWood, null);
-			world.Restart();
+			SuppliesProductCargoItem[] cells = Transport.Cells(hud);
+			Assert.Equal(2, cells.Length); // the van's 1 x 2 cargo
+			Clicks.Drag(Transport.Product(hud, GameSetup.data.suppliedWood), cells[0].Rect2D.GetScreenRect().center);
+			Clicks.Drag(Transport.Product(hud, GameSetup.data.suppliedFruit), cells[1].Rect2D.GetScreenRect().center);
+			Assert.Equal(2, hud.cargoWidget.GetCount());
+			Ui.Click(hud, "Dispatch");
 			Vehicle van = SupplyManager.Instance.GetVehicle(0);
-			Assert.Equal(new[] { GameSetup.data.suppliedWood, null }, van.productList);
-			Assert.True(van.startTime > 0 && !van.ReadyForCollect());
+			Assert.Equal(new[] { GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit }, van.productList);
+			Assert.Equal(95, ParkWorld.Amount("coins")); // the van's run
+			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(0).amount); // five minutes left
+
+			Prod.Storage.ConsumeProduct(ParkWorld.Product("gems"), 8);
+			Ui.Click(hud, "SpeedUp");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			WindowManager.Instance.messageBox.OnOk();
+			Assert.False(van.ReadyForCollect());
+
+			world.Restart();
+			Prod.Storage.StoreProduct(ParkWorld.Product("gems"), 8);
+			Ui.Click(Builder.Hud, "SupplyButton");
+			hud = Assert.IsType<SuppliesHud>(BuildingManager.Instance.currentHud);
+			Ui.Click(hud, "SpeedUp");
+			Prod.Answer("Yes");
+			Assert.Equal(5, ParkWorld.Amount("gems"));
+			int fruit = ParkWorld.Amount("fruit");
+			ParkWorld.Frames(2);
+			Clicks.On(Transport.Cells(hud)[0].Rect2D); // the wood alone
+			Assert.Equal(1, ParkWorld.Amount("wood"));
+			Ui.Click(hud, "Collect");
+			Assert.Equal(fruit + 1, ParkWorld.Amount("fruit"));
+			Assert.False(SupplyManager.Instance.GetVehicle(0).HasProducts());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
