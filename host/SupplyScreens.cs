@@ -49,7 +49,7 @@ namespace Host
 			PersistentCalls.Add(go, fleet, "onValidVehicleSelection", hud, "OnSelectVehicle");
 
 			var cargo = hud.cargoWidget = Area(Rect<SuppliesCargoWidget>("Cargo", t), 0.25f, 0.3f, 0.5f, 0.35f);
-			cargo.pointerDown = cargo.drag = true; // a tap empties or collects a cell, a swipe collects
+			cargo.pointerDown = cargo.pointerUp = cargo.drag = true; // a tap empties or collects a cell (its release stays on the HUD), a swipe collects
 			cargo.cargoLayoutItem = Rect<Gfx2DLayoutGroupGrid>("Grid", cargo.transform);
 			cargo.templateItem = Rect<SuppliesProductCargoItem>("Cell", cargo.cargoLayoutItem.transform);
 			cargo.templateItem.emptyLayer = Sprite(Rect<Gfx2DRect>("Empty", cargo.templateItem.transform).gameObject).gameObject;

@@ -144,6 +144,9 @@ public class TransportTests
 			ParkWorld.Frames(30);
 			var hud = Prod.OpenHud<SuppliesHud>(depot);
 			Assert.Equal(2, hud.fleetWidget.itemList.Count); // the van's slot and one for sale
+			Clicks.On(hud.fleetWidget.itemList[1].Rect2D); // the slot for sale: bought for 20 coins, its van picked
+			Prod.Answer("Yes");
+			Assert.Equal(1, hud.fleetWidget.GetSelectedSlot());
 			Ui.Click(hud, "Dispatch");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.CurrierEmpty));
 			WindowManager.Instance.messageBox.OnOk();
@@ -154,10 +157,10 @@ public class TransportTests
 			Clicks.Drag(Transport.Product(hud, GameSetup.data.suppliedFruit), cells[1].Rect2D.GetScreenRect().center);
 			Assert.Equal(2, hud.cargoWidget.GetCount());
 			Ui.Click(hud, "Dispatch");
-			Vehicle van = SupplyManager.Instance.GetVehicle(0);
+			Vehicle van = SupplyManager.Instance.GetVehicle(1);
 			Assert.Equal(new[] { GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit }, van.productList);
-			Assert.Equal(95, ParkWorld.Amount("coins")); // the van's run
-			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(0).amount); // five minutes left
+			Assert.Equal(100 - 20 - 5, ParkWorld.Amount("coins")); // the slot and the van's run
+			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(1).amount); // five minutes left
 
 			Prod.Storage.ConsumeProduct(ParkWorld.Product("gems"), 8);
 			Ui.Click(hud, "SpeedUp");
@@ -169,6 +172,7 @@ public class TransportTests
 			Prod.Storage.StoreProduct(ParkWorld.Product("gems"), 8);
 			Ui.Click(Builder.Hud, "SupplyButton");
 			hud = Assert.IsType<SuppliesHud>(BuildingManager.Instance.currentHud);
+			Clicks.On(hud.fleetWidget.itemList[1].Rect2D); // the van on its way
 			Ui.Click(hud, "SpeedUp");
 			Prod.Answer("Yes");
 			Assert.Equal(5, ParkWorld.Amount("gems"));
@@ -178,7 +182,7 @@ public class TransportTests
 			Assert.Equal(1, ParkWorld.Amount("wood"));
 			Ui.Click(hud, "Collect");
 			Assert.Equal(fruit + 1, ParkWorld.Amount("fruit"));
-			Assert.False(SupplyManager.Instance.GetVehicle(0).HasProducts());
+			Assert.False(SupplyManager.Instance.GetVehicle(1).HasProducts());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
