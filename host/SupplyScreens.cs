@@ -10,12 +10,13 @@ namespace Host
 {
 	public partial class GameData
 	{
-		/// <summary>Runs after the transport data: the depot's HUD, its vehicles' icons, its products unlocked from the start.</summary>
+		/// <summary>Runs after the transport data: the depot's HUD, its vehicles' icons and the truck's run, its products unlocked from the start.</summary>
 		void MakeSupplyScreens()
 		{
 			depot.hud = Prefabs.SuppliesHud();
 			foreach (VehicleAsset v in new[] { van, truck })
 				v.visualAsset = new VehicleAsset.VisualAsset { sprite = blankSprite, spriteOnOrder = blankSprite, spriteOrderComplete = blankSprite };
+			truck.runCost = new ProductAmount(coins, 8); // the order's cost shows each vehicle's run
 			foreach (ProductWithDuration supplied in supplyManagerAsset.suppliedProducts)
 				supplied.productAsset.unlockConditions = new List<ProductUnlockCondition> { new ProductUnlockCondition { unlockCondition = ProductUnlockCondition.UnlockCondition.Park_Level } };
 		}

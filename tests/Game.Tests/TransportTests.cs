@@ -190,23 +190,25 @@ public class TransportTests
 	[Fact]
 	public void TheTruckUnlocksAtItsLevelAndReplacesTheVanWhenBought()
 	{
-		using (ParkWorld world = Transport.ParkWithDepot())
+		using (var world = new ParkWorld())
 		{
-			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetNextVehicleUpgrade(0));
-			Assert.False(SupplyManager.Instance.CanBuyNewSlotsForVehicle(GameSetup.data.truck));
+			BuildingInstance depot = ParkWorld.Place(GameSetup.data.depot, -1, 2);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<SuppliesHud>(depot);
+			Ui.Click(hud, "Locked"); // the truck comes at level 1
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked));
+			WindowManager.Instance.messageBox.OnOk();
 			StorageManager.Instance.StoreProduct(new ProductAmount(ParkWorld.Product("xp"), 100));
-			Assert.True(SupplyManager.Instance.CanBuyNewSlotsForVehicle(GameSetup.data.truck));
-			// The cargo widget's confirm: the old vehicle goes, the bought one comes.
-			Assert.True(SupplyManager.Instance.BuyVehicle(0, "truck", () =>
-			{
-				SupplyManager.Instance.DestroyVehicle(SupplyManager.Instance.GetVehicleIndex(0));
-				SupplyManager.Instance.OnBuyVehicleDelegate();
-			}));
-			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
-			WindowManager.Instance.messageBox.OnYes();
+			Progress.CloseLevelUp();
+			hud = Prod.OpenHud<SuppliesHud>(depot);
+			Ui.Click(hud, "Buy");
+			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset); // until confirmed
+			Prod.Answer("Yes");
 			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
+			Assert.Equal(4, Transport.Cells(hud).Length); // its 2 x 2 cargo
 			Assert.Equal(100 - 30 + 50, ParkWorld.Amount("coins"));
-			Assert.Null(SupplyManager.Instance.GetNextVehicleUpgrade(0));
+			Assert.False(hud.cargoWidget.upgradePossibleLayer.activeSelf || hud.cargoWidget.upgradeLockedLayer.activeSelf); // the last of the slot's vehicles
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 }
