@@ -243,7 +243,7 @@ public class BuildingTests
 			// The HUD's buttons.
 			ParkWorld.Frames(30);
 			Ui.Click(Builder.Hud, "SupplyButton");
-			Assert.Same(depot, Builder.Buildings.m_selectedBuilding);
+			Assert.IsType<SuppliesHud>(Builder.Buildings.currentHud);
 			Builder.Buildings.TapOnBuilding(null);
 			Ui.Click(Builder.Hud, "TakeawayButton");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked)); // orders open at a later level

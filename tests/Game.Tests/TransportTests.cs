@@ -18,13 +18,13 @@ static class Transport
 		return world;
 	}
 
-	/// <summary>Loads the slot's vehicle and sends it, paying its run cost, as the supplies HUD's dispatch does.</summary>
-	public static Vehicle Dispatch(int slotId, params ProductWithDuration[] cargo)
+	/// <summary>The cargo grid's cells of the selected vehicle.</summary>
+	public static SuppliesProductCargoItem[] Cells(SuppliesHud hud) { return hud.cargoWidget.GetComponentsInChildren<SuppliesProductCargoItem>(); }
+
+	/// <summary>Where the supplied product shows in the depot's product list (on screen).</summary>
+	public static Vector2 Product(SuppliesHud hud, ProductWithDuration product)
 	{
-		Vehicle vehicle = SupplyManager.Instance.GetVehicle(slotId);
-		vehicle.SetProducts(cargo.ToList());
-		SupplyManager.Instance.DispatchVehicle(slotId, vehicle.vehicleAsset.runCost, null);
-		return vehicle;
+		return hud.productWidget.itemList.Single(i => ((SuppliesProductItemData)i.data).product == product).Rect2D.GetScreenRect().center;
 	}
 
 	public static int Count(ActorModeEnum mode) { return CharacterManager.Instance.crowdList.Count(a => a.mode == mode); }
@@ -136,74 +136,79 @@ public class TransportTests
 	}
 
 	[Fact]
-	public void ADispatchedVanBringsItsCargoIntoStorageOnceItArrives()
+	public void DepotTappedLoadsDraggedGoodsDispatchesItsVanSpeedsItUpForGemsAndCollectsTheDeliveryKeptOverARestart()
 	{
-		using (ParkWorld world = Transport.ParkWithDepot())
+		using (var world = new ParkWorld())
 		{
-			int fruit = ParkWorld.Amount("fruit");
-			Vehicle van = Transport.Dispatch(0, GameSetup.data.suppliedFruit, GameSetup.data.suppliedFruit);
-			Assert.Equal(95, ParkWorld.Amount("coins"));
-			Assert.False(SupplyManager.Instance.CollectVehicleProducts(0));
-			van.startTime -= GameSetup.data.suppliedFruit.duration; // the run's time passes
-			ParkWorld.Frames(1);
-			Assert.True(SupplyManager.Instance.CheckHasCargoToCollect());
-			Assert.True(SupplyManager.Instance.CollectVehicleProducts(0));
-			Assert.Equal(fruit + 2, ParkWorld.Amount("fruit"));
-			Assert.False(van.HasProducts());
-		}
-	}
+			BuildingInstance depot = ParkWorld.Place(GameSetup.data.depot, -1, 2);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<SuppliesHud>(depot);
+			Assert.Equal(2, hud.fleetWidget.itemList.Count); // the van's slot and one for sale
+			Clicks.On(hud.fleetWidget.itemList[1].Rect2D); // the slot for sale: bought for 20 coins, its van picked
+			Prod.Answer("Yes");
+			Assert.Equal(1, hud.fleetWidget.GetSelectedSlot());
+			Ui.Click(hud, "Dispatch");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.CurrierEmpty));
+			Ui.Click(Ui.Shown, "Ok");
 
-	[Fact]
-	public void SpeedingUpACourierChargesGemsForItsTimeLeftAndBringsItBack()
-	{
-		using (ParkWorld world = Transport.ParkWithDepot())
-		{
-			Vehicle van = Transport.Dispatch(0, GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit);
-			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(0).amount);
-			SupplyManager.Instance.SpeedUpVehicle(0, null);
+			SuppliesProductCargoItem[] cells = Transport.Cells(hud);
+			Assert.Equal(2, cells.Length); // the van's 1 x 2 cargo
+			Clicks.Drag(Transport.Product(hud, GameSetup.data.suppliedWood), cells[0].Rect2D.GetScreenRect().center);
+			Clicks.Drag(Transport.Product(hud, GameSetup.data.suppliedFruit), cells[1].Rect2D.GetScreenRect().center);
+			Assert.Equal(2, hud.cargoWidget.GetCount());
+			Ui.Click(hud, "Dispatch");
+			Vehicle van = SupplyManager.Instance.GetVehicle(1);
+			Assert.Equal(new[] { GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit }, van.productList);
+			Assert.Equal(100 - 20 - 5, ParkWorld.Amount("coins")); // the slot and the van's run
+			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(1).amount); // five minutes left
+
+			Prod.Storage.ConsumeProduct(ParkWorld.Product("gems"), 8);
+			Ui.Click(hud, "SpeedUp");
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Ui.Click(Ui.Shown, "Ok");
 			Assert.False(van.ReadyForCollect());
-			Ui.Click(Ui.Shown, "Yes");
-			Assert.Equal(5, ParkWorld.Amount("gems"));
-			Assert.True(van.ReadyForCollect());
-			Assert.True(SupplyManager.Instance.CollectSingleProductInVehicle(0, 0));
-			Assert.Equal(1, ParkWorld.Amount("wood"));
-			Assert.True(van.HasProducts());
-		}
-	}
 
-	[Fact]
-	public void ACourierOnItsWaySurvivesAReload()
-	{
-		using (ParkWorld world = Transport.ParkWithDepot())
-		{
-			Transport.Dispatch(0, GameSetup.data.suppliedWood, null);
 			world.Restart();
-			Vehicle van = SupplyManager.Instance.GetVehicle(0);
-			Assert.Equal(new[] { GameSetup.data.suppliedWood, null }, van.productList);
-			Assert.True(van.startTime > 0 && !van.ReadyForCollect());
+			Prod.Storage.StoreProduct(ParkWorld.Product("gems"), 8);
+			Ui.Click(Builder.Hud, "SupplyButton");
+			hud = Assert.IsType<SuppliesHud>(BuildingManager.Instance.currentHud);
+			Clicks.On(hud.fleetWidget.itemList[1].Rect2D); // the van on its way
+			Ui.Click(hud, "SpeedUp");
+			Prod.Answer("Yes");
+			Assert.Equal(5, ParkWorld.Amount("gems"));
+			int fruit = ParkWorld.Amount("fruit");
+			ParkWorld.Frames(2);
+			Clicks.On(Transport.Cells(hud)[0].Rect2D); // the wood alone
+			Assert.Equal(1, ParkWorld.Amount("wood"));
+			Ui.Click(hud, "Collect");
+			Assert.Equal(fruit + 1, ParkWorld.Amount("fruit"));
+			Assert.False(SupplyManager.Instance.GetVehicle(1).HasProducts());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
 	[Fact]
 	public void TheTruckUnlocksAtItsLevelAndReplacesTheVanWhenBought()
 	{
-		using (ParkWorld world = Transport.ParkWithDepot())
+		using (var world = new ParkWorld())
 		{
-			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetNextVehicleUpgrade(0));
-			Assert.False(SupplyManager.Instance.CanBuyNewSlotsForVehicle(GameSetup.data.truck));
+			BuildingInstance depot = ParkWorld.Place(GameSetup.data.depot, -1, 2);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<SuppliesHud>(depot);
+			Ui.Click(hud, "Locked"); // the truck comes at level 1
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked));
+			Ui.Click(Ui.Shown, "Ok");
 			StorageManager.Instance.StoreProduct(new ProductAmount(ParkWorld.Product("xp"), 100));
-			Assert.True(SupplyManager.Instance.CanBuyNewSlotsForVehicle(GameSetup.data.truck));
-			// The cargo widget's confirm: the old vehicle goes, the bought one comes.
-			Assert.True(SupplyManager.Instance.BuyVehicle(0, "truck", () =>
-			{
-				SupplyManager.Instance.DestroyVehicle(SupplyManager.Instance.GetVehicleIndex(0));
-				SupplyManager.Instance.OnBuyVehicleDelegate();
-			}));
-			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
-			Ui.Click(Ui.Shown, "Yes");
+			Progress.CloseLevelUp();
+			hud = Prod.OpenHud<SuppliesHud>(depot);
+			Ui.Click(hud, "Buy");
+			Assert.Same(GameSetup.data.van, SupplyManager.Instance.GetVehicle(0).vehicleAsset); // until confirmed
+			Prod.Answer("Yes");
 			Assert.Same(GameSetup.data.truck, SupplyManager.Instance.GetVehicle(0).vehicleAsset);
+			Assert.Equal(4, Transport.Cells(hud).Length); // its 2 x 2 cargo
 			Assert.Equal(100 - 30 + 50, ParkWorld.Amount("coins"));
-			Assert.Null(SupplyManager.Instance.GetNextVehicleUpgrade(0));
+			Assert.False(hud.cargoWidget.upgradePossibleLayer.activeSelf || hud.cargoWidget.upgradeLockedLayer.activeSelf); // the last of the slot's vehicles
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 }
