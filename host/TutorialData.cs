@@ -2,7 +2,9 @@
 // plot (a placeholder on the expansion layer, shipped in the starter park with a later step's plot) whose cells the tutorial's stand may be
 // dropped on, the stand (a tutorial building on the expansion layer whose footprint takes the tutorial placement rule, and
 // whose acceptance launches its own tutorial from the manager's item template: a tap on it), the tutorial event that hides
-// the page until the stand stands on the plot, and three storyboard scenes the player taps through.
+// the page until the stand stands on the plot, and three storyboard scenes the player taps through. The later plot is the
+// advanced-production placeholder the kitchen's footprint rule keeps it on; the workshop, takeaway, lodge and ride carry
+// tutorial components whose one-page tutorials a level-up (the ride: its maintenance working) launches.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -16,7 +18,7 @@ namespace Host
 		public const int StandCost = 10;
 
 		public BuildingAsset tutorialPlot, laterTutorialPlot, tutorialStand;
-		public TutorialAsset standTutorial;
+		public TutorialAsset standTutorial, workshopTutorial, rideTutorial;
 		public BuildingCategory plotCategory, tutorialCategory;
 
 		static BuildingComponentAsset_Tutorial TutorialBuilding(string id, string tutorialBuildingId)
@@ -37,7 +39,8 @@ namespace Host
 
 			tutorialPlot = Building("plot", 2, 2, TutorialBuilding("plot_tutorial", PlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot_placeholder"));
 			tutorialPlot.buildingLayer = BuildingLayer.expansion;
-			// A plot of a later step: its cells stay closed while the first step's plot is the placeholder.
+			// The kitchen's plot (the advanced-production placeholder): its cells stay closed while the first step's plot is the
+			// placement placeholder, and a kitchen is dropped nowhere else while it stands.
 			laterTutorialPlot = Building("plot2", 2, 2, TutorialBuilding("plot2_tutorial", LaterPlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot2_placeholder"));
 			laterTutorialPlot.buildingLayer = BuildingLayer.expansion;
 			plotCategory = Category("plots", false, tutorialPlot, laterTutorialPlot);
@@ -69,7 +72,37 @@ namespace Host
 				{ OnEvent = BuildingComponentEvent.ON_ACCEPT, turorialItemId = new TutorialItemIdEnum { Value = StandItemId }, asset = standTutorial });
 			tutorial.TutorialTemplate = Prefab("TutorialItem").AddComponent<TutorialItem>();
 
+			// The kitchen (an advanced-production building) is placed on the kitchen's plot only, while that plot stands.
+			tutorial.buildingAdvProdPlaceHolderID = new TutorialBuildingIdEnum { Value = LaterPlotTutorialId };
+			kitchen.model.placementMesh.defaultRule = new SubclassPropertyPlacementRule { Value = "PlacementRule_TutorialProdAdvanced" };
+			MakeTutorialBuildings();
+
 			Prefabs.StoryboardScenes(mainDlcAsset.storyboard, "Long ago, this valley was empty.", "Then came a dreamer with a plan.", "Your park starts today!");
+		}
+
+		/// <summary>
+		/// The tutorials of buildings the player builds, one page each: the workshop's, the takeaway's and the lodge's (a
+		/// hero building) launch on the first level-up that finds them unlocked, the ride's once its maintenance works.
+		/// </summary>
+		void MakeTutorialBuildings()
+		{
+			workshopTutorial = BuildingTutorial<BuildingComponentAsset_TutorialWorkshop>(workshop, BuildingComponentEvent.ON_BUILDING_UNLOCK, "Your workshop takes orders: fill them for rewards");
+			BuildingTutorial<BuildingComponentAsset_TutorialTakeaway>(takeaway, BuildingComponentEvent.ON_BUILDING_UNLOCK, "Your takeaway serves the orders");
+			BuildingTutorial<BuildingComponentAsset_TutorialHero>(lodge, BuildingComponentEvent.ON_BUILDING_UNLOCK, "Your ranger is ready for his tasks");
+			rideTutorial = BuildingTutorial<BuildingComponentAsset_TutorialMaintenance>(ride, BuildingComponentEvent.ON_DEMAND, "Rides wear out: a drone repairs them");
+		}
+
+		TutorialAsset BuildingTutorial<T>(BuildingAsset building, BuildingComponentEvent onEvent, string text) where T : BuildingComponentAsset_Tutorial
+		{
+			string id = building.id + "_tutorial";
+			AddValues(globalValues.tutorialAssetIdEnumData, id);
+			AddValues(globalValues.tutorialItemIdEnumData, building.id + "_item");
+			var tutorial = Asset<TutorialAsset>(id);
+			tutorial.id.Value = id;
+			tutorial.pageList.Add(Page(text, TutorialAsset.InputType.click, null));
+			AddComponent<T>(building, "tutorial").TutorialItems.Add(new TutorialItemHelper
+				{ OnEvent = onEvent, turorialItemId = new TutorialItemIdEnum { Value = building.id + "_item" }, asset = tutorial });
+			return tutorial;
 		}
 
 		static TutorialAsset.TutorialPage Page(string text, TutorialAsset.InputType input, string onLoadEventId)

@@ -59,6 +59,7 @@ public class BuildingComponent_Tutorial : BuildingComponent
 			tutorialScriptFromObj.itemId = tutorialItemObject.turorialItemId;
 			tutorialScriptFromObj.apartOfAsset = tutorialItemObject.asset.id;
 			tutorialScriptFromObj.tutorialAsset = tutorialItemObject.asset;
+			InstantiatedTutorialsList.Add(tutorialScriptFromObj);
 
 			// Without a tutorial starter the spawned object stays at the scene root.
 			if (TutorialManager.Instance != null && TutorialManager.Instance.tutorialStarter != null) {

@@ -502,4 +502,55 @@ public class ProgressTests
 		}
 		finally { GameData.withTutorial = false; }
 	}
+	[Fact]
+	public void WithTheTutorialAKitchenIsRefusedOffItsPlotAndAcceptedOnIt()
+	{
+		GameData.withTutorial = true;
+		try
+		{
+			using (new ParkWorld())
+			{
+				BuildingInstance kitchen = Builder.Drop(D.kitchen, 0, 6);
+				ParkWorld.Frames(1);
+				Builder.Press("accept");
+				Assert.Same(kitchen, Builder.Buildings.m_tempBuilding);
+				Builder.DragTo(6, 1);
+				Assert.True(Builder.Press("accept"));
+				Assert.True(Builder.Buildings.m_tempBuilding == null);
+				Assert.Same(kitchen, BuildingInstance.GetBuildingAtCoord(6, 1).GetComponent<BuildingInstance>());
+				Assert.Equal(0, ParkWorld.ExceptionsLogged);
+			}
+		}
+		finally { GameData.withTutorial = false; }
+	}
+
+	[Fact]
+	public void WithTheTutorialALevelUpLaunchesTheWorkshopsUnlockTutorialOnceAndAWorkingRideLaunchesItsOwnOnce()
+	{
+		GameData.withTutorial = true;
+		try
+		{
+			using (new ParkWorld())
+			{
+				System.Func<TutorialAsset, int> launched = a => Object.FindObjectsOfType<TutorialItem>().Count(t => t.tutorialAsset == a);
+				// The ride works once built: its tutorial is launched on its first update and not on the next ones.
+				ParkWorld.Place(D.ride, 5, 5);
+				ParkWorld.Frames(5);
+				Assert.Equal(1, launched(D.rideTutorial));
+
+				ParkWorld.Place(D.workshop, 1, 0);
+				Assert.Equal(0, launched(D.workshopTutorial));
+				StorageManager.Instance.StoreProduct(D.xp, 100);
+				Progress.CloseLevelUp();
+				Assert.Equal(1, launched(D.workshopTutorial));
+				Assert.Contains(TutorialManager.Instance.tutorialList, t => t.id == D.workshopTutorial.id.Value);
+				StorageManager.Instance.StoreProduct(D.xp, 200);
+				Progress.CloseLevelUp();
+				Assert.Equal(2, GameplayManager.Instance.player.CurrentLevel);
+				Assert.Equal(1, launched(D.workshopTutorial));
+				Assert.Equal(0, ParkWorld.ExceptionsLogged);
+			}
+		}
+		finally { GameData.withTutorial = false; }
+	}
 }
