@@ -153,11 +153,11 @@ namespace Host
 			content.cheatModeText = Text("CheatMode", content.debugLayer.transform);
 			content.debugModeText = Text("DebugMode", content.debugLayer.transform);
 			content.debugButton = Button("DebugButton", normal, null, null).gameObject;
-			content.toggleMusic = Toggle("Music", normal, content, "OnToggleMusic");
-			content.toggleSound = Toggle("Sound", normal, content, "OnToggleSound");
-			content.toggleNotifications = Toggle("Notifications", normal, content, "OnToggleNotifications");
-			Button("Reset", normal, content, "OnResetProgress");
-			Button("Close", normal, content, "OnBtnClose");
+			content.toggleMusic = Area(Toggle("Music", normal, content, "OnToggleMusic"), 0.1f, 0.1f, 0.3f, 0.1f);
+			content.toggleSound = Area(Toggle("Sound", normal, content, "OnToggleSound"), 0.1f, 0.25f, 0.3f, 0.1f);
+			content.toggleNotifications = Area(Toggle("Notifications", normal, content, "OnToggleNotifications"), 0.1f, 0.4f, 0.3f, 0.1f);
+			Area(Button("Reset", normal, content, "OnResetProgress"), 0.1f, 0.85f, 0.2f, 0.1f);
+			Area(Button("Close", normal, content, "OnBtnClose"), 0.4f, 0.85f, 0.2f, 0.1f);
 			return content;
 		}
 
@@ -212,8 +212,8 @@ namespace Host
 			c.minigameIcon = Sprite(Rect<Gfx2DRect>("Icon", t).gameObject);
 			c.tokenIcons.Add(Sprite(Rect<Gfx2DRect>("TokenIcon", t).gameObject));
 			c.rewardsList = List<Gfx2DListCtrlLite>("Rewards", t);
-			c.acceptButton = Button("Accept", t, box, "OnYes");
-			Button("Cancel", t, box, "OnCancel");
+			c.acceptButton = Area(Button("Accept", t, box, "OnYes"), 0.2f, 0.1f, 0.2f, 0.1f);
+			Area(Button("Cancel", t, box, "OnCancel"), 0.5f, 0.1f, 0.2f, 0.1f);
 			// The close clip ends by calling Closed.
 			box.gameObject.AddComponent<Clips>();
 		}

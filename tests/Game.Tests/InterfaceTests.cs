@@ -25,6 +25,22 @@ static class Ui
 	/// <summary>A click on the button of that name under root.</summary>
 	public static void Click(Component root, string name) { Clicks.On(Button(root, name).Rect2D); }
 
+	/// <summary>A click on the shown building menu button of the item; false when there is none.</summary>
+	public static bool Press(string itemId)
+	{
+		BuildingMenuButton button = MenuButtons().FirstOrDefault(b => b.data != null && b.data.itemId.Value == itemId);
+		if (button == null) return false;
+		Clicks.On(button.Rect2D);
+		return true;
+	}
+
+	/// <summary>A click on the building once the camera has settled.</summary>
+	public static void Tap(BuildingInstance building)
+	{
+		ParkWorld.Frames(30);
+		Clicks.OnWorld(building.GetCenterPosition());
+	}
+
 	/// <summary>The player's way to the settings window: a kiosk placed, a click on it, a click on its window button.</summary>
 	public static SettingsWindowContent OpenSettings()
 	{
@@ -48,12 +64,12 @@ public class InterfaceTests
 		using (new ParkWorld())
 		{
 			BuildingInstance kiosk = ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
-			BuildingManager.Instance.TapOnBuilding(kiosk);
+			Ui.Tap(kiosk);
 			Assert.Same(kiosk, BuildingManager.Instance.m_selectedBuilding);
 			Assert.True(BuildingMenu.Instance.IsOpen);
 			Assert.Equal(new[] { GameData.ProxyItemId, GameData.SellItemId }, Ui.MenuButtons().Select(b => b.data.itemId.Value));
 
-			Ui.MenuButtons()[0].OnPressButton();
+			Clicks.On(Ui.MenuButtons()[0].Rect2D);
 			Ui.Clips();
 			Assert.IsType<SettingsWindowContent>(Ui.Window.GetContent());
 			Assert.True(Ui.Window.gameObject.activeSelf);
@@ -105,12 +121,12 @@ public class InterfaceTests
 			MessageBoxContent content = Ui.Box.GetComponentInChildren<MessageBoxContent>();
 			Assert.Equal("Are you sure?", content.messageText.text);
 			Assert.Equal("ConfirmAction", content.titleText.text);
-			Ui.Button(content, "Yes").OnPressButton();
+			Ui.Click(content, "Yes");
 			Assert.Equal((1, 0), (yes, no));
 			Assert.False(Ui.Box.gameObject.activeSelf);
 
 			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, null, () => yes++, () => no++);
-			Ui.Button(content, "No").OnPressButton();
+			Ui.Click(content, "No");
 			Assert.Equal((1, 1), (yes, no));
 		}
 	}
@@ -168,8 +184,8 @@ public class InterfaceTests
 			Ui.Clips();
 			var settings = (SettingsWindowContent)Ui.Window.GetContent();
 			Assert.True(settings.toggleMusic.IsOn());
-			Ui.Button(settings.toggleMusic, "On").OnPressButton();
-			Ui.Button(settings.toggleSound, "On").OnPressButton();
+			Ui.Click(settings.toggleMusic, "On");
+			Ui.Click(settings.toggleSound, "On");
 			Assert.False(settings.toggleMusic.IsOn());
 			Assert.False(MainGameObject.Instance.settingsData.music);
 			Assert.False(MainGameObject.Instance.settingsData.sound);
@@ -181,7 +197,7 @@ public class InterfaceTests
 			settings = (SettingsWindowContent)Ui.Window.GetContent();
 			Assert.False(settings.toggleMusic.IsOn());
 			Assert.False(settings.toggleSound.IsOn());
-			Ui.Button(settings.toggleMusic, "Off").OnPressButton();
+			Ui.Click(settings.toggleMusic, "Off");
 			Assert.True(MainGameObject.Instance.settingsData.music);
 			Assert.True(settings.toggleMusic.IsOn());
 		}
@@ -216,16 +232,14 @@ public class InterfaceTests
 			Assert.Equal(GameData.MapMusic, audio.currentMusicCategId);
 			Assert.Equal(GameData.MapMusic, audio.currentMusicClip.name);
 			Builder.Drop(GameSetup.data.farm, 5, 1);
-			Assert.True(Builder.Press("accept"));
+			Assert.True(Ui.Press("accept"));
 			Assert.Equal(GameData.BuildStartSfx, audio.lastSfxEventId);
 
-			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
-			Ui.Clips();
+			SettingsWindowContent settings = Ui.OpenSettings();
 			Assert.Equal(GameData.WindowOpenSfx, audio.lastSfxEventId);
-			var settings = (SettingsWindowContent)Ui.Window.GetContent();
-			Ui.Button(settings.toggleSound, "On").OnPressButton();
+			Ui.Click(settings.toggleSound, "On");
 			Assert.Equal(GameData.ButtonSfx, audio.lastSfxEventId);
-			Ui.Button(settings, "Close").OnPressButton();
+			Ui.Click(settings, "Close");
 			Ui.Clips();
 			Assert.Equal(GameData.ButtonSfx, audio.lastSfxEventId);
 		}
@@ -236,11 +250,9 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
+			SettingsWindowContent settings = Ui.OpenSettings();
 			StorageManager.Instance.DeductCost(new ProductAmount(GameSetup.data.coins, 30));
-			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
-			Ui.Clips();
-			Ui.Button(Ui.Window.GetContent(), "Reset").OnPressButton();
+			Ui.Click(settings, "Reset");
 			ParkWorld.Frames(60);
 			Assert.True(MainGameObject.Instance == null);
 			string state;
@@ -351,7 +363,7 @@ public class InterfaceTests
 		using (new ParkWorld())
 		{
 			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
-			BuildingManager.Instance.TapOnBuilding(arcade);
+			Ui.Tap(arcade);
 			MinigameMessageBox box = Ui.GameBox;
 			Assert.True(box.gameObject.activeSelf);
 			Assert.Equal("arcade", box.content.titleText.text);
@@ -359,7 +371,7 @@ public class InterfaceTests
 			Assert.Equal("100", box.content.creditsText.text);
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 
-			box.content.acceptButton.OnPressButton();
+			Clicks.On(box.content.acceptButton.Rect2D);
 			Assert.Equal(100, Builder.Coins);
 			Ui.Clips();
 			Assert.False(box.gameObject.activeSelf);
@@ -375,8 +387,8 @@ public class InterfaceTests
 	{
 		using (new ParkWorld())
 		{
-			BuildingManager.Instance.TapOnBuilding(ParkWorld.Place(GameSetup.data.arcade, 3, 1));
-			Ui.Button(Ui.GameBox, "Cancel").OnPressButton();
+			Ui.Tap(ParkWorld.Place(GameSetup.data.arcade, 3, 1));
+			Ui.Click(Ui.GameBox, "Cancel");
 			Ui.Clips();
 			Assert.False(Ui.GameBox.gameObject.activeSelf);
 			Assert.Equal(100, Builder.Coins);
@@ -391,18 +403,18 @@ public class InterfaceTests
 		{
 			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 5);
-			BuildingManager.Instance.TapOnBuilding(arcade);
-			Ui.GameBox.content.acceptButton.OnPressButton();
+			Ui.Tap(arcade);
+			Clicks.On(Ui.GameBox.content.acceptButton.Rect2D);
 			Ui.Clips();
 			Assert.True(Ui.GameBox.gameObject.activeSelf);
-			Ui.Button(Ui.GameBox, "Cancel").OnPressButton();
+			Ui.Click(Ui.GameBox, "Cancel");
 			Ui.Clips();
 
 			// Enough when offered, too little once accepted: nothing is taken and nothing opens.
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 10);
-			BuildingManager.Instance.TapOnBuilding(arcade);
+			Ui.Tap(arcade);
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
-			Ui.GameBox.content.acceptButton.OnPressButton();
+			Clicks.On(Ui.GameBox.content.acceptButton.Rect2D);
 			Ui.Clips();
 			Assert.False(Ui.GameBox.gameObject.activeSelf);
 			Assert.Equal(9, Builder.Coins);
@@ -418,14 +430,15 @@ public class InterfaceTests
 		using (new ParkWorld())
 		{
 			BuildingInstance kiosk = ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
-			BuildingManager.Instance.TapOnBuilding(kiosk);
-			BuildingManager.Instance.TapOnBuilding(kiosk);
+			Ui.Tap(kiosk);
+			Ui.Tap(kiosk);
 			Assert.False(BuildingMenu.Instance.IsOpen);
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 
-			BuildingManager.Instance.TapOnBuilding(kiosk);
+			Ui.Tap(kiosk);
 			Assert.True(BuildingMenu.Instance.IsOpen);
-			BuildingManager.Instance.TapOnBuilding(null);
+			ParkWorld.Frames(30);
+			Clicks.OnWorld(LevelManager.Instance.townMap.LocalToWorld(new Vector2(0.5f, 1.5f)));
 			Assert.False(BuildingMenu.Instance.IsOpen);
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 		}
@@ -474,7 +487,7 @@ public class InterfaceTests
 			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.SpeedUp, new MessageBox.MessageBoxData("Hurry", "Speed"), () => ok = true);
 			MessageBoxContent shown = Ui.Shown;
 			Assert.Equal("Hurry", shown.messageText.text);
-			Ui.Button(shown, "Ok").OnPressButton();
+			Ui.Click(shown, "Ok");
 			Assert.True(ok);
 
 			var cost = new MessageBox.MessageBoxData("Pay", "Cost", new ProductAmount(GameSetup.data.population, 2));
@@ -490,12 +503,13 @@ public class InterfaceTests
 		using (new ParkWorld())
 		{
 			int yes = 0;
+			Assert.True(ParkWorld.RunUntil(() => !Gfx2DInputManager.Instance.isSuspended)); // the loading's input pause
 			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.ConfirmAction, null, () => yes++, null, null, 0.5f);
 			Gfx2DButtonFast button = Ui.Button(Ui.Box, "Yes");
-			button.OnPressButton();
+			Clicks.On(button.Rect2D);
 			Assert.Equal(0, yes);
 			ParkWorld.Frames(40);
-			button.OnPressButton();
+			Clicks.On(button.Rect2D);
 			Assert.Equal(1, yes);
 		}
 	}
