@@ -21,7 +21,7 @@ static class Progress
 	public static void HarvestFarm(ParkWorld world)
 	{
 		BuildingInstance farm = Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0");
-		BuildingManager.Instance.TapOnBuilding(farm);
+		Ui.Tap(farm);
 	}
 
 	/// <summary>A click on the middle of the screen, which the tutorial overlay takes while it is shown.</summary>
@@ -239,7 +239,7 @@ public class ProgressTests
 			WindowManager.Instance.CloseAllWindows();
 			Ui.Clips();
 
-			BuildingManager.Instance.TapOnBuilding(Prod.Building("farm"));
+			Ui.Tap(Prod.Building("farm"));
 			events = Progress.Open<EventWindowContent>("EventsButton");
 			Progress.Tap(Ui.Button(events, "View"));
 			ParkWorld.Frames(30);
@@ -271,6 +271,7 @@ public class ProgressTests
 			MinigameGalagaManager game = Galaga.LoseTheOnlyShip();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			// The game's score and new-game buttons are pressed directly: a click did not reach them (not yet found why).
 			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
 			ParkWorld.Frames(10);
 			Assert.Empty(Progress.Completable());
@@ -439,7 +440,7 @@ public class ProgressTests
 				ParkWorld.Frames(120);
 				Assert.Equal(GameData.StoryboardMusic, AudioManager.Instance.currentMusicCategId);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
-				for (int i = 0; i < 3; i++) Ui.Button(story, "Tap").OnPressButton();
+				for (int i = 0; i < 3; i++) Ui.Click(story, "Tap");
 				Assert.False(story.gameObject.activeSelf);
 				ParkWorld.Frames(120);
 				Assert.Equal(GameData.MapMusic, AudioManager.Instance.currentMusicCategId);
@@ -460,6 +461,8 @@ public class ProgressTests
 				Assert.Equal(3, Progress.Stage);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
 
+				// The menu's accept is pressed directly: the tutorial overlay hands a click only to its page's item, and the
+				// host's placement page names none.
 				// The stand dropped on grass or on a later step's plot cannot be accepted; dragged onto the step's plot, the
 				// page comes back and accepting builds it.
 				int coins = Builder.Coins;
@@ -512,10 +515,10 @@ public class ProgressTests
 			{
 				BuildingInstance kitchen = Builder.Drop(D.kitchen, 0, 6);
 				ParkWorld.Frames(1);
-				Builder.Press("accept");
+				Ui.Press("accept");
 				Assert.Same(kitchen, Builder.Buildings.m_tempBuilding);
 				Builder.DragTo(6, 1);
-				Assert.True(Builder.Press("accept"));
+				Assert.True(Ui.Press("accept"));
 				Assert.True(Builder.Buildings.m_tempBuilding == null);
 				Assert.Same(kitchen, BuildingInstance.GetBuildingAtCoord(6, 1).GetComponent<BuildingInstance>());
 				Assert.Equal(0, ParkWorld.ExceptionsLogged);
