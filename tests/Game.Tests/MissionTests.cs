@@ -13,8 +13,9 @@ static class Missions
 	{
 		Characters.Lodge();
 		BuildingInstance hall = ParkWorld.Place(D.missionsHall, 1, 1);
-		BuildingManager.Instance.TapOnBuilding(hall);
-		Assert.True(Builder.Press(GameData.MissionsItemId));
+		Ui.Tap(hall);
+		ParkWorld.Frames(30);
+		Assert.True(Ui.Press(GameData.MissionsItemId));
 		ParkWorld.Frames(30);
 		return Assert.IsType<MissionsWindowContent>(WindowManager.Instance.window.GetContent());
 	}
@@ -25,7 +26,7 @@ static class Missions
 	public static Mission Select(MissionsWindowContent w, string id)
 	{
 		int i = w.missionListCtrl.itemList.FindIndex(r => ((MissionListItemData)r.data).mission.asset.id == id);
-		w.missionListCtrl.SelectItem(i, true);
+		w.missionListCtrl.SelectItem(i, true); // direct: the host's mission rows are laid out 1 pixel wide, so a click misses them
 		return Selected(w);
 	}
 
@@ -44,7 +45,7 @@ static class Missions
 		ParkWorld.Frames(1);
 	}
 
-	public static void Press(Gfx2DButton button) { button.OnPressButton(); }
+	public static void Press(Gfx2DButton button) { Clicks.On(button.Rect2D); }
 
 	/// <summary>Level 1 reached (its window closed) and the missions dealt again: the scout and the expert.</summary>
 	public static void BothMissions()
