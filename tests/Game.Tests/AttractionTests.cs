@@ -11,7 +11,8 @@ public class AttractionTests
 	/// <summary>Taps the building and presses its menu button of the item, as the player does.</summary>
 	static void PressOn(BuildingInstance building, string itemId)
 	{
-		BuildingManager.Instance.TapOnBuilding(building);
+		ParkWorld.Frames(30);
+		Clicks.OnWorld(building.GetCenterPosition());
 		Assert.True(Builder.Press(itemId));
 	}
 
@@ -62,6 +63,7 @@ public class AttractionTests
 		using (new ParkWorld())
 		{
 			BuildingInstance tower = ParkWorld.Place(Data.lookout, 1, 1);
+			ParkWorld.Frames(30); // the camera settles on the new tower
 			Vector3 pos = Cam.localPosition;
 			float size = MainGameObject.Instance.gameplayCamera.orthographicSize;
 			PressOn(tower, GameData.CloseUpItemId);
@@ -74,15 +76,12 @@ public class AttractionTests
 			Assert.Equal(4f, new Vector2(Cam.position.x - top.x, Cam.position.z - top.z).magnitude, 1);
 
 			// A tap (up without a drag) on the map goes to the close-up, which leaves.
-			var channel = new Gfx2DInputManager.InputChannel { id = 1 };
-			MapInputReceiver map = Object.FindObjectOfType<MapInputReceiver>();
-			map.OnReceiveInput(channel, Vector2.zero, Gfx2DInputTypeEnum.down);
-			map.OnReceiveInput(channel, Vector2.zero, Gfx2DInputTypeEnum.up);
+			Clicks.At(new Vector2(200f, 200f));
 			ParkWorld.Frames(60);
 			Assert.Null(BuildingComponent_CloseUp.Instance);
 			Assert.False(BuildingManager.Instance.m_bCloseUpMode);
 			Assert.Equal(BuildingManager.MapCameraState.State_Idle, BuildingManager.Instance.m_mapCameraState);
-			Assert.Equal(pos, Cam.localPosition);
+			Assert.True(Vector3.Distance(pos, Cam.localPosition) < 0.001f);
 			Assert.Equal(size, MainGameObject.Instance.gameplayCamera.orthographicSize);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}

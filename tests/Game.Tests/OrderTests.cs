@@ -31,14 +31,18 @@ static class Orders
 
 	public static void Click(Gfx2DButton button) { button.onClick.Invoke(); ParkWorld.Frames(2); }
 
-	public static BuildingInstance Takeaway() { return ParkWorld.Place(D.takeaway, 1, 1); }
+	/// <summary>The takeaway placed, once the camera has settled on it.</summary>
+	public static BuildingInstance Takeaway()
+	{
+		BuildingInstance takeaway = ParkWorld.Place(D.takeaway, 1, 1);
+		ParkWorld.Frames(30);
+		return takeaway;
+	}
 
 	/// <summary>The takeaway's cards once a tap on it has opened its hud.</summary>
 	public static TakeAwayOrderListItem[] OpenCards(BuildingInstance takeaway)
 	{
-		BuildingManager.Instance.TapOnBuilding(takeaway);
-		ParkWorld.Frames(2);
-		var hud = Assert.IsType<TakeawayHud>(BuildingManager.Instance.currentHud);
+		var hud = Prod.OpenHud<TakeawayHud>(takeaway);
 		return hud.orders.itemList.Cast<TakeAwayOrderListItem>().ToArray();
 	}
 }
@@ -203,7 +207,7 @@ public class OrderTests
 		using (new ParkWorld())
 		{
 			BuildingInstance takeaway = Orders.Takeaway();
-			BuildingManager.Instance.TapOnBuilding(takeaway);
+			Clicks.OnWorld(takeaway.GetCenterPosition());
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked));
 			Assert.Null(BuildingManager.Instance.currentHud);
 		}
@@ -226,8 +230,7 @@ public class OrderTests
 			var order = cards[0].takeAwayItemData.orderData;
 			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins");
 
-			cards[0].OnCollect();
-			ParkWorld.Frames(2);
+			Ui.Click(cards[0], "Deliver");
 			Assert.Equal(4 - asked, ParkWorld.Amount("honey"));
 			Assert.Equal(coins + 2 * asked, ParkWorld.Amount("coins"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());
@@ -242,8 +245,7 @@ public class OrderTests
 		{
 			TakeAwayOrderListItem card = Orders.OpenCards(Orders.Takeaway())[0];
 			var order = card.takeAwayItemData.orderData;
-			card.DiscardOrder();
-			ParkWorld.Frames(2);
+			Ui.Click(card, "Discard");
 			Assert.True(order.bDiscarded);
 			Assert.Equal(1, QuestManager.Instance.GetActiveSideQuestCount());
 			Assert.Same(order, card.takeAwayItemData.orderData);
@@ -251,14 +253,14 @@ public class OrderTests
 			// Without the gems the speed-up is refused.
 			int gems = ParkWorld.Amount("gems");
 			StorageManager.Instance.ConsumeProduct(D.gems, gems - 2);
-			card.SpeedUpDiscard();
+			Ui.Click(card, "SpeedUp");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
 			Ui.Click(Ui.Shown, "Ok");
 			Assert.Equal(2, ParkWorld.Amount("gems"));
 			Assert.True(order.bDiscarded);
 
 			StorageManager.Instance.StoreProduct(D.gems, gems - 2);
-			card.SpeedUpDiscard();
+			Ui.Click(card, "SpeedUp");
 			Assert.Contains(order.questId, Orders.Ids());
 			Ui.Click(Ui.Shown, "Yes");
 			ParkWorld.Frames(2);

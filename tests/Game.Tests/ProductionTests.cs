@@ -59,13 +59,13 @@ public class ProductionTests
 		using (var world = new ParkWorld())
 		{
 			BuildingInstance farm = Prod.Building("farm");
-			BuildingManager.Instance.TapOnBuilding(farm);
+			Clicks.OnWorld(farm.GetCenterPosition());
 			Assert.Equal(0, ParkWorld.Amount("fruit"));
 
 			// A minute passes while the game is closed (startTime, elapsed, first cycle).
 			farm = Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0");
 			Assert.True(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
-			BuildingManager.Instance.TapOnBuilding(farm);
+			Clicks.OnWorld(farm.GetCenterPosition());
 			Assert.Equal(5, ParkWorld.Amount("fruit"));
 			Assert.False(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
@@ -80,7 +80,7 @@ public class ProductionTests
 			BuildingInstance farm = Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0");
 			int space = Prod.Storage.GetAvailableStorageSpace();
 			Prod.Storage.StoreProduct(D.fruit, space - 4);
-			BuildingManager.Instance.TapOnBuilding(farm);
+			Clicks.OnWorld(farm.GetCenterPosition());
 			Assert.Equal(space - 4, ParkWorld.Amount("fruit"));
 			Assert.True(farm.GetComponent<BuildingComponent_ProdSimple>().CanCollect());
 		}

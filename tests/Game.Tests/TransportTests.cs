@@ -85,7 +85,7 @@ public class TransportTests
 			Assert.False(gates.leftEntrance.isOpen || gates.rightEntrance.isOpen);
 
 			int coins = ParkWorld.Amount("coins"), paid = Transport.Entrance.data.coins;
-			BuildingManager.Instance.TapOnBuilding(gates.buildingInstance);
+			Clicks.OnWorld(gates.buildingInstance.GetCenterPosition());
 			Assert.Equal(coins + paid, ParkWorld.Amount("coins"));
 			Assert.Equal(0, Transport.Entrance.data.coins);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
