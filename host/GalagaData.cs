@@ -132,6 +132,7 @@ namespace Host
 			go.AddComponent<Gfx2DAspectRatioFilter>().mode = Gfx2DAspectRatioFilter.ModeEnum.fitToScreen;
 			window.aspectRatioFilter = Rect<Gfx2DAspectRatioFilter>("Content", go.transform);
 			window.aspectRatioFilter.mode = Gfx2DAspectRatioFilter.ModeEnum.fitInParent;
+			window.aspectRatioFilter.aspectRatio = 16f / 9f;
 			window.content = window.aspectRatioFilter.Rect2D;
 			Transform content = window.content.transform;
 			manager.gameplayLayer = Rect<MinigameGalagaInputReceiver>("GameplayLayer", content).Rect2D;
@@ -211,11 +212,11 @@ namespace Host
 			PersistentCalls.Add(resume.gameObject, resume, "onClick", manager, "SetPause", false);
 			ui.scoreWindow = Rect<Gfx2DRect>("ScoreWindow", t);
 			ui.rewardScore = Text("Score", ui.scoreWindow.transform);
-			ui.rewardList = List<Gfx2DListCtrl>("Rewards", ui.scoreWindow.transform);
-			ui.scoreWindowCollect = Button("Collect", ui.scoreWindow.transform, manager, "OnCollect").gameObject;
+			ui.rewardList = Area(List<Gfx2DListCtrl>("Rewards", ui.scoreWindow.transform), 0.1f, 0.4f, 0.8f, 0.3f);
+			ui.scoreWindowCollect = Area(Button("Collect", ui.scoreWindow.transform, manager, "OnCollect"), 0.35f, 0.2f, 0.3f, 0.1f).gameObject;
 			ui.newGameWindow = Rect<Gfx2DRect>("NewGameWindow", t);
-			ui.newGame = Button("NewGame", ui.newGameWindow.transform, manager, "TryAgain");
-			Button("Close", ui.newGameWindow.transform, manager, "CloseMinigame");
+			ui.newGame = Area(Button("NewGame", ui.newGameWindow.transform, manager, "TryAgain"), 0.2f, 0.2f, 0.25f, 0.1f);
+			Area(Button("Close", ui.newGameWindow.transform, manager, "CloseMinigame"), 0.55f, 0.2f, 0.25f, 0.1f);
 			ui.tokensAmount = GalagaCost("Tokens", ui.newGameWindow.transform);
 			ui.tokensCost = GalagaCost("Cost", ui.newGameWindow.transform);
 			ui.powerup = Rect<CircularFill>("PowerUp", t);

@@ -193,7 +193,7 @@ public class GalagaTests
 			Assert.False(ui.bossHp.gameObject.activeSelf);
 			Assert.Equal("0", ui.rewardScore.text);
 			// Below every limit: the default reward.
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			Assert.Equal(91, Builder.Coins);
 		}
 	}
@@ -206,11 +206,11 @@ public class GalagaTests
 			MinigameGalagaManager game = Galaga.LoseTheOnlyShip();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
 			Assert.Equal(91, Builder.Coins);
 
-			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Ui.Click(ui.newGameWindow, "NewGame");
 			Assert.Equal(81, Builder.Coins);
 			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
 			Assert.False(ui.newGameWindow.gameObject.activeSelf);
@@ -221,14 +221,14 @@ public class GalagaTests
 			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 0);
 			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
-			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Ui.Click(ui.newGameWindow, "NewGame");
 			Assert.Equal(9, Builder.Coins);
 			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
 
-			Ui.Button(ui.newGameWindow, "Close").OnPressButton();
+			Ui.Click(ui.newGameWindow, "Close");
 			Assert.Null(MinigameGalagaManager.galagaInstance);
 			Assert.True(MainGameObject.Instance.gameplayCamera.gameObject.activeSelf);
 			Assert.False(MainGameObject.Instance.windowCamera.gameObject.activeSelf);
