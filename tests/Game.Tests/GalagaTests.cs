@@ -1,12 +1,11 @@
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The Galaga arcade placed in the park and its game launched through the minigame box. The engine stand-in simulates
-/// no 2D physics, so Trigger calls a trigger handler with the other collider, as the physics would on contact.
+/// The Galaga arcade placed in the park and its game launched through the minigame box; Trigger brings two colliders
+/// together for the engine's 2D physics.
 /// </summary>
 static class Galaga
 {
@@ -30,10 +29,11 @@ static class Galaga
 		game.gameplayLayer.GetComponent<MinigameGalagaInputReceiver>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Vector2.zero, Gfx2DInputTypeEnum.down);
 	}
 
-	public static void Trigger(Component receiver, Component other)
+	/// <summary>The other is moved onto the one: the engine's 2D physics reports their overlap in the frame.</summary>
+	public static void Trigger(Component one, Component other)
 	{
-		MonoBehaviour handler = receiver.GetComponents<MonoBehaviour>().First(m => m.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic) != null);
-		handler.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(handler, new object[] { other.GetComponent<Collider2D>() });
+		other.transform.position = one.transform.position;
+		ParkWorld.Frames(1);
 	}
 
 	/// <summary>The enemies on screen still alive (the boss last).</summary>
@@ -248,8 +248,7 @@ public class GalagaTests
 			Galaga.Touch(game);
 			Galaga.FramesUntil(() => game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>() != null && game.playerShip != null, 60);
 			GalagaPowerUp powerUp = game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>();
-			Galaga.Trigger(powerUp, game.playerShip);
-			ParkWorld.Frames(1);
+			Galaga.Trigger(game.playerShip, powerUp);
 			Assert.True(powerUp == null);
 			Assert.True(ui.powerup.gameObject.activeSelf);
 			ParkWorld.Frames(20);
