@@ -13,7 +13,7 @@ static class StorageUpgrade
 		return (StorageWindowContent)Ui.Window.GetContent();
 	}
 
-	public static void Press(StorageWindowContent window) { Ui.Button(window, "Upgrade").OnPressButton(); }
+	public static void Press(StorageWindowContent window) { Ui.Click(window, "Upgrade"); }
 
 	public static int Fruit { get { return StorageManager.Instance.GetStorageItemAmount(GameSetup.data.fruit); } }
 	public static int Gems { get { return StorageManager.Instance.GetStorageItemAmount(GameSetup.data.gems); } }
@@ -83,7 +83,7 @@ public class StorageUpgradeTests
 			MessageBoxContent box = Ui.Shown;
 			Assert.Equal("RequiredProducts", box.titleText.text);
 			Assert.Equal(50, StorageUpgrade.Capacity);
-			Ui.Button(box, "Yes").OnPressButton();
+			Ui.Click(box, "Yes");
 			// 6 fruit missing at a gem each.
 			Assert.Equal(4, StorageUpgrade.Gems);
 			Assert.Equal(0, StorageUpgrade.Fruit);
@@ -113,7 +113,7 @@ public class StorageUpgradeTests
 			StorageUpgrade.Press(StorageUpgrade.Open());
 			MessageBoxContent offer = Ui.Shown;
 			StorageManager.Instance.SetAmountTo(GameSetup.data.gems, 5);
-			Ui.Button(offer, "Yes").OnPressButton();
+			Ui.Click(offer, "Yes");
 			Assert.Equal((4, 5, 50), (StorageUpgrade.Fruit, StorageUpgrade.Gems, StorageUpgrade.Capacity));
 		}
 	}
@@ -128,7 +128,7 @@ public class StorageUpgradeTests
 			StorageUpgrade.Press(StorageUpgrade.Open());
 			MessageBoxContent box = Ui.Shown;
 			Assert.Equal("InsufficientResources", box.titleText.text);
-			Ui.Button(box, "Ok").OnPressButton();
+			Ui.Click(box, "Ok");
 			Assert.Equal((4, 5, 50), (StorageUpgrade.Fruit, StorageUpgrade.Gems, StorageUpgrade.Capacity));
 		}
 	}
