@@ -1,12 +1,11 @@
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The Galaga arcade placed in the park and its game launched through the minigame box. The engine stand-in simulates
-/// no 2D physics, so Trigger calls a trigger handler with the other collider, as the physics would on contact.
+/// The Galaga arcade placed in the park and its game launched through the minigame box; Trigger brings two colliders
+/// together for the engine's 2D physics.
 /// </summary>
 static class Galaga
 {
@@ -30,10 +29,11 @@ static class Galaga
 		game.gameplayLayer.GetComponent<MinigameGalagaInputReceiver>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Vector2.zero, Gfx2DInputTypeEnum.down);
 	}
 
-	public static void Trigger(Component receiver, Component other)
+	/// <summary>The other is moved onto the one: the engine's 2D physics reports their overlap in the frame.</summary>
+	public static void Trigger(Component one, Component other)
 	{
-		MonoBehaviour handler = receiver.GetComponents<MonoBehaviour>().First(m => m.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic) != null);
-		handler.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(handler, new object[] { other.GetComponent<Collider2D>() });
+		other.transform.position = one.transform.position;
+		ParkWorld.Frames(1);
 	}
 
 	/// <summary>The enemies on screen still alive (the boss last).</summary>
@@ -193,7 +193,7 @@ public class GalagaTests
 			Assert.False(ui.bossHp.gameObject.activeSelf);
 			Assert.Equal("0", ui.rewardScore.text);
 			// Below every limit: the default reward.
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			Assert.Equal(91, Builder.Coins);
 		}
 	}
@@ -206,11 +206,11 @@ public class GalagaTests
 			MinigameGalagaManager game = Galaga.LoseTheOnlyShip();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
 			Assert.Equal(91, Builder.Coins);
 
-			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Ui.Click(ui.newGameWindow, "NewGame");
 			Assert.Equal(81, Builder.Coins);
 			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
 			Assert.False(ui.newGameWindow.gameObject.activeSelf);
@@ -221,14 +221,14 @@ public class GalagaTests
 			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 0);
 			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
-			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Ui.Click(ui.newGameWindow, "NewGame");
 			Assert.Equal(9, Builder.Coins);
 			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
 
-			Ui.Button(ui.newGameWindow, "Close").OnPressButton();
+			Ui.Click(ui.newGameWindow, "Close");
 			Assert.Null(MinigameGalagaManager.galagaInstance);
 			Assert.True(MainGameObject.Instance.gameplayCamera.gameObject.activeSelf);
 			Assert.False(MainGameObject.Instance.windowCamera.gameObject.activeSelf);
@@ -248,8 +248,7 @@ public class GalagaTests
 			Galaga.Touch(game);
 			Galaga.FramesUntil(() => game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>() != null && game.playerShip != null, 60);
 			GalagaPowerUp powerUp = game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>();
-			Galaga.Trigger(powerUp, game.playerShip);
-			ParkWorld.Frames(1);
+			Galaga.Trigger(game.playerShip, powerUp);
 			Assert.True(powerUp == null);
 			Assert.True(ui.powerup.gameObject.activeSelf);
 			ParkWorld.Frames(20);
