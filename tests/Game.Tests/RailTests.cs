@@ -6,17 +6,32 @@ using Xunit;
 /// <summary>The player's steps with the path tools: a tap on a road or rail opens its tool, a finger drags the path.</summary>
 static class Rails
 {
-	static readonly Gfx2DInputManager.InputChannel s_finger = new Gfx2DInputManager.InputChannel();
-
-	/// <summary>Puts the finger down on the first cell, drags it over the others and lifts it, as the map's input does.</summary>
+	/// <summary>Puts the finger down on the first cell, drags it over the others and lifts it, through the input manager.</summary>
 	public static void Drag(params (int row, int column)[] cells)
 	{
-		BuildingManager.Instance.OnReceiveInput(s_finger, Builder.CellPoint(cells[0].row, cells[0].column), Gfx2DInputTypeEnum.down);
+		ParkWorld.Frames(30);
+		Input.mousePosition = Screen(cells[0]);
+		Input.SetMouseButton(0, true);
+		ParkWorld.Frames(2);
 		foreach (var cell in cells.Skip(1))
-			BuildingManager.Instance.OnReceiveInput(s_finger, Builder.CellPoint(cell.row, cell.column), Gfx2DInputTypeEnum.drag);
-		var last = cells[cells.Length - 1];
-		BuildingManager.Instance.OnReceiveInput(s_finger, Builder.CellPoint(last.row, last.column), Gfx2DInputTypeEnum.up);
+		{
+			Input.mousePosition = Screen(cell);
+			ParkWorld.Frames(1);
+		}
+		Input.SetMouseButton(0, false);
+		ParkWorld.Frames(2);
 	}
+
+	/// <summary>The same path given to the map's input directly, for an end that the camera on the tapped road leaves off the screen.</summary>
+	public static void DragOffScreen((int row, int column) from, (int row, int column) to)
+	{
+		var finger = new Gfx2DInputManager.InputChannel();
+		BuildingManager.Instance.OnReceiveInput(finger, Builder.CellPoint(from.row, from.column), Gfx2DInputTypeEnum.down);
+		BuildingManager.Instance.OnReceiveInput(finger, Builder.CellPoint(to.row, to.column), Gfx2DInputTypeEnum.drag);
+		BuildingManager.Instance.OnReceiveInput(finger, Builder.CellPoint(to.row, to.column), Gfx2DInputTypeEnum.up);
+	}
+
+	static Vector2 Screen((int row, int column) cell) { return Gfx2DInputManager.Instance.canvas.CanvasToScreen(Builder.CellPoint(cell.row, cell.column)); }
 
 	public static int Count(BuildingAsset asset) { return BuildingManager.Instance.buildingList.Count(b => b.buildingAsset == asset); }
 
@@ -161,7 +176,8 @@ public class RailTests
 		using (new ParkWorld())
 		{
 			Builder.Tap(5, 3);
-			Rails.Drag((5, 3), (7, 7));
+			// (7,7) is below the screen (y 779 of 720) once the camera is on the tapped road: no finger reaches it.
+			Rails.DragOffScreen((5, 3), (7, 7));
 			Assert.True(Builder.Press("accept"));
 			Assert.Equal(4 + 5, Rails.Count(GameSetup.data.road));
 			Assert.NotNull(Rails.At(5, 7));
