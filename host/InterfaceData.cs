@@ -242,6 +242,8 @@ namespace Host
 				if (panel.contentRect == null) panel.contentRect = Rect<Gfx2DRect>("Content", panel.panelContentWithFrameRect.transform);
 				panel.panelContentSimpleRect = Rect<Gfx2DRect>("Simple", holder);
 			}
+			// The standard frame's close button, in its top corner in front of the content.
+			Area(GameButton("Close", window.mainPanel.panelContentWithFrameRect.transform, window, "CloseButtonHandler"), 0.92f, 0.92f, 0.08f, 0.08f).GetComponent<Gfx2DRect>().zOffset = -0.5f;
 			window.gameObject.AddComponent<Clips>();
 		}
 

@@ -31,7 +31,7 @@ static class Progress
 	public static void CloseLevelUp()
 	{
 		ParkWorld.Frames(30);
-		WindowManager.Instance.window.CloseButtonHandler();
+		Clicks.On(WindowManager.Instance.window.mainPanel.panelContentWithFrameRect.GetComponentsInChildren<Gfx2DButton>().First(b => b.name == "Close").GetComponent<Gfx2DRect>());
 		ParkWorld.Frames(30);
 	}
 
