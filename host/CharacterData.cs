@@ -215,8 +215,10 @@ namespace Host
 			Transform t = content.transform;
 			content.heroPanel = Rect<Gfx2DRect>("HeroPanel", t).gameObject;
 			content.heroPanelLocked = Rect<Gfx2DRect>("LockedPanel", t).gameObject;
-			content.heroesList = List<Gfx2DListCtrl>("Heroes", t);
-			content.taskList = List<Gfx2DListCtrl>("Tasks", t);
+			content.heroesList = Area(List<Gfx2DListCtrl>("Heroes", t), 0.05f, 0.1f, 0.2f, 0.8f);
+			// The task rows stack down the list on the right, each its own area.
+			content.taskList = Area(List<Gfx2DListCtrl>("Tasks", t), 0.3f, 0.1f, 0.65f, 0.6f);
+			content.taskList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
 			content.heroIcon = Sprite(Rect<Gfx2DRect>("HeroIcon", t).gameObject);
 			content.xpBar = Rect<UIProgressBar>("XpBar", content.heroPanel.transform);
 			content.xpBar.progressHolder = content.xpBar.Rect2D;
@@ -247,10 +249,11 @@ namespace Host
 			task.rewardList.templateItem = reward;
 			reward.currencyIcon = Sprite(Rect<Gfx2DRect>("Currency", reward.transform).gameObject);
 			reward.amountText = Text("Amount", reward.transform);
-			task.startButton = Button("Start", task.taskDetails.transform, task, "OnStartTask").Rect2D;
-			task.speedUpButton = Button("SpeedUp", task.taskDetails.transform, task, "OnSpeedUp").Rect2D;
-			task.collectButton = Button("Collect", task.taskDetails.transform, task, "OnCollect").Rect2D;
-			task.unavailableButton = Rect<Gfx2DRect>("Unavailable", task.taskDetails.transform);
+			// Its buttons (one shown at a time) at the row's right end.
+			task.startButton = Area(Button("Start", task.taskDetails.transform, task, "OnStartTask"), 0.75f, 0.1f, 0.2f, 0.8f).Rect2D;
+			task.speedUpButton = Area(Button("SpeedUp", task.taskDetails.transform, task, "OnSpeedUp"), 0.75f, 0.1f, 0.2f, 0.8f).Rect2D;
+			task.collectButton = Area(Button("Collect", task.taskDetails.transform, task, "OnCollect"), 0.75f, 0.1f, 0.2f, 0.8f).Rect2D;
+			task.unavailableButton = Area(Rect<Gfx2DRect>("Unavailable", task.taskDetails.transform), 0.75f, 0.1f, 0.2f, 0.8f);
 			task.speedUpCurrency = Sprite(Rect<Gfx2DRect>("Currency", task.speedUpButton.transform).gameObject);
 			task.speedUpAmount = Text("Amount", task.speedUpButton.transform);
 			PersistentCalls.Add(content.heroesList.gameObject, content.heroesList, "onSelectionChanged", content, "OnSelectHero");

@@ -27,7 +27,7 @@ static class Characters
 		return ((HeroTasksWindowContent)WindowManager.Instance.window.GetContent()).taskList.itemList.Cast<HeroTaskListItem>().First(r => r.taskAsset.id == taskId);
 	}
 
-	public static void Press(Gfx2DRect button) { button.GetComponent<Gfx2DButtonFast>().OnPressButton(); }
+	public static void Press(Gfx2DRect button) { Clicks.On(button); }
 
 	/// <summary>The meadow north-east of the road (cells rows 6-7, columns 4-5).</summary>
 	public static BuildingInstance Meadow() { return ParkWorld.Place(D.meadow, 0, 2); }
@@ -202,7 +202,7 @@ public class CharacterTests
 		{
 			Characters.Lodge();
 			HeroActor ranger = Characters.Ranger;
-			ranger.OnStartTask(D.rescue); // the rescue wants hero level 1
+			ranger.OnStartTask(D.rescue); // the rescue wants hero level 1; called directly: no click reaches it (its locked row hides its start button)
 			Assert.Equal(HeroActor.HeroStatusEnum.available, ranger.heroStatus);
 			Assert.Null(ranger.currentTask);
 			Characters.OpenTasks();
