@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's steps in building, through the game's own handlers: the building list's drop, the building menu's
-/// buttons, taps on the map and the message box's answers.
+/// The player's steps in building: the building list's drop (through its handler), clicks on the building menu's
+/// buttons, on the map and on the message box's answers.
 /// </summary>
 static class Builder
 {
@@ -34,20 +34,34 @@ static class Builder
 	/// <summary>Drags the building being placed or moved so that its corner is on the cell.</summary>
 	public static void DragTo(int row, int column) { Buildings.DragBuildingP(null, CellPoint(row, column), false); }
 
+	/// <summary>A click on the building on the cell, once the camera has settled (on a road a long press: a tap passes roads by); that building.</summary>
 	public static BuildingInstance Tap(int row, int column)
 	{
 		BuildingInstance building = Buildings.GetBuildingAtCanvasPos(CellPoint(row, column));
-		Buildings.TapOnBuilding(building);
+		ParkWorld.Frames(30);
+		if (!building.IsRoad()) Clicks.OnWorld(building.GetCenterPosition());
+		else
+		{
+			Clicks.Hold(Camera.main.WorldToScreenPoint(building.GetCenterPosition()), 0.5f);
+			Clicks.Release();
+		}
 		return building;
 	}
 
-	/// <summary>Presses the shown building menu button of the item; false when there is none.</summary>
+	/// <summary>A click on the empty ground of cell (row 0, column 6).</summary>
+	public static void TapGround()
+	{
+		ParkWorld.Frames(30);
+		Clicks.At(Hud.Rect2D.canvas.CanvasToScreen(CellPoint(0, 6)));
+	}
+
+	/// <summary>A click on the shown building menu button of the item; false when there is none.</summary>
 	public static bool Press(string itemId)
 	{
 		var button = BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>(true)
 			.FirstOrDefault(b => b.gameObject.activeSelf && b.data != null && b.data.itemId.Value == itemId);
 		if (button == null) return false;
-		button.OnPressButton();
+		Clicks.On(button.Rect2D);
 		return true;
 	}
 
@@ -244,11 +258,11 @@ public class BuildingTests
 			ParkWorld.Frames(30);
 			Ui.Click(Builder.Hud, "SupplyButton");
 			Assert.IsType<SuppliesHud>(Builder.Buildings.currentHud);
-			Builder.Buildings.TapOnBuilding(null);
+			Builder.TapGround();
 			Ui.Click(Builder.Hud, "TakeawayButton");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.ActionLocked)); // orders open at a later level
 			Ui.Click(Ui.Shown, "Ok");
-			Builder.Buildings.TapOnBuilding(null);
+			Builder.TapGround();
 			Ui.Click(Builder.Hud, "WorkshopButton");
 			Assert.IsType<WorkshopHud>(Builder.Buildings.currentHud);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
@@ -278,7 +292,7 @@ public class BuildingTests
 		using (var world = new ParkWorld())
 		{
 			Builder.Drop(GameSetup.data.farm, 5, 1);
-			Builder.Buildings.OnMenuRotate();
+			Builder.Press("rotate");
 			Builder.Press("accept");
 			Builder.Tap(3, 4);
 			Builder.Press("move");
@@ -328,8 +342,9 @@ public class BuildingTests
 	{
 		using (var world = new ParkWorld())
 		{
-			var machine = Prod.Place(GameSetup.data.tokenMachine, 5, 4).GetComponent<BuildingComponent_ProdSimple>();
+			var machine = Builder.Drop(GameSetup.data.tokenMachine, 5, 4).GetComponent<BuildingComponent_ProdSimple>();
 			Assert.False(machine.canProduce);
+			Assert.True(Builder.Press("accept"));
 			Assert.True(ParkWorld.RunUntil(() => machine.canProduce, 60), "the start-up clip has not run");
 			Clicks.OnWorld(machine.buildingInstance.GetCenterPosition());
 			Assert.Equal(0, ParkWorld.Amount("tokens"));

@@ -461,7 +461,7 @@ public class ProgressTests
 				Assert.Equal(3, Progress.Stage);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
 
-				// The menu's accept is pressed directly: the tutorial overlay hands a click only to its page's item, and the
+				// The last accept (the page shown) is pressed directly: the tutorial overlay hands a click only to its page's item, and the
 				// host's placement page names none.
 				// The stand dropped on grass or on a later step's plot cannot be accepted; dragged onto the step's plot, the
 				// page comes back and accepting builds it.
@@ -476,7 +476,7 @@ public class ProgressTests
 				Builder.DragTo(6, 5);
 				ParkWorld.Frames(2);
 				Assert.True(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
-				Assert.True(Builder.Press("accept"));
+				Ui.MenuButtons().First(b => b.data.itemId.Value == "accept").OnPressButton(); // directly, as said above
 				ParkWorld.Frames(2);
 				Assert.Equal(coins - GameData.StandCost, Builder.Coins);
 				Assert.False(stand.IsBuilding());

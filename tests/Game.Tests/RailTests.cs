@@ -123,7 +123,7 @@ public class RailTests
 			Assert.NotNull(train);
 			Assert.Single(train.wagons);
 			Vector3 platform = station.GetComponentInChildren<TrainStationHelper>().railCells[0].position;
-			Assert.Equal(platform, train.transform.position);
+			Assert.InRange(Vector3.Distance(platform, train.transform.position), 0f, 0.1f); // the accept's click takes a few frames
 
 			ParkWorld.Frames(30);
 			Assert.NotEqual(platform, train.transform.position);
