@@ -146,7 +146,7 @@ public class StorageUpgradeTests
 			Assert.Equal((0, 110), (StorageUpgrade.Fruit, StorageUpgrade.Capacity));
 			Assert.False(window.upgradeButton.activeSelf);
 
-			BuildingManager.Instance.OnEndlessUpgrade();
+			BuildingManager.Instance.OnEndlessUpgrade(); // directly: no click reaches it, the last level hides its only button
 			Assert.Equal("Can not upgrade", Ui.Shown.messageText.text);
 			Assert.Equal(110, StorageUpgrade.Capacity);
 		}
