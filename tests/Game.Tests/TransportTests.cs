@@ -126,7 +126,9 @@ public class TransportTests
 		using (ParkWorld world = Transport.ParkWithDepot())
 		{
 			Assert.True(SupplyManager.Instance.CanBuySlot(1));
-			SupplyManager.Instance.OnBuySlotDelegate(1);
+			var hud = Prod.OpenHud<SuppliesHud>(SupplyManager.Instance.suppliesBuildingInstance);
+			Clicks.On(hud.fleetWidget.itemList[1].Rect2D); // the slot for sale
+			Prod.Answer("Yes");
 			Assert.Equal(80, ParkWorld.Amount("coins"));
 			Assert.False(SupplyManager.Instance.CanBuySlot(1));
 			world.Restart();
