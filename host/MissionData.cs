@@ -91,19 +91,22 @@ namespace Host
 		{
 			var content = (MissionsWindowContent)Content<MissionsWindowContent>("MissionsWindow", "Missions");
 			Transform t = content.transform;
-			content.missionListPanel = Rect<Gfx2DRect>("MissionListPanel", t);
+			// The mission rows stack down the panel on the left, the roster under it; the selected mission on the right.
+			content.missionListPanel = Area(Rect<Gfx2DRect>("MissionListPanel", t), 0.02f, 0.35f, 0.3f, 0.55f);
 			content.missionListCtrl = List<Gfx2DListCtrl>("Missions", content.missionListPanel.transform);
+			content.missionListCtrl.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>().paddingSpacing = 4;
 			var row = Template<MissionListItem>(content.missionListCtrl.templateItem);
+			row.GetComponent<Gfx2DRect>().aspectRatio = 4;
 			content.missionListCtrl.templateItem = row;
 			row.bkg = Sprite(row.gameObject);
 			row.missionWidget = MissionPanel("Mission", row.transform, false);
 
-			content.detailsPanel = Rect<Gfx2DRect>("Details", t);
+			content.detailsPanel = Area(Rect<Gfx2DRect>("Details", t), 0.35f, 0.05f, 0.55f, 0.85f);
 			Transform d = content.detailsPanel.transform;
-			content.missionWidget = MissionPanel("Mission", d, true);
-			content.description = Text("Description", d);
-			content.rewardsList = List<Gfx2DListCtrlLite>("Rewards", d);
-			content.teamWidget = Rect<Gfx2DRect>("Team", d).gameObject.AddComponent<TeamEditPanel>();
+			content.missionWidget = Area(MissionPanel("Mission", d, true), 0f, 0.75f, 1f, 0.25f);
+			content.description = Area(Text("Description", d), 0f, 0.6f, 1f, 0.15f);
+			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", d), 0f, 0.45f, 1f, 0.15f);
+			content.teamWidget = Area(Rect<Gfx2DRect>("Team", d), 0f, 0.2f, 1f, 0.25f).gameObject.AddComponent<TeamEditPanel>();
 			TeamEditPanel team = content.teamWidget;
 			for (int i = 1; i <= 3; i++)
 			{
@@ -113,15 +116,17 @@ namespace Host
 				typeof(TeamEditPanel).GetField("chr" + i + "Level").SetValue(team, Text("Level", holder.transform));
 			}
 
-			content.heroesListCtrl = List<Gfx2DListCtrl>("Heroes", t);
+			content.heroesListCtrl = Area(List<Gfx2DListCtrl>("Heroes", t), 0.02f, 0.05f, 0.3f, 0.25f);
+			content.heroesListCtrl.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
 			var hero = Template<HeroListItem>(content.heroesListCtrl.templateItem);
+			hero.GetComponent<Gfx2DRect>().aspectRatio = 4;
 			content.heroesListCtrl.templateItem = hero;
 			HeroRow(hero);
 			content.heroesListCtrl.dragItem = Rect<HeroListItem>("DragHero", t);
 			HeroRow((HeroListItem)content.heroesListCtrl.dragItem);
 			content.heroesListCtrl.dragItem.gameObject.SetActive(false);
 
-			content.buttonsHolder = Rect<Gfx2DRect>("Buttons", d);
+			content.buttonsHolder = Area(Rect<Gfx2DRect>("Buttons", d), 0f, 0f, 1f, 0.2f);
 			Transform b = content.buttonsHolder.transform;
 			content.startButton = GameButton("Start", b, content, "OnStartMission");
 			content.startCostIcon = Sprite(Rect<Gfx2DRect>("Currency", content.startButton.transform).gameObject);
@@ -134,13 +139,13 @@ namespace Host
 			content.refreshTimerActive = Text("RefreshTimer", t);
 			content.refreshCostIconActive = Sprite(Rect<Gfx2DRect>("RefreshCurrency", t).gameObject);
 			content.refreshCostAmountActive = Text("RefreshCost", t);
-			content.refreshCostHolder = Rect<Gfx2DRect>("Refresh", t);
+			content.refreshCostHolder = Area(Rect<Gfx2DRect>("Refresh", t), 0.02f, 0.3f, 0.3f, 0.05f);
 			Transform r = content.refreshCostHolder.transform;
 			content.refreshTimer = Text("Timer", r);
 			content.refreshCostIcon = Sprite(Rect<Gfx2DRect>("Currency", r).gameObject);
 			content.refreshCostAmount = Text("Amount", r);
 			GameButton("RefreshButton", r, content, "OnRefreshMissions");
-			Button("Close", t, content, "OnBtnClose");
+			Area(Button("Close", t, content, "OnBtnClose"), 0.92f, 0.92f, 0.06f, 0.06f);
 
 			PersistentCalls.Add(content.missionListCtrl.gameObject, content.missionListCtrl, "onSelectionChanged", content, "OnChangeSelection");
 			PersistentCalls.Add(content.heroesListCtrl.gameObject, content.heroesListCtrl, "onDrop", content, "OnDropHero");

@@ -22,27 +22,19 @@ static class Missions
 
 	public static Mission Selected(MissionsWindowContent w) { return ((MissionListItemData)w.missionListCtrl.itemList[w.missionListCtrl.SelectedIndex].data).mission; }
 
-	/// <summary>Selects the mission's row, as a tap on it does.</summary>
+	/// <summary>Selects the mission's row by a click on it.</summary>
 	public static Mission Select(MissionsWindowContent w, string id)
 	{
-		int i = w.missionListCtrl.itemList.FindIndex(r => ((MissionListItemData)r.data).mission.asset.id == id);
-		w.missionListCtrl.SelectItem(i, true); // direct: the host's mission rows are laid out 1 pixel wide, so a click misses them
+		Clicks.On(w.missionListCtrl.itemList.Find(r => ((MissionListItemData)r.data).mission.asset.id == id).Rect2D);
 		return Selected(w);
 	}
 
-	/// <summary>The roster's first hero dragged out and let go over the team slot: the pointer held there while the list's drop fires.</summary>
+	/// <summary>The roster's first hero dragged out and let go over the team slot.</summary>
 	public static void DropHero(MissionsWindowContent w, int slot)
 	{
-		Gfx2DListCtrl roster = w.heroesListCtrl;
-		roster.dragItem.SetItem(roster.itemList[0].data);
 		Rect r = w.teamWidget.GetComponent<Gfx2DRect>().GetRect();
 		Vector2 at = new Vector2(r.xMin + r.width * (slot + 0.5f) / Selected(w).heroArr.Length, r.center.y);
-		Input.mousePosition = Gfx2DInputManager.Instance.canvas.CanvasToScreen(at);
-		Input.SetMouseButton(0, true);
-		ParkWorld.Frames(1);
-		roster.onDrop.Invoke();
-		Input.SetMouseButton(0, false);
-		ParkWorld.Frames(1);
+		Clicks.Drag(w.heroesListCtrl.itemList[0].Rect2D.GetScreenRect().center, Gfx2DInputManager.Instance.canvas.CanvasToScreen(at));
 	}
 
 	public static void Press(Gfx2DButton button) { Clicks.On(button.Rect2D); }
