@@ -67,24 +67,24 @@ namespace Host
 			go.AddComponent<Gfx2DRect>();
 			FitToScreen(go);
 			var board = go.AddComponent<NoticeBoardWindowContent>();
-			board.backArrow = Rect<Gfx2DRect>("Back", go.transform);
+			board.backArrow = Area(Rect<Gfx2DRect>("Back", go.transform), 0f, 0.4f, 0.1f, 0.2f);
 			GameButton("Button", board.backArrow.transform, board, "BackVisitorQuest");
-			board.forwardArrow = Rect<Gfx2DRect>("Forward", go.transform);
+			board.forwardArrow = Area(Rect<Gfx2DRect>("Forward", go.transform), 0.9f, 0.4f, 0.1f, 0.2f);
 			GameButton("Button", board.forwardArrow.transform, board, "NextVisitorQuest");
 			go.AddComponent<BoardSlide>();
-			var details = board.detailsPanel = Rect<NoticeBoardDetailsPanel>("Details", go.transform);
+			var details = board.detailsPanel = Area(Rect<NoticeBoardDetailsPanel>("Details", go.transform), 0.15f, 0.1f, 0.7f, 0.8f);
 			details.noticeBoardWindow = board;
-			details.requirementsList = List<Gfx2DListCtrl>("Requirements", details.transform);
-			details.rewardsList = List<Gfx2DListCtrlLite>("Rewards", details.transform);
+			details.requirementsList = Area(List<Gfx2DListCtrl>("Requirements", details.transform), 0.05f, 0.5f, 0.9f, 0.4f);
+			details.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", details.transform), 0.05f, 0.25f, 0.9f, 0.2f);
 			details.questIndex = Text("Index", details.transform);
-			details.completeQuestButton = GameButton("Deliver", details.transform, details, "OnCollect");
-			details.skipButton = GameButton("Discard", details.transform, details, "OnDiscard");
-			var discarded = board.discardedPanel = Rect<NoticeBoardDiscardedPanel>("Discarded", go.transform);
+			details.completeQuestButton = Area(GameButton("Deliver", details.transform, details, "OnCollect"), 0.55f, 0.05f, 0.3f, 0.15f);
+			details.skipButton = Area(GameButton("Discard", details.transform, details, "OnDiscard"), 0.15f, 0.05f, 0.3f, 0.15f);
+			var discarded = board.discardedPanel = Area(Rect<NoticeBoardDiscardedPanel>("Discarded", go.transform), 0.15f, 0.1f, 0.7f, 0.8f);
 			discarded.noticeBoardWindow = board;
 			discarded.cooldownText = Text("Cooldown", discarded.transform);
 			discarded.costText = Text("Cost", discarded.transform);
 			discarded.costIcon = Sprite(Obj("CostIcon", discarded.transform));
-			discarded.speedUpButton = GameButton("SpeedUp", discarded.transform, discarded, "OnSpeedUp");
+			discarded.speedUpButton = Area(GameButton("SpeedUp", discarded.transform, discarded, "OnSpeedUp"), 0.35f, 0.05f, 0.3f, 0.15f);
 			return board;
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Host;
+using UnityEngine;
 using Xunit;
 
 /// <summary>The orders area's steps: a park whose visitors' orders are open, and the notice board opened on the selected order.</summary>
@@ -18,18 +19,16 @@ static class Orders
 
 	public static string[] Ids() { return QuestManager.Instance.SideQuests.Select(q => q.questId).OrderBy(x => x).ToArray(); }
 
-	/// <summary>The board opened on the first active order, as a tap on the visitor who offers it does.</summary>
+	/// <summary>The board opened as the player opens it: a tap on the first visitor once he carries his order plate.</summary>
 	public static NoticeBoardWindowContent OpenBoard()
 	{
-		QuestManager.Instance.currentSideQuestIdx = 0;
-		var board = (NoticeBoardWindowContent)BuildingManager.Instance.GetBuildingHud(QuestManager.Instance.questManagerAsset.proceduralQuestsData.hudPrefab);
-		BuildingManager.Instance.currentHud = board;
-		board.gameObject.SetActive(true);
-		board.Open();
-		return board;
+		var visitors = QuestManager.Instance.specialGuestList;
+		Assert.True(ParkWorld.RunUntil(() => visitors.Count > 0 && visitors[0].plate != null && visitors[0].plate.gameObject.activeSelf), "no visitor carries an order");
+		Clicks.OnWorld(visitors[0].transform.position + Vector3.up * 0.5f); // his body, which passes the tap on to his order plate
+		return Assert.IsType<NoticeBoardWindowContent>(BuildingManager.Instance.currentHud);
 	}
 
-	public static void Click(Gfx2DButton button) { button.onClick.Invoke(); ParkWorld.Frames(2); }
+	public static void Click(Gfx2DButton button) { Clicks.On(button.Rect2D); }
 
 	/// <summary>The takeaway placed, once the camera has settled on it.</summary>
 	public static BuildingInstance Takeaway()
@@ -168,8 +167,9 @@ public class OrderTests
 
 			int gems = ParkWorld.Amount("gems");
 			board = Orders.OpenBoard();
+			// Nothing in the game shows the board's discarded panel (RefreshContent hides it): its speed-up is called as its button would.
 			board.discardedPanel.SetData(kept);
-			Orders.Click(board.discardedPanel.speedUpButton);
+			board.discardedPanel.speedUpButton.onClick.Invoke();
 			Assert.Equal(gems - 3, ParkWorld.Amount("gems"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());
 			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
