@@ -217,6 +217,7 @@ namespace Host
 			ui.theCamera = main.uiCamera;
 			ui.size = new Vector2(1280f, 720f); // the canvas's reference resolution
 			main.mapInputReceiver = Rect<MapInputReceiver>("MapInput", ui.transform);
+			main.mapInputReceiver.maxTouchesAllowed = 2; // two fingers: the map's and the close-up's pinch
 			main.uiHolder = Rect<Gfx2DRect>("UIHolder", ui.transform);
 			main.debugObject = Prefabs.DebugObject(ui.transform);
 

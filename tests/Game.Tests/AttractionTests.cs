@@ -18,6 +18,13 @@ public class AttractionTests
 
 	static Transform Cam { get { return MainGameObject.Instance.gameplayCamera.transform; } }
 
+	/// <summary>The fingers on the screen for a frame, each at its canvas point in its phase.</summary>
+	static void Touch(params (int finger, Vector2 at, TouchPhase phase)[] fingers)
+	{
+		Input.SetTouches(fingers.Select(f => new Touch { fingerId = f.finger, position = Gfx2DInputManager.Instance.canvas.CanvasToScreen(f.at), phase = f.phase }).ToArray());
+		ParkWorld.Frames(1);
+	}
+
 	// --- The jobs ---
 
 	[Fact]
@@ -140,6 +147,7 @@ public class AttractionTests
 			WindowManager.Instance.OpenWindow(GameData.SettingsWindowId);
 			Ui.Clips();
 			var settings = (SettingsWindowContent)Ui.Window.GetContent();
+			// Called directly: only an inspector event of a settings button the host's window lacks calls it.
 			settings.OnTogglePeopleCarier((int)PeopleCarrier.PassangersAmount.Half);
 			ParkWorld.Frames(1);
 			// Half of the four seats, each guest on a seat of its own, the earlier guests gone.
@@ -160,28 +168,33 @@ public class AttractionTests
 			BuildingInstance tower = ParkWorld.Place(Data.lookout, 1, 1);
 			PressOn(tower, GameData.CloseUpItemId);
 			ParkWorld.Frames(60);
-			MapInputReceiver map = Object.FindObjectOfType<MapInputReceiver>();
-			var one = new Gfx2DInputManager.InputChannel { id = 1, position = new Vector2(200f, 0f) }; // moved 200 since the last frame
-			var two = new Gfx2DInputManager.InputChannel { id = 2, position = new Vector2(100f, 0f) };
+			Vector2 at = Gfx2DInputManager.Instance.canvas.ScreenToCanvas(new Vector2(Screen.width / 2, Screen.height / 2));
 			Vector3 from = Cam.position;
-			foreach (Gfx2DInputTypeEnum type in new[] { Gfx2DInputTypeEnum.down, Gfx2DInputTypeEnum.beginDrag, Gfx2DInputTypeEnum.drag, Gfx2DInputTypeEnum.up })
-				map.OnReceiveInput(one, one.position, type);
-			ParkWorld.Frames(5);
-			Assert.Equal(CloseUpState.stay, BuildingManager.Instance.closeUpState);
-			Assert.NotEqual(from, Cam.position);
+			Input.touchSupported = true;
+			try
+			{
+				Touch((0, at, TouchPhase.Began));
+				Touch((0, at, TouchPhase.Stationary));
+				for (int x = 25; x <= 200; x += 25) Touch((0, at + new Vector2(x, 0f), TouchPhase.Moved));
+				Touch((0, at + new Vector2(200f, 0f), TouchPhase.Ended));
+				Touch();
+				ParkWorld.Frames(5);
+				Assert.Equal(CloseUpState.stay, BuildingManager.Instance.closeUpState);
+				Assert.NotEqual(from, Cam.position);
 
-			// Two fingers: spread 100 apart, then closing to 60 is a pinch.
-			one.position = one.lastPosition;
-			map.OnReceiveInput(one, one.position, Gfx2DInputTypeEnum.down);
-			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.down);
-			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.beginDrag);
-			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.drag);
-			two.position = new Vector2(80f, 0f);
-			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.drag);
-			Assert.Equal(CloseUpState.stay, BuildingManager.Instance.closeUpState);
-			two.position = new Vector2(60f, 0f);
-			map.OnReceiveInput(two, two.position, Gfx2DInputTypeEnum.drag);
-			Assert.Equal(CloseUpState.exit, BuildingManager.Instance.closeUpState);
+				// Two fingers: the second drags in to 100 apart, then closing to 60 is a pinch.
+				Touch((0, at, TouchPhase.Began), (1, at + new Vector2(130f, 0f), TouchPhase.Began));
+				Touch((0, at, TouchPhase.Stationary), (1, at + new Vector2(130f, 0f), TouchPhase.Stationary));
+				Touch((0, at, TouchPhase.Stationary), (1, at + new Vector2(110f, 0f), TouchPhase.Moved));
+				Touch((0, at, TouchPhase.Stationary), (1, at + new Vector2(100f, 0f), TouchPhase.Moved));
+				Touch((0, at, TouchPhase.Stationary), (1, at + new Vector2(80f, 0f), TouchPhase.Moved));
+				Assert.Equal(CloseUpState.stay, BuildingManager.Instance.closeUpState);
+				Touch((0, at, TouchPhase.Stationary), (1, at + new Vector2(60f, 0f), TouchPhase.Moved));
+				Assert.NotEqual(CloseUpState.stay, BuildingManager.Instance.closeUpState); // exit, or already exiting within the frame
+				Touch((0, at, TouchPhase.Ended), (1, at + new Vector2(60f, 0f), TouchPhase.Ended));
+				Touch();
+			}
+			finally { Input.Reset(); }
 			ParkWorld.Frames(90);
 			Assert.Null(BuildingComponent_CloseUp.Instance);
 			Assert.False(BuildingManager.Instance.m_bCloseUpMode);
