@@ -25,7 +25,6 @@ namespace Host
 			// A round of 4 s: waves of 3 bugs (10 points) from the right, then a boss of 2 hp (25 points); 3 lives.
 			galaga = Asset<MinigameGalagaProperties>("galaga_game");
 			galaga.minigameID.Value = GalagaId;
-			galaga.minigameCost = new ProductAmount(coins, 10);
 			galaga.minigameDuration = 4f;
 			galaga.enemiesInWave = 3;
 			galaga.bossLifetime = 10f;
@@ -36,8 +35,6 @@ namespace Host
 			galaga.defaultReward = new ProductAmount(coins, 1);
 			foreach (int[] level in new[] { new[] { 10, 5 }, new[] { 30, 10 }, new[] { 50, 20 } })
 				galaga.rewards.Add(new MinigameProperties.RewardLevels { scoreLimit = level[0], reward = new List<ProductAmount> { new ProductAmount(coins, level[1]) } });
-			galaga.messageBoxProps.instructions = "Shoot the bugs";
-			galaga.messageBoxProps.background = galaga.messageBoxProps.minigameIcon = blankSprite;
 			galaga.playerStats.playerShip = Prefabs.GalagaShip();
 			galaga.playerStats.playerBullet = Prefabs.GalagaBullet("GalagaPlayerBullet");
 			galaga.enemyProjectile = Prefabs.GalagaBullet("GalagaEnemyBullet");
@@ -59,9 +56,7 @@ namespace Host
 			sounds.creditsMusic2.Value = "galaga_lose";
 			galaga.hudPrefab = Prefabs.GalagaHud(galaga);
 
-			var miniGame = Asset<BuildingComponentAsset_MiniGame>("galaga_minigame");
-			miniGame.minigameAsset = galaga;
-			galagaArcade = Building("galaga", 1, 1, miniGame);
+			galagaArcade = MinigameBuilding("galaga", galaga, "Shoot the bugs");
 			gamesCategory.buildingList.Add(galagaArcade);
 		}
 

@@ -121,6 +121,21 @@ namespace Host
 			return b;
 		}
 
+		/// <summary>
+		/// A 1 x 1 building whose tap offers the game (10 coins a round, its instructions, blank art) in the minigame box and
+		/// opens its window (its HUD prefab when there is no window).
+		/// </summary>
+		BuildingAsset MinigameBuilding(string id, MinigameProperties game, string instructions, string windowId = null)
+		{
+			game.minigameCost = new ProductAmount(coins, 10);
+			game.messageBoxProps.instructions = instructions;
+			game.messageBoxProps.background = game.messageBoxProps.minigameIcon = blankSprite;
+			var miniGame = Asset<BuildingComponentAsset_MiniGame>(id + "_minigame");
+			if (windowId != null) miniGame.windowId = new WindowIdEnum { Value = windowId };
+			miniGame.minigameAsset = game;
+			return Building(id, 1, 1, miniGame);
+		}
+
 		static BuildingCategory Category(string id, bool showInMenu, params BuildingAsset[] buildings)
 		{
 			var c = Asset<BuildingCategory>(id);

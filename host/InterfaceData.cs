@@ -36,14 +36,8 @@ namespace Host
 
 			// The arcade: a tap offers the gauge game for 10 coins; its model holds the game's settings.
 			arcadeGame = Asset<MinigameProperties>("arcade_game");
-			arcadeGame.minigameCost = new ProductAmount(coins, 10);
 			arcadeGame.rewards.Add(new MinigameProperties.RewardLevels { scoreLimit = 100, reward = new List<ProductAmount> { new ProductAmount(coins, 20) } });
-			arcadeGame.messageBoxProps.instructions = "Keep the cursor in the green";
-			arcadeGame.messageBoxProps.background = arcadeGame.messageBoxProps.minigameIcon = blankSprite;
-			var miniGame = Asset<BuildingComponentAsset_MiniGame>("arcade_minigame");
-			miniGame.windowId = new WindowIdEnum { Value = GaugeWindowId };
-			miniGame.minigameAsset = arcadeGame;
-			arcade = Building("arcade", 1, 1, miniGame);
+			arcade = MinigameBuilding("arcade", arcadeGame, "Keep the cursor in the green", GaugeWindowId);
 			var gauge = Asset<PacmanMinigameAsset>("arcade_gauge");
 			gauge.useCurve = true;
 			gauge.curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));

@@ -26,15 +26,9 @@ namespace Host
 
 			// A tap offers the game for 10 coins; a round lasts 10 s.
 			var game = Asset<MinigameProperties>("prepelix_game");
-			game.minigameCost = new ProductAmount(coins, 10);
 			// The box shows the top reward level's rewards: none (the round's code gives none).
 			game.rewards.Add(new MinigameProperties.RewardLevels { reward = new List<ProductAmount>() });
-			game.messageBoxProps.instructions = "Tap the creatures";
-			game.messageBoxProps.background = game.messageBoxProps.minigameIcon = blankSprite;
-			var miniGame = Asset<BuildingComponentAsset_MiniGame>("prepelix_minigame");
-			miniGame.windowId = new WindowIdEnum { Value = PrepelixWindowId };
-			miniGame.minigameAsset = game;
-			prepelixHouse = Building("prepelix", 1, 1, miniGame);
+			prepelixHouse = MinigameBuilding("prepelix", game, "Tap the creatures", PrepelixWindowId);
 			gamesCategory.buildingList.Add(prepelixHouse);
 
 			prepelixWindow = Prefabs.PrepelixWindow(PrepelixSpawning());
