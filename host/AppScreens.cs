@@ -39,9 +39,7 @@ namespace Host
 		/// </summary>
 		static Gfx2DButtonFast PlaceButton(Gfx2DButtonFast button, float x, float y, float width = 0.08f, float height = 0.08f)
 		{
-			button.transform.localPosition = new Vector3(x, y, 0f);
-			button.transform.localScale = new Vector3(width, height, 1f);
-			button.GetComponent<Gfx2DRect>().zOffset = -0.5f;
+			Area(button, x, y, width, height).GetComponent<Gfx2DRect>().zOffset = -0.5f;
 			return button;
 		}
 
@@ -81,8 +79,7 @@ namespace Host
 		internal static void IngameInfoParts(IngameInfoSystem info)
 		{
 			IngameMessage message = Rect<IngameMessage>("Message", info.transform);
-			message.transform.localPosition = new Vector3(0.3f, 0.45f, 0f);
-			message.transform.localScale = new Vector3(0.4f, 0.1f, 1f);
+			Area(message, 0.3f, 0.45f, 0.4f, 0.1f);
 			message.infoSystem = info;
 			message.textItem = Text("Text", message.transform);
 			message.gameObject.AddComponent<InfoClips>();
@@ -90,8 +87,7 @@ namespace Host
 			info.messageTemplate = message;
 
 			IngameNotificationWidget widget = Rect<IngameNotificationWidget>("Notice", info.transform);
-			widget.transform.localPosition = new Vector3(0.3f, 0.8f, 0f);
-			widget.transform.localScale = new Vector3(0.4f, 0.1f, 1f);
+			Area(widget, 0.3f, 0.8f, 0.4f, 0.1f);
 			widget.infoSystem = info;
 			widget.iconItem = Sprite(Rect<Gfx2DRect>("Icon", widget.transform).gameObject);
 			widget.textItem = Text("Text", widget.transform);
@@ -107,22 +103,19 @@ namespace Host
 		static void HudAppParts(MainHud hud)
 		{
 			GameObject notice = hud.notificationButton.gameObject;
-			notice.transform.localPosition = new Vector3(0.01f, 0.3f, 0f);
-			notice.transform.localScale = new Vector3(0.055f, 0.09f, 1f);
+			Area(notice.transform, 0.01f, 0.3f, 0.055f, 0.09f);
 			var noticeButton = notice.AddComponent<Gfx2DButtonFast>();
 			noticeButton.icon = Sprite(notice);
 			PersistentCalls.Add(notice, noticeButton, "onClick", hud, "OpenNotificationHud");
 			hud.notificationHud = NoticePanel();
 
 			var friends = Rect<FriendsButtonWidget>("Friends", hud.transform);
-			friends.transform.localPosition = new Vector3(0.01f, 0.2f, 0f);
-			friends.transform.localScale = new Vector3(0.055f, 0.09f, 1f);
+			Area(friends, 0.01f, 0.2f, 0.055f, 0.09f);
 			Button("Button", friends.transform, friends, "TogglefriendsList");
 			friends.friendsList = Rect<Gfx2DListCtrlLite>("List", friends.transform);
 			friends.friendsList.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
 			// Beside the button, to its right: a column as wide as two buttons and six rows high.
-			friends.friendsList.transform.localPosition = new Vector3(1.2f, 0f, 0f);
-			friends.friendsList.transform.localScale = new Vector3(2f, 6f, 1f);
+			Area(friends.friendsList, 1.2f, 0f, 2f, 6f);
 			GameObject item = Prefab("FriendsListItem");
 			item.AddComponent<Gfx2DRect>();
 			var row = item.AddComponent<FriendsListItem>();
@@ -134,13 +127,11 @@ namespace Host
 			friends.friendsList.templateItem = row;
 
 			var player = Rect<SocialPlayerWidget>("Player", hud.transform);
-			player.transform.localPosition = new Vector3(0.2f, 0.9f, 0f);
-			player.transform.localScale = new Vector3(0.15f, 0.06f, 1f);
+			Area(player, 0.2f, 0.9f, 0.15f, 0.06f);
 			player.playerIcon = Sprite(Rect<Gfx2DRect>("Icon", player.transform).gameObject);
 			player.playerName = Text("Name", player.transform);
 			var widget = Rect<FriendsWidget>("FriendsWidget", hud.transform);
-			widget.transform.localPosition = new Vector3(0.2f, 0.83f, 0f);
-			widget.transform.localScale = new Vector3(0.15f, 0.06f, 1f);
+			Area(widget, 0.2f, 0.83f, 0.15f, 0.06f);
 			widget.parentWidget = widget.GetComponent<Gfx2DRect>();
 			widget.friendsList = List<Gfx2DListCtrl>("List", widget.transform);
 			Sprite(widget.friendsList.gameObject);
@@ -151,9 +142,7 @@ namespace Host
 			GameObject go = Prefab("NotificationHud");
 			go.AddComponent<Gfx2DRect>();
 			var hud = go.AddComponent<NotificationHud>();
-			Transform panel = Rect<Gfx2DRect>("Panel", go.transform).transform;
-			panel.localPosition = new Vector3(0.3f, 0.3f, 0f);
-			panel.localScale = new Vector3(0.4f, 0.4f, 1f);
+			Transform panel = Area(Rect<Gfx2DRect>("Panel", go.transform), 0.3f, 0.3f, 0.4f, 0.4f).transform;
 			Sprite(panel.gameObject);
 			hud.title = Text("Title", panel);
 			hud.message = Text("Message", panel);

@@ -124,7 +124,7 @@ namespace Host
 			manager.timerNormalColor = Color.white;
 			manager.timerEndColor = Color.red;
 			// The HUD covers the screen; its content keeps the ratio the window sets, inside it.
-			go.AddComponent<Gfx2DAspectRatioFilter>().mode = Gfx2DAspectRatioFilter.ModeEnum.fitToScreen;
+			FitToScreen(go);
 			window.aspectRatioFilter = Rect<Gfx2DAspectRatioFilter>("Content", go.transform);
 			window.aspectRatioFilter.mode = Gfx2DAspectRatioFilter.ModeEnum.fitInParent;
 			window.aspectRatioFilter.aspectRatio = 16f / 9f;
@@ -198,8 +198,7 @@ namespace Host
 			ui.score = Text("Score", t);
 			ui.playerHP = List<Gfx2DListCtrl>("Lives", t);
 			// The strip along the top left, above the gameplay layer's input.
-			ui.playerHP.transform.localScale = new Vector3(0.2f, 0.08f, 1f);
-			ui.playerHP.transform.localPosition = new Vector3(0.02f, 0.9f, 0f);
+			Area(ui.playerHP, 0.02f, 0.9f, 0.2f, 0.08f);
 			ui.pauseWindow = Rect<Gfx2DRect>("PauseWindow", t);
 			ui.pauseMesage = Text("Message", ui.pauseWindow.transform);
 			// Resume: the button's call passes false, as the inspector's static argument would.

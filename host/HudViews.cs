@@ -54,8 +54,7 @@ namespace Host
 			for (int i = 0; i < names.Length; i++)
 			{
 				Gfx2DButton button = GameButton(names[i] + "Button", hud.transform, hud, calls[i]);
-				button.transform.localPosition = new Vector3(0.935f, 0.85f - i * 0.1f, 0f);
-				button.transform.localScale = new Vector3(0.055f, 0.09f, 1f);
+				Area(button, 0.935f, 0.85f - i * 0.1f, 0.055f, 0.09f);
 				stars[i] = Part<Gfx2DRect>("Star", button.transform, 0.7f, 0.7f, 0.3f, 0.3f);
 				Sprite(stars[i].gameObject);
 			}

@@ -174,8 +174,8 @@ namespace Host
 		{
 			GameObject go = Prefab(name);
 			go.AddComponent<Gfx2DRect>();
-			// Instantiated at the root, a rect is 1 x 1: the filter sizes it to the screen (as the building HUDs' roots).
-			go.AddComponent<Gfx2DAspectRatioFilter>().mode = Gfx2DAspectRatioFilter.ModeEnum.fitToScreen;
+			// Instantiated at the root, a rect is 1 x 1: it covers the screen once parented, as the building HUDs' roots.
+			FitToScreen(go);
 			var content = go.AddComponent<MessageBoxContent>();
 			content.titleText = Text("Title", go.transform);
 			content.messageText = Text("Message", go.transform);

@@ -74,8 +74,7 @@ namespace Host
 			calls.timerText = Text("Timer", t);
 			calls.scoreText = Text("Score", t);
 			var close = Button("Close", t, content, "OnCloseWindow");
-			close.transform.localScale = new Vector3(0.1f, 0.1f, 1f);
-			close.transform.localPosition = new Vector3(0.9f, 0.9f, 0f);
+			Area(close, 0.9f, 0.9f, 0.1f, 0.1f);
 			return content;
 		}
 
@@ -83,8 +82,7 @@ namespace Host
 		static void Spawner(Transform layer, float y)
 		{
 			var spawner = Rect<SpawnerXY>("Spawner", layer);
-			spawner.transform.localScale = new Vector3(0.05f, 0.05f, 1f);
-			spawner.transform.localPosition = new Vector3(0f, y, 0f);
+			Area(spawner, 0f, y, 0.05f, 0.05f);
 			spawner.type = new SpawnerType { type = "ground" };
 			spawner.gameObject.AddComponent<WeightComponent>().weight = 1f;
 			spawner.gameObject.AddComponent<ScoreMultiplierComponent>().scoreMultiplier = 1f;

@@ -195,13 +195,9 @@ namespace Host
 			go.AddComponent<Gfx2DRect>();
 			var hud = go.AddComponent<MainHud>();
 			// The build panel along the bottom of the screen, shown while a panel state is on: the categories under the buildings.
-			Transform panel = Rect<Gfx2DRect>("BuildPanel", go.transform).transform;
-			panel.localScale = new Vector3(1f, 0.28f, 1f);
-			hud.headerList = List<Gfx2DListCtrl>("HeaderList", panel);
-			hud.contentList = List<Gfx2DListCtrl>("ContentList", panel);
-			hud.headerList.transform.localScale = new Vector3(1f, 0.3f, 1f);
-			hud.contentList.transform.localPosition = new Vector3(0f, 0.3f, 0f);
-			hud.contentList.transform.localScale = new Vector3(1f, 0.7f, 1f);
+			Transform panel = Area(Rect<Gfx2DRect>("BuildPanel", go.transform), 0f, 0f, 1f, 0.28f).transform;
+			hud.headerList = Area(List<Gfx2DListCtrl>("HeaderList", panel), 0f, 0f, 1f, 0.3f);
+			hud.contentList = Area(List<Gfx2DListCtrl>("ContentList", panel), 0f, 0.3f, 1f, 0.7f);
 			HudStates.Add(hud, panel.gameObject);
 			hud.buildingsItem = Rect<Gfx2DRect>("BuildingsItem", go.transform);
 			hud.questButtonStar = Rect<Gfx2DRect>("QuestStar", go.transform);
@@ -238,8 +234,7 @@ namespace Host
 			PriceParts(menu);
 			// The buttons in a row above the build panel, in the middle of the screen.
 			menu.buttonHolder = Rect<Gfx2DRect>("Buttons", go.transform);
-			menu.buttonHolder.transform.localPosition = new Vector3(0.35f, 0.3f, 0f);
-			menu.buttonHolder.transform.localScale = new Vector3(0.3f, 0.1f, 1f);
+			Area(menu.buttonHolder, 0.35f, 0.3f, 0.3f, 0.1f);
 			menu.buttonHolder.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>().paddingSpacing = 8f;
 			menu.previousBuildingArrow = Rect<Gfx2DRect>("PreviousArrow", go.transform).gameObject;
 			menu.nextBuildingArrow = Rect<Gfx2DRect>("NextArrow", go.transform).gameObject;
