@@ -140,28 +140,21 @@ namespace UnityEngine
 				if (child.m_gameObject.m_activeSelf) Deactivate(child.m_gameObject);
 		}
 
-		internal static void SendToActiveTree(GameObject go, Func<Messages, MethodInfo> message, object arg = null)
+		// To every awoken component of the tree; activeOnly skips inactive objects, as Unity's messages do, except the
+		// transform's parent change, which reaches the tree active or not.
+		internal static void SendToTree(GameObject go, Func<Messages, MethodInfo> message, object arg = null, bool activeOnly = true)
 		{
-			if (!go.activeInHierarchy) return;
+			if (activeOnly && !go.activeInHierarchy) return;
 			foreach (Component c in go.m_components.ToArray())
 				if (c.m_awoken && !c.m_destroyed) Call(c, message(Messages.Of(c.GetType())), arg);
 			foreach (Transform child in go.m_transform.m_children.ToArray())
-				SendToActiveTree(child.m_gameObject, message, arg);
-		}
-
-		// To every awoken component of the tree, active or not (as Unity sends the transform's parent change).
-		internal static void SendToTree(GameObject go, Func<Messages, MethodInfo> message)
-		{
-			foreach (Component c in go.m_components.ToArray())
-				if (c.m_awoken && !c.m_destroyed) Call(c, message(Messages.Of(c.GetType())), null);
-			foreach (Transform child in go.m_transform.m_children.ToArray())
-				SendToTree(child.m_gameObject, message);
+				SendToTree(child.m_gameObject, message, arg, activeOnly);
 		}
 
 		internal static void SendToAll(Func<Messages, MethodInfo> message, object arg)
 		{
 			foreach (GameObject go in s_gameObjects.ToArray())
-				if (!go.m_destroyed && go.m_transform.m_parent == null) SendToActiveTree(go, message, arg);
+				if (!go.m_destroyed && go.m_transform.m_parent == null) SendToTree(go, message, arg);
 		}
 
 		// --- Frame phases ---

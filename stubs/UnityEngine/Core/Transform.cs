@@ -70,7 +70,7 @@ namespace UnityEngine
 			if (m_gameObject.m_destroying) return;
 			if (now && !was) Lifecycle.Activate(m_gameObject);
 			else if (was && !now) Lifecycle.Deactivate(m_gameObject);
-			Lifecycle.SendToTree(m_gameObject, m => m.OnTransformParentChanged);
+			Lifecycle.SendToTree(m_gameObject, m => m.OnTransformParentChanged, null, false);
 		}
 
 		// --- Local pose ---
