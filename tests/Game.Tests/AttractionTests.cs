@@ -11,8 +11,7 @@ public class AttractionTests
 	/// <summary>Taps the building and presses its menu button of the item, as the player does.</summary>
 	static void PressOn(BuildingInstance building, string itemId)
 	{
-		ParkWorld.Frames(30);
-		Clicks.OnWorld(building.GetCenterPosition());
+		Ui.Tap(building);
 		Assert.True(Builder.Press(itemId));
 	}
 

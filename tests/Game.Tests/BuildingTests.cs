@@ -38,10 +38,10 @@ static class Builder
 	public static BuildingInstance Tap(int row, int column)
 	{
 		BuildingInstance building = Buildings.GetBuildingAtCanvasPos(CellPoint(row, column));
-		ParkWorld.Frames(30);
-		if (!building.IsRoad()) Clicks.OnWorld(building.GetCenterPosition());
+		if (!building.IsRoad()) Ui.Tap(building);
 		else
 		{
+			ParkWorld.Frames(30);
 			Clicks.Hold(Camera.main.WorldToScreenPoint(building.GetCenterPosition()), 0.5f);
 			Clicks.Release();
 		}

@@ -45,8 +45,7 @@ static class Ui
 	public static SettingsWindowContent OpenSettings()
 	{
 		BuildingInstance kiosk = ParkWorld.Place(GameSetup.data.kiosk, 1, 1);
-		ParkWorld.Frames(30); // the camera's move onto the new building
-		Clicks.OnWorld(kiosk.GetCenterPosition());
+		Tap(kiosk);
 		Assert.Same(kiosk, BuildingManager.Instance.m_selectedBuilding);
 		Clicks.On(MenuButtons()[0].GetComponent<Gfx2DRect>());
 		Clips();
@@ -340,8 +339,7 @@ public class InterfaceTests
 		using (new ParkWorld())
 		{
 			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
-			ParkWorld.Frames(30);
-			Clicks.OnWorld(arcade.GetCenterPosition());
+			Ui.Tap(arcade);
 			Assert.True(Ui.GameBox.gameObject.activeSelf);
 			Ui.Click(Ui.GameBox, "AddTokens");
 			BuyTokenPopup popup = MainGameObject.Instance.topBar.buyTokenWindow;

@@ -209,8 +209,7 @@ static class Minigames
 	public static T Launch<T>(BuildingAsset building) where T : Gfx2DWindowContent
 	{
 		BuildingInstance placed = ParkWorld.Place(building, 3, 1);
-		ParkWorld.Frames(30); // the camera's move onto the new building
-		Clicks.OnWorld(placed.GetCenterPosition());
+		Ui.Tap(placed);
 		Clicks.On(Ui.GameBox.content.acceptButton.Rect2D);
 		Ui.Clips();
 		return (T)Ui.Window.GetContent();

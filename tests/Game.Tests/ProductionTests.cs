@@ -92,8 +92,7 @@ public class ProductionTests
 		{
 			var bakery = Prod.Place(D.bakery, 5, 4).GetComponent<BuildingComponent_Production>();
 			Prod.Storage.StoreProduct(D.fruit, 4);
-			ParkWorld.Frames(30);
-			Clicks.OnWorld(bakery.buildingInstance.GetCenterPosition());
+			Ui.Tap(bakery.buildingInstance);
 			Clicks.On(Ui.MenuButtons().Single(b => b.data.itemId.Value == GameData.ProxyItemId).Rect2D);
 			Ui.Clips();
 			var window = Assert.IsType<ProductionWindowContent>(Ui.Window.GetContent());
