@@ -236,7 +236,8 @@ public abstract class PathTool : BuildTool
 
     /// <summary>
     /// Makes and accepts a building on each valid tile that does not hold one yet, as the tool's
-    /// own temporary building would be accepted, then closes the tool.
+    /// own temporary building would be accepted, then closes the tool. As the building list's drop,
+    /// a piece the player can't pay for is not laid and the message shows; the path stops there.
     /// </summary>
     protected void CreatePath()
     {
@@ -248,11 +249,17 @@ public abstract class PathTool : BuildTool
         {
             ms_instance = null;
         }
+        BuildingWidgetBuildingItemData itemData = new BuildingWidgetBuildingItemData(m_buildingAsset);
         foreach (AssetTile tile in assetTiles)
         {
             if (!tile.valid || IsBuilt(townMap, tile.iCell) || m_buildingAsset == null)
             {
                 continue;
+            }
+            if (!itemData.CanAfford())
+            {
+                WindowManager.Instance.messageBox.ShowMessageByAction(MessageBox.MessageActionType.InsufficientResources, new MessageBox.MessageBoxData(itemData.GetBuildCost().mainCosts, false));
+                break;
             }
 
             Vector3 position = townMap.GetCellCoord(tile.iCell) - new Vector3(0.5f, 0, 0.5f) * townMap.CellSize;

@@ -171,6 +171,30 @@ public class RailTests
 	}
 
 	[Fact]
+	public void RoadsAndRailsThePlayerCannotPayForAreNotLaidAndTheInsufficientResourcesMessageShows()
+	{
+		using (new ParkWorld())
+		{
+			// Coins for one of the two new roads: the first is laid and paid, the second is not.
+			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, GameData.RoadCost + 1);
+			Builder.Tap(5, 3);
+			Rails.Drag((5, 3), (6, 3), (7, 3));
+			Assert.True(Builder.Press("accept"));
+			Assert.NotNull(Rails.At(6, 3));
+			Assert.Null(Rails.At(7, 3));
+			Assert.Equal(1, Builder.Coins);
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Ui.Click(Ui.Shown, "Ok");
+
+			// Too few coins for a rail: none is laid.
+			Rails.LayRails(5, 7, 5, 5);
+			Assert.Equal(0, Rails.Count(GameSetup.data.rail));
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
 	public void TheRoadToolPathGoesAlongTheRowThenTheColumnAndStopsAtItsMostTiles()
 	{
 		using (new ParkWorld())
