@@ -22,15 +22,17 @@ namespace Host
 			AddValues(globalValues.audioEventIdEnumData, "galaga_start", "galaga_fire", "galaga_bug", "galaga_boss", "galaga_powerup", "galaga_dead", "galaga_over");
 			AddValues(globalValues.musicCategIdEnumData, "galaga_ambient", "galaga_win", "galaga_lose");
 
-			// A round of 4 s: waves of 3 bugs (10 points) from the right, then a boss of 2 hp (25 points); 3 lives.
+			// A round of 4 s: waves of 3 bugs (10 points) from the right, then a boss of 2 hp (25 points); 3 lives. A power-up
+			// comes from the right after 1 s and reaches the ship about 2 s later.
 			galaga = Asset<MinigameGalagaProperties>("galaga_game");
 			galaga.minigameID.Value = GalagaId;
 			galaga.minigameDuration = 4f;
+			galaga.firstPowerUpAfter = 1f;
 			galaga.enemiesInWave = 3;
 			galaga.bossLifetime = 10f;
 			// Speeds in world units a second (the UI camera shows the canvas 1280 wide).
 			galaga.enemyProjectileSpeed = 576f;
-			galaga.powerUpSpeed = 216f;
+			galaga.powerUpSpeed = 576f;
 			galaga.playerStats.playerBulletSpeed = 864f;
 			galaga.defaultReward = new ProductAmount(coins, 1);
 			foreach (int[] level in new[] { new[] { 10, 5 }, new[] { 30, 10 }, new[] { 50, 20 } })
@@ -232,19 +234,25 @@ namespace Host
 			return cost;
 		}
 
-		/// <summary>The score bar: its fill and empty area, the three stages' paddings and marks, and a star per stage.</summary>
+		/// <summary>
+		/// The score bar up the left edge: behind, the empty area above the fill; in front, top to bottom, the third stage's
+		/// padding, the second stage's mark, its padding, the first stage's mark and its padding. A column shares each out by
+		/// the weights the bar sets. A star per stage, the first two moved up to their marks.
+		/// </summary>
 		static FillBar ScoreBar(Transform parent)
 		{
-			var bar = Rect<FillBar>("ScoreBar", parent);
+			var bar = Area(Rect<FillBar>("ScoreBar", parent), 0.02f, 0.1f, 0.03f, 0.75f);
 			Transform t = bar.transform;
-			bar.fill = Rect<Gfx2DRect>("Fill", t);
-			bar.emptyarea = Rect<Gfx2DRect>("Empty", t);
+			Transform back = Rect<Gfx2DLayoutGroupVertical>("Back", t).transform;
+			bar.emptyarea = Weighted("Empty", back);
+			bar.fill = Weighted("Fill", back);
 			FillBar.ForegroundProps f = bar.forground;
-			f.paddingStage1 = Rect<Gfx2DRect>("Padding1", t);
-			f.paddingStage2 = Rect<Gfx2DRect>("Padding2", t);
-			f.paddingStage3 = Rect<Gfx2DRect>("Padding3", t);
-			f.stage1pos = Rect<Gfx2DRect>("Stage1", t);
-			f.stage2pos = Rect<Gfx2DRect>("Stage2", t);
+			Transform front = Rect<Gfx2DLayoutGroupVertical>("Front", t).transform;
+			f.paddingStage3 = Weighted("Padding3", front);
+			f.stage2pos = Weighted("Stage2", front);
+			f.paddingStage2 = Weighted("Padding2", front);
+			f.stage1pos = Weighted("Stage1", front);
+			f.paddingStage1 = Weighted("Padding1", front);
 			f.starIcon1 = Rect<Gfx2DRect>("StarIcon1", t);
 			f.starIcon2 = Rect<Gfx2DRect>("StarIcon2", t);
 			f.star1 = Sprite(f.starIcon1.gameObject);
@@ -253,6 +261,14 @@ namespace Host
 			f.emptyStar = data.blankSprite;
 			f.normalStar = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 			return bar;
+		}
+
+		/// <summary>A rect that its column sizes by its weight (flexFactor): no aspect ratio of its own.</summary>
+		static Gfx2DRect Weighted(string name, Transform parent)
+		{
+			var rect = Rect<Gfx2DRect>(name, parent);
+			rect.aspectRatio = 0f;
+			return rect;
 		}
 	}
 }

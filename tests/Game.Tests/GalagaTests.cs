@@ -70,19 +70,21 @@ public class GalagaTests
 	// --- The job ---
 
 	[Fact]
-	public void GalagaRoundScoresRealHitsLosesALifeCatchesAPowerUpPausesAndResumesByClicks()
+	public void GalagaRoundScoresRealHitsOnTheScoreBarLosesALifeCatchesAPowerUpPausesAndResumesByClicks()
 	{
 		using (new ParkWorld())
 		{
-			GameSetup.data.galaga.firstPowerUpAfter = 0.5f;
-			GameSetup.data.galaga.powerUpSpeed = 1000f; // it reaches the ship before the first bug rams it
 			MinigameGalagaManager game = Galaga.Launch();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
 			Assert.Equal(90, Builder.Coins);
+			Assert.Equal(0f, ui.scoreBar.fill.GetScreenRect().height);
 			// The player holds a finger on the play area: the round starts and the ship keeps firing.
 			Galaga.Press(game.gameplayLayer, true);
 			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
 			Galaga.FramesUntil(() => ui.score.text != "0", 300);
+			// 10 points of the top reward's 50: the fill takes a fifth of the bar, the empty part the rest.
+			Assert.Equal(0.2f, ui.scoreBar.fill.GetScreenRect().height / ui.scoreBar.Rect2D.GetScreenRect().height, 3);
+			Assert.Equal(0.8f, ui.scoreBar.emptyarea.GetScreenRect().height / ui.scoreBar.Rect2D.GetScreenRect().height, 3);
 			Galaga.FramesUntil(() => ui.playerHP.itemList.Count < 2, 300);
 			Galaga.FramesUntil(() => ui.powerup.gameObject.activeSelf, 300);
 			Galaga.Press(game.gameplayLayer, false);
@@ -241,16 +243,15 @@ public class GalagaTests
 	{
 		using (new ParkWorld())
 		{
-			GameSetup.data.galaga.firstPowerUpAfter = 0.5f;
 			GameSetup.data.galaga.powerUpDuration = 1f;
 			MinigameGalagaManager game = Galaga.Launch();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
-			Galaga.Touch(game);
-			Galaga.FramesUntil(() => game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>() != null && game.playerShip != null, 60);
+			Galaga.Press(game.gameplayLayer, true);
+			// It comes during the round and drifts onto the ship.
+			Galaga.FramesUntil(() => game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>() != null, 60);
 			GalagaPowerUp powerUp = game.gameplayLayer.GetComponentInChildren<GalagaPowerUp>();
-			Galaga.Trigger(game.playerShip, powerUp);
+			Galaga.FramesUntil(() => ui.powerup.gameObject.activeSelf, 120);
 			Assert.True(powerUp == null);
-			Assert.True(ui.powerup.gameObject.activeSelf);
 			ParkWorld.Frames(20);
 			Assert.True(ui.powerup.gameObject.activeSelf);
 			ParkWorld.Frames(15);
