@@ -188,6 +188,7 @@ namespace Host
 
 		static void MessageBoxParts(global::MessageBox box)
 		{
+			Blocker(box.gameObject);
 			box.verticalLayout = Rect<Gfx2DRect>("Vertical", box.transform);
 			box.horizontalLayout = Rect<Gfx2DRect>("Horizontal", box.verticalLayout.transform);
 			box.contentHolder = Rect<Gfx2DRect>("Content", box.horizontalLayout.transform);
@@ -225,8 +226,17 @@ namespace Host
 			menu.gameObject.AddComponent<MenuCalls>();
 		}
 
+		/// <summary>The screen's full-size back takes every input that lands on it and hands none on, so nothing under the screen gets it.</summary>
+		static void Blocker(GameObject go)
+		{
+			var back = go.AddComponent<Gfx2DInputReceiver>();
+			back.pointerDown = back.pointerUp = back.pointerClick = back.longPress = true;
+			back.beginDrag = back.drag = back.endDrag = true;
+		}
+
 		static void WindowParts(Gfx2DWindow window)
 		{
+			Blocker(window.gameObject);
 			foreach (Gfx2DWindow.PanelData panel in new[] { window.mainPanel, window.secondaryPanel })
 			{
 				Transform holder = Rect<Gfx2DRect>(panel == window.mainPanel ? "MainPanel" : "SecondaryPanel", window.transform).transform;

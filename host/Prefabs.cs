@@ -245,6 +245,7 @@ namespace Host
 		{
 			GameObject go = Prefab("Window");
 			var rect = go.AddComponent<Gfx2DRect>();
+			rect.zOffset = -5f; // in front of the HUD (input goes to the smallest z first), behind the message box
 			var window = go.AddComponent<Gfx2DWindow>();
 			window.mainPanel.windowPanel = Sprite(Rect<Gfx2DRect>("Panel", go.transform).gameObject);
 			window.mainPanel.windowTitle = Text("Title", go.transform);

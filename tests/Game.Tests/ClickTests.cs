@@ -54,6 +54,34 @@ public class ClickTests
 	}
 
 	[Fact]
+	public void AnOpenWindowAndAMessageBoxTakeTheClicksThatLandOnThem()
+	{
+		using (new ParkWorld())
+		{
+			Hud.Press("Storage");
+			Ui.Clips();
+			BuildingInstance farm = BuildingManager.Instance.buildingList.First(b => b.buildingAsset.name == "farm");
+			Clicks.OnWorld(farm.GetCenterPosition());
+			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
+			bool pressed = false;
+			Hud.Main.GetComponentsInChildren<Gfx2DButton>().First(b => b.name == "HeroTasksButton").onClick.AddListener(() => pressed = true);
+			Hud.Press("HeroTasks");
+			Assert.False(pressed);
+
+			// The box over the window: a click on the window's close, off the box's buttons, leaves the window open.
+			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.RequiredProducts, null);
+			Gfx2DRect close = Ui.Button(Ui.Window.mainPanel.panelContentWithFrameRect, "Close").Rect2D;
+			Clicks.On(close);
+			Assert.True(WindowManager.Instance.HasWindowOpened());
+			Ui.Click(Ui.Shown, "No");
+			Assert.Null(Ui.Shown);
+			Clicks.On(close);
+			Ui.Clips();
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+		}
+	}
+
+	[Fact]
 	public void TheBuildMenuShowsEachBuildingsStateADraggedBuildingIsPlacedAndAcceptedANewBuildingsStarClearsOnceSeen()
 	{
 		using (new ParkWorld())
