@@ -47,6 +47,8 @@ namespace Host
 			controller.AddTransition("SubPanelOpen", "CloseAll", "Default");
 			controller.AddTransition("Default", "Hide", "Hidden");
 			controller.AddTransition("Hidden", "Restore", "Default");
+			controller.AddTransition(null, "HideAll", "Hidden");
+			controller.AddTransition("Hidden", "ShowAll", "Default");
 			hud.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
 			hud.gameObject.AddComponent<HudStates>().buildPanel = buildPanel;
 			Slide(buildPanel, false);
@@ -72,6 +74,8 @@ namespace Host
 			events.closeAllEvent.AddListener(() => animator.SetTrigger("CloseAll"));
 			events.hideEvent.AddListener(() => animator.SetTrigger("Hide"));
 			events.restoreEvent.AddListener(() => animator.SetTrigger("Restore"));
+			events.hideAllEvent.AddListener(() => animator.SetTrigger("HideAll"));
+			events.showAllEvent.AddListener(() => animator.SetTrigger("ShowAll"));
 		}
 	}
 }

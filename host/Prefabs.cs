@@ -34,6 +34,9 @@ namespace Host
 			buildings.roadCellType = new TerrainTypeEnum { Value = "road" };
 			buildings.waterCellType = new TerrainTypeEnum { Value = "water" };
 			buildings.buildingPlatePrefab = BuildingPlate();
+			// The camera's look-at point may reach every cell of the 8 x 8 map (4 units from centre to edge): a margin of
+			// orthographicSize * cameraTiles, 15 units with the default 3, would pin it to one point.
+			buildings.cameraTiles = 0f;
 			BuildingStates(buildings);
 			BuildingManager.BuildingStates states = buildings.buildingStates;
 			states.normalState.stateId.Value = "normal";

@@ -2,11 +2,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The player's clicks through the input manager reach the map: a building is selected, the camera dragged.</summary>
+/// <summary>The player's clicks through the input manager reach the map: a building is selected, the map dragged.</summary>
 public class ClickTests
 {
 	[Fact]
-	public void AClickSelectsABuildingAndOpensItsMenuAClickOnGroundUnselectsADragMovesTheCamera()
+	public void AClickSelectsABuildingAndOpensItsMenuAClickOnGroundUnselectsADragPansByItsLengthWithinTheMap()
 	{
 		using (new ParkWorld())
 		{
@@ -19,10 +19,23 @@ public class ClickTests
 			Clicks.OnWorld(LevelManager.Instance.townMap.LocalToWorld(new Vector2(0.5f, 1.5f)));
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 
-			Transform cam = MainGameObject.Instance.gameplayCamera.transform;
-			Vector3 before = cam.position;
+			// The ground follows the finger from the first of the drag's 8 steps, where the drag begins.
+			Vector3 before = Camera.main.WorldToScreenPoint(farm.GetCenterPosition());
 			Clicks.Drag(new Vector2(200f, 200f), new Vector2(400f, 300f));
-			Assert.NotEqual(before, cam.position);
+			Vector3 moved = Camera.main.WorldToScreenPoint(farm.GetCenterPosition()) - before;
+			Assert.Equal(175f, moved.x, 0.5f);
+			Assert.Equal(87.5f, moved.y, 0.5f);
+
+			// Dragged far down, the view stops with the map's far corner cell (7, 7) in its middle; a tap's focus brings the farm there.
+			Clicks.Drag(new Vector2(640f, 700f), new Vector2(640f, 20f));
+			Vector3 lookAt = BuildingManager.Instance.GetCameraTargetPoint();
+			Assert.Equal(3.5f, lookAt.x, 0.01f);
+			Assert.Equal(3.5f, lookAt.z, 0.01f);
+			Ui.Tap(farm);
+			Assert.Equal(farm, BuildingManager.Instance.m_selectedBuilding);
+			ParkWorld.Frames(30);
+			Vector2 screen = Camera.main.WorldToScreenPoint(farm.GetCenterPosition());
+			Assert.True(Vector2.Distance(new Vector2(Screen.width / 2, Screen.height / 2), screen) < 1f);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
@@ -90,8 +103,12 @@ public class ClickTests
 			Vector2 cell = Camera.main.WorldToScreenPoint(LevelManager.Instance.townMap.LocalToWorld(new Vector2(0.5f, 1.5f)));
 			Clicks.Drag(Hud.Item(Hud.Main.contentList, "fountain").Rect2D.GetScreenRect().center, cell);
 			Assert.Equal("fountain", BuildingManager.Instance.m_tempBuilding.buildingAsset.id);
+			// The build panel goes while the fountain is placed; the accept brings the HUD back.
+			Assert.IsType<MainHudState_Hidden>(Hud.Main.currentState);
+			Assert.True(Hud.Main.headerList.Rect2D.GetScreenRect().yMax <= 0f);
 			Clicks.On(BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().First(b => b.data.itemId.Value == "accept").Rect2D);
 			Assert.Null(BuildingManager.Instance.m_tempBuilding);
+			Assert.IsType<MainHudState_Default>(Hud.Main.currentState);
 			Assert.Contains(BuildingManager.Instance.buildingList, b => b.buildingAsset.id == "fountain");
 
 			Mesh mesh = fountain.titleText.GetUnityMesh;

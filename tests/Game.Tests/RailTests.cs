@@ -22,15 +22,6 @@ static class Rails
 		ParkWorld.Frames(2);
 	}
 
-	/// <summary>The same path given to the map's input directly, for an end that the camera on the tapped road leaves off the screen.</summary>
-	public static void DragOffScreen((int row, int column) from, (int row, int column) to)
-	{
-		var finger = new Gfx2DInputManager.InputChannel();
-		BuildingManager.Instance.OnReceiveInput(finger, Builder.CellPoint(from.row, from.column), Gfx2DInputTypeEnum.down);
-		BuildingManager.Instance.OnReceiveInput(finger, Builder.CellPoint(to.row, to.column), Gfx2DInputTypeEnum.drag);
-		BuildingManager.Instance.OnReceiveInput(finger, Builder.CellPoint(to.row, to.column), Gfx2DInputTypeEnum.up);
-	}
-
 	static Vector2 Screen((int row, int column) cell) { return Gfx2DInputManager.Instance.canvas.CanvasToScreen(Builder.CellPoint(cell.row, cell.column)); }
 
 	public static int Count(BuildingAsset asset) { return BuildingManager.Instance.buildingList.Count(b => b.buildingAsset == asset); }
@@ -175,9 +166,10 @@ public class RailTests
 	{
 		using (new ParkWorld())
 		{
+			// (7,7) is above the screen (y 779 of 720) at the start: the map is dragged down first.
+			Clicks.Drag(new Vector2(900f, 360f), new Vector2(900f, 200f));
 			Builder.Tap(5, 3);
-			// (7,7) is below the screen (y 779 of 720) once the camera is on the tapped road: no finger reaches it.
-			Rails.DragOffScreen((5, 3), (7, 7));
+			Rails.Drag((5, 3), (7, 7));
 			Assert.True(Builder.Press("accept"));
 			Assert.Equal(4 + 5, Rails.Count(GameSetup.data.road));
 			Assert.NotNull(Rails.At(5, 7));
