@@ -48,14 +48,14 @@ public class ClickTests
 			Hud.Press("Storage");
 			ParkWorld.Frames(30);
 			Assert.True(WindowManager.Instance.IsWindowOpened(Host.GameData.StorageWindowId));
-			WindowManager.Instance.window.CloseButtonHandler();
+			Ui.Click(Ui.Window.mainPanel.panelContentWithFrameRect, "Close");
 			ParkWorld.Frames(30);
 			Assert.False(WindowManager.Instance.HasWindowOpened());
 
 			Hud.Press("HeroTasks");
 			ParkWorld.Frames(30);
 			Assert.True(WindowManager.Instance.IsWindowOpened(Host.GameData.HeroTasksWindowId));
-			WindowManager.Instance.window.CloseButtonHandler();
+			Ui.Click(Ui.Window.mainPanel.panelContentWithFrameRect, "Close");
 			ParkWorld.Frames(30);
 
 			Assert.IsType<MainHudState_Default>(Hud.Main.currentState);

@@ -23,10 +23,11 @@ static class Galaga
 		ParkWorld.Frames(1);
 	}
 
-	/// <summary>A touch on the gameplay layer, as the input manager hands it to the layer's receiver.</summary>
+	/// <summary>A tap on the play area: the round starts and the ship fires (a finger lifted stops nothing).</summary>
 	public static void Touch(MinigameGalagaManager game)
 	{
-		game.gameplayLayer.GetComponent<MinigameGalagaInputReceiver>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Vector2.zero, Gfx2DInputTypeEnum.down);
+		Press(game.gameplayLayer, true);
+		Press(game.gameplayLayer, false);
 	}
 
 	/// <summary>The other is moved onto the one: the engine's 2D physics reports their overlap in the frame.</summary>

@@ -31,7 +31,7 @@ static class Progress
 	public static void CloseLevelUp()
 	{
 		ParkWorld.Frames(30);
-		Clicks.On(WindowManager.Instance.window.mainPanel.panelContentWithFrameRect.GetComponentsInChildren<Gfx2DButton>().First(b => b.name == "Close").GetComponent<Gfx2DRect>());
+		Ui.Click(Ui.Window.mainPanel.panelContentWithFrameRect, "Close");
 		ParkWorld.Frames(30);
 	}
 
@@ -272,19 +272,19 @@ public class ProgressTests
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
 			// The game's score and new-game buttons are pressed directly: a click did not reach them (not yet found why).
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
 			Assert.Empty(Progress.Completable());
 
 			// Another round: a bug shot (a star), then the ship lost.
-			Ui.Button(ui.newGameWindow, "NewGame").OnPressButton();
+			Ui.Click(ui.newGameWindow, "NewGame");
 			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 1);
 			Galaga.Flying(game)[0].Hit();
 			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
-			Ui.Button(ui.scoreWindow, "Collect").OnPressButton();
+			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
-			Ui.Button(ui.newGameWindow, "Close").OnPressButton();
+			Ui.Click(ui.newGameWindow, "Close");
 			ParkWorld.Frames(10);
 
 			QuestsWindowContent w = Progress.OpenQuests();
