@@ -121,7 +121,10 @@ namespace Host
 
 	public static partial class Prefabs
 	{
-		/// <summary>The storyboard's scenes, one text each, and its buttons: a tap anywhere moves on, skip ends, back goes back.</summary>
+		/// <summary>
+		/// The storyboard's scenes, one text each, and its buttons: a tap anywhere moves on; skip (ends) and back (goes back)
+		/// each have a corner of their own in front of it.
+		/// </summary>
 		public static void StoryboardScenes(global::Storyboard storyboard, params string[] texts)
 		{
 			for (int i = 0; i < texts.Length; i++)
@@ -134,8 +137,8 @@ namespace Host
 			}
 			Transform t = storyboard.transform;
 			Button("Tap", t, storyboard, "OnTap");
-			Button("Skip", t, storyboard, "OnSkip");
-			Button("Back", t, storyboard, "OnBack");
+			PlaceButton(Button("Skip", t, storyboard, "OnSkip"), 0.82f, 0.88f);
+			PlaceButton(Button("Back", t, storyboard, "OnBack"), 0.04f, 0.88f);
 		}
 	}
 }

@@ -440,7 +440,12 @@ public class ProgressTests
 				ParkWorld.Frames(120);
 				Assert.Equal(GameData.StoryboardMusic, AudioManager.Instance.currentMusicCategId);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
-				for (int i = 0; i < 3; i++) Ui.Click(story, "Tap");
+				// A tap moves on, back goes back, skip ends the story before its last scene.
+				Ui.Click(story, "Tap");
+				Ui.Click(story, "Back");
+				Assert.Equal(0, story.CurrentIdx);
+				Ui.Click(story, "Tap");
+				Ui.Click(story, "Skip");
 				Assert.False(story.gameObject.activeSelf);
 				ParkWorld.Frames(120);
 				Assert.Equal(GameData.MapMusic, AudioManager.Instance.currentMusicCategId);
