@@ -21,7 +21,7 @@ namespace Host
 			return c;
 		}
 
-		internal static MenuButtonData ButtonOf(string itemId) { return new MenuButtonData { sprite = data.blankSprite, itemId = new MenuItemIdEnum { Value = itemId } }; }
+		internal static MenuButtonData ButtonOf(string itemId) { return new MenuButtonData { sprite = data.blankSprite, itemId = new MenuItemIdEnum { Value = itemId }, tutorialId = new TutorialItemIdEnum() }; }
 
 		void MakeBuildingData()
 		{

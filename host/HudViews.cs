@@ -111,6 +111,7 @@ namespace Host
 		{
 			GameObject go = Prefab("BuildingItem");
 			go.AddComponent<Gfx2DRect>().aspectRatio = 1.5f;
+			go.AddComponent<TutorialItem>();
 			var item = go.AddComponent<BuildingWidgetBuildingItem>();
 			item.BuildingItemRequiresPopulation = ItemForm("RequiresPopulation", go.transform);
 			item.BuildingItemRewardsPopulation = ItemForm("RewardsPopulation", go.transform);

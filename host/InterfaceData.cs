@@ -218,6 +218,7 @@ namespace Host
 			GameObject go = Prefab("BuildingMenuButton");
 			go.AddComponent<Gfx2DRect>();
 			Sprite(go);
+			go.AddComponent<TutorialItem>();
 			menu.buttonPrefab = go.AddComponent<BuildingMenuButton>();
 			foreach (string itemId in MenuCalls.actions.Keys)
 				menu.menuItems.Add(new global::BuildingMenu.MenuItem { itemId = new MenuItemIdEnum { Value = itemId } });

@@ -14,7 +14,7 @@ namespace Host
 	public partial class GameData
 	{
 		public const string PlotTutorialId = "plot_1", LaterPlotTutorialId = "plot_2", StandTutorialId = "stand_1", PlaceStandEvent = "place_stand",
-			StandItemId = "stand_item";
+			StandItemId = "stand_item", StandBuildingItemId = "stand_building", AcceptItemId = "accept_button";
 		public const int StandCost = 10;
 
 		public BuildingAsset tutorialPlot, laterTutorialPlot, tutorialStand;
@@ -34,7 +34,7 @@ namespace Host
 			if (introTutorial == null) return;
 			AddValues(globalValues.tutorialBuildingEnumData, PlotTutorialId, LaterPlotTutorialId, StandTutorialId);
 			AddValues(globalValues.tutorialEventEnumData, PlaceStandEvent);
-			AddValues(globalValues.tutorialItemIdEnumData, StandItemId);
+			AddValues(globalValues.tutorialItemIdEnumData, StandItemId, StandBuildingItemId, AcceptItemId);
 			AddValues(globalValues.tutorialAssetIdEnumData, "stand");
 
 			tutorialPlot = Building("plot", 2, 2, TutorialBuilding("plot_tutorial", PlotTutorialId), Asset<BuildingComponentAsset_PlaceHolder>("plot_placeholder"));
@@ -50,12 +50,18 @@ namespace Host
 			// A tutorial building, as the rule reads the cells' tutorial objects on the expansion layer: accepted on the plot it
 			// takes the plot's cells there (the plot stays in the park under it), so a tap there finds the stand.
 			tutorialStand.buildingLayer = BuildingLayer.expansion;
+			// While a tutorial runs, only a building with a tutorial item id (its list item's) is dragged out of the build list.
+			tutorialStand.tutorialId.Value = StandBuildingItemId;
 			tutorialCategory = Category("tutorial", true, tutorialStand);
 			builderAsset.categoryList.Add(plotCategory);
 			builderAsset.categoryList.Add(tutorialCategory);
 
-			// The placement page: its load event hides it until the stand is dropped on the plot, then accepting it moves on.
-			introTutorial.pageList.Add(Page("Build the stand on the plot", TutorialAsset.InputType.acceptBuilding, PlaceStandEvent));
+			// The placement page: its load event hides it until the stand is dropped on the plot; shown again, it passes input to
+			// its item only, the accept button of the building being placed (the temporary state's first), whose press moves on.
+			TutorialAsset.TutorialPage placeStand = Page("Build the stand on the plot", TutorialAsset.InputType.acceptBuilding, PlaceStandEvent);
+			placeStand.itemId.Value = AcceptItemId;
+			mainAppAsset.managersPrefab.GetComponent<BuildingManager>().buildingStates.temporaryState.menuItems[0].tutorialId.Value = AcceptItemId;
+			introTutorial.pageList.Add(placeStand);
 			introTutorial.pageList.Add(Page("Well done", TutorialAsset.InputType.click, null));
 			var tutorial = mainAppAsset.managersPrefab.GetComponent<TutorialManager>();
 			tutorial.buildingPlacementPlaceHolderID = new TutorialBuildingIdEnum { Value = PlotTutorialId };

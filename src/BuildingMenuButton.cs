@@ -51,6 +51,15 @@ public class BuildingMenuButton : Gfx2DButtonFast
         data = buttonData;
         m_updateTextDelegate = updateTextDelegate;
 
+        // The button answers the tutorial under its data's tutorial id, as a tutorial page names it.
+        TutorialItem tutorialItem = GetComponent<TutorialItem>();
+        if (tutorialItem != null)
+        {
+            tutorialItem.Unregister();
+            tutorialItem.itemId = buttonData.tutorialId;
+            tutorialItem.RegisterItem(true);
+        }
+
         Enable(true);
         ChangeButtonIcon(buttonData.sprite, buttonData.spriteColor);
         ChangeButtonBackground(buttonData.background);

@@ -31,6 +31,15 @@ static class Builder
 		return Buildings.m_tempBuilding;
 	}
 
+	/// <summary>The screen point over the middle of map cell (row, column).</summary>
+	public static Vector2 ScreenPoint(int row, int column) { return Hud.Rect2D.canvas.CanvasToScreen(CellPoint(row, column)); }
+
+	/// <summary>
+	/// The player drags the building being placed from one cell to another, in small steps: it keeps its offset to where the
+	/// drag began (one step on), so the pressed cell lands on the other.
+	/// </summary>
+	public static void Move(int row, int column, int toRow, int toColumn) { Clicks.Drag(ScreenPoint(row, column), ScreenPoint(toRow, toColumn), 40); }
+
 	/// <summary>Drags the building being placed or moved so that its corner is on the cell.</summary>
 	public static void DragTo(int row, int column) { Buildings.DragBuildingP(null, CellPoint(row, column), false); }
 

@@ -121,6 +121,9 @@ static class Hud
 		return ((BuildingWidgetBuildingItem)Item(Main.contentList, building)).currentBuildingItem.currentState;
 	}
 
+	/// <summary>The building's item dragged out of the open build panel's list onto the screen point.</summary>
+	public static void DragOut(string building, Vector2 to) { Clicks.Drag(Item(Main.contentList, building).Rect2D.GetScreenRect().center, to); }
+
 	/// <summary>A click on the category's item in the open build panel.</summary>
 	public static void Category(string id) { Clicks.On(Item(Main.headerList, id).Rect2D); }
 }

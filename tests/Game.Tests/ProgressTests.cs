@@ -466,23 +466,24 @@ public class ProgressTests
 				Assert.Equal(3, Progress.Stage);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
 
-				// The last accept (the page shown) is pressed directly: the tutorial overlay hands a click only to its page's item, and the
-				// host's placement page names none.
-				// The stand dropped on grass or on a later step's plot cannot be accepted; dragged onto the step's plot, the
-				// page comes back and accepting builds it.
+				// The stand dragged out of the build list onto grass or moved onto a later step's plot cannot be accepted; moved
+				// onto the step's plot, the page comes back and its accept button builds it.
 				int coins = Builder.Coins;
-				BuildingInstance stand = Builder.Drop(D.tutorialStand, 0, 6);
+				Hud.Press("Build");
+				Hud.Category("tutorial");
+				Hud.DragOut("stand", Builder.ScreenPoint(0, 6));
+				BuildingInstance stand = Builder.Buildings.m_tempBuilding;
+				Assert.Same(D.tutorialStand, stand.buildingAsset);
 				Builder.Press("accept");
 				Assert.Same(stand, Builder.Buildings.m_tempBuilding);
-				Builder.DragTo(6, 0);
+				Builder.Move(0, 6, 6, 0);
 				Builder.Press("accept");
 				Assert.Same(stand, Builder.Buildings.m_tempBuilding);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
-				Builder.DragTo(6, 5);
+				Builder.Move(6, 0, 6, 5);
 				ParkWorld.Frames(2);
 				Assert.True(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
-				Ui.MenuButtons().First(b => b.data.itemId.Value == "accept").OnPressButton(); // directly, as said above
-				ParkWorld.Frames(2);
+				Builder.Press("accept");
 				Assert.Equal(coins - GameData.StandCost, Builder.Coins);
 				Assert.False(stand.IsBuilding());
 				Assert.Equal(4, Progress.Stage);
@@ -518,11 +519,13 @@ public class ProgressTests
 		{
 			using (new ParkWorld())
 			{
+				// Dropped directly: while the intro tutorial runs (from the start) only its tutorial items drag out of the build
+				// list, and the clicks past it are the test above.
 				BuildingInstance kitchen = Builder.Drop(D.kitchen, 0, 6);
 				ParkWorld.Frames(1);
 				Ui.Press("accept");
 				Assert.Same(kitchen, Builder.Buildings.m_tempBuilding);
-				Builder.DragTo(6, 1);
+				Builder.Move(0, 6, 6, 1);
 				Assert.True(Ui.Press("accept"));
 				Assert.True(Builder.Buildings.m_tempBuilding == null);
 				Assert.Same(kitchen, BuildingInstance.GetBuildingAtCoord(6, 1).GetComponent<BuildingInstance>());
