@@ -115,7 +115,7 @@ namespace Host
 			FitToScreen(go);
 			var hud = go.AddComponent<TakeawayHud>();
 			var orders = hud.orders = Rect<Gfx2DListCtrl>("Orders", go.transform);
-			orders.maskRect = Rect<Gfx2DRect>("Mask", orders.transform);
+			orders.maskRect = Mask(orders.transform);
 			orders.contentRect = Rect<Gfx2DRect>("Content", orders.maskRect.transform);
 			hud.listlayout = orders.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			var arrows = hud.listArrows = orders.gameObject.AddComponent<Gfx2DListCtrl_ScrollHelper>();

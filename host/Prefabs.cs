@@ -17,10 +17,20 @@ namespace Host
 			Gfx2DListItem template = item.AddComponent<Gfx2DListItem>();
 			if (list is Gfx2DListCtrlLite lite) { lite.templateItem = template; return list; }
 			var ctrl = list as Gfx2DListCtrl;
-			ctrl.maskRect = Rect<Gfx2DRect>("Mask", list.transform);
+			ctrl.maskRect = Mask(list.transform);
 			ctrl.contentRect = Rect<Gfx2DRect>("Content", ctrl.maskRect.transform);
 			ctrl.templateItem = template;
 			return list;
+		}
+
+		/// <summary>A list's mask: its rows draw only where its blank sprite (not shown itself) writes the mask's id.</summary>
+		internal static Gfx2DRect Mask(Transform list)
+		{
+			Gfx2DRect mask = Rect<Gfx2DRect>("Mask", list);
+			Sprite(mask.gameObject);
+			mask.isMask = true;
+			mask.maskId = 1;
+			return mask;
 		}
 
 		// Every manager the code reaches through X.Instance. GetComponents order is the phase order: GameplayManager

@@ -63,7 +63,7 @@ namespace Host
 			for (int i = 0; i < 3; i++) Area(WorkSlot(cooks.transform), i / 3f, 0f, 1f / 3f, 1f);
 
 			var products = hud.productsList = Area(Rect<ProductionProductWidget>("Products", go.transform), 0.05f, 0.3f, 0.2f, 0.3f);
-			products.maskRect = Rect<Gfx2DRect>("Mask", products.transform);
+			products.maskRect = Mask(products.transform);
 			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
 			GameObject item = Prefab("ProductionProduct");
 			item.AddComponent<Gfx2DRect>();
@@ -155,7 +155,7 @@ namespace Host
 		static WorkshopCustomList AnchoredList(string name, Transform parent, Gfx2DListItem template, int anchors)
 		{
 			var list = Rect<WorkshopCustomList>(name, parent);
-			list.maskRect = Rect<Gfx2DRect>("Mask", list.transform);
+			list.maskRect = Mask(list.transform);
 			list.contentRect = Rect<Gfx2DRect>("Content", list.maskRect.transform);
 			for (int i = 0; i < anchors; i++)
 			{
@@ -180,7 +180,7 @@ namespace Host
 			var hud = go.AddComponent<global::WorkshopHud>();
 			hud.title = Area(Text("Title", go.transform), 0.3f, 0.85f, 0.4f, 0.1f);
 			var orders = hud.orderList = Area(Rect<Gfx2DListCtrl>("Orders", go.transform), 0.05f, 0.2f, 0.6f, 0.6f);
-			orders.maskRect = Rect<Gfx2DRect>("Mask", orders.transform);
+			orders.maskRect = Mask(orders.transform);
 			orders.contentRect = Rect<Gfx2DRect>("Content", orders.maskRect.transform);
 			orders.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			orders.templateItem = WorkshopOrder();

@@ -42,7 +42,7 @@ namespace Host
 			hud.backButton = Area(Button("Back", t, hud, "OnBack"), 0.9f, 0.88f, 0.08f, 0.1f);
 
 			var fleet = hud.fleetWidget = Area(Rect<SuppliesFleetWidget>("Fleet", t), 0.05f, 0.15f, 0.15f, 0.7f);
-			fleet.maskRect = Rect<Gfx2DRect>("Mask", fleet.transform);
+			fleet.maskRect = Mask(fleet.transform);
 			fleet.contentRect = Rect<Gfx2DRect>("Content", fleet.maskRect.transform);
 			fleet.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
 			fleet.templateItem = FleetItem();
@@ -84,7 +84,7 @@ namespace Host
 			cargo.upgradeLockedLevel.format = "Level {0}";
 
 			var products = hud.productWidget = Area(Rect<SuppliesProductWidget>("Products", t), 0.25f, 0.7f, 0.5f, 0.2f);
-			products.maskRect = Rect<Gfx2DRect>("Mask", products.transform);
+			products.maskRect = Mask(products.transform);
 			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
 			products.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			GameObject item = Prefab("SuppliesProduct");

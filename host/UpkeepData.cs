@@ -112,7 +112,7 @@ namespace Host
 			var hud = go.AddComponent<global::ServiceHud>();
 			hud.titleText = Text("Title", go.transform);
 			var list = hud.requiredProductsList = Rect<Gfx2DListCtrl>("Required", go.transform);
-			list.maskRect = Rect<Gfx2DRect>("Mask", list.transform);
+			list.maskRect = Mask(list.transform);
 			list.contentRect = Rect<Gfx2DRect>("Content", list.maskRect.transform);
 			GameObject item = Prefab("RequiredItem");
 			item.AddComponent<Gfx2DRect>();

@@ -100,6 +100,27 @@ public class ClickTests
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
+
+	[Fact]
+	public void TheBuildPanelsRowsDrawOnlyInsideTheListsMaskAndAClickOutsideTheMaskSelectsNoRow()
+	{
+		using (new ParkWorld())
+		{
+			Hud.Press("Build");
+			Hud.Category("buildings");
+			Gfx2DListCtrl list = Hud.Main.contentList;
+			Gfx2DListItem farm = Hud.Item(list, "farm");
+			// The row's meshes test the mask's id: they draw only where the mask's sprite wrote it.
+			MeshRenderer[] meshes = farm.GetComponentsInChildren<MeshRenderer>();
+			Assert.NotEmpty(meshes);
+			Assert.All(meshes, m => Assert.EndsWith("_simple_" + list.maskRect.maskId, m.sharedMaterial.name));
+			// Just above the mask, in the row's column, a click selects no row; on the row it selects it.
+			Clicks.At(new Vector2(farm.Rect2D.GetScreenRect().center.x, list.maskRect.GetScreenRect().yMax + 5f));
+			Assert.Equal(-1, list.SelectedIndex);
+			Clicks.On(farm.Rect2D);
+			Assert.Equal(farm.ItemIndex, list.SelectedIndex);
+		}
+	}
 }
 
 /// <summary>The HUD as the player reaches it: its buttons, the build panel's categories and buildings.</summary>
