@@ -47,6 +47,8 @@ namespace Host
 			controller.AddTransition("SubPanelOpen", "CloseAll", "Default");
 			controller.AddTransition("Default", "Hide", "Hidden");
 			controller.AddTransition("Hidden", "Restore", "Default");
+			// From any state: a building dropped from the panel hides the HUD until it is accepted or rejected (Restore).
+			controller.AddTransition(null, "HideAll", "Hidden");
 			hud.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
 			hud.gameObject.AddComponent<HudStates>().buildPanel = buildPanel;
 			Slide(buildPanel, false);
@@ -72,6 +74,7 @@ namespace Host
 			events.closeAllEvent.AddListener(() => animator.SetTrigger("CloseAll"));
 			events.hideEvent.AddListener(() => animator.SetTrigger("Hide"));
 			events.restoreEvent.AddListener(() => animator.SetTrigger("Restore"));
+			events.hideAllEvent.AddListener(() => animator.SetTrigger("HideAll"));
 		}
 	}
 }

@@ -338,24 +338,33 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void TheTokenMachineProducesOnceItsStartUpClipHasRunAndAClickCollectsTheTokenKeptAfterARestart()
+	public void TheTokenMachineBoughtFromTheBuildPanelProducesOnceItsStartUpClipHasRunAndAClickCollectsItsTokenKeptAfterARestart()
 	{
 		using (var world = new ParkWorld())
 		{
-			var machine = Builder.Drop(GameSetup.data.tokenMachine, 5, 4).GetComponent<BuildingComponent_ProdSimple>();
+			Hud.Press("Build");
+			Hud.Category("buildings");
+			Clicks.Drag(Hud.Item(Hud.Main.contentList, "tokenmachine").Rect2D.GetScreenRect().center, Builder.Hud.Rect2D.canvas.CanvasToScreen(Builder.CellPoint(5, 4)));
+			var machine = Builder.Buildings.m_tempBuilding.GetComponent<BuildingComponent_ProdSimple>();
 			Assert.False(machine.canProduce);
 			Assert.True(Builder.Press("accept"));
 			Assert.True(ParkWorld.RunUntil(() => machine.canProduce, 60), "the start-up clip has not run");
-			Clicks.OnWorld(machine.buildingInstance.GetCenterPosition());
+			Ui.Tap(machine.buildingInstance);
 			Assert.Equal(0, ParkWorld.Amount("tokens"));
 
-			// A minute passes while the game is closed.
+			// A minute passes (production runs on the real clock): the token's icon shows and a click collects it.
+			machine.startTime -= 60;
+			Assert.True(ParkWorld.RunUntil(() => machine.buildingInstance.model.IsIconVisible(), 60), "no token was made");
+			Ui.Tap(machine.buildingInstance);
+			Assert.Equal(1, ParkWorld.Amount("tokens"));
+
+			// A machine saved a minute before the game was closed has its token when it is open again.
 			machine = Prod.Reopen(world, "tokenmachine", "prodsimple", Prod.Ago(61) + ",0,0").GetComponent<BuildingComponent_ProdSimple>();
 			Assert.True(ParkWorld.RunUntil(() => machine.canProduce, 60), "the start-up clip has not run");
-			Clicks.OnWorld(machine.buildingInstance.GetCenterPosition());
-			Assert.Equal(1, ParkWorld.Amount("tokens"));
+			Ui.Tap(machine.buildingInstance);
+			Assert.Equal(2, ParkWorld.Amount("tokens"));
 			world.Restart();
-			Assert.Equal(1, ParkWorld.Amount("tokens"));
+			Assert.Equal(2, ParkWorld.Amount("tokens"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
