@@ -70,7 +70,7 @@ namespace Host
 			birds.minMaxSpawnTime = new Vector2(10f, 20f);
 			go.AddComponent<SupplyManager>().supplyManagerAsset = d.supplyManagerAsset;
 			go.AddComponent<AnimalsManager>().FaunaContainer = Obj("Fauna", go.transform);
-			go.AddComponent<LocalNotificationManager>();
+			Reminders(go.AddComponent<LocalNotificationManager>().notificationTexts);
 			go.AddComponent<NotificationManager>().notificationSettings = GameSetup.Asset<NotificationSettings>("NotificationSettings");
 			go.AddComponent<SocialManager>();
 			Prefabs.Hud3D(go);
@@ -84,6 +84,24 @@ namespace Host
 			gameplay.mapId = new MapIdEnum { Value = MapId };
 			ProgressManagers(d, go);
 			return go;
+		}
+
+		/// <summary>
+		/// The phone reminders' texts, one for each kind the game schedules ({0}: the building's name; for production the
+		/// products' count, or the one product's name).
+		/// </summary>
+		static void Reminders(List<LocalNotificationManager.NotificationTexts> texts)
+		{
+			texts.Add(Reminder(LocalNotificationManager.NotificationType.Building, "Construction finished", "Your {0} is built."));
+			texts.Add(Reminder(LocalNotificationManager.NotificationType.Repair, "Drones done", "The drones have finished their work on your {0}."));
+			texts.Add(Reminder(LocalNotificationManager.NotificationType.Production, "Production finished", "{0} products are ready.", "Your {0} is ready."));
+			texts.Add(Reminder(LocalNotificationManager.NotificationType.TokenReady, "Token ready", "The token machine has made a token."));
+			texts.Add(Reminder(LocalNotificationManager.NotificationType.Workshop, "Workshop order done", "A workshop order is ready to collect."));
+		}
+
+		static LocalNotificationManager.NotificationTexts Reminder(LocalNotificationManager.NotificationType type, string title, string message, string secondaryMessage = "None")
+		{
+			return new LocalNotificationManager.NotificationTexts { type = type, title = title, message = message, secondaryMessage = secondaryMessage };
 		}
 
 		/// <summary>The plate floating above a building: its icon group, hidden until there is something to collect.</summary>

@@ -6,18 +6,24 @@ using Xunit;
 public class NotificationTests
 {
 	[Fact]
-	public void GoingToTheBackgroundHandsTheRemindersToThePhoneAndComingBackCancelsThem()
+	public void GoingToTheBackgroundHandsTheRemindersWithTheirTextsToThePhoneAndComingBackCancelsThem()
 	{
 		using (new ParkWorld())
 		{
 			AndroidJavaObject.calls.Clear();
-			LocalNotificationManager.Instance.ScheduleSimpleNotification(600, "0", LocalNotificationManager.NotificationType.TokenReady);
+			// A farm for the drones to build and a token machine: each schedules its reminder.
+			Builder.Drop(GameSetup.data.farm, 5, 1);
+			Assert.True(Builder.Press("accept"));
+			Builder.Drop(GameSetup.data.tokenMachine, 5, 4);
+			Assert.True(Builder.Press("accept"));
 			Assert.Empty(AndroidJavaObject.calls);
 
 			FrameDriver.SendApplicationPause(true);
-			AndroidJavaObject.Call set = Assert.Single(AndroidJavaObject.calls, c => c.methodName == "SetNotification");
+			var sent = AndroidJavaObject.calls.Where(c => c.methodName == "SetNotification").ToList();
+			Assert.Equal(new[] { "Construction finished: Your farm is built.", "Token ready: The token machine has made a token." }, sent.Select(c => c.args[2] + ": " + c.args[3]));
+			AndroidJavaObject.Call set = sent[1];
 			long delay = (long)set.args[1];
-			Assert.InRange(delay, 598000, 600000);
+			Assert.InRange(delay, 58000, 60000);
 
 			AndroidJavaObject.calls.Clear();
 			FrameDriver.SendApplicationPause(false);
