@@ -47,6 +47,7 @@ namespace Host
 			controller.AddTransition("SubPanelOpen", "CloseAll", "Default");
 			controller.AddTransition("Default", "Hide", "Hidden");
 			controller.AddTransition("Hidden", "Restore", "Default");
+			// From any state: a building dropped from the panel hides the HUD until it is accepted or rejected (Restore).
 			controller.AddTransition(null, "HideAll", "Hidden");
 			controller.AddTransition("Hidden", "ShowAll", "Default");
 			hud.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
