@@ -181,7 +181,6 @@ namespace Host
 			farm = Building("farm", 2, 2, Asset<BuildingComponentAsset_Build>("farm_build"), prod,
 				Link("farm_link", BuildingComponentAsset_Link.LinkTypeEnum.endPoint));
 			farm.requiresRoad = true;
-			fruit.buildingForProduction = farm;
 			guest = Prefabs.Guest(this);
 
 			builderAsset = Asset<BuilderAsset>("BuilderAsset");

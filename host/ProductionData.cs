@@ -76,8 +76,10 @@ namespace Host
 			order.requiredProducts.Add(new BuildingComponent_Workshop.RequiredProductData { product = bread, amount = 2 });
 			order.rewardedProducts.AddRange(new[] { pie, coins });
 			shop.customOrders.Add(order);
-			// Later orders ask for a product a kitchen makes: 2 pies, done in one to two minutes, for a bread.
+			// Later orders ask for one product the park makes, 5 fruit or, with a kitchen, 2 pies, done in one to two minutes, for
+			// a bread. Fruit names no building: a start product, as ProductAsset.HasBuilding reads it (it counts only kitchens).
 			shop.requirementsPerLevel.Add(new BuildingComponent_Workshop.ProductsRequirementsData { minProducts = 1, maxProducts = 2, minDuration = 60, maxDuration = 120 });
+			shop.productsAvailable.Add(new BuildingComponent_Workshop.ProductData { product = fruit, amountPerLevel = { 5 } });
 			shop.productsAvailable.Add(new BuildingComponent_Workshop.ProductData { product = pie, amountPerLevel = { 2 } });
 			shop.rewards.Add(new BuildingComponent_Workshop.RewardProduct { product = bread, dropChance = 1f });
 			workshop = Building("workshop", 1, 1, InstantBuild("workshop", 10, coins), shop);

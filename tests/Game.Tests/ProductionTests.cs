@@ -188,8 +188,7 @@ public class ProductionTests
 	{
 		using (var world = new ParkWorld())
 		{
-			Prod.Place(D.kitchen, 5, 5); // later orders ask for what a kitchen makes
-			Prod.Place(D.workshop, 5, 4);
+			Prod.Place(D.workshop, 5, 4); // no kitchen: the next order asks for what the starter park makes
 			ParkWorld.Frames(30);
 			var hud = Prod.OpenHud<WorkshopHud>(Prod.Building("workshop"));
 			var workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
@@ -217,12 +216,12 @@ public class ProductionTests
 			Clicks.On(card.rewardProductsList.itemList[1].Rect2D);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status); // the next order
-			Assert.Equal(D.pie, workshop.orders[0].productsRequired[0].product);
+			Assert.Equal(D.fruit, workshop.orders[0].productsRequired[0].product);
 
 			world.Restart();
 			workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
 			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status);
-			Assert.Equal(2, workshop.orders[0].productsRequired[0].amount);
+			Assert.Equal(5, workshop.orders[0].productsRequired[0].amount);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
