@@ -20,7 +20,7 @@ namespace Host
 		}
 
 		/// <summary>Runs after MakeProgressData: two orders at a time, each for 2 to 4 honey; a honey earns 2 coins; a discarded
-		/// order comes back after an hour, or at once for 3 gems.</summary>
+		/// order comes back after an hour, or at once for 3 gems on the notice board, for a gem a minute left on the takeaway.</summary>
 		void MakeOrderData()
 		{
 			honey = Product("honey");
@@ -54,6 +54,15 @@ namespace Host
 			AddComponent<BuildingComponentAsset_Move>(takeaway, "move");
 			takeaway.hud = Prefabs.Takeaway();
 			buildingCategory.buildingList.Add(takeaway);
+
+			// A card's visitor is a guest's body: his clips as he shows up, and as he takes his order or is sent off and leaves.
+			RuntimeAnimatorController body = guest.animator.runtimeAnimatorController;
+			foreach (string clip in new[] { "Show", "Collect", "Dismiss", "Hide" })
+			{
+				body.AddState(clip, Clips.Length);
+				body.AddTransition(null, clip, clip);
+				body.AddTransition(clip, null, "Idle");
+			}
 		}
 	}
 
@@ -101,6 +110,31 @@ namespace Host
 			}
 		}
 
+		/// <summary>
+		/// The card's inspector entries for its visitor's clips, which the AnimationCoordinator it gives the visitor calls as each
+		/// clip ends: the show clip's end shows the order, the collect clip's end asks for the next order and sends the visitor
+		/// off, the dismiss clip's end sends him off, and the hide clip's end hides him.
+		/// </summary>
+		public class VisitorCalls : MonoBehaviour
+		{
+			void Awake()
+			{
+				var card = GetComponent<TakeAwayOrderListItem>();
+				card.visitorStateDatas = new List<AnimationCoordinator.StateData>
+				{
+					AtEnd("Show", card.SetVisitorIdle), AtEnd("Collect", card.SetVisitorCollect, card.SetVisitorToHide),
+					AtEnd("Dismiss", card.SetVisitorToHide), AtEnd("Hide", card.HideVisitor),
+				};
+			}
+
+			static AnimationCoordinator.StateData AtEnd(string clip, params UnityEngine.Events.UnityAction[] calls)
+			{
+				var state = new AnimationCoordinator.StateData { data = clip, exitStateEvent = new UnityEngine.Events.UnityEvent() };
+				foreach (UnityEngine.Events.UnityAction call in calls) state.exitStateEvent.AddListener(call);
+				return state;
+			}
+		}
+
 		/// <summary>The 3D models shown in huds (the takeaway's visitors) and the camera that draws them.</summary>
 		public static void Hud3D(GameObject managers)
 		{
@@ -114,14 +148,17 @@ namespace Host
 			go.AddComponent<Gfx2DRect>();
 			FitToScreen(go);
 			var hud = go.AddComponent<TakeawayHud>();
-			var orders = hud.orders = Rect<Gfx2DListCtrl>("Orders", go.transform);
+			var orders = hud.orders = Area(Rect<Gfx2DListCtrl>("Orders", go.transform), 0.15f, 0.15f, 0.7f, 0.7f);
 			orders.maskRect = Rect<Gfx2DRect>("Mask", orders.transform);
 			orders.contentRect = Rect<Gfx2DRect>("Content", orders.maskRect.transform);
 			hud.listlayout = orders.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			var arrows = hud.listArrows = orders.gameObject.AddComponent<Gfx2DListCtrl_ScrollHelper>();
 			arrows.scrollCurve = arrows.adjustCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-			arrows.leftArrowButton = Button("Left", go.transform, arrows, "ScrollUp");
-			arrows.rightArrowButton = Button("Right", go.transform, arrows, "ScrollDown");
+			// The arrows and the close button stand clear of the park's HUD buttons, which stay at the screen's sides.
+			arrows.leftArrowButton = Area(Button("Left", go.transform, arrows, "ScrollUp"), 0.075f, 0.15f, 0.05f, 0.1f);
+			arrows.rightArrowButton = Area(Button("Right", go.transform, arrows, "ScrollDown"), 0.875f, 0.15f, 0.05f, 0.1f);
+			Area(Button("Close", go.transform, hud, "Back"), 0.8f, 0.88f, 0.08f, 0.1f);
+			go.AddComponent<HudCloseClip>();
 			orders.templateItem = OrderCard();
 			return hud;
 		}
@@ -144,18 +181,19 @@ namespace Host
 			card.onOpenBubbles = new List<Gfx2DRect> { Rect<Gfx2DRect>("Bubble", t) };
 			card.visitorIdles = 2;
 			card.visitorIdleRandomID = "idle";
-			card.visitorStateDatas = new List<AnimationCoordinator.StateData>();
 			card.statePresets = new List<TakeAwayOrderListItem.OrderStatusData>();
 			foreach (TakeAwayOrderListItem.TakeAwayOrderState state in System.Enum.GetValues(typeof(TakeAwayOrderListItem.TakeAwayOrderState)))
 				card.statePresets.Add(new TakeAwayOrderListItem.OrderStatusData { state = state, containers = new List<Gfx2DRect> { Rect<Gfx2DRect>(state.ToString(), t) } });
 			card.visitorStates = new List<TakeAwayOrderListItem.VisitorState>();
 			foreach (TakeAwayOrderListItem.VisitorAnimState state in System.Enum.GetValues(typeof(TakeAwayOrderListItem.VisitorAnimState)))
 				card.visitorStates.Add(new TakeAwayOrderListItem.VisitorState { state = state, animTrigger = state.ToString() });
-			Transform request = card.statePresets.Find(p => p.state == TakeAwayOrderListItem.TakeAwayOrderState.Fullfilled).containers[0].transform;
-			GameButton("Deliver", request, card, "OnCollect");
+			// Deliver stands while the order is asked (the missing goods are bought) and once it is ready.
+			foreach (TakeAwayOrderListItem.OrderStatusData asked in card.statePresets.FindAll(p => p.state == TakeAwayOrderListItem.TakeAwayOrderState.RequestProducts || p.state == TakeAwayOrderListItem.TakeAwayOrderState.Fullfilled))
+				Area(GameButton("Deliver", asked.containers[0].transform, card, "OnCollect"), 0.55f, 0.05f, 0.4f, 0.15f);
 			Transform dismissed = card.statePresets.Find(p => p.state == TakeAwayOrderListItem.TakeAwayOrderState.Dismised).containers[0].transform;
-			GameButton("SpeedUp", dismissed, card, "SpeedUpDiscard");
-			GameButton("Discard", t, card, "DiscardOrder");
+			Area(GameButton("SpeedUp", dismissed, card, "SpeedUpDiscard"), 0.55f, 0.05f, 0.4f, 0.15f);
+			Area(GameButton("Discard", t, card, "DiscardOrder"), 0.05f, 0.05f, 0.4f, 0.15f);
+			go.AddComponent<VisitorCalls>();
 			return card;
 		}
 	}

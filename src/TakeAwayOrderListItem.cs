@@ -147,7 +147,8 @@ public class TakeAwayOrderListItem : Gfx2DListItem
 
 	public void SpeedUpDiscard()
 	{
-		if (StorageManager.Instance.CanAfford(takeAwayItemData.orderData.speedUpProduct, takeAwayItemData.orderData.speedUpAmount))
+		ProductAmount cost = GetSpeedUpCost();
+		if (StorageManager.Instance.CanAfford(cost))
 		{
 			MessageBox.MessageBoxData msgBoxData = new MessageBox.MessageBoxData();
 
@@ -160,7 +161,7 @@ public class TakeAwayOrderListItem : Gfx2DListItem
 		}
 		else
 		{
-			MessageBox.MessageBoxData msgBoxData = new MessageBox.MessageBoxData(new ProductAmount(takeAwayItemData.orderData.speedUpProduct, takeAwayItemData.orderData.speedUpAmount), false);
+			MessageBox.MessageBoxData msgBoxData = new MessageBox.MessageBoxData(cost, false);
 			WindowManager.Instance.messageBox.
 				ShowMessageByAction(MessageBox.MessageActionType.InsufficientResources, msgBoxData, null, null);
 		}
@@ -205,7 +206,7 @@ public class TakeAwayOrderListItem : Gfx2DListItem
 
 	void OnSpeedUp()
 	{
-		StorageManager.Instance.ConsumeProduct(takeAwayItemData.orderData.speedUpProduct, takeAwayItemData.orderData.speedUpAmount);
+		StorageManager.Instance.DeductCost(GetSpeedUpCost());
 
 		// Zeroing the discard time makes RemainingTime negative, so any later countdown check
 		// treats the order as expired.

@@ -214,7 +214,7 @@ public class OrderTests
 	}
 
 	[Fact]
-	public void TakeawayShowsACardPerOrderAndDeliveringACardTakesTheGoodsAndPaysTheReward()
+	public void TakeawayCardsDeliverWithTheGoodsOrForTheGemsPriceTakeTheNextOrderOnceTheVisitorLeavesAndTheScreenCloses()
 	{
 		Orders.InPark(world =>
 		{
@@ -226,20 +226,50 @@ public class OrderTests
 			Assert.True(MainGameObject.Instance.hudObject.takeawayButtonStar.gameObject.activeSelf);
 
 			TakeAwayOrderListItem[] cards = Orders.OpenCards(takeaway);
+			var hud = (TakeawayHud)BuildingManager.Instance.currentHud;
 			Assert.Equal(QuestManager.Instance.SideQuests.Select(q => q.questId).OrderBy(x => x), cards.Select(c => c.takeAwayItemData.orderData.questId).OrderBy(x => x));
 			var order = cards[0].takeAwayItemData.orderData;
-			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins");
+			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins"), gems = ParkWorld.Amount("gems");
 
 			Ui.Click(cards[0], "Deliver");
 			Assert.Equal(4 - asked, ParkWorld.Amount("honey"));
 			Assert.Equal(coins + 2 * asked, ParkWorld.Amount("coins"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());
+
+			// The visitor takes his order and leaves; the card then shows the next order, asked without the goods.
+			StorageManager.Instance.ConsumeProduct(D.honey, 4 - asked);
+			Assert.True(ParkWorld.RunUntil(() => cards[0].takeAwayItemData.orderData != order && Ui.Button(cards[0], "Deliver").gameObject.activeInHierarchy, 100));
+			var next = cards[0].takeAwayItemData.orderData;
+			Assert.Contains(next.questId, Orders.Ids());
+			ProductAmount price = StorageManager.Instance.GetAlternateCost(next.requiredProducts);
+			coins = ParkWorld.Amount("coins");
+
+			// A click on the card's goods does nothing; Deliver without the goods asks for their price in gems, and the order is
+			// kept until it is paid.
+			Clicks.On(cards[0].requiredProductsList.Rect2D);
+			Ui.Click(cards[0], "Deliver");
+			Assert.False(next.bDiscarded);
+			Assert.Contains(next.questId, Orders.Ids());
+			Ui.Click(Ui.Shown, "Yes");
+			ParkWorld.Frames(2);
+			Assert.DoesNotContain(next.questId, Orders.Ids());
+			Assert.Equal(gems - price.amount, ParkWorld.Amount("gems"));
+			Assert.Equal(coins + next.rewardProducts[0].amount, ParkWorld.Amount("coins"));
+
+			// The screen closes with its button, and with a click on the park beside the cards.
+			Ui.Click(hud, "Close");
+			Assert.Null(BuildingManager.Instance.currentHud);
+			Assert.False(hud.gameObject.activeSelf);
+			Orders.OpenCards(takeaway);
+			Clicks.At(new Vector2(5, 5));
+			Assert.Null(BuildingManager.Instance.currentHud);
+			Assert.False(hud.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		});
 	}
 
 	[Fact]
-	public void TakeawayCardDiscardedIsReplacedByANewOrderOnceItsSpeedUpIsPaidInGemsAndRefusedWithoutThem()
+	public void TakeawayCardDiscardedCostsItsTimeLeftInGemsToSpeedUpIsRefusedWithoutThemAndTakesANewOrderOncePaid()
 	{
 		Orders.InPark(world =>
 		{
@@ -250,29 +280,28 @@ public class OrderTests
 			Assert.Equal(1, QuestManager.Instance.GetActiveSideQuestCount());
 			Assert.Same(order, card.takeAwayItemData.orderData);
 
-			// Without the gems the speed-up is refused.
+			// The card shows the hour's speed-up, a gem a minute; without the gems it is refused.
+			ParkWorld.Frames(2);
+			Assert.Equal("60", card.speedUpCost.costValue.text);
 			int gems = ParkWorld.Amount("gems");
-			StorageManager.Instance.ConsumeProduct(D.gems, gems - 2);
 			Ui.Click(card, "SpeedUp");
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
 			Ui.Click(Ui.Shown, "Ok");
-			Assert.Equal(2, ParkWorld.Amount("gems"));
+			Assert.Equal(gems, ParkWorld.Amount("gems"));
 			Assert.True(order.bDiscarded);
 
-			StorageManager.Instance.StoreProduct(D.gems, gems - 2);
+			StorageManager.Instance.StoreProduct(D.gems, 60 - gems);
 			Ui.Click(card, "SpeedUp");
 			Assert.Contains(order.questId, Orders.Ids());
 			Ui.Click(Ui.Shown, "Yes");
 			ParkWorld.Frames(2);
-			Assert.Equal(gems - 3, ParkWorld.Amount("gems"));
+			Assert.Equal(0, ParkWorld.Amount("gems"));
 			Assert.DoesNotContain(order.questId, Orders.Ids());
 			Assert.Equal(2, QuestManager.Instance.GetActiveSideQuestCount());
 
-			// The visitor's leaving clip ends (its animation event hides it): the card takes the new order.
-			card.HideVisitor();
-			ParkWorld.Frames(2);
+			// The visitor left when his order was discarded: the card takes the new order.
+			Assert.True(ParkWorld.RunUntil(() => card.takeAwayItemData.orderData != order, 100));
 			var next = card.takeAwayItemData.orderData;
-			Assert.NotSame(order, next);
 			Assert.Contains(next.questId, Orders.Ids());
 			Assert.False(next.bDiscarded);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
