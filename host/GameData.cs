@@ -34,9 +34,9 @@ namespace Host
 			var d = new GameData();
 			data = d; // the prefab builders read the font and materials through GameSetup.data
 			d.MakeGlobalValues();
-			d.spriteMaterial = new Material(new Shader("Gfx2D/Sprite"));
-			d.textMaterial = new Material(new Shader("Gfx2D/Text"));
-			d.terrainMaterial = new Material(new Shader("Terrain"));
+			d.spriteMaterial = new Material(new Shader("Gfx2D/Sprite")) { name = "Sprite" };
+			d.textMaterial = new Material(new Shader("Gfx2D/Text")) { name = "Text" };
+			d.terrainMaterial = new Material(new Shader("Terrain")) { name = "Terrain" };
 			d.font = BlankFont();
 			d.blankSprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 			d.MakeLocalizedTexts();
