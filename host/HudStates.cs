@@ -8,15 +8,17 @@ namespace Host
 	{
 		/// <summary>
 		/// A state's clip: the build panel slid up onto the screen while the state is on, below it otherwise (it stays
-		/// active, so its lists are set up with the HUD).
+		/// active, so its lists are set up with the HUD); the hidden state slides the whole HUD off, buttons and all.
 		/// </summary>
 		public class PanelClip : StateMachineBehaviour
 		{
 			public bool panelShown;
+			public bool hudShown;
 
 			public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 			{
 				Slide(animator.GetComponent<HudStates>().buildPanel, panelShown);
+				Slide(animator.gameObject, hudShown);
 			}
 		}
 
@@ -61,6 +63,7 @@ namespace Host
 			behaviour.mainHudState.Value = state.Name;
 			var clip = ScriptableObject.CreateInstance<PanelClip>();
 			clip.panelShown = panelShown;
+			clip.hudShown = state != typeof(MainHudState_Hidden);
 			controller.AddState(name, 0f, behaviour, clip);
 		}
 

@@ -67,7 +67,7 @@ public class ClickTests
 	}
 
 	[Fact]
-	public void AnOpenWindowAndAMessageBoxTakeTheClicksThatLandOnThem()
+	public void AnOpenWindowAMessageBoxAndABuildingsScreenTakeTheClicksThatLandOnThem()
 	{
 		using (new ParkWorld())
 		{
@@ -91,6 +91,13 @@ public class ClickTests
 			Clicks.On(close);
 			Ui.Clips();
 			Assert.False(WindowManager.Instance.HasWindowOpened());
+
+			// A building's screen: the HUD slides off with its buttons, so a click where HeroTasks stood misses it.
+			Vector2 heroTasks = Hud.Main.GetComponentsInChildren<Gfx2DButton>().First(b => b.name == "HeroTasksButton").Rect2D.GetScreenRect().center;
+			Ui.Tap(ParkWorld.Place(Host.GameSetup.data.depot, -1, 2));
+			Assert.IsType<SuppliesHud>(BuildingManager.Instance.currentHud);
+			Clicks.At(heroTasks);
+			Assert.False(pressed);
 		}
 	}
 
