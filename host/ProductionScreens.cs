@@ -57,6 +57,7 @@ namespace Host
 			FitToScreen(go);
 			var hud = go.AddComponent<global::ProductionHud>();
 			PersistentCalls.Add(go, hud, "openEvent", hud, "ForceRefresh");
+			PersistentCalls.Add(go, hud, "closeEvent", hud, "OnFinishCloseTransition"); // the close clip's end event
 
 			var cooks = hud.cooksList = Area(Rect<ProductionCookWidget>("Cooks", go.transform), 0.35f, 0.3f, 0.6f, 0.3f);
 			cooks.pointerDown = cooks.drag = true; // a tap buys, speeds up or collects a slot; a swipe collects
@@ -178,6 +179,7 @@ namespace Host
 			go.AddComponent<Gfx2DRect>();
 			FitToScreen(go);
 			var hud = go.AddComponent<global::WorkshopHud>();
+			go.AddComponent<HudCloseClip>();
 			hud.title = Area(Text("Title", go.transform), 0.3f, 0.85f, 0.4f, 0.1f);
 			var orders = hud.orderList = Area(Rect<Gfx2DListCtrl>("Orders", go.transform), 0.05f, 0.2f, 0.6f, 0.6f);
 			orders.maskRect = Mask(orders.transform);

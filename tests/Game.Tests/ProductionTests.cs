@@ -175,6 +175,8 @@ public class ProductionTests
 			Prod.Answer("Yes");
 			Assert.Equal(3, kitchen.cookSlots);
 			Assert.Equal(100 - 10 + 3 - 20, ParkWorld.Amount("coins"));
+			Clicks.At(new Vector2(5, 5)); // a click on the park closes the HUD, which no longer takes the clicks on its place
+			Assert.False(hud.gameObject.activeSelf);
 			world.Restart();
 			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
 			Assert.Equal(3, kitchen.cookSlots);
@@ -217,6 +219,8 @@ public class ProductionTests
 			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status); // the next order
 			Assert.Equal(D.fruit, workshop.orders[0].productsRequired[0].product);
+			Clicks.At(new Vector2(5, 5));
+			Assert.False(hud.gameObject.activeSelf);
 
 			world.Restart();
 			workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
