@@ -180,6 +180,7 @@ namespace Host
 			content.titleText = Text("Title", go.transform);
 			content.messageText = Text("Message", go.transform);
 			content.buttonText = Text("ButtonText", go.transform);
+			content.buttonProductAmount = Text("Price", go.transform); // a speed-up's or missing goods' price, on the answer
 			// The answers side by side along the bottom.
 			for (int i = 0; i < answers.Length; i++)
 				content.buttonList.Add(Area(GameButton(answers[i], go.transform, content, "On" + answers[i]), (float)i / answers.Length, 0f, 1f / answers.Length, 0.2f));

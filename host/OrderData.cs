@@ -174,10 +174,6 @@ namespace Host
 			card.visitorPivot = Rect<Gfx2DRect>("Visitor", t);
 			card.requiredProductsList = List<Gfx2DListCtrlLite>("Asked", t);
 			card.rewardProductsList = List<Gfx2DListCtrlLite>("Reward", t);
-			card.dismissTimer = Text("Timer", t);
-			card.speedUpCost = Rect<DorlaBex.UI.UICost>("SpeedUpCost", t);
-			card.speedUpCost.costIcon = Sprite(Obj("Icon", card.speedUpCost.transform));
-			card.speedUpCost.costValue = Text("Value", card.speedUpCost.transform);
 			card.onOpenBubbles = new List<Gfx2DRect> { Rect<Gfx2DRect>("Bubble", t) };
 			card.visitorIdles = 2;
 			card.visitorIdleRandomID = "idle";
@@ -191,6 +187,11 @@ namespace Host
 			foreach (TakeAwayOrderListItem.OrderStatusData asked in card.statePresets.FindAll(p => p.state == TakeAwayOrderListItem.TakeAwayOrderState.RequestProducts || p.state == TakeAwayOrderListItem.TakeAwayOrderState.Fullfilled))
 				Area(GameButton("Deliver", asked.containers[0].transform, card, "OnCollect"), 0.55f, 0.05f, 0.4f, 0.15f);
 			Transform dismissed = card.statePresets.Find(p => p.state == TakeAwayOrderListItem.TakeAwayOrderState.Dismised).containers[0].transform;
+			// The cooldown's timer and speed-up price show only on a discarded order (the code sets them only then).
+			card.dismissTimer = Text("Timer", dismissed);
+			card.speedUpCost = Rect<DorlaBex.UI.UICost>("SpeedUpCost", dismissed);
+			card.speedUpCost.costIcon = Sprite(Obj("Icon", card.speedUpCost.transform));
+			card.speedUpCost.costValue = Text("Value", card.speedUpCost.transform);
 			Area(GameButton("SpeedUp", dismissed, card, "SpeedUpDiscard"), 0.55f, 0.05f, 0.4f, 0.15f);
 			Area(GameButton("Discard", t, card, "DiscardOrder"), 0.05f, 0.05f, 0.4f, 0.15f);
 			go.AddComponent<VisitorCalls>();

@@ -292,6 +292,7 @@ public class OrderTests
 
 			StorageManager.Instance.StoreProduct(D.gems, 60 - gems);
 			Ui.Click(card, "SpeedUp");
+			Assert.Equal("60", Ui.Shown.buttonProductAmount.text); // the box asks the card's price
 			Assert.Contains(order.questId, Orders.Ids());
 			Ui.Click(Ui.Shown, "Yes");
 			ParkWorld.Frames(2);
@@ -304,6 +305,7 @@ public class OrderTests
 			var next = card.takeAwayItemData.orderData;
 			Assert.Contains(next.questId, Orders.Ids());
 			Assert.False(next.bDiscarded);
+			Assert.False(card.speedUpCost.gameObject.activeInHierarchy); // no speed-up price on an order not discarded
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		});
 	}
