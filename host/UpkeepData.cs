@@ -110,8 +110,9 @@ namespace Host
 			go.AddComponent<Gfx2DRect>();
 			FitToScreen(go);
 			var hud = go.AddComponent<global::ServiceHud>();
+			PersistentCalls.Add(go, hud, "closeEvent", hud, "OnCloseAnimationComplete"); // the close clip's end event
 			hud.titleText = Text("Title", go.transform);
-			var list = hud.requiredProductsList = Rect<Gfx2DListCtrl>("Required", go.transform);
+			var list = hud.requiredProductsList = Area(Rect<Gfx2DListCtrl>("Required", go.transform), 0.3f, 0.4f, 0.4f, 0.2f);
 			list.maskRect = Mask(list.transform);
 			list.contentRect = Rect<Gfx2DRect>("Content", list.maskRect.transform);
 			GameObject item = Prefab("RequiredItem");
@@ -123,7 +124,7 @@ namespace Host
 			required.buttonCost = GalagaCost("Cost", required.buttonBuy.transform);
 			required.checkmark = Rect<Gfx2DRect>("Check", item.transform);
 			list.templateItem = required;
-			hud.ButtonBuyAll = GameButton("BuyAll", go.transform, hud, "OnBuyAll");
+			hud.ButtonBuyAll = Area(GameButton("BuyAll", go.transform, hud, "OnBuyAll"), 0.4f, 0.25f, 0.2f, 0.1f);
 			hud.allCost = GalagaCost("Cost", hud.ButtonBuyAll.transform);
 			hud.confirmCheckmark = Rect<Gfx2DRect>("Check", go.transform);
 			return hud;

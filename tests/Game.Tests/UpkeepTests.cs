@@ -198,10 +198,13 @@ public class UpkeepTests
 			var hud = BuildingManager.Instance.currentHud as ServiceHud;
 			Assert.True(hud != null && hud.gameObject.activeSelf);
 			Assert.True(well.IsBuilding());
-			hud.ButtonBuyAll.onClick.Invoke();
+			Clicks.On(hud.ButtonBuyAll.Rect2D);
 			Assert.Equal(1, ParkWorld.Amount("fruit"));
 			Assert.False(well.IsBuilding());
 			Assert.False(well.GetComponent<BuildingComponent_Service>().IsSuspended);
+			// A click on the park closes the panel, and its close clip's end hides it.
+			Builder.TapGround();
+			Assert.False(hud.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
