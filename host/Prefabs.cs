@@ -346,7 +346,7 @@ namespace Host
 		public static Storyboard Storyboard(GameData d)
 		{
 			GameObject go = Prefab("Storyboard");
-			go.AddComponent<Gfx2DRect>();
+			go.AddComponent<Gfx2DRect>().zOffset = -5f; // in front of the HUD, so its full-screen tap takes the clicks on the HUD's buttons
 			return go.AddComponent<global::Storyboard>();
 		}
 	}

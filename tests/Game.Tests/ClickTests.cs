@@ -81,9 +81,14 @@ public class ClickTests
 			Hud.Press("HeroTasks");
 			Assert.False(pressed);
 
-			// The box over the window: a click on the window's close, off the box's buttons, leaves the window open.
-			Ui.Box.ShowMessageByAction(MessageBox.MessageActionType.RequiredProducts, null);
-			Gfx2DRect close = Ui.Button(Ui.Window.mainPanel.panelContentWithFrameRect, "Close").Rect2D;
+			// The quests window's skip asks in a box over the window: a click on the window's close, off the box's buttons,
+			// leaves the window open.
+			Ui.Click(Ui.Window.mainPanel.panelContentWithFrameRect, "Close");
+			Ui.Clips();
+			QuestsWindowContent quests = Progress.OpenQuests();
+			Progress.Tap(quests.skipButton);
+			Assert.NotNull(Ui.Shown);
+			Gfx2DRect close = Ui.Button(quests, "Close").Rect2D;
 			Clicks.On(close);
 			Assert.True(WindowManager.Instance.HasWindowOpened());
 			Ui.Click(Ui.Shown, "No");
@@ -102,7 +107,7 @@ public class ClickTests
 	}
 
 	[Fact]
-	public void TheBuildMenuShowsEachBuildingsStateADraggedBuildingIsPlacedAndAcceptedANewBuildingsStarClearsOnceSeen()
+	public void TheBuildMenuShowsEachBuildingsStateADraggedBuildingIsRejectedOrAcceptedANewBuildingsStarClearsOnceSeen()
 	{
 		using (new ParkWorld())
 		{
@@ -134,14 +139,23 @@ public class ClickTests
 			Assert.False(Hud.Main.openBuildButtonStar.gameObject.activeSelf);
 			Assert.Empty(UnlockedManager.Instance.unlockedBuildings);
 
-			// Dragged onto a free cell, then accepted on the building menu.
+			// Dragged onto a free cell: the build panel goes while the fountain is placed. Rejected on the building menu, the
+			// HUD comes back and the next click on the map selects the farm; dragged out again and accepted, it is built.
 			Vector2 cell = Camera.main.WorldToScreenPoint(LevelManager.Instance.townMap.LocalToWorld(new Vector2(0.5f, 1.5f)));
-			Clicks.Drag(Hud.Item(Hud.Main.contentList, "fountain").Rect2D.GetScreenRect().center, cell);
+			Hud.DragOut("fountain", cell);
 			Assert.Equal("fountain", BuildingManager.Instance.m_tempBuilding.buildingAsset.id);
-			// The build panel goes while the fountain is placed; the accept brings the HUD back.
 			Assert.IsType<MainHudState_Hidden>(Hud.Main.currentState);
 			Assert.True(Hud.Main.headerList.Rect2D.GetScreenRect().yMax <= 0f);
-			Clicks.On(BuildingMenu.Instance.GetComponentsInChildren<BuildingMenuButton>().First(b => b.data.itemId.Value == "accept").Rect2D);
+			Builder.Press("reject");
+			Assert.IsType<MainHudState_Default>(Hud.Main.currentState);
+			BuildingInstance farm = BuildingManager.Instance.buildingList.First(b => b.buildingAsset.name == "farm");
+			Clicks.OnWorld(farm.GetCenterPosition());
+			Assert.Equal(farm, BuildingManager.Instance.m_selectedBuilding);
+			Hud.Press("Build");
+			Hud.Category("decorations");
+			ParkWorld.Frames(30); // the camera's move onto the farm
+			Hud.DragOut("fountain", Camera.main.WorldToScreenPoint(LevelManager.Instance.townMap.LocalToWorld(new Vector2(0.5f, 1.5f))));
+			Builder.Press("accept");
 			Assert.Null(BuildingManager.Instance.m_tempBuilding);
 			Assert.IsType<MainHudState_Default>(Hud.Main.currentState);
 			Assert.Contains(BuildingManager.Instance.buildingList, b => b.buildingAsset.id == "fountain");

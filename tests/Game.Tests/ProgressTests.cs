@@ -428,7 +428,7 @@ public class ProgressTests
 	// --- Tutorial ---
 
 	[Fact]
-	public void NewPlayerTapsThroughTheStoryboardThenTheTutorialWhichResumesAtTheSavedPageAndPlacesItsStandOnlyOnThePlot()
+	public void NewPlayerTapsThroughTheStoryboardThenTheTutorialWhichResumesAtTheSavedPageAndPlacesItsStandOnlyOnThePlotThenAKitchenOnItsPlot()
 	{
 		GameData.withTutorial = true;
 		try
@@ -440,8 +440,11 @@ public class ProgressTests
 				ParkWorld.Frames(120);
 				Assert.Equal(GameData.StoryboardMusic, AudioManager.Instance.currentMusicCategId);
 				Assert.False(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
-				// A tap moves on, back goes back, skip ends the story before its last scene.
-				Ui.Click(story, "Tap");
+				// A tap moves on (also one where the HUD's Build button stands under the story), back goes back, skip ends the
+				// story before its last scene.
+				Hud.Press("Build");
+				Assert.Equal(1, story.CurrentIdx);
+				Assert.IsType<MainHudState_Default>(Hud.Main.currentState);
 				Ui.Click(story, "Back");
 				Assert.Equal(0, story.CurrentIdx);
 				Ui.Click(story, "Tap");
@@ -506,27 +509,17 @@ public class ProgressTests
 				Assert.False(TutorialManager.HasActiveTutorial());
 				Assert.Equal(new Vector3(1, 0, 2), Builder.Buildings.buildingList.Single(b => b.buildingAsset == D.tutorialStand).transform.localPosition);
 				Assert.Same(Builder.Buildings.buildingList.Single(b => b.buildingAsset == D.tutorialStand), Builder.Buildings.GetBuildingAtCanvasPos(Builder.CellPoint(6, 5)));
-				Assert.Equal(0, ParkWorld.ExceptionsLogged);
-			}
-		}
-		finally { GameData.withTutorial = false; }
-	}
-	[Fact]
-	public void WithTheTutorialAKitchenIsRefusedOffItsPlotAndAcceptedOnIt()
-	{
-		GameData.withTutorial = true;
-		try
-		{
-			using (new ParkWorld())
-			{
-				// Dropped directly: while the intro tutorial runs (from the start) only its tutorial items drag out of the build
-				// list, and the clicks past it are the test above.
-				BuildingInstance kitchen = Builder.Drop(D.kitchen, 0, 6);
-				ParkWorld.Frames(1);
-				Ui.Press("accept");
+
+				// The kitchen dragged out of the build list onto grass cannot be accepted; moved onto its plot, it is.
+				Hud.Press("Build");
+				Hud.Category("buildings");
+				Hud.DragOut("kitchen", Builder.ScreenPoint(0, 6));
+				BuildingInstance kitchen = Builder.Buildings.m_tempBuilding;
+				Assert.Same(D.kitchen, kitchen.buildingAsset);
+				Builder.Press("accept");
 				Assert.Same(kitchen, Builder.Buildings.m_tempBuilding);
 				Builder.Move(0, 6, 6, 1);
-				Assert.True(Ui.Press("accept"));
+				Assert.True(Builder.Press("accept"));
 				Assert.True(Builder.Buildings.m_tempBuilding == null);
 				Assert.Same(kitchen, BuildingInstance.GetBuildingAtCoord(6, 1).GetComponent<BuildingInstance>());
 				Assert.Equal(0, ParkWorld.ExceptionsLogged);

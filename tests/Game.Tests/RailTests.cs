@@ -47,7 +47,8 @@ static class Rails
 
 	/// <summary>
 	/// The loop of the train: rails from (5,7) west to (5,4) and north to (7,4), then from (5,7) north to (7,7) with the
-	/// tool a tap on a rail opens; the station between (7,4) and (7,7) is dropped last and accepted after a frame.
+	/// tool a tap on a rail opens; the station between (7,4) and (7,7) is dragged out of the build list last, onto its cell
+	/// on the screen, and accepted after a frame.
 	/// </summary>
 	public static BuildingComponent_TrainStation LoopWithStation()
 	{
@@ -56,7 +57,11 @@ static class Rails
 		Builder.Tap(5, 7);
 		Drag((5, 7), (7, 7));
 		Assert.True(Builder.Press("accept"));
-		BuildingInstance station = Builder.Drop(GameSetup.data.station, 7, 5);
+		Hud.Press("Build");
+		Hud.Category("rails");
+		Assert.True(new Rect(0f, 0f, UnityEngine.Screen.width, UnityEngine.Screen.height).Contains(Screen((7, 5))));
+		Hud.DragOut("station", Screen((7, 5)));
+		BuildingInstance station = Builder.Buildings.m_tempBuilding;
 		ParkWorld.Frames(1);
 		Assert.True(Builder.Press("accept"));
 		return station.GetComponent<BuildingComponent_TrainStation>();
