@@ -64,6 +64,8 @@ namespace Host
 			hud.takeawayButtonStar = stars[4];
 			stars[1].gameObject.SetActive(false);
 			stars[5].gameObject.SetActive(false);
+			var shown = hud.gameObject.AddComponent<BuildingButtons>();
+			shown.buttons = new[] { stars[3].transform.parent.gameObject, stars[4].transform.parent.gameObject, stars[5].transform.parent.gameObject };
 		}
 
 		/// <summary>
@@ -157,6 +159,22 @@ namespace Host
 	}
 
 	/// <summary>Stands in for the tooltip's open and close clips: the tooltip shows from its open event to its close event.</summary>
+	/// <summary>
+	/// The HUD's buttons that tap a building of the park (workshop, takeaway, supply depot), shown while that building
+	/// stands: each button's call taps it, and the starter park has none of them.
+	/// </summary>
+	public class BuildingButtons : MonoBehaviour
+	{
+		public GameObject[] buttons;
+
+		void Update()
+		{
+			buttons[0].SetActive(BuildingManager.Instance.workshopBuildingInstance != null);
+			buttons[1].SetActive(BuildingManager.Instance.takeawayBuildingInstance != null);
+			buttons[2].SetActive(SupplyManager.Instance.suppliesBuildingInstance != null);
+		}
+	}
+
 	public class TooltipClip : MonoBehaviour
 	{
 		void Awake()

@@ -45,6 +45,11 @@ public class ClickTests
 	{
 		using (new ParkWorld())
 		{
+			// The starter park has no workshop: its button is not shown, and a click where it would stand taps nothing.
+			Gfx2DButton workshop = Hud.Main.GetComponentsInChildren<Gfx2DButton>(true).First(b => b.name == "WorkshopButton");
+			Assert.False(workshop.gameObject.activeSelf);
+			Clicks.On(workshop.Rect2D);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 			Hud.Press("Storage");
 			ParkWorld.Frames(30);
 			Assert.True(WindowManager.Instance.IsWindowOpened(Host.GameData.StorageWindowId));
