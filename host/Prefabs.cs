@@ -62,6 +62,7 @@ namespace Host
 			missions.asset = GameSetup.Asset<MissionManagerAsset>("MissionManagerAsset");
 			var unlocked = go.AddComponent<UnlockedManager>();
 			var tutorial = go.AddComponent<TutorialManager>();
+			tutorial.EntranceCelFocus = 3; // the load's first look: the entrance's cell (row 0, column 3 of the 8 x 8 map)
 			Windows(go.AddComponent<WindowManager>(), d);
 			var quests = go.AddComponent<QuestManager>();
 			quests.questManagerAsset = d.questManagerAsset;
