@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's steps in building: the building list's drop (through its handler), clicks on the building menu's
+/// The player's steps in building: a building dragged out of the build panel's list, clicks on the building menu's
 /// buttons, on the map and on the message box's answers.
 /// </summary>
 static class Builder
@@ -25,9 +25,9 @@ static class Builder
 	/// <summary>Drags the building out of the building list and drops it on the cell; the building being placed, if any.</summary>
 	public static BuildingInstance Drop(BuildingAsset asset, int row, int column)
 	{
-		Hud.contentList.dragItem.data = new BuildingWidgetBuildingItemData(asset);
-		Hud.contentList.dropCoord = CellPoint(row, column);
-		Hud.OnDropBuilding();
+		if (!Hud.currentState.IsOpen()) global::Hud.Press("Build");
+		global::Hud.Category(Host.GameSetup.data.builderAsset.categoryList.First(c => c.buildingList.Contains(asset)).id);
+		global::Hud.DragOut(asset.id, ScreenPoint(row, column));
 		return Buildings.m_tempBuilding;
 	}
 
@@ -40,8 +40,13 @@ static class Builder
 	/// </summary>
 	public static void Move(int row, int column, int toRow, int toColumn) { Clicks.Drag(ScreenPoint(row, column), ScreenPoint(toRow, toColumn), 40); }
 
-	/// <summary>Drags the building being placed or moved so that its corner is on the cell.</summary>
-	public static void DragTo(int row, int column) { Buildings.DragBuildingP(null, CellPoint(row, column), false); }
+	/// <summary>Drags the building being placed or moved by its corner cell, so that its corner is on the cell.</summary>
+	public static void DragTo(int row, int column)
+	{
+		Vector3 corner = (Buildings.m_tempBuilding ?? Buildings.m_selectedBuilding).transform.localPosition;
+		ParkWorld.Frames(30); // the camera's move onto the building
+		Move((int)corner.z + 4, (int)corner.x + 4, row, column);
+	}
 
 	/// <summary>A click on the building on the cell, once the camera has settled (on a road a long press: a tap passes roads by); that building.</summary>
 	public static BuildingInstance Tap(int row, int column)
@@ -289,7 +294,7 @@ public class BuildingTests
 	{
 		Dictionary<string, BuildingInfo> rows = SerializationManager.Instance.LoadBuildings(GameSetup.MapId).ToDictionary(b => b.name);
 		return Builder.Buildings.buildingList.Select(b => string.Join(" ", b.id, b.databaseId, b.name, b.buildingAsset.id, rows[b.name].categId,
-				b.transform.localPosition, b.model.GetRotation(), Timeless(rows[b.name].compData), b.currentState))
+				b.transform.localPosition + Vector3.zero /* a dragged corner may stand at -0 */, b.model.GetRotation(), Timeless(rows[b.name].compData), b.currentState))
 			.OrderBy(s => s)
 			.Concat(GameSetup.data.builderAsset.productList.Select(p => p.id + " " + StorageManager.Instance.GetStorageItemAmount(p)))
 			.ToArray();

@@ -271,7 +271,6 @@ public class ProgressTests
 			MinigameGalagaManager game = Galaga.LoseTheOnlyShip();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
-			// The game's score and new-game buttons are pressed directly: a click did not reach them (not yet found why).
 			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
 			Assert.Empty(Progress.Completable());
