@@ -78,7 +78,7 @@ public class ProgressTests
 			Progress.HarvestFarm(world);
 			Assert.Equal(new[] { "quest_fruit" }, Progress.Completable());
 			int coins = ParkWorld.Amount("coins");
-			QuestManager.Instance.OnCollectQuest(D.fruitQuest);
+			Progress.Tap(Progress.OpenQuests().deliverButton);
 
 			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
 			Assert.Equal(10, ParkWorld.Amount("xp"));
@@ -89,7 +89,7 @@ public class ProgressTests
 			// Started again: the line goes on from the next quest, without the finished one or its reward.
 			world.Restart();
 			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
-			Assert.Equal(new[] { "quest_road" }, QuestManager.Instance.GetNewQuests().Select(q => q.questId));
+			Assert.Empty(QuestManager.Instance.GetNewQuests()); // the next quest was seen in the window it was delivered in
 			Assert.Empty(Progress.Completable());
 			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
 		}
