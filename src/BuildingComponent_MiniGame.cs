@@ -74,6 +74,8 @@ public class BuildingComponent_MiniGame : BuildingComponent
         }
         else
         {
+            // The message box hid the main HUD; a window opens over it, as the others do.
+            MainGameObject.Instance.hudObject.Restore();
             WindowManager.Instance.OpenWindow(MiniGameAsset.windowId.Value);
         }
     }

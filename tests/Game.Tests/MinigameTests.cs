@@ -251,6 +251,11 @@ public class MinigameTests
 			Assert.Equal("10", calls.scoreText.text);
 			Galaga.FramesUntil(() => !GameManager.Instance.IsGameActve, 400);
 			Assert.Equal("0s", calls.timerText.text);
+			// Closed, the park's HUD is back: its build button opens the panel.
+			Ui.Click(prepelix, "Close");
+			Ui.Clips();
+			Hud.Press("Build");
+			Assert.True(Hud.Main.currentState.IsOpen());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
