@@ -964,7 +964,7 @@ public class BuildingComponent_RailRoad : BuildingComponent
 		BuildingManager.Instance.m_tempBuilding = prevTool;
 
 		BuildingManager.Instance.SelectBuilding(prevTool, true);
-		BuildingMenu.Instance.Open(BuildingManager.Instance.GetMenuItems(BuildingManager.Instance.buildingStates.normalState, prevTool), false);
+		BuildingMenu.Instance.Open(BuildingManager.Instance.GetMenuItems(BuildingManager.Instance.buildingStates.normalState, prevTool), true);
 
 		return true;
 	}

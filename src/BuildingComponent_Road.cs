@@ -351,7 +351,7 @@ public class BuildingComponent_Road : BuildingComponent {
 		bct.selectedObject = bi;
 		BuildingManager.Instance.m_tempBuilding = bi;
 		BuildingManager.Instance.SelectBuilding(bi);
-		BuildingMenu.Instance.Open(BuildingManager.Instance.GetMenuItems(BuildingManager.Instance.buildingStates.normalState, bi), false);
+		BuildingMenu.Instance.Open(BuildingManager.Instance.GetMenuItems(BuildingManager.Instance.buildingStates.normalState, bi), true);
 		return true;
 	}
 	

@@ -86,6 +86,9 @@ public class RailTests
 		{
 			Builder.Tap(5, 3);
 			Assert.True(BuildTool.Instance is RoadTool);
+			// The build button waits while the tool's menu is up.
+			Hud.Press("Build");
+			Assert.False(Hud.Main.currentState.IsOpen());
 			Rails.Drag((5, 3), (6, 3), (7, 3));
 			Assert.Equal(3, ((RoadTool)BuildTool.Instance).assetTiles.Count(t => t.valid));
 			Assert.True(Builder.Press("accept"));
@@ -117,6 +120,11 @@ public class RailTests
 			Transform geometry = Rails.RailAt(5, 4).buildingInstance.model.transformObject.GetChild(0);
 			Assert.Equal(1, geometry.childCount);
 			Assert.StartsWith("Track1001", geometry.GetChild(0).name);
+			// A tap on a rail opens the tool there; the build button leaves its menu up.
+			Builder.Tap(5, 5);
+			Hud.Press("Build");
+			Assert.True(Builder.Press("reject"));
+			Assert.Null(BuildTool.Instance);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
