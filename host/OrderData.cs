@@ -80,6 +80,7 @@ namespace Host
 			GameButton("Button", board.backArrow.transform, board, "BackVisitorQuest");
 			board.forwardArrow = Area(Rect<Gfx2DRect>("Forward", go.transform), 0.9f, 0.4f, 0.1f, 0.2f);
 			GameButton("Button", board.forwardArrow.transform, board, "NextVisitorQuest");
+			go.AddComponent<Animator>();
 			go.AddComponent<BoardSlide>();
 			var details = board.detailsPanel = Area(Rect<NoticeBoardDetailsPanel>("Details", go.transform), 0.15f, 0.1f, 0.7f, 0.8f);
 			details.noticeBoardWindow = board;
@@ -98,7 +99,7 @@ namespace Host
 		}
 
 		/// <summary>Stands in for the notice board's paging clips: the order slides out, and once off screen the board shows
-		/// the newly selected order and its arrows again.</summary>
+		/// the newly selected order and its arrows again; and for its close clip, whose end hides the board.</summary>
 		public class BoardSlide : MonoBehaviour
 		{
 			void Awake()
@@ -107,6 +108,7 @@ namespace Host
 				UnityEngine.Events.UnityAction slide = () => StartCoroutine(Clips.After(Clips.Length, () => { board.OutOfScreenRefresh(); board.UpdateNavigationArrows(); }));
 				board.exitLeft.AddListener(slide);
 				board.exitRight.AddListener(slide);
+				board.closeEvent.AddListener(() => StartCoroutine(Clips.After(Clips.Length, board.OnCloseComplete)));
 			}
 		}
 

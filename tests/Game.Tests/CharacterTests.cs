@@ -262,6 +262,15 @@ public class CharacterTests
 			ParkWorld.Frames(10);
 			Assert.Same(visitors[0], QuestManager.Instance.GetCurrentVisitorWithQuest());
 			Assert.Equal("#" + QuestManager.Instance.GetActiveSideQuest(0).visualQuestID, board.detailsPanel.questIndex.text);
+
+			// A click on the park beside it closes the board, which goes; a click on the visitor opens it again.
+			Clicks.At(new Vector2(5, 5));
+			ParkWorld.Frames(10);
+			Assert.Null(BuildingManager.Instance.currentHud);
+			Assert.False(board.gameObject.activeSelf);
+			Clicks.OnWorld(visitor.transform.position + Vector3.up * 0.5f);
+			Assert.Same(board, BuildingManager.Instance.currentHud);
+			Assert.True(board.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
