@@ -62,7 +62,10 @@ namespace Host
 			placeStand.itemId.Value = AcceptItemId;
 			mainAppAsset.managersPrefab.GetComponent<BuildingManager>().buildingStates.temporaryState.menuItems[0].tutorialId.Value = AcceptItemId;
 			introTutorial.pageList.Add(placeStand);
-			introTutorial.pageList.Add(Page("Well done", TutorialAsset.InputType.click, null));
+			// Once the stand stands, the tutorial resumes after its placement (resumed before, it would ask for a stand again).
+			TutorialAsset.TutorialPage wellDone = Page("Well done", TutorialAsset.InputType.click, null);
+			wellDone.savePoint = true;
+			introTutorial.pageList.Add(wellDone);
 			var tutorial = mainAppAsset.managersPrefab.GetComponent<TutorialManager>();
 			tutorial.buildingPlacementPlaceHolderID = new TutorialBuildingIdEnum { Value = PlotTutorialId };
 			tutorial.tutorialEvents.Add(new TutorialManager.TutorialEventData

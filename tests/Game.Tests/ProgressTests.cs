@@ -528,6 +528,36 @@ public class ProgressTests
 	}
 
 	[Fact]
+	public void NewPlayerStartedAgainOnceTheStandIsBuiltResumesAfterItsPlacementAndATapEndsTheTutorial()
+	{
+		GameData.withTutorial = true;
+		try
+		{
+			using (var world = new ParkWorld())
+			{
+				ParkWorld.Frames(120);
+				Ui.Click(MainGameObject.Instance.storyboard, "Skip");
+				ParkWorld.Frames(120);
+				for (int i = 0; i < 3; i++) Progress.TapTutorial();
+				Hud.Press("Build");
+				Hud.Category("tutorial");
+				Hud.DragOut("stand", Builder.ScreenPoint(6, 5));
+				Builder.Press("accept");
+				Assert.Equal(4, Progress.Stage);
+
+				// Started again before the last page's tap: the stand stands, so the tutorial does not ask for it again.
+				world.Restart();
+				ParkWorld.Frames(120);
+				Assert.Equal(4, Progress.Stage);
+				Progress.TapTutorial();
+				Assert.False(TutorialManager.HasActiveTutorial());
+				Assert.Equal(0, ParkWorld.ExceptionsLogged);
+			}
+		}
+		finally { GameData.withTutorial = false; }
+	}
+
+	[Fact]
 	public void WithTheTutorialALevelUpLaunchesTheWorkshopsUnlockTutorialOnceAndAWorkingRideLaunchesItsOwnOnce()
 	{
 		GameData.withTutorial = true;
