@@ -227,6 +227,7 @@ namespace Host
 			content.xpBar.progressPaddingItem = Rect<Gfx2DRect>("Padding", content.xpBar.transform);
 			content.levelText = Text("Level", content.heroPanel.transform);
 			content.statusSprite = Sprite(Rect<Gfx2DRect>("Status", content.heroPanel.transform).gameObject);
+			content.busySprite = d.blankSprite;
 			content.unlockDescrition = Text("UnlockText", content.heroPanelLocked.transform);
 			content.unlockBuilding = Sprite(Rect<Gfx2DRect>("UnlockBuilding", content.heroPanelLocked.transform).gameObject);
 			content.defaultRewardTarget = new TopBar.TargetItem { target = Rect<Gfx2DRect>("RewardTarget", t) };

@@ -106,6 +106,8 @@ public class CharacterTests
 			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
 			Assert.Same(D.patrol, ranger.currentTask);
 			Assert.Equal(3, ranger.inventory.GetAmount(D.energy));
+			Gfx2DMesh_Sprite busy = ((HeroTasksWindowContent)Ui.Window.GetContent()).statusSprite;
+			Assert.True(busy.gameObject.activeSelf && busy.GetSprite() != null); // the hero panel marks him busy
 			Assert.InRange(ranger.randomDropAmount, 2, 3);
 			int drop = ranger.randomDropAmount;
 			Assert.False(Characters.Row("patrol").collectButton.gameObject.activeSelf);
