@@ -106,6 +106,8 @@ public class CharacterTests
 			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
 			Assert.Same(D.patrol, ranger.currentTask);
 			Assert.Equal(3, ranger.inventory.GetAmount(D.energy));
+			Gfx2DMesh_Sprite busy = ((HeroTasksWindowContent)Ui.Window.GetContent()).statusSprite;
+			Assert.True(busy.gameObject.activeSelf && busy.GetSprite() != null); // the hero panel marks him busy
 			Assert.InRange(ranger.randomDropAmount, 2, 3);
 			int drop = ranger.randomDropAmount;
 			Assert.False(Characters.Row("patrol").collectButton.gameObject.activeSelf);
@@ -262,6 +264,15 @@ public class CharacterTests
 			ParkWorld.Frames(10);
 			Assert.Same(visitors[0], QuestManager.Instance.GetCurrentVisitorWithQuest());
 			Assert.Equal("#" + QuestManager.Instance.GetActiveSideQuest(0).visualQuestID, board.detailsPanel.questIndex.text);
+
+			// A click on the park beside it closes the board, which goes; a click on the visitor opens it again.
+			Clicks.At(new Vector2(5, 5));
+			ParkWorld.Frames(10);
+			Assert.Null(BuildingManager.Instance.currentHud);
+			Assert.False(board.gameObject.activeSelf);
+			Clicks.OnWorld(visitor.transform.position + Vector3.up * 0.5f);
+			Assert.Same(board, BuildingManager.Instance.currentHud);
+			Assert.True(board.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
