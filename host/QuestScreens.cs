@@ -102,6 +102,7 @@ namespace Host
 			content.questList = Area(List<Gfx2DListCtrl>("Quests", t), 0f, 0f, 0.3f, 0.9f);
 			var row = Template<QuestListItem>(content.questList.templateItem);
 			content.questList.templateItem = row;
+			Rows(content.questList, row, 4f);
 			row.questBkg = Sprite(row.gameObject);
 			row.questIconBkg = Sprite(Layer("IconBkg", row.transform).gameObject);
 			row.questIcon = Sprite(Layer("Icon", row.transform).gameObject);
@@ -158,6 +159,13 @@ namespace Host
 			return content;
 		}
 
+		/// <summary>The list's rows stacked down it, each as wide as the list and a fraction (1 / aspect) as high, so a click on a row lands on it.</summary>
+		static void Rows(Gfx2DListCtrl list, Gfx2DListItem row, float aspect)
+		{
+			list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
+			row.GetComponent<Gfx2DRect>().aspectRatio = aspect;
+		}
+
 		/// <summary>A row of a product and its amount (a requirement or a reward).</summary>
 		static ItemWithAmountListItem AmountRow(Gfx2DListItem template)
 		{
@@ -176,6 +184,7 @@ namespace Host
 			content.questList = Area(List<Gfx2DListCtrl>("Events", t), 0f, 0f, 0.7f, 0.9f);
 			var row = Template<EventListItem>(content.questList.templateItem);
 			content.questList.templateItem = row;
+			Rows(content.questList, row, 6f);
 			row.questIcon = Sprite(row.gameObject);
 			row.questTitle = Text("Title", row.transform);
 			row.duration = Text("Duration", row.transform);

@@ -108,6 +108,17 @@ public class ProgressTests
 
 			Progress.HarvestFarm(world);
 			Assert.Equal(new[] { "quest_fruit", "quest_level" }, Progress.Completable().OrderBy(x => x));
+
+			// Both listed in the window: a click on the second row selects it, and its deliver pays its reward.
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Equal(new[] { "quest_fruit:completedQuest", "quest_level:completedQuest" }, Progress.Listed(w));
+			Clicks.On(w.questList.itemList[1].Rect2D);
+			Assert.Equal(1, w.questList.SelectedIndex);
+			int gems = ParkWorld.Amount("gems");
+			Progress.Tap(w.deliverButton);
+			Assert.Equal(gems + 1, ParkWorld.Amount("gems"));
+			Assert.Equal(new[] { "quest_fruit:completedQuest" }, Progress.Listed(w));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
 
@@ -222,7 +233,7 @@ public class ProgressTests
 			EventWindowContent events = Progress.Open<EventWindowContent>("EventsButton");
 			var row = (EventListItem)events.questList.itemList.Single();
 			Assert.Equal(("fair", "Available"), (row.questTitle.text, row.status.text));
-			Progress.Tap(row.startButton);
+			Clicks.At(events.questList.Rect2D.GetScreenRect().max - new Vector2(40f, 40f)); // the first row's start, at the list's top right
 			Assert.Equal("Active", row.status.text);
 			Assert.True(QuestManager.Instance.eventVehicleController.eventVehicles[0].activeSelf);
 			double end = QuestManager.Instance.GetEndTimestamp("fair");
