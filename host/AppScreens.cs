@@ -141,6 +141,7 @@ namespace Host
 		{
 			GameObject go = Prefab("NotificationHud");
 			go.AddComponent<Gfx2DRect>();
+			FitToScreen(go);
 			var hud = go.AddComponent<NotificationHud>();
 			Transform panel = Area(Rect<Gfx2DRect>("Panel", go.transform), 0.3f, 0.3f, 0.4f, 0.4f).transform;
 			Sprite(panel.gameObject);

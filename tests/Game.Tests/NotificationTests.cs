@@ -44,6 +44,9 @@ public class NotificationTests
 			Clicks.On(hud.notificationButton);
 			var notice = Assert.IsType<NotificationHud>(BuildingManager.Instance.currentHud);
 			Assert.Equal("Level up", notice.title.text);
+			// Its panel shows in the middle of the screen, its go-to on it.
+			Rect panel = notice.GetComponentsInChildren<Gfx2DRect>().First(r => r.name == "Panel").GetScreenRect();
+			Assert.True(panel.Contains(new Vector2(Screen.width / 2, Screen.height / 2)) && panel.Contains(Ui.Button(notice, "GoTo").Rect2D.GetScreenRect().center), "the notice is not on the screen");
 			Ui.Clips();
 			Ui.Click(notice, "GoTo");
 			ParkWorld.Frames(60);
