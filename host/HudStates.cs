@@ -8,7 +8,8 @@ namespace Host
 	{
 		/// <summary>
 		/// A state's clip: the build panel slid up onto the screen while the state is on, below it otherwise (it stays
-		/// active, so its lists are set up with the HUD); the hidden state slides the whole HUD off, buttons and all.
+		/// active, so its lists are set up with the HUD); the hidden state slides the HUD off, buttons and all, but for
+		/// the top bar (the currencies and the token popup), which the currencies' own events hide.
 		/// </summary>
 		public class PanelClip : StateMachineBehaviour
 		{
@@ -17,16 +18,17 @@ namespace Host
 
 			public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 			{
-				Slide(animator.GetComponent<HudStates>().buildPanel, panelShown);
-				Slide(animator.gameObject, hudShown);
+				Slide(animator.GetComponent<HudStates>().buildPanel, panelShown ? 0f : -1f);
+				Slide(animator.gameObject, hudShown ? 0f : -1f);
+				Slide(animator.GetComponentInChildren<TopBar>(true).gameObject, hudShown ? 0f : 1f);
 			}
 		}
 
-		/// <summary>Puts the panel on its bottom strip or a screen height below it, and lays it out there once it is in the HUD.</summary>
-		static void Slide(GameObject panel, bool shown)
+		/// <summary>Puts the panel y screen heights above its place (0: on it), and lays it out there once it is in the HUD.</summary>
+		static void Slide(GameObject panel, float y)
 		{
 			Transform t = panel.transform;
-			t.localPosition = new Vector3(0f, shown ? 0f : -1f, t.localPosition.z);
+			t.localPosition = new Vector3(0f, y, t.localPosition.z);
 			var rect = panel.GetComponent<Gfx2DRect>();
 			if (rect._parentElement == null) return;
 			rect.UpdateFromTransform();
@@ -54,7 +56,7 @@ namespace Host
 			controller.AddTransition("Hidden", "ShowAll", "Default");
 			hud.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
 			hud.gameObject.AddComponent<HudStates>().buildPanel = buildPanel;
-			Slide(buildPanel, false);
+			Slide(buildPanel, -1f);
 		}
 
 		static void State(RuntimeAnimatorController controller, string name, System.Type state, bool panelShown)

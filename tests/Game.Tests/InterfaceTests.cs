@@ -346,6 +346,8 @@ public class InterfaceTests
 			Assert.True(popup.gameObject.activeSelf);
 			Assert.Equal(new[] { "x5", "x20" }, popup.itemList.GetComponentsInChildren<TokenListItem>().Select(r => r.amountText.text));
 
+			// The popup shows on the screen, though the HUD it belongs to is slid off while the box asks.
+			Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(Ui.Button(popup, "Close").Rect2D.GetScreenRect().center), "the popup is off the screen");
 			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 5);
 			Ui.Click(popup, "Close");
 			Assert.False(popup.gameObject.activeSelf);
