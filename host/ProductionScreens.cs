@@ -60,7 +60,8 @@ namespace Host
 			PersistentCalls.Add(go, hud, "closeEvent", hud, "OnFinishCloseTransition"); // the close clip's end event
 
 			var cooks = hud.cooksList = Area(Rect<ProductionCookWidget>("Cooks", go.transform), 0.35f, 0.3f, 0.6f, 0.3f);
-			cooks.pointerDown = cooks.drag = true; // a tap buys, speeds up or collects a slot; a swipe collects
+			// A tap buys, speeds up or collects a slot; a swipe collects. The slots take the whole press, so none of it reaches the park behind.
+			cooks.pointerDown = cooks.drag = cooks.pointerUp = cooks.pointerClick = cooks.longPress = cooks.beginDrag = cooks.endDrag = true;
 			for (int i = 0; i < 3; i++) Area(WorkSlot(cooks.transform), i / 3f, 0f, 1f / 3f, 1f);
 
 			var products = hud.productsList = Area(Rect<ProductionProductWidget>("Products", go.transform), 0.05f, 0.3f, 0.2f, 0.3f);
@@ -84,22 +85,28 @@ namespace Host
 			popup.cookCrtLevelTxt = Rect<GfxMeshTextWithFormat>("Level", popup.transform);
 			popup.cookCrtLevelTxt.font = data.font;
 			popup.rewardItemsList = List<Gfx2DListCtrlLite>("Rewards", popup.transform);
-			popup.unlockedItemsList = List<Gfx2DListCtrl>("Unlocked", popup.transform);
+			popup.unlockedItemsList = Area(List<Gfx2DListCtrl>("Unlocked", popup.transform), 0f, 0f, 0.75f, 0.5f); // clear of the close button
 			Area(Button("Close", popup.transform, popup, "Close"), 0.8f, 0.8f, 0.2f, 0.2f);
 			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "Open");
 			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "RefreshContent");
 			go.AddComponent<PopupClip>().popup = popup.GetComponent<TooltipWidget>();
 			popup.gameObject.SetActive(false);
+			go.AddComponent<CycleCalls>();
 			return hud;
 		}
 
-		/// <summary>The building menu's arrows, which cycle through the production buildings, are buttons at its sides (inside the HUD's button columns).</summary>
+		/// <summary>
+		/// The building menu's arrows, which cycle through the production buildings, are buttons at its sides (clear of the
+		/// production HUD's lists), hidden until a production HUD shows them.
+		/// </summary>
 		internal static void CycleArrows(global::BuildingMenu menu)
 		{
-			Area(menu.previousBuildingArrow.transform, 0.075f, 0.45f, 0.05f, 0.1f);
-			Area(menu.nextBuildingArrow.transform, 0.875f, 0.45f, 0.05f, 0.1f);
+			Area(menu.previousBuildingArrow.transform, 0f, 0.45f, 0.05f, 0.1f);
+			Area(menu.nextBuildingArrow.transform, 0.95f, 0.45f, 0.05f, 0.1f);
 			Button("Button", menu.previousBuildingArrow.transform, null, null);
 			Button("Button", menu.nextBuildingArrow.transform, null, null);
+			menu.previousBuildingArrow.SetActive(false);
+			menu.nextBuildingArrow.SetActive(false);
 		}
 
 		/// <summary>
@@ -272,6 +279,26 @@ namespace Host
 			slot.orderSpeedUpCost = GalagaCost("SpeedUpCost", full);
 			return slot;
 		}
+	}
+
+	/// <summary>
+	/// The building menu's cycle arrows call the production HUD (outside the menu's prefab), and its slide-out clips (exitLeft,
+	/// exitRight) stand in: out of the screen the HUD shows the production building now selected, and its arrows work again.
+	/// </summary>
+	public class CycleCalls : MonoBehaviour
+	{
+		global::ProductionHud m_hud;
+
+		void Awake()
+		{
+			m_hud = GetComponent<global::ProductionHud>();
+			global::BuildingMenu.Instance.previousBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>(true).onClick.AddListener(m_hud.PreviousProductionBuilding);
+			global::BuildingMenu.Instance.nextBuildingArrow.GetComponentInChildren<Gfx2DButtonFast>(true).onClick.AddListener(m_hud.NextProductionBuilding);
+			m_hud.exitLeft.AddListener(OnExit);
+			m_hud.exitRight.AddListener(OnExit);
+		}
+
+		void OnExit() { StartCoroutine(Clips.After(Clips.Length, () => { m_hud.OutOfScreenRefresh(); m_hud.UpdateNavigationArrows(); })); }
 	}
 
 	/// <summary>Stands in for a popup's open and close clips: the popup shows while open.</summary>

@@ -115,6 +115,7 @@ namespace Host
 			var list = hud.requiredProductsList = Area(Rect<Gfx2DListCtrl>("Required", go.transform), 0.3f, 0.4f, 0.4f, 0.2f);
 			list.maskRect = Mask(list.transform);
 			list.contentRect = Rect<Gfx2DRect>("Content", list.maskRect.transform);
+			list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the products side by side
 			GameObject item = Prefab("RequiredItem");
 			item.AddComponent<Gfx2DRect>();
 			var required = item.AddComponent<RequiredProductListItem>();

@@ -102,6 +102,10 @@ public class MessageBoxContent : Gfx2DComponent
 		{
 			SetButtonProduct(m_data.speedUpCostFunction());
 		}
+		if (m_data.advanceProduction != null)
+		{
+			SetButtonProduct(m_data.advanceProduction.GetSpeedUpCost(m_data.productIndex));
+		}
 	}
 
 	public void OnOk()

@@ -160,6 +160,7 @@ public class ProductionTests
 			Assert.Equal(0, ParkWorld.Amount("fruit"));
 
 			Clicks.On(slots[0].Rect2D); // speed up, paid in gems once confirmed
+			Assert.Equal("1", Ui.Shown.buttonProductAmount.text); // the box asks the slot's price
 			Prod.Answer("Yes");
 			Assert.Equal(9, ParkWorld.Amount("gems"));
 			ParkWorld.Frames(2);
@@ -168,8 +169,13 @@ public class ProductionTests
 			ParkWorld.Frames(2);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(1, kitchen.GetCurrentCookLevel());
-			Assert.True(hud.GetComponentInChildren<ProductionCookLevelUpPopup>() != null);
+			var popup = hud.GetComponentInChildren<ProductionCookLevelUpPopup>();
+			Assert.True(popup != null);
 			Assert.Equal(10, ParkWorld.Amount("gems"));
+			Clicks.On(Ui.Button(popup, "Close").Rect2D);
+			Assert.False(popup.gameObject.activeSelf);
+			Clicks.Drag(slots[1].Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center); // a swipe over the slots stays on them
+			Assert.True(hud.gameObject.activeSelf);
 
 			Clicks.On(slots[2].Rect2D); // the third slot, bought for 20 coins
 			Prod.Answer("Yes");
@@ -181,6 +187,29 @@ public class ProductionTests
 			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
 			Assert.Equal(3, kitchen.cookSlots);
 			Assert.Equal(10, kitchen.cookXp);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TheArrowsBesideTheKitchensHudShowTheOtherKitchenAndStayHiddenUntilAKitchenIsOpen()
+	{
+		using (new ParkWorld())
+		{
+			// Before a kitchen's HUD shows the arrows, a drag where the next one stands moves the park.
+			Vector3 view = Camera.main.transform.position;
+			Clicks.Drag(new Vector2(1248, 360), new Vector2(948, 360));
+			Assert.NotEqual(view, Camera.main.transform.position);
+
+			BuildingInstance first = Prod.Place(D.kitchen, 5, 4), second = Prod.Place(D.kitchen, 5, 1);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<ProductionHud>(first);
+			Clicks.On(Ui.Button(BuildingMenu.Instance.nextBuildingArrow.transform, "Button").Rect2D);
+			Assert.True(ParkWorld.RunUntil(() => hud.BuildingData.buildingInstance == second, 30), "the HUD does not show the other kitchen");
+			Clicks.On(Ui.Button(BuildingMenu.Instance.previousBuildingArrow.transform, "Button").Rect2D);
+			Assert.True(ParkWorld.RunUntil(() => hud.BuildingData.buildingInstance == first, 30), "the HUD does not show the first kitchen again");
+			Clicks.At(new Vector2(5, 5));
+			Assert.False(hud.gameObject.activeSelf || BuildingMenu.Instance.nextBuildingArrow.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}

@@ -192,14 +192,19 @@ public class UpkeepTests
 			Upkeep.Press("speedup");
 			Upkeep.AfterDrone();
 
-			// The drone is done: a tap opens the well's panel, whose buy-all takes the 2 fruit.
-			Prod.Storage.StoreProduct(D.fruit, 3);
+			// The drone is done: a tap opens the well's panel; the fruit missing is bought for a gem on its row, and buy-all takes the 2 fruit.
+			Prod.Storage.StoreProduct(D.fruit, 1);
 			Builder.Tap(5, 4);
 			var hud = BuildingManager.Instance.currentHud as ServiceHud;
 			Assert.True(hud != null && hud.gameObject.activeSelf);
 			Assert.True(well.IsBuilding());
+			var row = (RequiredProductListItem)hud.requiredProductsList.itemList[0];
+			Assert.True(hud.requiredProductsList.Rect2D.GetScreenRect().Contains(row.buttonBuy.Rect2D.GetScreenRect().center), "the row is not in the list");
+			Clicks.On(row.buttonBuy.Rect2D);
+			Ui.Click(Ui.Shown, "Yes");
+			Assert.Equal((2, 8), (ParkWorld.Amount("fruit"), ParkWorld.Amount("gems")));
 			Clicks.On(hud.ButtonBuyAll.Rect2D);
-			Assert.Equal(1, ParkWorld.Amount("fruit"));
+			Assert.Equal(0, ParkWorld.Amount("fruit"));
 			Assert.False(well.IsBuilding());
 			Assert.False(well.GetComponent<BuildingComponent_Service>().IsSuspended);
 			// A click on the park closes the panel, and its close clip's end hides it.
