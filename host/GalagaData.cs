@@ -204,7 +204,7 @@ namespace Host
 			ui.pauseWindow = Rect<Gfx2DRect>("PauseWindow", t);
 			ui.pauseMesage = Text("Message", ui.pauseWindow.transform);
 			// Resume: the button's call passes false, as the inspector's static argument would.
-			Gfx2DButtonFast resume = Button("Resume", ui.pauseWindow.transform, null, null);
+			Gfx2DButtonFast resume = Area(Button("Resume", ui.pauseWindow.transform, null, null), 0.35f, 0.3f, 0.3f, 0.1f);
 			PersistentCalls.Add(resume.gameObject, resume, "onClick", manager, "SetPause", false);
 			ui.scoreWindow = Rect<Gfx2DRect>("ScoreWindow", t);
 			ui.rewardScore = Text("Score", ui.scoreWindow.transform);

@@ -100,6 +100,8 @@ public class GalagaTests
 			FrameDriver.SendApplicationPause(false);
 			Assert.False(game.paused);
 			FrameDriver.SendApplicationPause(true);
+			Clicks.At(new Vector2(Screen.width / 2, Screen.height * 0.8f)); // off the Resume button
+			Assert.True(game.paused);
 			Clicks.On(Ui.Button(ui.pauseWindow, "Resume").Rect2D);
 			Assert.False(game.paused);
 			Assert.False(ui.pauseWindow.gameObject.activeSelf);
