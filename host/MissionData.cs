@@ -106,8 +106,11 @@ namespace Host
 			content.missionWidget = Area(MissionPanel("Mission", d, true), 0f, 0.75f, 1f, 0.25f);
 			content.description = Area(Text("Description", d), 0f, 0.6f, 1f, 0.15f);
 			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", d), 0f, 0.45f, 1f, 0.15f);
+			content.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the rewards side by side
 			content.teamWidget = Area(Rect<Gfx2DRect>("Team", d), 0f, 0.2f, 1f, 0.25f).gameObject.AddComponent<TeamEditPanel>();
 			TeamEditPanel team = content.teamWidget;
+			// A tap on a slot (a second one soon after empties it).
+			PersistentCalls.Add(team.gameObject, team.gameObject.AddComponent<Gfx2DInputReceiverClick>(), "onPointerClick", content, "OnTapHeroList");
 			for (int i = 1; i <= 3; i++)
 			{
 				Gfx2DRect holder = Rect<Gfx2DRect>("Slot" + i, team.transform);

@@ -74,6 +74,8 @@ public class MissionTests
 			Assert.Equal("scout", w.missionWidget.missionName.text);
 			Assert.Equal("Chance: 99%", w.missionWidget.missionProbability.text);
 			Assert.Single(w.heroesListCtrl.itemList);
+			// The guaranteed and the win reward, each in the rewards' list.
+			Assert.Equal(2, w.rewardsList.itemList.Count(row => w.rewardsList.Rect2D.GetScreenRect().Contains(row.Rect2D.GetScreenRect().center)));
 			Assert.True(w.startButton.gameObject.activeSelf);
 			// An empty team slot keeps the start button off.
 			int coins = ParkWorld.Amount("coins");
@@ -94,6 +96,12 @@ public class MissionTests
 			Missions.DropHero(w, 0);
 			Mission scout = Missions.Selected(w);
 			Assert.Same(ranger, scout.heroArr[0]);
+			// Two taps on the filled slot empty it; the hero is dropped there again.
+			Vector2 slot = w.teamWidget.GetComponent<Gfx2DRect>().GetScreenRect().center;
+			Clicks.At(slot);
+			Clicks.At(slot);
+			Assert.Null(scout.heroArr[0]);
+			Missions.DropHero(w, 0);
 			Assert.True(scout.CheckRequirement(0));
 			Assert.Equal("Chance: 100%", w.missionWidget.missionProbability.text);
 
