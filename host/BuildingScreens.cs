@@ -59,6 +59,7 @@ namespace Host
 		internal static void StorageSale(StorageWindowContent content, StorageManager storage, ProductAsset coins)
 		{
 			storage.sellRewardMultiplier.Add(new ProductAmountF(coins, 1f));
+			data.fruit.baseReward = new List<ProductAmount> { new ProductAmount(coins, 1) }; // the farm's fruit sells for a coin
 			Area(content.productList, 0.05f, 0.25f, 0.4f, 0.65f);
 			Area(content.upgradeButton.transform, 0.55f, 0.05f, 0.15f, 0.12f);
 			Area(System.Array.Find(content.GetComponentsInChildren<Gfx2DButtonFast>(true), b => b.name == "Close"), 0.8f, 0.05f, 0.15f, 0.12f);
@@ -114,7 +115,9 @@ namespace Host
 			drone.txtBusy = Text("Text", drone.busyLayer.transform);
 			drone.busyTimeText = Text("Time", drone.busyLayer.transform);
 			drone.availableLayer = Rect<Gfx2DRect>("Buyable", d);
-			drone.buyCost = List<Gfx2DListCtrlLite>("Cost", drone.availableLayer.transform);
+			drone.buyCost = Area(List<Gfx2DListCtrlLite>("Cost", drone.availableLayer.transform), 0.1f, 0.4f, 0.8f, 0.2f);
+			drone.buyCost.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			drone.buyCost.templateItem = AmountRow(drone.buyCost.templateItem); // the drone's price
 			Area(Button("Buy", drone.availableLayer.transform, drone, "OnBuy"), 0.1f, 0.05f, 0.8f, 0.3f);
 			drone.lockedLayer = Rect<Gfx2DRect>("Locked", d);
 			drone.unlockLevel = Text("Unlock", drone.lockedLayer.transform);
@@ -130,6 +133,7 @@ namespace Host
 			worker.CutTree_Gameobject = Obj("CutTree", w);
 			worker.Upgrade_Gameobject = Obj("Upgrade", w);
 			content.actionList = Area(LiteList("Actions", t, out DroneActionItem action), 0.05f, 0.25f, 0.9f, 0.15f);
+			content.actionList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			action.actionBkg = Sprite(Rect<Gfx2DRect>("Background", action.transform).gameObject);
 			action.actionIcon = Sprite(Rect<Gfx2DRect>("Icon", action.transform).gameObject);
 			action.txtItemLocked = Text("Locked", action.transform);

@@ -161,6 +161,7 @@ namespace Host
 			manager.errorPanel = Obj("ErrorPanel", root.transform);
 			manager.errorText = Child<Text>("ErrorText", manager.errorPanel.transform);
 			Button retry = Child<Button>("RetryButton", manager.errorPanel.transform);
+			retry.onClick.AddListener(() => manager.errorPanel.SetActive(false)); // the button's other inspector call: its panel goes
 			retry.onClick.AddListener(manager.OnRetry);
 			manager.errorPanel.SetActive(false);
 
@@ -231,7 +232,7 @@ namespace Host
 			main.gameLogo.gameObject.SetActive(false);
 			main.disclaimer = Rect<DisclaimerScreen>("Disclaimer", loading.transform);
 			main.disclaimer.mapInput = main.mapInputReceiver;
-			Gfx2DButton agree = Rect<Gfx2DButton>("AgreeButton", main.disclaimer.transform);
+			Gfx2DButton agree = Area(Rect<Gfx2DButton>("AgreeButton", main.disclaimer.transform), 0.4f, 0.1f, 0.2f, 0.1f);
 			agree.icon = Sprite(agree.gameObject);
 			agree.onClick.AddListener(main.disclaimer.OnAgreeButton);
 			main.disclaimer.gameObject.SetActive(false);

@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Takes all input while a building is placed or moved (BuildingManager captures the input for it):
-/// touches on the building menu's and the HUD's buttons go to those buttons, all others go to the
-/// map, so the building can be dragged but nothing else on the HUD reacts.
+/// touches on the building menu's buttons go to those buttons, all others go to the map, so the
+/// building can be dragged but nothing on the HUD reacts.
 /// </summary>
 public class BuildingPanelInput : Gfx2DInputReceiverBase
 {
@@ -13,7 +13,7 @@ public class BuildingPanelInput : Gfx2DInputReceiverBase
     private Dictionary<int, Gfx2DInputReceiverBase> m_touchReceivers = new Dictionary<int, Gfx2DInputReceiverBase>();
 
     /// <summary>
-    /// Collects the buttons that stay usable: those of the building menu and of this HUD.
+    /// Collects the buttons that stay usable: those of the building menu.
     /// </summary>
     public void SetupButtons()
     {
@@ -22,13 +22,6 @@ public class BuildingPanelInput : Gfx2DInputReceiverBase
         if (BuildingMenu.Instance != null)
         {
             m_buttons.AddRange(BuildingMenu.Instance.GetComponentsInChildren<Gfx2DButtonFast>(true));
-        }
-        foreach (Gfx2DButtonFast button in GetComponentsInChildren<Gfx2DButtonFast>(true))
-        {
-            if (!m_buttons.Contains(button))
-            {
-                m_buttons.Add(button);
-            }
         }
     }
 

@@ -211,6 +211,9 @@ public class BuildingTests
 			BuildingInstance farm = Builder.Tap(3, 4);
 			Assert.Equal("farm", farm.buildingAsset.id);
 			Assert.True(Builder.Press("move"));
+			// While it is moved the HUD's buttons open nothing: a window would take no clicks until the move ends.
+			Hud.Press("Storage");
+			Assert.False(WindowManager.Instance.HasWindowOpened());
 			Builder.DragTo(5, 4);
 			Assert.True(Builder.Press("accept"));
 			Assert.Equal(new Vector3(0, 0, 1), farm.transform.localPosition);
@@ -395,6 +398,9 @@ public class BuildingTests
 			var second = (DroneListItem)window.dronesList.itemList[1];
 			Assert.True(first.idleLayer.gameObject.activeSelf && second.availableLayer.gameObject.activeSelf);
 			Assert.Equal("Drones build, repair and clear for you.", window.popupTextGeneric.text);
+			// The second drone shows its price (stored / cost), the actions' row lies along the window.
+			Assert.Equal("100/50", ((ItemWithAmountListItem)second.buyCost.itemList[0]).amountText.text);
+			Assert.All(window.actionList.itemList, a => Assert.True(a.Rect2D.GetScreenRect().width > 50f, "an action has no area"));
 
 			// Too few coins: refused.
 			StorageManager.Instance.SetAmountTo(ParkWorld.Product("coins"), 40);

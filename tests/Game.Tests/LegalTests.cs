@@ -126,6 +126,7 @@ public class LegalTests
 			LegalGate.PointAt(gate.server.Address);
 			LegalGate.TapRetry();
 			Assert.True(ParkWorld.RunUntil(() => LegalGate.EulaShown), "retry did not bring the EULA");
+			Assert.False(LegalGate.ErrorShown, "the error stays over the EULA");
 			Assert.Equal(gate.server.ShortEula, LegalGate.Legal.eulaText.text);
 			// A failed request reports its error once and ends cleanly.
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
@@ -155,12 +156,21 @@ public class LegalTests
 	[Fact]
 	public void DisclaimerAgreedOnTheFirstStartIsNotShownOnTheNextStartWhichGoesFromTheLogoToTheLoading()
 	{
-		using (var world = new ParkWorld())
+		using (var world = ParkWorld.AtLegalScreen())
 		{
+			// The first start: only a click on the disclaimer's agree button, not one beside it, lets the loading go on.
+			LegalGate.AcceptOnce();
+			Assert.True(ParkWorld.RunUntil(() => GameSetup.DisclaimerAgreeButton() != null), "no disclaimer");
+			DisclaimerScreen first = MainGameObject.Instance.disclaimer;
+			Clicks.At(new Vector2(Screen.width / 2, Screen.height * 0.8f));
+			Assert.False(first.done);
+			Clicks.On(GameSetup.DisclaimerAgreeButton().Rect2D);
+			Assert.True(first.done);
+			string state = null;
+			Assert.True(ParkWorld.RunUntil(() => GameSetup.IsParkLoaded(out state), 2000), state);
 			Assert.Contains(GameSetup.DisclaimerStageId, MainGameObject.Instance.settingsData.loadigSequencesViewed);
 			world.Start();
 			bool logo = false, disclaimer = false;
-			string state = null;
 			Assert.True(ParkWorld.RunUntil(() =>
 			{
 				MainGameObject main = MainGameObject.Instance;

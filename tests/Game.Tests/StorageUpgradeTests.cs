@@ -67,6 +67,14 @@ public class StorageUpgradeTests
 
 			world.Restart();
 			Assert.Equal((0, 106), (ParkWorld.Amount("honey"), ParkWorld.Amount("coins")));
+
+			// The farm's fruit sells too, for the coin a piece its popup shows.
+			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 4);
+			window = StorageUpgrade.Open();
+			Clicks.On(window.productList.itemList[0].Rect2D);
+			Assert.Equal(("fruit", "x2", "2"), (window.sellPopup.productName.text, window.sellPopup.productAmount.text, window.sellPopup.cost.text));
+			Clicks.On(Ui.Button(window.sellPopup, "Sell").Rect2D);
+			Assert.Equal((2, 108), (ParkWorld.Amount("fruit"), ParkWorld.Amount("coins")));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
