@@ -32,6 +32,7 @@ static class LegalGate
 	public static bool InMainScene { get { return MainGameObject.Instance != null; } }
 	public static string SavedUser { get { UserTokenHelper c = LegalHandler.LoadCredentialsData(); return c == null ? null : c.user_id.uuid; } }
 
+	// The legal scene's buttons are UnityEngine.UI buttons: the stand-in routes clicks to Gfx2D elements only, so they are pressed by their onClick.
 	public static void TapPlay() { GameSetup.LegalPlayButton().onClick.Invoke(); }
 	public static void TapRetry() { Legal.errorPanel.GetComponentInChildren<Button>().onClick.Invoke(); }
 

@@ -62,7 +62,10 @@ public sealed class ParkWorld : IDisposable
 		return false;
 	}
 
-	/// <summary>Drops the building on the map cell whose south-west corner is (x, z) in map space and accepts it, as the building menu does.</summary>
+	/// <summary>
+	/// Drops the building on the map cell whose south-west corner is (x, z) in map space and accepts it, as the building menu does: a
+	/// test's setup, directly (the player's drag out of the build panel is Builder.Drop; with the tutorial running only its rows drag).
+	/// </summary>
 	public static BuildingInstance Place(BuildingAsset asset, float x, float z)
 	{
 		TownMap map = LevelManager.Instance.townMap;
