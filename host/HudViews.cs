@@ -51,9 +51,11 @@ namespace Host
 			string[] names = { "Build", "Storage", "HeroTasks", "Workshop", "Takeaway", "Supply" };
 			string[] calls = { "OnButtonPressed", "OnOpenStorageWindow", "OnOpenHeroTasksWindow", "OnOpenWorkshopWindow", "OnOpenTakeawayWindow", "OnOpenSupplyWindow" };
 			var stars = new Gfx2DRect[names.Length];
+			var buttons = new GameObject[names.Length];
 			for (int i = 0; i < names.Length; i++)
 			{
 				Gfx2DButton button = GameButton(names[i] + "Button", hud.transform, hud, calls[i]);
+				buttons[i] = button.gameObject;
 				Area(button, 0.935f, 0.85f - i * 0.1f, 0.055f, 0.09f);
 				stars[i] = Part<Gfx2DRect>("Star", button.transform, 0.7f, 0.7f, 0.3f, 0.3f);
 				Sprite(stars[i].gameObject);
@@ -65,7 +67,7 @@ namespace Host
 			stars[1].gameObject.SetActive(false);
 			stars[5].gameObject.SetActive(false);
 			var shown = hud.gameObject.AddComponent<BuildingButtons>();
-			shown.buttons = new[] { stars[3].transform.parent.gameObject, stars[4].transform.parent.gameObject, stars[5].transform.parent.gameObject };
+			shown.buttons = new[] { buttons[3], buttons[4], buttons[5] };
 		}
 
 		/// <summary>
@@ -158,7 +160,6 @@ namespace Host
 		}
 	}
 
-	/// <summary>Stands in for the tooltip's open and close clips: the tooltip shows from its open event to its close event.</summary>
 	/// <summary>
 	/// The HUD's buttons that tap a building of the park (workshop, takeaway, supply depot), shown while that building
 	/// stands: each button's call taps it, and the starter park has none of them.
@@ -175,6 +176,7 @@ namespace Host
 		}
 	}
 
+	/// <summary>Stands in for the tooltip's open and close clips: the tooltip shows from its open event to its close event.</summary>
 	public class TooltipClip : MonoBehaviour
 	{
 		void Awake()
