@@ -1,5 +1,7 @@
 // The engine's part for roads and rails: the road tool a tap on a road opens, roads paid per cell; rails laid with the
 // rail tool, a model per shape of track; the train station with its platform cells, its locomotive and wagon.
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -104,7 +106,7 @@ namespace Host
 
 		/// <summary>
 		/// The station's model: its helper with the platform's rail points in the middle of its two cells and the link points
-		/// in the middle of the cells west and east of it.
+		/// in the middle of the cells west and east of it, and its arrival clip.
 		/// </summary>
 		public static void Station(BuildingModel model)
 		{
@@ -121,6 +123,36 @@ namespace Host
 				point.trainStation = helper;
 				point.isRail = isRail;
 				(isRail ? helper.railCells : helper.linkPosition).Add(point.transform);
+			}
+			model.gameObject.AddComponent<StationClip>();
+		}
+	}
+
+	/// <summary>
+	/// Stands in for the station's arrival clip, which trainPrepareToEnter starts as the train comes near: it runs once the
+	/// train stands at the platform, its events half a second apart open the doors, let the riders off and new ones on, close
+	/// the doors and call the conductor, and its end sends the train on its next lap. resetTrainStation stops it.
+	/// </summary>
+	public class StationClip : MonoBehaviour
+	{
+		Coroutine m_clip;
+
+		void Awake()
+		{
+			var helper = GetComponent<TrainStationHelper>();
+			helper.trainPrepareToEnter.AddListener(() => m_clip = StartCoroutine(Arrival(helper)));
+			helper.resetTrainStation.AddListener(() => StopCoroutine(m_clip));
+		}
+
+		IEnumerator Arrival(TrainStationHelper helper)
+		{
+			TrainActor train = BuildingComponent_TrainStation.GetTrainOnRail(GetComponentInParent<BuildingComponent_TrainStation>().railPathID);
+			while (train != null && train.enabled) yield return null;
+			if (train == null) yield break;
+			foreach (Action call in new Action[] { helper.DoorOpen, helper.HidePeeps, helper.ShowRandomPeeps, helper.DoorClose, helper.ConductorAvailable, helper.StartTrain })
+			{
+				yield return new WaitForSeconds(0.5f);
+				call();
 			}
 		}
 	}

@@ -59,11 +59,12 @@ public class BuildingComponent_TrainStation : BuildingComponent {
     }
 
     private void Start() {
-        if (BuildingManager.Instance == null) {
+        if (BuildingManager.Instance == null || trainStations.Exists(p => p.station == this)) {
             return;
         }
 
-        // Registration is skipped when there is no BuildingManager. The start waypoint is always
+        // Registration is skipped when there is no BuildingManager or the station is already
+        // registered (AfterLoad registers it first). The start waypoint is always
         // railCells[0], so the helper must have at least one rail cell.
         trainStations.Add(new TrainStationProperties(this, helper.railCells[0].GetComponent<VehicleWaypoint>()));
     }
@@ -202,7 +203,8 @@ public class BuildingComponent_TrainStation : BuildingComponent {
 
         // After loading, the station re-claims its cells, which also regenerates the paths, and
         // then respawns trains. It restarts the animation and stops it again if production is
-        // already full.
+        // already full. A loaded station gets here before its Start, so it registers first.
+        this.Start();
         this.UpdateRailCells(true);
         this.UpdateAllTrains();
 

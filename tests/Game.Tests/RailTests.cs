@@ -75,6 +75,9 @@ static class Rails
 	}
 
 	public static string Track(int row, int column) { return RailAt(row, column).SaveToString(); }
+
+	/// <summary>The riders shown on the train's first wagon, one on a seat or none.</summary>
+	public static int Riders(TrainActor train) { return train.wagons[0].GetComponent<WagonHelper>().seats.Count(s => s.childCount > 0 && s.GetChild(0).gameObject.activeSelf); }
 }
 
 public class RailTests
@@ -130,9 +133,9 @@ public class RailTests
 	}
 
 	[Fact]
-	public void AStationClosingARailLoopGetsATrainThatRunsTheLoopAndStopsBackAtThePlatform()
+	public void AStationClosingARailLoopGetsATrainThatStopsAtThePlatformForTheClipAndLeavesLapAfterLapAlsoAfterARestart()
 	{
-		using (new ParkWorld())
+		using (ParkWorld world = new ParkWorld())
 		{
 			BuildingComponent_TrainStation station = Rails.LoopWithStation();
 			Assert.True(station.isLinked);
@@ -143,13 +146,29 @@ public class RailTests
 			Assert.Single(train.wagons);
 			Vector3 platform = station.GetComponentInChildren<TrainStationHelper>().railCells[0].position;
 			Assert.InRange(Vector3.Distance(platform, train.transform.position), 0f, 0.1f); // the accept's click takes a few frames
+			Assert.Equal(0, Rails.Riders(train));
 
-			ParkWorld.Frames(30);
-			Assert.NotEqual(platform, train.transform.position);
-			ParkWorld.Frames(600);
-			Assert.False(train.enabled);
-			Assert.Equal(platform, train.transform.position);
-			Assert.True(station.waitForConductor);
+			// Each lap ends at the platform; the train stands there for the station's clip, which seats riders, then leaves.
+			for (int lap = 1; lap <= 3; lap++)
+			{
+				ParkWorld.Frames(30);
+				Assert.NotEqual(platform, train.transform.position);
+				Assert.True(ParkWorld.RunUntil(() => !train.enabled, 600));
+				Assert.Equal(platform, train.transform.position);
+				ParkWorld.Frames(60);
+				Assert.False(train.enabled);
+				Assert.True(ParkWorld.RunUntil(() => train.enabled, 60));
+				Assert.InRange(Rails.Riders(train), 1, 2);
+			}
+
+			// The saved park starts again with its train, which runs its lap and leaves the platform again.
+			Rails.ClearTrains();
+			world.Restart();
+			station = BuildingManager.Instance.buildingList.Single(b => b.buildingAsset == GameSetup.data.station).GetComponent<BuildingComponent_TrainStation>();
+			train = BuildingComponent_TrainStation.GetTrainOnRail(station.railPathID);
+			Assert.NotNull(train);
+			Assert.True(ParkWorld.RunUntil(() => !train.enabled, 600));
+			Assert.True(ParkWorld.RunUntil(() => train.enabled, 120));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
