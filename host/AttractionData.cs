@@ -43,7 +43,6 @@ namespace Host
 				menu.menuItems.Add(new global::BuildingMenu.MenuItem { itemId = new MenuItemIdEnum { Value = id }, specificFunctionParam = 0 });
 
 			// Tokens: two packages paid in gems, offered by the popup on the top bar.
-			tokens = Product("tokens");
 			builderAsset.productList.Add(tokens);
 			var packages = Asset<TokenPackagesAsset>("TokenPackages");
 			packages.packages.Add(new TokenPackagesAsset.TokenPackage { tokens = new ProductAmount(tokens, 5), price = new ProductAmount(gems, 2) });
@@ -112,11 +111,15 @@ namespace Host
 			model.cameraSize = 2f;
 		}
 
-		/// <summary>The buy-token popup on the top bar: the packages' list of token rows; closing it hides it.</summary>
+		/// <summary>
+		/// The buy-token popup on the top bar: the packages' list of token rows, each bought by a click on its price; closing
+		/// it hides it.
+		/// </summary>
 		internal static void BuyTokenPopup(TopBar bar)
 		{
 			var popup = Rect<global::BuyTokenPopup>("BuyTokenPopup", bar.transform);
 			popup.itemList = Rect<Gfx2DListCtrlLite>("Packages", popup.transform);
+			popup.itemList.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // the rows one under the other
 			GameObject item = Prefab("TokenListItem");
 			item.AddComponent<Gfx2DRect>();
 			var row = item.AddComponent<TokenListItem>();
@@ -125,6 +128,7 @@ namespace Host
 			row.price = Rect<DorlaBex.UI.UICost>("Price", item.transform);
 			row.price.costIcon = Sprite(Rect<Gfx2DRect>("Icon", row.price.transform).gameObject);
 			row.price.costValue = Text("Amount", row.price.transform);
+			Button("Buy", row.price.transform, row, "OnBuy"); // a click on the price buys the package
 			popup.itemList.templateItem = row;
 			popup.gameObject.AddComponent<HideOnClose>();
 			popup.gameObject.SetActive(false);

@@ -122,12 +122,12 @@ namespace Host
 		}
 
 		/// <summary>
-		/// A 1 x 1 building whose tap offers the game (10 coins a round, its instructions, blank art) in the minigame box and
+		/// A 1 x 1 building whose tap offers the game (a token a round, its instructions, blank art) in the minigame box and
 		/// opens its window (its HUD prefab when there is no window).
 		/// </summary>
 		BuildingAsset MinigameBuilding(string id, MinigameProperties game, string instructions, string windowId = null)
 		{
-			game.minigameCost = new ProductAmount(coins, 10);
+			game.minigameCost = new ProductAmount(tokens, 1);
 			game.messageBoxProps.instructions = instructions;
 			game.messageBoxProps.background = game.messageBoxProps.minigameIcon = blankSprite;
 			var miniGame = Asset<BuildingComponentAsset_MiniGame>(id + "_minigame");
@@ -162,6 +162,7 @@ namespace Host
 		{
 			coins = Product("coins");
 			gems = Product("gems");
+			tokens = Product("tokens"); // the minigames' price, listed with the token shop
 			xp = Product("xp");
 			population = Product("population", false);
 			population.populationCurrency = true;

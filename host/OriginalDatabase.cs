@@ -11,7 +11,8 @@ namespace Host
 		/// <summary>
 		/// Writes Application.streamingAssetsPath/profile.db anew: on the 8x8 map the entrance on the south edge, a road
 		/// going north from it, the storage west and the farm east of the road, the drone hangar (which building needs) west
-		/// of the road's start, a rock and a ruin in the south-west corner; three guests let in; the starting coins, gems and population.
+		/// of the road's start, a rock and a ruin in the south-west corner; three guests let in; the starting coins, gems, tokens
+		/// and population.
 		/// </summary>
 		public static void Write(GameData d)
 		{
@@ -42,6 +43,7 @@ namespace Host
 				AddBuilding(d.ruin, d.foundCategory, id++, 0, 1, null);
 				db.UpdateProduct(d.coins.id, 100, 0, d.coins.databaseId);
 				db.UpdateProduct(d.gems.id, 10, 0, d.gems.databaseId);
+				db.UpdateProduct(d.tokens.id, 3, 0, d.tokens.databaseId);
 				db.UpdateProduct(d.population.id, 5, 0, d.population.databaseId);
 				SqliteDatabase.Flush(true);
 				File.Copy(Path.Combine(scratch, SerializationManager.databaseFileName), shipped);

@@ -290,7 +290,7 @@ namespace Host
 		{
 			GameObject go = Prefab("MessageBox");
 			var rect = go.AddComponent<Gfx2DRect>();
-			rect.zOffset = -10f; // in front of the HUDs and windows, as the prefab's depth puts it
+			rect.zOffset = -70f; // in front of the HUDs, windows and the token popup (60 before its HUD), as the prefab's depth puts it
 			MessageBoxParts(go.AddComponent<global::MessageBox>());
 			return rect;
 		}

@@ -27,7 +27,7 @@ namespace Host
 		{
 			// Fruit takes storage space (the storage's capacity is set with the building data). The farm yields 5 fruit a minute.
 			fruit.behavior = Behavior("ProductBehavior_Ingredient");
-			coins.behavior = gems.behavior = xp.behavior = Behavior("ProductBehavior_Currency");
+			coins.behavior = gems.behavior = xp.behavior = tokens.behavior = Behavior("ProductBehavior_Currency");
 			population.behavior = Behavior("ProductBehavior_Population");
 			var farmProd = farm.GetSubAsset<BuildingComponentAsset_ProdSimple>();
 			farmProd.mainProduct = new ProductAmount(fruit, 5);

@@ -38,4 +38,21 @@ public class TokenListItem : Gfx2DListItem
 		amountText.SetText("x" + itemData.package.tokens.amount.ToString());
 		price.Init(itemData.package.price);
 	}
+
+	/// <summary>
+	/// A click on the price buys the package with it; short of it, the player is told.
+	/// </summary>
+	public void OnBuy()
+	{
+		TokenListItemData itemData = data as TokenListItemData;
+		if (StorageManager.Instance.CanAfford(itemData.package.price))
+		{
+			StorageManager.Instance.DeductCost(itemData.package.price);
+			StorageManager.Instance.StoreProduct(itemData.package.tokens);
+		}
+		else
+		{
+			WindowManager.Instance.messageBox.ShowMessageByAction(MessageBox.MessageActionType.InsufficientResources, new MessageBox.MessageBoxData(itemData.package.price, false));
+		}
+	}
 }

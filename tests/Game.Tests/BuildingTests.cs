@@ -367,21 +367,21 @@ public class BuildingTests
 			Assert.True(Builder.Press("accept"));
 			Assert.True(ParkWorld.RunUntil(() => machine.canProduce, 60), "the start-up clip has not run");
 			Ui.Tap(machine.buildingInstance);
-			Assert.Equal(0, ParkWorld.Amount("tokens"));
+			Assert.Equal(3, ParkWorld.Amount("tokens"));
 
 			// A minute passes (production runs on the real clock): the token's icon shows and a click collects it.
 			machine.startTime -= 60;
 			Assert.True(ParkWorld.RunUntil(() => machine.buildingInstance.model.IsIconVisible(), 60), "no token was made");
 			Ui.Tap(machine.buildingInstance);
-			Assert.Equal(1, ParkWorld.Amount("tokens"));
+			Assert.Equal(4, ParkWorld.Amount("tokens"));
 
 			// A machine saved a minute before the game was closed has its token when it is open again.
 			machine = Prod.Reopen(world, "tokenmachine", "prodsimple", Prod.Ago(61) + ",0,0").GetComponent<BuildingComponent_ProdSimple>();
 			Assert.True(ParkWorld.RunUntil(() => machine.canProduce, 60), "the start-up clip has not run");
 			Ui.Tap(machine.buildingInstance);
-			Assert.Equal(2, ParkWorld.Amount("tokens"));
+			Assert.Equal(5, ParkWorld.Amount("tokens"));
 			world.Restart();
-			Assert.Equal(2, ParkWorld.Amount("tokens"));
+			Assert.Equal(5, ParkWorld.Amount("tokens"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}

@@ -77,7 +77,7 @@ public class GalagaTests
 		{
 			MinigameGalagaManager game = Galaga.Launch();
 			MinigameGalagaManager.UI ui = Galaga.Hud(game);
-			Assert.Equal(90, Builder.Coins);
+			Assert.Equal(2, ParkWorld.Amount("tokens"));
 			Assert.Equal(0f, ui.scoreBar.fill.GetScreenRect().height);
 			// The player holds a finger on the play area: the round starts and the ship keeps firing.
 			Galaga.Press(game.gameplayLayer, true);
@@ -199,7 +199,7 @@ public class GalagaTests
 			Assert.Equal("0", ui.rewardScore.text);
 			// Below every limit: the default reward.
 			Ui.Click(ui.scoreWindow, "Collect");
-			Assert.Equal(91, Builder.Coins);
+			Assert.Equal(101, Builder.Coins);
 		}
 	}
 
@@ -213,24 +213,24 @@ public class GalagaTests
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
 			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
-			Assert.Equal(91, Builder.Coins);
+			Assert.Equal(101, Builder.Coins);
 
 			Ui.Click(ui.newGameWindow, "NewGame");
-			Assert.Equal(81, Builder.Coins);
+			Assert.Equal(1, ParkWorld.Amount("tokens"));
 			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
 			Assert.False(ui.newGameWindow.gameObject.activeSelf);
 			Assert.False(ui.scoreWindow.gameObject.activeSelf);
 			Assert.Equal("0", ui.score.text);
 
-			// Too few coins for another round: the button does nothing.
+			// No token for another round: the button does nothing.
 			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 0);
 			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
 			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
 			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
-			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.tokens, 0);
 			Ui.Click(ui.newGameWindow, "NewGame");
-			Assert.Equal(9, Builder.Coins);
+			Assert.Equal(0, ParkWorld.Amount("tokens"));
 			Assert.Equal(MinigameGalagaManager.MinigameState.Done, game.state);
 
 			Ui.Click(ui.newGameWindow, "Close");

@@ -334,30 +334,6 @@ public class InterfaceTests
 	}
 
 	[Fact]
-	public void MinigameBoxAddTokensOpensTheTokenPopupAndClosingItShowsTheTokensNowStored()
-	{
-		using (new ParkWorld())
-		{
-			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
-			Ui.Tap(arcade);
-			Assert.True(Ui.GameBox.gameObject.activeSelf);
-			Ui.Click(Ui.GameBox, "AddTokens");
-			BuyTokenPopup popup = MainGameObject.Instance.topBar.buyTokenWindow;
-			Assert.True(popup.gameObject.activeSelf);
-			Assert.Equal(new[] { "x5", "x20" }, popup.itemList.GetComponentsInChildren<TokenListItem>().Select(r => r.amountText.text));
-
-			// The popup shows on the screen, though the HUD it belongs to is slid off while the box asks.
-			Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(Ui.Button(popup, "Close").Rect2D.GetScreenRect().center), "the popup is off the screen");
-			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 5);
-			Ui.Click(popup, "Close");
-			Assert.False(popup.gameObject.activeSelf);
-			Assert.True(Ui.GameBox.gameObject.activeSelf);
-			Assert.Equal("5", Ui.GameBox.content.creditsText.text);
-			Assert.Equal(0, ParkWorld.ExceptionsLogged);
-		}
-	}
-
-	[Fact]
 	public void MinigameYesTakesItsCostAndOpensTheGaugeGame()
 	{
 		using (new ParkWorld())
@@ -367,15 +343,15 @@ public class InterfaceTests
 			MinigameMessageBox box = Ui.GameBox;
 			Assert.True(box.gameObject.activeSelf);
 			Assert.Equal("arcade", box.content.titleText.text);
-			Assert.Equal("10", box.content.costText.text);
-			Assert.Equal("100", box.content.creditsText.text);
+			Assert.Equal("1", box.content.costText.text);
+			Assert.Equal("3", box.content.creditsText.text);
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 
 			Clicks.On(box.content.acceptButton.Rect2D);
-			Assert.Equal(100, Builder.Coins);
+			Assert.Equal(3, ParkWorld.Amount("tokens"));
 			Ui.Clips();
 			Assert.False(box.gameObject.activeSelf);
-			Assert.Equal(90, Builder.Coins);
+			Assert.Equal(2, ParkWorld.Amount("tokens"));
 			Assert.IsType<MinigamePacmanWindowContent>(Ui.Window.GetContent());
 			Assert.Same(arcade, WindowManager.currentBuilding);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
@@ -391,7 +367,7 @@ public class InterfaceTests
 			Ui.Click(Ui.GameBox, "Cancel");
 			Ui.Clips();
 			Assert.False(Ui.GameBox.gameObject.activeSelf);
-			Assert.Equal(100, Builder.Coins);
+			Assert.Equal(3, ParkWorld.Amount("tokens"));
 			Assert.False(WindowManager.Instance.HasWindowOpened());
 		}
 	}
@@ -402,7 +378,7 @@ public class InterfaceTests
 		using (new ParkWorld())
 		{
 			BuildingInstance arcade = ParkWorld.Place(GameSetup.data.arcade, 3, 1);
-			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 5);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.tokens, 0);
 			Ui.Tap(arcade);
 			Clicks.On(Ui.GameBox.content.acceptButton.Rect2D);
 			Ui.Clips();
@@ -411,13 +387,13 @@ public class InterfaceTests
 			Ui.Clips();
 
 			// Enough when offered, too little once accepted: nothing is taken and nothing opens.
-			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 10);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.tokens, 1);
 			Ui.Tap(arcade);
-			StorageManager.Instance.SetAmountTo(GameSetup.data.coins, 9);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.tokens, 0);
 			Clicks.On(Ui.GameBox.content.acceptButton.Rect2D);
 			Ui.Clips();
 			Assert.False(Ui.GameBox.gameObject.activeSelf);
-			Assert.Equal(9, Builder.Coins);
+			Assert.Equal(0, ParkWorld.Amount("tokens"));
 			Assert.False(WindowManager.Instance.HasWindowOpened());
 		}
 	}

@@ -224,15 +224,15 @@ public class MinigameTests
 		using (new ParkWorld())
 		{
 			var gauge = Minigames.Launch<MinigamePacmanWindowContent>(GameSetup.data.arcade);
-			Assert.Equal(90, Builder.Coins);
+			Assert.Equal(2, ParkWorld.Amount("tokens"));
 			Gfx2DButtonFast tap = Ui.Button(gauge, "Tap");
 			int frames = 0;
-			while (Builder.Coins == 90 && frames++ < 200)
+			while (Builder.Coins == 100 && frames++ < 200)
 			{
 				Clicks.On(tap.Rect2D);
 			}
 			Assert.True(gauge.widget.score > 0 && gauge.widget.cursorPos > 0f);
-			Assert.Equal(90 + gauge.widget.score / 10, Builder.Coins);
+			Assert.Equal(100 + gauge.widget.score / 10, Builder.Coins);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
@@ -243,7 +243,7 @@ public class MinigameTests
 		using (new ParkWorld())
 		{
 			var prepelix = Minigames.Launch<MinigamePrepelixWndContent>(GameSetup.data.prepelixHouse);
-			Assert.Equal(90, Builder.Coins);
+			Assert.Equal(2, ParkWorld.Amount("tokens"));
 			var calls = prepelix.GetComponent<PrepelixCalls>();
 			Galaga.FramesUntil(() => prepelix.GetComponentInChildren<DynamicAgent>() != null, 60);
 			ParkWorld.Frames(10);
@@ -256,6 +256,68 @@ public class MinigameTests
 			Ui.Clips();
 			Hud.Press("Build");
 			Assert.True(Hud.Main.currentState.IsOpen());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TokensBoughtWithGemsInTheTokenPopupPayTheMinigameBoxAndGalagasNewGame()
+	{
+		using (new ParkWorld())
+		{
+			// A player whose tokens are spent, with 5 gems: two 5-token packages (2 gems each), short of 20 tokens (6).
+			StorageManager.Instance.SetAmountTo(GameSetup.data.tokens, 0);
+			StorageManager.Instance.SetAmountTo(GameSetup.data.gems, 5);
+			GameSetup.data.galaga.playerLives = 1;
+			Ui.Tap(ParkWorld.Place(GameSetup.data.galagaArcade, 3, 1));
+			MinigameMessageBox box = Ui.GameBox;
+			Assert.Equal(("1", "0"), (box.content.costText.text, box.content.creditsText.text));
+			Clicks.On(box.content.acceptButton.Rect2D);
+			Ui.Clips();
+			Assert.True(box.gameObject.activeSelf, "Accept took a round with no tokens");
+
+			Ui.Click(box, "AddTokens");
+			BuyTokenPopup popup = MainGameObject.Instance.topBar.buyTokenWindow;
+			Assert.True(popup.gameObject.activeSelf);
+			// The popup shows on the screen, though the HUD it belongs to is slid off while the box asks.
+			Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(Ui.Button(popup, "Close").Rect2D.GetScreenRect().center), "the popup is off the screen");
+			TokenListItem[] rows = popup.itemList.GetComponentsInChildren<TokenListItem>();
+			Clicks.On(rows[0].price.Rect2D);
+			Assert.Equal((3, 5), (ParkWorld.Amount("gems"), ParkWorld.Amount("tokens")));
+			Clicks.On(rows[1].price.Rect2D);
+			Assert.True(Builder.Showing(MessageBox.MessageActionType.InsufficientResources));
+			Ui.Click(Ui.Shown, "Ok");
+			Assert.Equal((3, 5), (ParkWorld.Amount("gems"), ParkWorld.Amount("tokens")));
+			Ui.Click(popup, "Close");
+			Assert.Equal("5", box.content.creditsText.text);
+			Clicks.On(box.content.acceptButton.Rect2D);
+			Ui.Clips();
+			MinigameGalagaManager game = MinigameGalagaManager.galagaInstance;
+			Assert.NotNull(game);
+			Assert.Equal(4, ParkWorld.Amount("tokens"));
+
+			// As if the round had taken the player's last token: at its end NewGame is off until a package is bought.
+			StorageManager.Instance.SetAmountTo(GameSetup.data.tokens, 0);
+			MinigameGalagaManager.UI ui = Galaga.Hud(game);
+			Galaga.Touch(game);
+			game.playerFireing = false;
+			Galaga.FramesUntil(() => !game.IsInvincible() && Galaga.Flying(game).Length > 0);
+			Galaga.Trigger(game.playerShip, Galaga.Flying(game)[0]);
+			Galaga.FramesUntil(() => ui.scoreWindowCollect.activeInHierarchy, 150);
+			Ui.Click(ui.scoreWindow, "Collect");
+			ParkWorld.Frames(10);
+			Assert.Equal("0", ui.tokensAmount.costValue.text);
+			Assert.Equal(ui.newGame.buttonStates.disabled.color, ui.newGame.icon.color);
+			Ui.Click(ui.newGameWindow, "AddTokens");
+			Assert.True(popup.gameObject.activeSelf);
+			Clicks.On(popup.itemList.GetComponentsInChildren<TokenListItem>()[0].price.Rect2D);
+			Ui.Click(popup, "Close");
+			Assert.Equal((1, 5), (ParkWorld.Amount("gems"), ParkWorld.Amount("tokens")));
+			Assert.Equal("5", ui.tokensAmount.costValue.text);
+			Assert.Equal(ui.newGame.buttonStates.normal.color, ui.newGame.icon.color);
+			Ui.Click(ui.newGameWindow, "NewGame");
+			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
+			Assert.Equal(4, ParkWorld.Amount("tokens"));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
