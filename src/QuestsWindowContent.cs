@@ -77,6 +77,16 @@ public class QuestsWindowContent : NWPWindowContent
 		RefreshContent();
 	}
 
+	/// <summary>
+	/// The filter an opener set (the events' view, a hero) lasts for that opening: the quest
+	/// button's next opening lists the general quests.
+	/// </summary>
+	public override void OnClose()
+	{
+		QuestManager.Instance.filterMode = QuestManager.FilterModeEnum._general;
+		base.OnClose();
+	}
+
 	void AddQuests(List<SimpleQuestAsset> assetList, QuestListItemData.ModeEnum mode)
 	{
 		foreach(	SimpleQuestAsset asset in assetList)

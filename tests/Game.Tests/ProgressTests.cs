@@ -249,6 +249,10 @@ public class ProgressTests
 			Assert.False(quests.deliverButton.gameObject.activeSelf);
 			WindowManager.Instance.CloseAllWindows();
 			Ui.Clips();
+			// The quest button lists the general quests again, not the event's.
+			Assert.Equal(new[] { "quest_fruit:availableQuest" }, Progress.Listed(Progress.OpenQuests()));
+			WindowManager.Instance.CloseAllWindows();
+			Ui.Clips();
 
 			Ui.Tap(Prod.Building("farm"));
 			events = Progress.Open<EventWindowContent>("EventsButton");
