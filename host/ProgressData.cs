@@ -97,13 +97,11 @@ namespace Host
 			introTutorial = Asset<TutorialAsset>("intro");
 			introTutorial.id.Value = "intro";
 			for (int i = 0; i < 3; i++)
-				introTutorial.pageList.Add(new TutorialAsset.TutorialPage
-				{
-					text = "page " + i, narrativeOnly = true, inputType = TutorialAsset.InputType.click, savePoint = i == 1,
-					buildingId = new TutorialBuildingIdEnum(), itemId = new TutorialItemIdEnum(), dropTargetId = new TutorialItemIdEnum(),
-					anchorItemId = new TutorialItemIdEnum(), onLoadEventId = new TutorialEventIdEnum(), gameplayEventId = new TutorialEventIdEnum(),
-					extraItems = new List<TutorialAsset.ExtraItemData>(), helperList = new List<TutorialAsset.HelperData>(),
-				});
+			{
+				TutorialAsset.TutorialPage page = Page("page " + i, TutorialAsset.InputType.click, null);
+				page.savePoint = i == 1;
+				introTutorial.pageList.Add(page);
+			}
 		}
 	}
 
@@ -142,8 +140,16 @@ namespace Host
 			GameObject go = Prefab("LevelUpWindow");
 			go.AddComponent<Gfx2DRect>();
 			var content = go.AddComponent<LevelUpWindowContent>();
-			content.itemList = List<Gfx2DListCtrl>("Unlocked", go.transform);
-			content.rewardItemList = List<Gfx2DListCtrlLite>("Rewards", go.transform);
+			// The unlocked buildings and products in rows down the left, the level's rewards side by side on the right.
+			content.itemList = Area(List<Gfx2DListCtrl>("Unlocked", go.transform), 0.1f, 0.1f, 0.4f, 0.7f);
+			var unlocked = Template<LevelUpListItem>(content.itemList.templateItem);
+			content.itemList.templateItem = unlocked;
+			Rows(content.itemList, unlocked, 4f);
+			unlocked.itemIcon = Sprite(unlocked.gameObject);
+			unlocked.itemText = Text("Name", unlocked.transform);
+			content.rewardItemList = Area(List<Gfx2DListCtrlLite>("Rewards", go.transform), 0.55f, 0.5f, 0.35f, 0.2f);
+			content.rewardItemList.templateItem = AmountRow(content.rewardItemList.templateItem);
+			content.rewardItemList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			content.levelText = Text("Level", go.transform);
 			content.newLevelText = "Level {0}";
 			return content;

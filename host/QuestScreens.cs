@@ -120,15 +120,17 @@ namespace Host
 			content.questDescription = Text("Description", d);
 			content.questDefaultImageHolder = Layer("DefaultImage", d);
 			content.questDefaultImage = Sprite(content.questDefaultImageHolder.gameObject);
-			content.questRequirementsHolder = Layer("Requirements", d);
+			content.questRequirementsHolder = Area(Layer("Requirements", d), 0f, 0.35f, 0.7f, 0.3f); // above the rewards, left of the go-to
 			Transform r = content.questRequirementsHolder.transform;
 			content.productLayer = Layer("Products", r);
 			content.productList = List<Gfx2DListCtrlLite>("ProductList", content.productLayer.transform);
 			content.productList.templateItem = AmountRow(content.productList.templateItem);
+			content.productList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the requirements side by side
 			content.buildingLayer = Layer("Buildings", r);
 			content.buildingList = List<Gfx2DListCtrlLite>("BuildingList", content.buildingLayer.transform);
 			var building = Template<BuildingListItem>(content.buildingList.templateItem);
 			content.buildingList.templateItem = building;
+			content.buildingList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			building.buildingIcon = Sprite(building.gameObject);
 			building.buildingCount = Text("Count", building.transform);
 			building.buildingName = Text("Name", building.transform);
@@ -137,6 +139,7 @@ namespace Host
 			content.minigameList = List<Gfx2DListCtrlLite>("MinigameList", content.minigameLayer.transform);
 			var game = Template<QuestMinigameListItem>(content.minigameList.templateItem);
 			content.minigameList.templateItem = game;
+			content.minigameList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			game.minigameIcon = Sprite(game.gameObject);
 			game.minigameCount = Text("Count", game.transform);
 			content.textLayer = Layer("Texts", r);
@@ -148,6 +151,7 @@ namespace Host
 			Transform rw = content.rewardLayer.transform;
 			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", rw), 0f, 0f, 0.4f, 1f);
 			content.rewardsList.templateItem = AmountRow(content.rewardsList.templateItem);
+			content.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the rewards side by side, where they fly from
 			content.deliverButton = Area(GameButton("Deliver", rw, content, "OnCollectReward"), 0.5f, 0f, 0.2f, 1f);
 			content.skipButton = Area(GameButton("Skip", rw, content, "OnSkipQuest"), 0.75f, 0f, 0.2f, 1f);
 			content.skipCurrencyIcon = Sprite(Layer("Currency", content.skipButton.transform).gameObject);

@@ -122,6 +122,8 @@ namespace Host
 				buildingId = new TutorialBuildingIdEnum(), itemId = new TutorialItemIdEnum(), dropTargetId = new TutorialItemIdEnum(),
 				anchorItemId = new TutorialItemIdEnum(), onLoadEventId = new TutorialEventIdEnum(), gameplayEventId = new TutorialEventIdEnum(),
 				extraItems = new List<TutorialAsset.ExtraItemData>(), helperList = new List<TutorialAsset.HelperData>(),
+				// The text's box (its corner placed), centred near the top of the screen.
+				holderSize = new Vector2(600f, 150f), alignment = new Vector2(0.5f, 0.8f), holderAbsolutePosition = new Vector2(-300f, -75f),
 			};
 			if (onLoadEventId != null) page.onLoadEventId.Value = onLoadEventId;
 			return page;

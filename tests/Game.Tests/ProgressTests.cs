@@ -148,6 +148,10 @@ public class ProgressTests
 			w = Progress.OpenQuests();
 			Assert.Equal(new[] { "quest_fruit:completedQuest" }, Progress.Listed(w));
 			Assert.True(w.deliverButton.gameObject.activeInHierarchy);
+			// The rewards stand side by side in their list, where their flight to the top bar starts.
+			Rect[] rewards = w.rewardsList.itemList.Select(i => i.Rect2D.GetScreenRect()).ToArray();
+			Assert.All(rewards, r => Assert.True(w.rewardsList.Rect2D.GetScreenRect().Contains(r.center) && r.width > 1f));
+			Assert.False(rewards[0].Overlaps(rewards[1]));
 			Progress.Tap(w.deliverButton);
 			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
 			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(w));
@@ -331,6 +335,8 @@ public class ProgressTests
 			ParkWorld.Frames(2);
 			Assert.Equal(1, GameplayManager.Instance.player.CurrentLevel);
 			Assert.True(WindowManager.Instance.HasWindowOpened());
+			var up = (LevelUpWindowContent)Ui.Window.GetContent();
+			Assert.Equal(new[] { "fountain" }, up.itemList.itemList.Select(i => ((LevelUpListItem)i).itemText.text));
 			Assert.Equal(coins + 50, ParkWorld.Amount("coins"));
 			Assert.Equal(new[] { D.fountain }, UnlockedManager.Instance.unlockedBuildings);
 			Assert.Equal(new[] { "quest_fruit", "quest_level" }, Progress.StoryQuests());
@@ -469,6 +475,11 @@ public class ProgressTests
 				Assert.True(TutorialManager.HasActiveTutorial());
 				Assert.True(MainGameObject.Instance.tutorialWidget.gameObject.activeSelf);
 				Assert.Equal(0, Progress.Stage);
+				// The page's text shows in its box on the screen.
+				Gfx2DMesh_Text text = MainGameObject.Instance.tutorialWidget.GetComponent<TutorialWidget>().tutorialText;
+				Rect box = text.Rect2D.GetScreenRect();
+				Assert.Equal("page 0", text.text);
+				Assert.True(box.width > 100f && new Rect(0f, 0f, Screen.width, Screen.height).Contains(box.min) && new Rect(0f, 0f, Screen.width, Screen.height).Contains(box.max), "the page's text box is " + box);
 				Progress.TapTutorial();
 				Progress.TapTutorial();
 				Assert.Equal(2, Progress.Stage);
