@@ -1,7 +1,7 @@
 // The engine's part for quests as the player meets them: the HUD's quest and event buttons (each opens its window by
-// its id, as the project's CustomWidget does), the quests window and the timed events window with their rows, the
-// event's vehicle, and the data the windows show: skip costs and a go-to on the quest line, a timed event, a Galaga
-// quest that level 2 opens and an achievement of two levels reached by harvesting.
+// its id, as the project's CustomWidget does), the quests window (with its filter by kind) and the timed events window
+// with their rows, the event's vehicle, and the data the windows show: skip costs, kinds and a go-to on the quest line,
+// a timed event, a Galaga quest that level 2 opens and an achievement of two levels reached by harvesting.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -26,6 +26,7 @@ namespace Host
 				q.skipCost = new ProductAmount(gems, SkipCost);
 				q.sprite = blankSprite;
 				q.description = q.questId;
+				q.category = q == roadQuest ? QuestCategoryEnum.building : QuestCategoryEnum.product;
 			}
 			// The harvest's go-to selects the farm.
 			fruitQuest.goToAction.Add(new GoToActions.ActionData { actionType = GoToActions.GoToActionType.SelectBuilding, targetBuildings = { farm } });
@@ -98,7 +99,7 @@ namespace Host
 		{
 			var content = (QuestsWindowContent)Content<QuestsWindowContent>("QuestsWindow", "Quests");
 			Transform t = content.transform;
-			content.filterWidget = Rect<QuestFilterWidget>("Filter", t);
+			content.filterWidget = QuestFilter(content);
 			content.questList = Area(List<Gfx2DListCtrl>("Quests", t), 0f, 0f, 0.3f, 0.9f);
 			var row = Template<QuestListItem>(content.questList.templateItem);
 			content.questList.templateItem = row;
@@ -161,6 +162,26 @@ namespace Host
 			content.tutorialTrigger = GameSetup.Child<TutorialItem>("TutorialTrigger", t);
 			Area(Button("Close", t, content, "OnBtnClose"), 0.9f, 0.9f, 0.1f, 0.1f);
 			return content;
+		}
+
+		/// <summary>The quest filter above the list: a button per kind of quest (products, buildings); one pressed lists that kind alone.</summary>
+		static QuestFilterWidget QuestFilter(QuestsWindowContent content)
+		{
+			var filter = Area(Rect<QuestFilterWidget>("Filter", content.transform), 0f, 0.9f, 0.3f, 0.1f);
+			filter.normalButtonSprite = filter.pressedButtonSprite = data.blankSprite;
+			filter.normalAlpha = 0.5f;
+			filter.pressedAlpha = 1f;
+			PersistentCalls.Add(filter.gameObject, filter, "onChangeSelection", content, "OnFilterChange");
+			QuestCategoryEnum[] kinds = { QuestCategoryEnum.product, QuestCategoryEnum.building };
+			for (int i = 0; i < kinds.Length; i++)
+			{
+				var button = Area(Rect<QuestFilterButton>(kinds[i].ToString(), filter.transform), 0.5f * i, 0f, 0.5f, 1f);
+				button.category = kinds[i];
+				button.bkgImage = Sprite(button.gameObject);
+				button.icon = Sprite(Layer("Icon", button.transform).gameObject);
+				filter.filterButtons.Add(button);
+			}
+			return filter;
 		}
 
 		/// <summary>The list's rows stacked down it, each as wide as the list and a fraction (1 / aspect) as high, so a click on a row lands on it.</summary>

@@ -156,6 +156,12 @@ public class ProgressTests
 			Assert.Equal(coins + 20, ParkWorld.Amount("coins"));
 			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(w));
 			Assert.Equal(new[] { "quest_road" }, Progress.StoryQuests());
+			// The filter's products button lists no building quest; its buildings button (in place of products) the road quest.
+			Progress.Tap(w.filterWidget.filterButtons[0]);
+			Assert.Empty(Progress.Listed(w));
+			Assert.True(w.questNotAvailable.gameObject.activeSelf);
+			Progress.Tap(w.filterWidget.filterButtons[1]);
+			Assert.Equal(new[] { "quest_road:availableQuest" }, Progress.Listed(w));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 
 			world.Restart();
