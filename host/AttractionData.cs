@@ -112,12 +112,13 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The buy-token popup on the top bar: the packages' list of token rows, each bought by a click on its price; closing
-		/// it hides it.
+		/// The buy-token popup on the top bar: the packages' list of token rows, each bought by a click on its price, over a
+		/// back that keeps clicks from what lies under it; closing it hides it.
 		/// </summary>
 		internal static void BuyTokenPopup(TopBar bar)
 		{
 			var popup = Rect<global::BuyTokenPopup>("BuyTokenPopup", bar.transform);
+			Blocker(popup.gameObject);
 			popup.itemList = Rect<Gfx2DListCtrlLite>("Packages", popup.transform);
 			popup.itemList.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // the rows one under the other
 			GameObject item = Prefab("TokenListItem");

@@ -216,7 +216,7 @@ namespace Host
 			// The tokens held, with the add-tokens button beside them (it opens the token popup).
 			ui.tokensAmount = Area(GalagaCost("Tokens", ui.newGameWindow.transform), 0.2f, 0.35f, 0.2f, 0.1f);
 			Area(Button("AddTokens", ui.newGameWindow.transform, manager, "AddToken"), 0.42f, 0.35f, 0.08f, 0.1f);
-			ui.tokensCost = GalagaCost("Cost", ui.newGameWindow.transform);
+			ui.tokensCost = Area(GalagaCost("Cost", ui.newGameWindow.transform), 0.55f, 0.35f, 0.2f, 0.1f); // a round's price
 			ui.powerup = Rect<CircularFill>("PowerUp", t);
 			ui.powerup.fill = Rect<Gfx2DRect>("Fill", ui.powerup.transform).gameObject.AddComponent<Gfx2DMesh_SpritePie>();
 			ui.powerup.fill.material = data.spriteMaterial;

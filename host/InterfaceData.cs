@@ -34,7 +34,7 @@ namespace Host
 			proxy.windowList.Add(new BuildingComponentAsset_WindowProxy.WindowLink { windowId = new WindowIdEnum { Value = SettingsWindowId }, icon = blankSprite });
 			kiosk = Building("kiosk", 1, 1, proxy, Asset<BuildingComponentAsset_Sell>("kiosk_sell"));
 
-			// The arcade: a tap offers the gauge game for 10 coins; its model holds the game's settings.
+			// The arcade: a tap offers the gauge game for a token; its model holds the game's settings.
 			arcadeGame = Asset<MinigameProperties>("arcade_game");
 			arcadeGame.rewards.Add(new MinigameProperties.RewardLevels { scoreLimit = 100, reward = new List<ProductAmount> { new ProductAmount(coins, 20) } });
 			arcade = MinigameBuilding("arcade", arcadeGame, "Keep the cursor in the green", GaugeWindowId);
@@ -197,6 +197,7 @@ namespace Host
 
 		static void MinigameBoxParts(global::MinigameMessageBox box)
 		{
+			Blocker(box.gameObject);
 			box.contentHolder = Rect<Gfx2DRect>("Content", box.transform);
 			Transform t = box.contentHolder.transform;
 			MinigameMessageBox.Content c = box.content;

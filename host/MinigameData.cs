@@ -24,7 +24,7 @@ namespace Host
 			AddValues(globalValues.windowIdEnumData, PrepelixWindowId);
 			AddValues(globalValues.audioEventIdEnumData, "prepelix_spawn", "prepelix_hit", "prepelix_shoot");
 
-			// A tap offers the game for 10 coins; a round lasts 10 s.
+			// A tap offers the game for a token; a round lasts 10 s.
 			var game = Asset<MinigameProperties>("prepelix_game");
 			// The box shows the top reward level's rewards: none (the round's code gives none).
 			game.rewards.Add(new MinigameProperties.RewardLevels { reward = new List<ProductAmount>() });

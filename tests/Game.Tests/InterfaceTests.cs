@@ -347,6 +347,16 @@ public class InterfaceTests
 			Assert.Equal("3", box.content.creditsText.text);
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 
+			// While the box asks, a click on the storage behind it opens nothing; while the token popup is up, Accept under it
+			// starts nothing.
+			Clicks.OnWorld(Prod.Building("storage").GetCenterPosition());
+			Ui.Click(box, "AddTokens");
+			Clicks.On(box.content.acceptButton.Rect2D);
+			Ui.Clips();
+			Assert.True(box.gameObject.activeSelf);
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+			Ui.Click(MainGameObject.Instance.topBar.buyTokenWindow, "Close");
+
 			Clicks.On(box.content.acceptButton.Rect2D);
 			Assert.Equal(3, ParkWorld.Amount("tokens"));
 			Ui.Clips();

@@ -307,6 +307,8 @@ public class MinigameTests
 			Ui.Click(ui.scoreWindow, "Collect");
 			ParkWorld.Frames(10);
 			Assert.Equal("0", ui.tokensAmount.costValue.text);
+			Assert.Equal("1", ui.tokensCost.costValue.text);
+			Assert.False(ui.tokensCost.Rect2D.GetScreenRect().Overlaps(ui.newGame.Rect2D.GetScreenRect()), "the round's price covers NewGame");
 			Assert.Equal(ui.newGame.buttonStates.disabled.color, ui.newGame.icon.color);
 			Ui.Click(ui.newGameWindow, "AddTokens");
 			Assert.True(popup.gameObject.activeSelf);
