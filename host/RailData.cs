@@ -1,5 +1,6 @@
 // The engine's part for roads and rails: the road tool a tap on a road opens, roads paid per cell; rails laid with the
-// rail tool, a model per shape of track; the train station with its platform cells, its locomotive and wagon.
+// rail tool, a model per shape of track and a crossing with its barrier clip over a road; the train station with its platform
+// cells, its locomotive and wagon.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,7 +47,11 @@ namespace Host
 			foreach (string mask in new[] { "0000", "1000", "0100", "0010", "0001", "1100", "0011", "1010", "1001", "0110", "0101" })
 				track.railRoadTiles.Add(new BuildingComponentAsset_RailRoad.RailroadTiles { neighbours = mask, prefab = Prefab("Track" + mask) });
 			foreach (string mask in new[] { "1100", "0011" })
-				track.railTileWithRoad.Add(new BuildingComponentAsset_RailRoad.RailroadTiles { neighbours = mask, prefab = Prefab("Crossing" + mask) });
+				track.railTileWithRoad.Add(new BuildingComponentAsset_RailRoad.RailroadTiles { neighbours = mask, prefab = Prefabs.Crossing("Crossing" + mask) });
+			// The crossing clip's states are named as the triggers the track reads them by.
+			track.lowerBarrierTrigger = "LowerBarrier";
+			track.raiseBarrierTrigger = "RaiseBarrier";
+			track.barrierTimeProperty = "BarrierTime";
 			rail = Building("rail", 1, 1, InstantBuild("rail", RailCost, coins), track);
 			rail.buildingLayer = BuildingLayer.expansion;
 			Obj("Center", rail.model.transformObject).transform.localPosition = new Vector3(0.5f, 0f, 0.5f);
@@ -90,6 +95,22 @@ namespace Host
 		{
 			GameObject go = Prefab(name);
 			go.AddComponent<MeshRenderer>().material = new Material(new Shader("Tile"));
+			return go;
+		}
+
+		/// <summary>A rail over a road, with its barrier's clip: up until the train's trigger lowers it for five seconds, then raised.</summary>
+		public static GameObject Crossing(string name)
+		{
+			GameObject go = Prefab(name);
+			var clip = new RuntimeAnimatorController { name = "Barrier" };
+			clip.AddState("Up");
+			clip.AddState("LowerBarrier", 5f);
+			clip.AddState("RaiseBarrier", 1f);
+			clip.AddTransition(null, "LowerBarrier", "LowerBarrier");
+			clip.AddTransition("LowerBarrier", null, "RaiseBarrier");
+			clip.AddTransition("RaiseBarrier", null, "Up");
+			go.AddComponent<Animator>().runtimeAnimatorController = clip;
+			go.AddComponent<AnimationCoordinator>();
 			return go;
 		}
 

@@ -46,14 +46,20 @@ static class Rails
 	}
 
 	/// <summary>
-	/// The loop of the train: rails from (5,7) west to (5,4) and north to (7,4), then from (5,7) north to (7,7) with the
-	/// tool a tap on a rail opens; the station between (7,4) and (7,7) is dragged out of the build list last, onto its cell
-	/// on the screen, and accepted after a frame.
+	/// The loop of the train: rails from (5,7) west to (5,west) and north to (7,west), then from (5,7) north to (7,7) and
+	/// from (7,west) east to (7,4) with the tool a tap on a rail opens; the station between (7,4) and (7,7) is dragged out of
+	/// the build list last, onto its cell on the screen, and accepted after a frame. West of column 4 the loop crosses the road.
 	/// </summary>
-	public static BuildingComponent_TrainStation LoopWithStation()
+	public static BuildingComponent_TrainStation LoopWithStation(int west = 4)
 	{
 		ClearTrains();
-		LayRails(5, 7, 7, 4);
+		LayRails(5, 7, 7, west);
+		if (west < 4)
+		{
+			Builder.Tap(7, west);
+			Drag((7, west), (7, 4));
+			Assert.True(Builder.Press("accept"));
+		}
 		Builder.Tap(5, 7);
 		Drag((5, 7), (7, 7));
 		Assert.True(Builder.Press("accept"));
@@ -169,6 +175,27 @@ public class RailTests
 			Assert.NotNull(train);
 			Assert.True(ParkWorld.RunUntil(() => !train.enabled, 600));
 			Assert.True(ParkWorld.RunUntil(() => train.enabled, 120));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void ATrainLeavingForALapOverARoadLowersTheCrossingsBarrierWhichIsRaisedOnceItHasPassed()
+	{
+		using (new ParkWorld())
+		{
+			BuildingComponent_TrainStation station = Rails.LoopWithStation(2);
+			Assert.Equal("0011", Rails.Track(5, 3));
+			TrainActor train = BuildingComponent_TrainStation.GetTrainOnRail(station.railPathID);
+			Vector3 crossing = Rails.RailAt(5, 3).GetWaypoint().transform.position;
+			var barrier = Rails.RailAt(5, 3).GetComponent<UnityEngine.AI.NavMeshObstacle>();
+			Assert.True(barrier.enabled);
+			Assert.True(ParkWorld.RunUntil(() => Vector3.Distance(train.transform.position, crossing) < 0.2f, 300));
+			Assert.True(barrier.enabled);
+			Assert.True(ParkWorld.RunUntil(() => !barrier.enabled, 300));
+			Assert.True(Vector3.Distance(train.transform.position, crossing) > 1f);
+			// The next lap lowers it again.
+			Assert.True(ParkWorld.RunUntil(() => barrier.enabled, 600));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
