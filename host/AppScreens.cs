@@ -78,8 +78,11 @@ namespace Host
 		/// <summary>The in-game info: the toast template (hidden; copies are shown) and the notice widget.</summary>
 		internal static void IngameInfoParts(IngameInfoSystem info)
 		{
-			IngameMessage message = Rect<IngameMessage>("Message", info.transform);
-			Area(message, 0.3f, 0.45f, 0.4f, 0.1f);
+			// The toasts' holder is one canvas unit: a toast's copy, made at the root with the template's scale and put
+			// under the holder keeping its place, then lands where the template is.
+			Transform toasts = Area(Rect<Gfx2DRect>("Toasts", info.transform), 0f, 0f, 1f / 1280f, 1f / 720f).transform;
+			IngameMessage message = Rect<IngameMessage>("Message", toasts);
+			Area(message, 384f, 324f, 512f, 72f);
 			message.infoSystem = info;
 			message.textItem = Text("Text", message.transform);
 			message.gameObject.AddComponent<InfoClips>();

@@ -61,6 +61,8 @@ public class Gfx2DListCtrlLite : Gfx2DComponent, IGfx2DList
 				// ExecuteInEditMode, DestroyImmediate is needed.
 				if (Application.isPlaying) 
 				{
+					// Hidden now, so a layout refreshed before the frame ends leaves it out.
+					item.gameObject.SetActive(false);
 					Destroy (item.gameObject);
 				}
 				else

@@ -323,6 +323,8 @@ public class InterfaceTests
 				Assert.Equal("Ann", hud.GetComponentInChildren<SocialPlayerWidget>().playerName.text);
 				Assert.Equal(new[] { FriendListType.SELF, FriendListType.FRIEND, FriendListType.FACEBOOK_LOGOUT, FriendListType.FACEBOOK_ADDFRIEND, FriendListType.FACEBOOK_SHARE }, Kinds());
 				Assert.Equal("Bob", ((FriendsListItemData)Rows()[1].data).friendData.name);
+				// The rows share the list's height: the sign-in row they replace takes none.
+				Assert.Equal(friends.friendsList.Rect2D.GetScreenRect().height, Rows().Sum(r => r.Rect2D.GetScreenRect().height), 1);
 				Assert.Equal(0, ParkWorld.ExceptionsLogged);
 			}
 			finally

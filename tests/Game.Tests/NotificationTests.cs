@@ -61,6 +61,8 @@ public class NotificationTests
 			Assert.True(lodge.IsDisabled);
 			IngameMessage toast = MainGameObject.Instance.ingameInfoSystem.GetComponentsInChildren<IngameMessage>().Single();
 			Assert.Equal("No road connection to the entrance!", toast.textItem.text);
+			Rect shown = toast.GetComponent<Gfx2DRect>().GetScreenRect();
+			Assert.True(shown.width > Screen.width / 4 && new Rect(0, 0, Screen.width, Screen.height).Contains(shown.center), "the toast is not on the screen");
 			ParkWorld.Frames(150);
 			Assert.False(toast.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
