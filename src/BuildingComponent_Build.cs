@@ -18,7 +18,7 @@ public class BuildingComponent_Build : BuildingComponent_DroneClient
     public override string GetComponentName()
     {
         //if the building was previously upgraded the old building's state should read build from its old component
-        if (buildingInstance.oldBuildingAsset != null && !string.IsNullOrEmpty(buildingInstance.fromComponentType))
+        if (!string.IsNullOrEmpty(buildingInstance.fromComponentType))
         {
             // Keeps the old component's save key so an upgraded building's state still loads.
             return buildingInstance.fromComponentType;

@@ -20,6 +20,8 @@ public class BuildingComponent_Upgrade : BuildingComponent_DroneAction
 		base.LoadFromString(strVal);
 		GetBuildComponent();
 		if (buildComponent != null) {
+			// The build's state was saved under this name: it keeps it, so the drones it releases match.
+			buildingInstance.fromComponentType = GetComponentName();
 			buildComponent.LoadFromString(strVal);
 		}
 	}

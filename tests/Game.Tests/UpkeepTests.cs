@@ -241,6 +241,13 @@ public class UpkeepTests
 			Assert.True(big.IsBuilding());
 			Assert.True(big.GetComponent<BuildingComponent_Build>().UtcStartTime > 0.5);
 			Assert.Null(Prod.Building("shed"));
+
+			// Its time made up for gems, the drone it resumed with is released and flies back; a tap finishes it.
+			Upkeep.Press("speedup");
+			Assert.Same(big, Upkeep.AfterDrone());
+			Builder.Tap(5, 4);
+			Assert.False(big.IsBuilding());
+			Assert.Equal(5, ParkWorld.Amount("xp"));
 		}
 	}
 
