@@ -83,7 +83,7 @@ namespace Host
 			cargo.upgradeLockedLevel.font = data.font;
 			cargo.upgradeLockedLevel.format = "Level {0}";
 
-			var products = hud.productWidget = Area(Rect<SuppliesProductWidget>("Products", t), 0.25f, 0.7f, 0.5f, 0.2f);
+			var products = hud.productWidget = Area(Rect<SuppliesProductWidget>("Products", t), 0.25f, 0.7f, 0.5f, 0.15f); // no taller than a truck's cell: a dragged product drops on the first cell it overlaps
 			products.maskRect = Mask(products.transform);
 			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
 			products.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();

@@ -210,6 +210,10 @@ public class TransportTests
 			Assert.Equal(4, Transport.Cells(hud).Length); // its 2 x 2 cargo
 			Assert.Equal(100 - 30 + 50, ParkWorld.Amount("coins"));
 			Assert.False(hud.cargoWidget.upgradePossibleLayer.activeSelf || hud.cargoWidget.upgradeLockedLayer.activeSelf); // the last of the slot's vehicles
+			// Fruit dropped on each cell loads it, the lower row's too.
+			foreach (SuppliesProductCargoItem cell in Transport.Cells(hud))
+				Clicks.Drag(Transport.Product(hud, GameSetup.data.suppliedFruit), cell.Rect2D.GetScreenRect().center);
+			Assert.Equal(4, hud.cargoWidget.GetCount());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
