@@ -216,6 +216,12 @@ namespace Host
 			content.heroPanel = Rect<Gfx2DRect>("HeroPanel", t).gameObject;
 			content.heroPanelLocked = Rect<Gfx2DRect>("LockedPanel", t).gameObject;
 			content.heroesList = Area(List<Gfx2DListCtrl>("Heroes", t), 0.05f, 0.1f, 0.2f, 0.8f);
+			// A hero's row (its icon), stacked down the list as in the missions' roster.
+			content.heroesList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
+			var hero = Template<HeroListItem>(content.heroesList.templateItem);
+			hero.GetComponent<Gfx2DRect>().aspectRatio = 4;
+			content.heroesList.templateItem = hero;
+			HeroRow(hero);
 			// The task rows stack down the list on the right, each its own area.
 			content.taskList = Area(List<Gfx2DListCtrl>("Tasks", t), 0.3f, 0.1f, 0.65f, 0.6f);
 			content.taskList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
@@ -245,6 +251,7 @@ namespace Host
 			task.taskLockedName = Text("LockedName", task.taskLocked.transform);
 			task.taskLockedLevelUnlock = Text("LockedLevel", task.taskLocked.transform);
 			task.costList = List<Gfx2DListCtrlLite>("Cost", task.taskDetails.transform);
+			task.costList.templateItem = AmountRow(task.costList.templateItem); // the energy asked: held / cost
 			task.rewardList = List<Gfx2DListCtrlLite>("Rewards", task.taskDetails.transform);
 			var reward = Template<HeroTaskRewardListItem>(task.rewardList.templateItem);
 			task.rewardList.templateItem = reward;

@@ -107,6 +107,13 @@ namespace Host
 			content.description = Area(Text("Description", d), 0f, 0.6f, 1f, 0.15f);
 			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", d), 0f, 0.45f, 1f, 0.15f);
 			content.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the rewards side by side
+			// A reward: its product, its amount once won, else a status icon.
+			var reward = Template<RewardListItem>(content.rewardsList.templateItem);
+			content.rewardsList.templateItem = reward;
+			reward.productIcon = Sprite(reward.gameObject);
+			reward.amountText = Text("Amount", reward.transform);
+			reward.statusIcon = Sprite(Rect<Gfx2DRect>("Status", reward.transform).gameObject);
+			reward.unknownStatusSprite = reward.acceptedStatusSprite = reward.rejectedStatusSprite = GameSetup.data.blankSprite;
 			content.teamWidget = Area(Rect<Gfx2DRect>("Team", d), 0f, 0.2f, 1f, 0.25f).gameObject.AddComponent<TeamEditPanel>();
 			TeamEditPanel team = content.teamWidget;
 			// A tap on a slot (a second one soon after empties it).

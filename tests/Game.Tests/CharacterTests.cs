@@ -98,10 +98,14 @@ public class CharacterTests
 			int coins = ParkWorld.Amount("coins"), fruit = ParkWorld.Amount("fruit");
 			HeroTaskListItem[] rows = Characters.OpenTasks();
 			Assert.Equal(new[] { "patrol", "expedition", "rescue" }, rows.Select(r => r.taskAsset.id));
+			var heroRow = Assert.IsType<HeroListItem>(Assert.Single(((HeroTasksWindowContent)Ui.Window.GetContent()).heroesList.itemList));
+			Assert.Same(ranger.icon, heroRow.characterIcon.GetSprite()); // the roster's row shows him
+			Assert.True(heroRow.Rect2D.GetScreenRect().height > 32);
 			Assert.True(rows[0].startButton.gameObject.activeSelf);
 			Assert.False(rows[0].taskLocked.activeSelf);
 			Assert.True(rows[2].taskLocked.activeSelf);
 			Assert.Equal("Unlocks at Hero level 1", rows[2].taskLockedLevelUnlock.text);
+			Assert.Equal("5/2", Assert.IsType<ItemWithAmountListItem>(Assert.Single(rows[0].costList.itemList)).amountText.text); // energy held / asked
 			Characters.Press(Characters.Row("patrol").startButton);
 			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
 			Assert.Same(D.patrol, ranger.currentTask);

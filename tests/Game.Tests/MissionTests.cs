@@ -76,6 +76,12 @@ public class MissionTests
 			Assert.Single(w.heroesListCtrl.itemList);
 			// The guaranteed and the win reward, each in the rewards' list.
 			Assert.Equal(2, w.rewardsList.itemList.Count(row => w.rewardsList.Rect2D.GetScreenRect().Contains(row.Rect2D.GetScreenRect().center)));
+			// The guaranteed 5 xp shows its amount; the win reward, not yet won, its status icon.
+			var rewards = w.rewardsList.itemList.Cast<RewardListItem>().ToArray();
+			Assert.Equal("5", rewards[0].amountText.text);
+			Assert.True(rewards[0].amountText.gameObject.activeSelf);
+			Assert.False(rewards[1].amountText.gameObject.activeSelf);
+			Assert.True(rewards[1].statusIcon.gameObject.activeSelf);
 			Assert.True(w.startButton.gameObject.activeSelf);
 			// An empty team slot keeps the start button off.
 			int coins = ParkWorld.Amount("coins");
@@ -131,6 +137,7 @@ public class MissionTests
 			Assert.Equal(MissionStatusEnum.succeded, scout.status);
 			Assert.True(w.collectButton.gameObject.activeSelf);
 			Assert.Equal("Success", w.missionWidget.missionTime.text);
+			Assert.Equal("40", w.rewardsList.itemList.Cast<RewardListItem>().Last().amountText.text); // the win reward, won
 
 			int coins = ParkWorld.Amount("coins"), xp = ParkWorld.Amount("xp");
 			Missions.Press(w.collectButton);
