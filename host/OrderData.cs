@@ -85,7 +85,12 @@ namespace Host
 			var details = board.detailsPanel = Area(Rect<NoticeBoardDetailsPanel>("Details", go.transform), 0.15f, 0.1f, 0.7f, 0.8f);
 			details.noticeBoardWindow = board;
 			details.requirementsList = Area(List<Gfx2DListCtrl>("Requirements", details.transform), 0.05f, 0.5f, 0.9f, 0.4f);
+			details.requirementsList.templateItem = AmountRow(details.requirementsList.templateItem); // goods held / asked
+			details.requirementsList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			details.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", details.transform), 0.05f, 0.25f, 0.9f, 0.2f);
+			details.rewardsList.templateItem = AmountRow(details.rewardsList.templateItem);
+			((ItemWithAmountListItem)details.rewardsList.templateItem).showRequirementsOnly = true; // the reward's amount
+			details.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			details.questIndex = Text("Index", details.transform);
 			details.completeQuestButton = Area(GameButton("Deliver", details.transform, details, "OnCollect"), 0.55f, 0.05f, 0.3f, 0.15f);
 			details.skipButton = Area(GameButton("Discard", details.transform, details, "OnDiscard"), 0.15f, 0.05f, 0.3f, 0.15f);

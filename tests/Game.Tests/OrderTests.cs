@@ -99,6 +99,11 @@ public class OrderTests
 			TestActor visitor = QuestManager.Instance.GetCurrentVisitorWithQuest();
 			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins");
 			Assert.Equal("#" + order.visualQuestID, board.detailsPanel.questIndex.text);
+			// The goods held / asked, and the reward.
+			Assert.Equal("4/" + asked, ((ItemWithAmountListItem)Assert.Single(board.detailsPanel.requirementsList.itemList)).amountText.text);
+			var reward = (ItemWithAmountListItem)Assert.Single(board.detailsPanel.rewardsList.itemList);
+			Assert.Equal((2 * asked).ToString(), reward.amountText.text);
+			Assert.True(board.detailsPanel.rewardsList.Rect2D.GetScreenRect().Contains(reward.Rect2D.GetScreenRect().center)); // the coins fly off from it
 
 			Orders.Click(board.detailsPanel.completeQuestButton);
 			Assert.Equal(4 - asked, ParkWorld.Amount("honey"));
