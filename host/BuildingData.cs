@@ -93,7 +93,9 @@ namespace Host
 			var category = item.AddComponent<BuildingWidgetCategoryItem>();
 			category.selectionMesh = Sprite(Rect<Gfx2DRect>("Selection", item.transform).gameObject);
 			category.categoryIcon = Sprite(Rect<Gfx2DRect>("Icon", item.transform).gameObject);
-			category.categoryStar = Sprite(Rect<Gfx2DRect>("Star", item.transform).gameObject);
+			category.categoryStar = Sprite(Part<Gfx2DRect>("Star", item.transform, 0.8f, 0.6f, 0.2f, 0.4f).gameObject);
+			category.selectedColor = Color.white; // the selected category's background shows, the others' not
+			category.unselectedColor = new Color(1f, 1f, 1f, 0f);
 			category.categoryName = Text("Name", item.transform);
 			hud.headerList.templateItem = category;
 			hud.contentList.dragItem = Rect<Gfx2DListItem>("DragItem", hud.transform);

@@ -340,6 +340,7 @@ public class MainHud : Gfx2DComponent
 			BuildingManager.Instance.UnselectCurrentBuilding();
 		}
 
+		UpdateCategoryStars();
 		currentState?.OpenPanel();
 	}
 
@@ -528,6 +529,7 @@ public class MainHud : Gfx2DComponent
 	public void SetNewBuildingsStar()
 	{
 		openBuildButtonStar.gameObject.SetActive(UnlockedManager.Instance.unlockedBuildings.Count > 0 ? true : false);
+		UpdateCategoryStars();
 	}
 
 	/// <summary>

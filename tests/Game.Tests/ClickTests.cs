@@ -112,7 +112,7 @@ public class ClickTests
 	}
 
 	[Fact]
-	public void TheBuildMenuShowsEachBuildingsStateADraggedBuildingIsRejectedOrAcceptedANewBuildingsStarClearsOnceSeen()
+	public void TheBuildMenuShowsEachBuildingsStateADraggedBuildingIsRejectedOrAcceptedANewBuildingsStarsClearOnceSeen()
 	{
 		using (new ParkWorld())
 		{
@@ -137,7 +137,11 @@ public class ClickTests
 			StorageManager.Instance.StoreProduct(Host.GameSetup.data.xp, 100);
 			Progress.CloseLevelUp();
 			Assert.True(Hud.Main.openBuildButtonStar.gameObject.activeSelf);
+			var decorations = (BuildingWidgetCategoryItem)Hud.Item(Hud.Main.headerList, "decorations");
+			Assert.True(decorations.categoryStar.gameObject.activeSelf);
 			Hud.Category("decorations");
+			Assert.False(decorations.categoryStar.gameObject.activeSelf);
+			Assert.NotEqual(decorations.selectionMesh.color, ((BuildingWidgetCategoryItem)Hud.Item(Hud.Main.headerList, "buildings")).selectionMesh.color);
 			BuildingWidgetBuildingItemState fountain = Hud.Look("fountain");
 			Assert.StartsWith("Available", fountain.name);
 			Assert.True(fountain.notificationIcon.gameObject.activeSelf);
