@@ -71,9 +71,7 @@ public class TakeawayHud : BuildingHud
 	public override void Close() 
 	{
 		base.Close();
-		BuildingMenu.Instance.Close();
 		MainGameObject.Instance.hudObject.ShowCurrenciesUI();
-		BuildingManager.Instance.UnselectCurrentBuilding();
 
 		if(Hud3DManager.instance)
 		{

@@ -269,6 +269,24 @@ public class OrderTests
 	}
 
 	[Fact]
+	public void TakeawaysMoveButtonBesideItsCardsClosesThemAndMovesItThenATapOpensThemAgain()
+	{
+		Orders.InPark(world =>
+		{
+			BuildingInstance takeaway = Orders.Takeaway();
+			Orders.OpenCards(takeaway);
+			Assert.True(Builder.Press("move"));
+			Assert.Null(BuildingManager.Instance.currentHud);
+			Builder.DragTo(0, 6);
+			Assert.True(Builder.Press("accept"));
+			Assert.Equal(new Vector3(2, 0, -4), takeaway.transform.localPosition);
+			Assert.False(BuildingManager.Instance.IsMovingBuilding());
+			Assert.NotEmpty(Orders.OpenCards(takeaway));
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		});
+	}
+
+	[Fact]
 	public void TakeawayCardDiscardedCostsItsTimeLeftInGemsToSpeedUpIsRefusedWithoutThemAndTakesANewOrderOncePaid()
 	{
 		Orders.InPark(world =>
