@@ -9,7 +9,7 @@ namespace Host
 		/// <summary>
 		/// A state's clip: the build panel slid up onto the screen while the state is on, below it otherwise (it stays
 		/// active, so its lists are set up with the HUD); the hidden state slides the HUD off, buttons and all, but for
-		/// the top bar (the currencies and the token popup), which the currencies' own events hide.
+		/// the top bar (the currencies and the token popup), which the currencies' own events slide up off the screen.
 		/// </summary>
 		public class PanelClip : StateMachineBehaviour
 		{
@@ -18,9 +18,11 @@ namespace Host
 
 			public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 			{
-				Slide(animator.GetComponent<HudStates>().buildPanel, panelShown ? 0f : -1f);
+				var states = animator.GetComponent<HudStates>();
+				Slide(states.buildPanel, panelShown ? 0f : -1f);
 				Slide(animator.gameObject, hudShown ? 0f : -1f);
-				Slide(animator.GetComponentInChildren<TopBar>(true).gameObject, hudShown ? 0f : 1f);
+				states.hudShown = hudShown;
+				states.SlideTopBar();
 			}
 		}
 
@@ -36,6 +38,14 @@ namespace Host
 		}
 
 		public GameObject buildPanel;
+		bool hudShown = true;
+		bool currenciesShown = true;
+
+		/// <summary>The top bar on the screen while the currencies are shown, whether the HUD is slid off or not; above it otherwise.</summary>
+		void SlideTopBar()
+		{
+			Slide(GetComponentInChildren<TopBar>(true).gameObject, (hudShown ? 0f : 1f) + (currenciesShown ? 0f : 1f));
+		}
 
 		public static void Add(MainHud hud, GameObject buildPanel)
 		{
@@ -82,6 +92,8 @@ namespace Host
 			events.restoreEvent.AddListener(() => animator.SetTrigger("Restore"));
 			events.hideAllEvent.AddListener(() => animator.SetTrigger("HideAll"));
 			events.showAllEvent.AddListener(() => animator.SetTrigger("ShowAll"));
+			events.hideCurrenciesEvent.AddListener(() => { currenciesShown = false; SlideTopBar(); });
+			events.showCurrenciesEvent.AddListener(() => { currenciesShown = true; SlideTopBar(); });
 		}
 	}
 }

@@ -57,6 +57,7 @@ namespace Host
 			FitToScreen(go);
 			var hud = go.AddComponent<global::ProductionHud>();
 			PersistentCalls.Add(go, hud, "openEvent", hud, "ForceRefresh");
+			PersistentCalls.Add(go, hud, "openEvent", hud, "HideCurrenciesUI");
 			PersistentCalls.Add(go, hud, "closeEvent", hud, "OnFinishCloseTransition"); // the close clip's end event
 
 			var cooks = hud.cooksList = Area(Rect<ProductionCookWidget>("Cooks", go.transform), 0.35f, 0.3f, 0.6f, 0.3f);
@@ -186,6 +187,7 @@ namespace Host
 			go.AddComponent<Gfx2DRect>();
 			FitToScreen(go);
 			var hud = go.AddComponent<global::WorkshopHud>();
+			PersistentCalls.Add(go, hud, "openEvent", hud, "HideCurrency");
 			go.AddComponent<HudCloseClip>();
 			hud.title = Area(Text("Title", go.transform), 0.3f, 0.85f, 0.4f, 0.1f);
 			var orders = hud.orderList = Area(Rect<Gfx2DListCtrl>("Orders", go.transform), 0.05f, 0.2f, 0.6f, 0.6f);

@@ -148,6 +148,8 @@ public class ProductionTests
 			ParkWorld.Frames(30);
 			var hud = Prod.OpenHud<ProductionHud>(Prod.Building("kitchen"));
 			var kitchen = hud.BuildingData;
+			Rect screen = new Rect(0f, 0f, Screen.width, Screen.height);
+			Assert.False(screen.Contains(MainGameObject.Instance.topBar.coinsItem.GetScreenRect().center), "the top bar shows on the kitchen's HUD");
 			ProductionWorkItem[] slots = hud.cooksList.GetComponentsInChildren<ProductionWorkItem>();
 			Gfx2DListItem pie = hud.productsList.itemList[0];
 
@@ -183,6 +185,7 @@ public class ProductionTests
 			Assert.Equal(100 - 10 + 3 - 20, ParkWorld.Amount("coins"));
 			Clicks.At(new Vector2(5, 5)); // a click on the park closes the HUD, which no longer takes the clicks on its place
 			Assert.False(hud.gameObject.activeSelf);
+			Assert.True(screen.Contains(MainGameObject.Instance.topBar.coinsItem.GetScreenRect().center), "the top bar stays off the screen");
 			world.Restart();
 			kitchen = Prod.Building("kitchen").GetComponent<BuildingComponent_ProdAdvanced>();
 			Assert.Equal(3, kitchen.cookSlots);
