@@ -176,14 +176,22 @@ namespace Host
 		}
 	}
 
-	/// <summary>Stands in for the tooltip's open and close clips: the tooltip shows from its open event to its close event.</summary>
+	/// <summary>
+	/// Stands in for the tooltip's open and close clips: its parts show from its open event to its close event. The tooltip
+	/// itself stays active, as its animator does, so the layout of its next open reaches it.
+	/// </summary>
 	public class TooltipClip : MonoBehaviour
 	{
 		void Awake()
 		{
 			var tooltip = GetComponent<TooltipWidget>();
-			tooltip.openEvent.AddListener(() => gameObject.SetActive(true));
-			tooltip.closeEvent.AddListener(() => gameObject.SetActive(false));
+			tooltip.openEvent.AddListener(() => Show(true));
+			tooltip.closeEvent.AddListener(() => Show(false));
+		}
+
+		void Show(bool shown)
+		{
+			foreach (Transform part in transform) part.gameObject.SetActive(shown);
 		}
 	}
 }

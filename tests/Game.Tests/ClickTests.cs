@@ -127,11 +127,15 @@ public class ClickTests
 			// A long press on it shows what it produces until it is released.
 			Clicks.Hold(Hud.Item(Hud.Main.contentList, "farm").Rect2D.GetScreenRect().center, 0.5f);
 			var tooltip = (TooltipWidget_Building)WindowManager.Instance.GetTooltipWidget(typeof(TooltipWidget_Building));
-			Assert.True(tooltip.gameObject.activeInHierarchy);
+			Assert.True(tooltip.timeText.gameObject.activeInHierarchy);
 			Assert.StartsWith("in ", tooltip.timeText.text);
 			Assert.Single(tooltip.productList.itemList);
 			Clicks.Release();
-			Assert.False(tooltip.gameObject.activeSelf);
+			Assert.False(tooltip.timeText.gameObject.activeInHierarchy);
+			Clicks.Hold(Hud.Item(Hud.Main.contentList, "farm").Rect2D.GetScreenRect().center, 0.5f); // and again
+			Assert.True(tooltip.timeText.gameObject.activeInHierarchy);
+			Clicks.Release();
+			Assert.DoesNotContain(Debug.loggedLines, l => l.StartsWith("Error: "));
 
 			// Level 1 unlocks the fountain: the build button's star shows until its item is seen.
 			StorageManager.Instance.StoreProduct(Host.GameSetup.data.xp, 100);
