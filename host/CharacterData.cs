@@ -250,9 +250,12 @@ namespace Host
 			task.timeLockedText = Text("TimeLocked", r);
 			task.taskLockedName = Text("LockedName", task.taskLocked.transform);
 			task.taskLockedLevelUnlock = Text("LockedLevel", task.taskLocked.transform);
-			task.costList = List<Gfx2DListCtrlLite>("Cost", task.taskDetails.transform);
+			// The cost and the rewards side by side, left of the buttons.
+			task.costList = Area(List<Gfx2DListCtrlLite>("Cost", task.taskDetails.transform), 0.3f, 0.1f, 0.15f, 0.8f);
+			task.costList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			task.costList.templateItem = AmountRow(task.costList.templateItem); // the energy asked: held / cost
-			task.rewardList = List<Gfx2DListCtrlLite>("Rewards", task.taskDetails.transform);
+			task.rewardList = Area(List<Gfx2DListCtrlLite>("Rewards", task.taskDetails.transform), 0.45f, 0.1f, 0.3f, 0.8f);
+			task.rewardList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			var reward = Template<HeroTaskRewardListItem>(task.rewardList.templateItem);
 			task.rewardList.templateItem = reward;
 			reward.currencyIcon = Sprite(Rect<Gfx2DRect>("Currency", reward.transform).gameObject);

@@ -179,8 +179,10 @@ namespace Host
 			var card = go.AddComponent<TakeAwayOrderListItem>();
 			Transform t = go.transform;
 			card.visitorPivot = Rect<Gfx2DRect>("Visitor", t);
-			card.requiredProductsList = List<Gfx2DListCtrlLite>("Asked", t);
-			card.rewardProductsList = List<Gfx2DListCtrlLite>("Reward", t);
+			card.requiredProductsList = Area(List<Gfx2DListCtrlLite>("Asked", t), 0.05f, 0.5f, 0.9f, 0.2f);
+			card.requiredProductsList.templateItem = ProductRow(card.requiredProductsList, false); // goods held / asked
+			card.rewardProductsList = Area(List<Gfx2DListCtrlLite>("Reward", t), 0.05f, 0.25f, 0.9f, 0.2f);
+			card.rewardProductsList.templateItem = ProductRow(card.rewardProductsList, true); // the reward's amount
 			card.onOpenBubbles = new List<Gfx2DRect> { Rect<Gfx2DRect>("Bubble", t) };
 			card.visitorIdles = 2;
 			card.visitorIdleRandomID = "idle";
@@ -203,6 +205,17 @@ namespace Host
 			Area(GameButton("Discard", t, card, "DiscardOrder"), 0.05f, 0.05f, 0.4f, 0.15f);
 			go.AddComponent<VisitorCalls>();
 			return card;
+		}
+
+		/// <summary>A card's row of a product and its amount, side by side in its list.</summary>
+		static ProductListItem ProductRow(Gfx2DListCtrlLite list, bool amountOnly)
+		{
+			list.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			var row = Template<ProductListItem>(list.templateItem);
+			row.simpleItem = amountOnly;
+			row.productIcon = Sprite(row.gameObject);
+			row.productCount = Text("Count", row.transform);
+			return row;
 		}
 	}
 }

@@ -121,6 +121,9 @@ public class CharacterTests
 			Assert.True(ranger.IsTaskDone());
 			Assert.True(MainGameObject.Instance.hudObject.IsHeroStarVisible());
 			Assert.True(Characters.Row("patrol").collectButton.gameObject.activeSelf);
+			// The rewards fly off from their rows, which stand side by side in the task's reward list.
+			Gfx2DListCtrlLite rewards = Characters.Row("patrol").rewardList;
+			Assert.Equal(3, rewards.itemList.Select(r => r.Rect2D.GetScreenRect().center).Where(c => rewards.Rect2D.GetScreenRect().Contains(c)).Distinct().Count());
 			Characters.Press(Characters.Row("patrol").collectButton);
 			Assert.Equal(coins + 15, ParkWorld.Amount("coins"));
 			Assert.Equal(fruit + drop, ParkWorld.Amount("fruit"));
@@ -218,6 +221,7 @@ public class CharacterTests
 			Assert.Equal(3, ranger.inventory.GetAmount(D.energy));
 			HeroTaskListItem expedition = Characters.Row("expedition");
 			Assert.True(expedition.unavailableButton.gameObject.activeSelf);
+			Assert.True(expedition.Rect2D.GetScreenRect().Contains(expedition.unavailableButton.GetScreenRect().center), "the unavailable mark is not on its row");
 			Assert.False(expedition.startButton.gameObject.activeSelf);
 		}
 	}

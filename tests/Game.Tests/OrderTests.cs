@@ -235,6 +235,13 @@ public class OrderTests
 			Assert.Equal(QuestManager.Instance.SideQuests.Select(q => q.questId).OrderBy(x => x), cards.Select(c => c.takeAwayItemData.orderData.questId).OrderBy(x => x));
 			var order = cards[0].takeAwayItemData.orderData;
 			int asked = order.requiredProducts[0].amount, coins = ParkWorld.Amount("coins"), gems = ParkWorld.Amount("gems");
+			// The card shows the goods held / asked and the reward, each row in its list.
+			var goodsRow = Assert.IsType<ProductListItem>(Assert.Single(cards[0].requiredProductsList.itemList));
+			var rewardRow = Assert.IsType<ProductListItem>(Assert.Single(cards[0].rewardProductsList.itemList));
+			Assert.Equal("4/" + asked, goodsRow.productCount.text);
+			Assert.Equal((2 * asked).ToString(), rewardRow.productCount.text);
+			Assert.True(cards[0].requiredProductsList.Rect2D.GetScreenRect().Contains(goodsRow.Rect2D.GetScreenRect().center), "the goods row is not in its list");
+			Assert.True(cards[0].rewardProductsList.Rect2D.GetScreenRect().Contains(rewardRow.Rect2D.GetScreenRect().center), "the reward row is not in its list");
 
 			Ui.Click(cards[0], "Deliver");
 			Assert.Equal(4 - asked, ParkWorld.Amount("honey"));
