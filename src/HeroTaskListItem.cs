@@ -358,9 +358,7 @@ public class HeroTaskListItem : Gfx2DListItem
             }
         }else{
             timeLockedText.SetText (Util.DurationToString(0));
-            // Only while shown: a hidden rect's layout is stale, and refreshing it would write that over its place.
-            if (unavailableButton.gameObject.activeInHierarchy)
-                unavailableButton.RefreshLayout();
+            unavailableButton.RefreshLayout();
         }
     }
 }

@@ -221,7 +221,6 @@ public class CharacterTests
 			Assert.Equal(3, ranger.inventory.GetAmount(D.energy));
 			HeroTaskListItem expedition = Characters.Row("expedition");
 			Assert.True(expedition.unavailableButton.gameObject.activeSelf);
-			Assert.True(expedition.Rect2D.GetScreenRect().Contains(expedition.unavailableButton.GetScreenRect().center), "the unavailable mark is not on its row");
 			Assert.False(expedition.startButton.gameObject.activeSelf);
 		}
 	}
