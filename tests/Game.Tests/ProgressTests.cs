@@ -503,10 +503,7 @@ public class ProgressTests
 				// The stand dragged out of the build list onto grass or moved onto a later step's plot cannot be accepted; moved
 				// onto the step's plot, the page comes back and its accept button builds it.
 				int coins = Builder.Coins;
-				Hud.Press("Build");
-				Hud.Category("tutorial");
-				Hud.DragOut("stand", Builder.ScreenPoint(0, 6));
-				BuildingInstance stand = Builder.Buildings.m_tempBuilding;
+				BuildingInstance stand = Builder.Drop(D.tutorialStand, 0, 6);
 				Assert.Same(D.tutorialStand, stand.buildingAsset);
 				Builder.Press("accept");
 				Assert.Same(stand, Builder.Buildings.m_tempBuilding);
@@ -542,10 +539,7 @@ public class ProgressTests
 				Assert.Same(Builder.Buildings.buildingList.Single(b => b.buildingAsset == D.tutorialStand), Builder.Buildings.GetBuildingAtCanvasPos(Builder.CellPoint(6, 5)));
 
 				// The kitchen dragged out of the build list onto grass cannot be accepted; moved onto its plot, it is.
-				Hud.Press("Build");
-				Hud.Category("buildings");
-				Hud.DragOut("kitchen", Builder.ScreenPoint(0, 6));
-				BuildingInstance kitchen = Builder.Buildings.m_tempBuilding;
+				BuildingInstance kitchen = Builder.Drop(D.kitchen, 0, 6);
 				Assert.Same(D.kitchen, kitchen.buildingAsset);
 				Builder.Press("accept");
 				Assert.Same(kitchen, Builder.Buildings.m_tempBuilding);
@@ -571,9 +565,7 @@ public class ProgressTests
 				Ui.Click(MainGameObject.Instance.storyboard, "Skip");
 				ParkWorld.Frames(120);
 				for (int i = 0; i < 3; i++) Progress.TapTutorial();
-				Hud.Press("Build");
-				Hud.Category("tutorial");
-				Hud.DragOut("stand", Builder.ScreenPoint(6, 5));
+				Builder.Drop(D.tutorialStand, 6, 5);
 				Builder.Press("accept");
 				Assert.Equal(4, Progress.Stage);
 
