@@ -216,12 +216,7 @@ namespace Host
 			content.heroPanel = Rect<Gfx2DRect>("HeroPanel", t).gameObject;
 			content.heroPanelLocked = Rect<Gfx2DRect>("LockedPanel", t).gameObject;
 			content.heroesList = Area(List<Gfx2DListCtrl>("Heroes", t), 0.05f, 0.1f, 0.2f, 0.8f);
-			// A hero's row (its icon), stacked down the list as in the missions' roster.
-			content.heroesList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
-			var hero = Template<HeroListItem>(content.heroesList.templateItem);
-			hero.GetComponent<Gfx2DRect>().aspectRatio = 4;
-			content.heroesList.templateItem = hero;
-			HeroRow(hero);
+			HeroRoster(content.heroesList); // as the missions' roster
 			// The task rows stack down the list on the right, each its own area.
 			content.taskList = Area(List<Gfx2DListCtrl>("Tasks", t), 0.3f, 0.1f, 0.65f, 0.6f);
 			content.taskList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();

@@ -83,6 +83,15 @@ namespace Host
 			row.levelText = Text("Level", row.transform);
 		}
 
+		/// <summary>The heroes' roster: a hero's row per hero, stacked down the list.</summary>
+		static void HeroRoster(Gfx2DListCtrl list)
+		{
+			var hero = Template<HeroListItem>(list.templateItem);
+			list.templateItem = hero;
+			Rows(list, hero, 4f);
+			HeroRow(hero);
+		}
+
 		/// <summary>
 		/// The missions window: the mission list, the selected mission's panel, rewards and team slots, the roster of
 		/// heroes dragged into the slots, the start, skip and collect buttons and the refresh panel.
@@ -127,11 +136,7 @@ namespace Host
 			}
 
 			content.heroesListCtrl = Area(List<Gfx2DListCtrl>("Heroes", t), 0.02f, 0.05f, 0.3f, 0.25f);
-			content.heroesListCtrl.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
-			var hero = Template<HeroListItem>(content.heroesListCtrl.templateItem);
-			hero.GetComponent<Gfx2DRect>().aspectRatio = 4;
-			content.heroesListCtrl.templateItem = hero;
-			HeroRow(hero);
+			HeroRoster(content.heroesListCtrl);
 			content.heroesListCtrl.dragItem = Rect<HeroListItem>("DragHero", t);
 			HeroRow((HeroListItem)content.heroesListCtrl.dragItem);
 			content.heroesListCtrl.dragItem.gameObject.SetActive(false);
