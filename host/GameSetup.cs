@@ -150,9 +150,15 @@ namespace Host
 			manager.checkText = Child<Text>("CheckText", legal);
 			manager.agreeText = Child<HyperText>("AgreeText", legal);
 			Button play = Child<Button>("PlayButton", legal);
-			play.onClick.AddListener(manager.OnPlay);
 			manager.playButtonList.Add(play);
 			manager.playTextList.Add(Child<Text>("PlayText", play.transform));
+			// The agree toggle, unchecked at first: its helper gives the play buttons their press while it is checked only.
+			Toggle agree = Child<Toggle>("AgreeToggle", legal);
+			ToggleHelper agreeHelper = agree.gameObject.AddComponent<ToggleHelper>();
+			agree.onValueChanged.AddListener(on => agreeHelper.OnToggle());
+			agreeHelper.checkEvent.AddListener(() => manager.playButtonList.ForEach(b => b.onClick.AddListener(manager.OnPlay)));
+			agreeHelper.uncheckEvent.AddListener(() => manager.playButtonList.ForEach(b => b.onClick.RemoveListener(manager.OnPlay)));
+			manager.toggleHelper = agreeHelper;
 
 			manager.httpDebugToggle = Child<Toggle>("HttpDebugToggle", root.transform);
 			manager.httpDebugScrollView = Child<ScrollRect>("HttpDebugScrollView", root.transform);
@@ -173,6 +179,13 @@ namespace Host
 		{
 			LegalManager manager = LegalManager.Instance;
 			return manager == null || manager.playButtonList.Count == 0 ? null : manager.playButtonList[0];
+		}
+
+		/// <summary>The EULA page's agree toggle, which the player checks before play takes a press.</summary>
+		public static Toggle LegalAgreeToggle()
+		{
+			LegalManager manager = LegalManager.Instance;
+			return manager == null || manager.toggleHelper == null ? null : manager.toggleHelper.GetComponent<Toggle>();
 		}
 
 		// --- Main scene: MainGameObject, ObjectLoader, cameras, canvases and the loading screens ---

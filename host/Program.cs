@@ -59,12 +59,15 @@ namespace Host
 			return false;
 		}
 
-		/// <summary>What a player does: taps play on the EULA screen once it shows, and agree on the disclaimer.</summary>
+		/// <summary>What a player does: checks agree and taps play on the EULA screen once it shows, and agree on the disclaimer.</summary>
 		public static void TakePlayerSteps()
 		{
 			Legal.LegalManager legal = Legal.LegalManager.Instance;
 			if (legal != null && legal.legalPanel != null && legal.legalPanel.gameObject.activeInHierarchy)
+			{
+				GameSetup.LegalAgreeToggle().isOn = true;
 				GameSetup.LegalPlayButton()?.onClick.Invoke();
+			}
 			Gfx2DButton agree = GameSetup.DisclaimerAgreeButton();
 			if (agree != null) agree.OnPressButton();
 		}

@@ -34,12 +34,15 @@ static class LegalGate
 
 	// The legal scene's buttons are UnityEngine.UI buttons: the stand-in routes clicks to Gfx2D elements only, so they are pressed by their onClick.
 	public static void TapPlay() { GameSetup.LegalPlayButton().onClick.Invoke(); }
+	// A tap on the agree toggle turns it over, as Unity's Toggle does.
+	public static void TapAgree() { Toggle agree = GameSetup.LegalAgreeToggle(); agree.isOn = !agree.isOn; }
 	public static void TapRetry() { Legal.errorPanel.GetComponentInChildren<Button>().onClick.Invoke(); }
 
-	/// <summary>The first start: the EULA shows, the player taps play, the game goes on to the main scene.</summary>
+	/// <summary>The first start: the EULA shows, the player checks agree and taps play, the game goes on to the main scene.</summary>
 	public static void AcceptOnce()
 	{
 		Assert.True(ParkWorld.RunUntil(() => EulaShown), "the EULA screen never showed");
+		TapAgree();
 		TapPlay();
 		Assert.True(ParkWorld.RunUntil(() => InMainScene), "the main scene never loaded");
 	}
@@ -55,12 +58,19 @@ public class LegalTests
 			Assert.True(ParkWorld.RunUntil(() => LegalGate.EulaShown), "the EULA screen never showed");
 			Assert.Equal(gate.server.ShortEula, LegalGate.Legal.eulaText.text);
 			Assert.Equal(gate.server.Play, LegalGate.Legal.playTextList[0].text);
-			// Nothing is accepted or saved, and the game waits, until the player taps play.
+			// Nothing is accepted or saved, and the game waits, until the player checks agree and taps play: play does
+			// nothing before agree is checked, nor once it is unchecked again.
+			LegalGate.TapPlay();
+			LegalGate.TapAgree();
+			LegalGate.TapAgree();
+			LegalGate.TapPlay();
 			ParkWorld.Frames(5);
+			Assert.True(LegalGate.EulaShown);
 			Assert.False(LegalGate.InMainScene);
 			Assert.Empty(gate.server.Acceptances);
 			Assert.Null(LegalGate.SavedUser);
 
+			LegalGate.TapAgree();
 			LegalGate.TapPlay();
 			Assert.True(ParkWorld.RunUntil(() => LegalGate.InMainScene), "the main scene never loaded");
 			Assert.NotNull(LegalGate.SavedUser);
@@ -141,6 +151,7 @@ public class LegalTests
 		{
 			Assert.True(ParkWorld.RunUntil(() => LegalGate.EulaShown), "the EULA screen never showed");
 			LegalGate.PointAt(LegalGate.DeadAddress());
+			LegalGate.TapAgree();
 			LegalGate.TapPlay();
 			Assert.True(ParkWorld.RunUntil(() => LegalGate.ErrorShown), "no error shown");
 			ParkWorld.Frames(5);
