@@ -1,7 +1,8 @@
 // The engine's part for quests as the player meets them: the HUD's quest and event buttons (each opens its window by
 // its id, as the project's CustomWidget does), the quests window (with its filter by kind) and the timed events window
 // with their rows, the event's vehicle, and the data the windows show: skip costs, kinds and a go-to on the quest line,
-// a timed event, a Galaga quest that level 2 opens and an achievement of two levels reached by harvesting.
+// a timed event (its second quest of the event kind), a Galaga quest and a multi quest of a hero, a hero task, a vehicle
+// and a workshop quest that level 2 opens, and an achievement of two levels reached by harvesting.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -55,6 +56,31 @@ namespace Host
 			harvestAchievement.AchiLevelQuest = new List<SimpleQuestAsset> { FruitQuest("harvester_1", new ProductAmount(coins, 5)), second };
 			questManagerAsset.achievements.Add(harvestAchievement);
 
+			// Level 2 opens the park's quest, made of four others opened with it: the ranger hired, a patrol of his done, a truck
+			// bought and a workshop order fulfilled (a hire or a truck counted whenever it was).
+			var hire = Quest<HeroQuestAsset>("quest_hire", new ProductAmount(coins, 10));
+			hire.heroList.Add(new QuestAsset.HeroInfo { hero = rangerAsset, amount = Count(1) });
+			hire.operation = Statistics.HeroOpType.unlock;
+			hire.mode = SimpleQuestAsset.Mode.Lifetime;
+			var patrolQuest = Quest<HeroTaskQuestAsset>("quest_patrol", new ProductAmount(gems, 1));
+			patrolQuest.heroTasksList.Add(new QuestAsset.HeroTaskInfo { hero = rangerAsset, task = patrol, amount = Count(1) });
+			patrolQuest.operation = Statistics.HeroTaskOpType.taskComplete;
+			var truckQuest = Quest<VehicleQuestAsset>("quest_truck", new ProductAmount(coins, 15));
+			truckQuest.productList.Add(new QuestAsset.VehicleProductInfo { product = truck, amount = Count(1) });
+			truckQuest.sourceEvent = Statistics.EventOpType.market;
+			truckQuest.operation = Statistics.ProductOpType.earn;
+			truckQuest.mode = SimpleQuestAsset.Mode.Lifetime;
+			var ordersQuest = Quest<WorkshopQuestAsset>("quest_orders", new ProductAmount(gems, 2));
+			ordersQuest.ordersToFullfill = 1;
+			var parkQuest = Quest<MultiQuestAsset>("quest_park", new ProductAmount(gems, 5));
+			parkQuest.subQuests.AddRange(new SimpleQuestAsset[] { hire, patrolQuest, truckQuest, ordersQuest });
+			questManagerAsset.storyQuests.Add(new QuestManagerAsset.QuestTreeRoot { startQuest = parkQuest, questTrigger = new QuestTrigger { triggerMode = QuestTrigger.TriggerMode.level, value = 2 } });
+
+			// The fair's second quest, once its harvest is delivered: another harvest while it runs.
+			var fairHarvest = Quest<EventQuestAsset>("fair_harvest", new ProductAmount(coins, 25));
+			fairHarvest.eventList.Add(new EventQuestAsset.EventData { eventType = Statistics.EventOpType.productCollect, count = 1, title = "Harvests" });
+			fairQuest.unlockQuests.Add(fairHarvest);
+
 			// The HUD's buttons (made with the HUD, before these window ids were known).
 			foreach (CustomWidget button in mainAppAsset.hudPrefab.GetComponentsInChildren<CustomWidget>(true))
 				button.customWindowId.Value = button.name == "QuestButton" ? QuestsWindowId : EventsWindowId;
@@ -68,6 +94,23 @@ namespace Host
 			List<WindowManager.WindowData> windows = managers.GetComponent<WindowManager>().windowList;
 			windows.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = QuestsWindowId }, prefab = Prefabs.QuestsWindow() });
 			windows.Add(new WindowManager.WindowData { windowId = new WindowIdEnum { Value = EventsWindowId }, prefab = Prefabs.EventsWindow() });
+		}
+
+		/// <summary>A quest of the kind, its id its title and description, with its reward and skip cost.</summary>
+		T Quest<T>(string id, ProductAmount reward) where T : SimpleQuestAsset
+		{
+			var q = Asset<T>(id);
+			q.questId = q.questTitle = q.description = id;
+			q.sprite = blankSprite;
+			q.reward = new List<ProductAmount> { reward };
+			q.skipCost = new ProductAmount(gems, SkipCost);
+			return q;
+		}
+
+		static QuestAsset.QuestValue Count(int n)
+		{
+			var value = new QuestAsset.LevelValue { value = n };
+			return new QuestAsset.QuestValue { minValue = value, maxValue = value };
 		}
 
 		static MinigameQuestAsset.MinigameEventData GalagaRounds(Statistics.EventOpType eventType, int stars)
@@ -145,8 +188,28 @@ namespace Host
 			game.minigameCount = Text("Count", game.transform);
 			content.textLayer = Layer("Texts", r);
 			content.textItemList = List<Gfx2DListCtrlLite>("TextList", content.textLayer.transform);
+			var text = Template<TextListItem>(content.textItemList.templateItem);
+			content.textItemList.templateItem = text;
+			content.textItemList.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // a line each
+			text.image = Sprite(Layer("Image", text.transform).gameObject);
+			text.itemText = Text("Text", text.transform);
+			text.checkIcon = Sprite(Layer("Check", text.transform).gameObject);
 			content.heroLayer = Layer("Heroes", r);
+			content.heroList = List<Gfx2DListCtrlLite>("HeroList", content.heroLayer.transform);
+			var hero = Template<HeroQuestListItem>(content.heroList.templateItem);
+			content.heroList.templateItem = hero;
+			content.heroList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			hero.heroIcon = Sprite(hero.gameObject);
+			hero.heroCount = Text("Count", hero.transform);
+			hero.checkIcon = Sprite(Layer("Check", hero.transform).gameObject);
 			content.heroTaskLayer = Layer("HeroTasks", r);
+			content.heroTaskList = List<Gfx2DListCtrlLite>("HeroTaskList", content.heroTaskLayer.transform);
+			var task = Template<HeroTaskQuestListItem>(content.heroTaskList.templateItem);
+			content.heroTaskList.templateItem = task;
+			content.heroTaskList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			task.taskIcon = Sprite(task.gameObject);
+			task.taskCount = Text("Count", task.transform);
+			task.checkIcon = Sprite(Layer("Check", task.transform).gameObject);
 
 			content.rewardLayer = Area(Layer("RewardLayer", d), 0f, 0f, 1f, 0.3f);
 			Transform rw = content.rewardLayer.transform;

@@ -1891,10 +1891,9 @@ public class QuestManager : MonoBehaviour
 			UpdateHeroPlate(quest.heroId.Value);
 		}
 
-		var newEndTime = GetEndTimestamp(quest.startQuest.questId);
-		// A positive end time before and a negative one after means no quest of this event is
-		// still running, so the event is closed.
-		if (endTime > 0 && newEndTime < 0) // event ended
+		// A positive end time before and no quest of this event still running after means the
+		// event is closed (its stored end time stays, so the end time read now is never negative).
+		if (endTime > 0 && IsEventCompleted(quest.startQuest.questId)) // event ended
 		{
 			eventVehicleController.OnCompleteEvent(quest.startQuest.questId);
 		}

@@ -228,6 +228,14 @@ public static class Statistics
             EventProductInsertHelper.ConstructInsertQuery((int)ProductOpType.earn, product.id, amount), soldProduct.id, soldAmount);
     }
 
+    /// <summary>
+    /// A vehicle bought: earned under its id, as vehicle quests count it.
+    /// </summary>
+    public static void OnEventBuyVehicle(VehicleAsset vehicle)
+    {
+        Record(EventOpType.market, EventProductInsertHelper.ConstructInsertQuery((int)ProductOpType.earn, vehicle.vehicleId, 1), vehicle.vehicleId, 1);
+    }
+
     public static void OnEventQuestFinish(SimpleQuestAsset quest, List<ProductAmount> rewards)
     {
         Record(EventOpType.questFinish, ProductRows(ProductOpType.earn, rewards), quest == null ? null : quest.questId, rewards == null ? 0 : rewards.Count);

@@ -195,6 +195,7 @@ public class SupplyManager : ManagerBase
             StorageManager.Instance.DeductCost(m_pendingVehicleAsset.buyCost);
         }
         AddVehicle(new Vehicle(m_pendingVehicleAsset, m_pendingSlotId));
+        Statistics.OnEventBuyVehicle(m_pendingVehicleAsset);
         m_pendingVehicleAsset = null;
         m_pendingSlotId = -1;
         OnVehiclesChanged();
@@ -268,6 +269,7 @@ public class SupplyManager : ManagerBase
             StorageManager.Instance.DeductCost(slot.cost);
         }
         AddVehicle(new Vehicle(slot.vehicles[0], slotId));
+        Statistics.OnEventBuyVehicle(slot.vehicles[0]);
         OnVehiclesChanged();
     }
 

@@ -56,6 +56,21 @@ static class Progress
 		return w.questList.itemList.Select(i => ((QuestListItemData)i.data).asset.questId + ":" + ((QuestListItemData)i.data).mode).ToArray();
 	}
 
+	/// <summary>A click on the quest's row in the window's list, which shows its requirements and rewards.</summary>
+	public static void Select(QuestsWindowContent w, string questId)
+	{
+		Clicks.On(w.questList.itemList.First(i => ((QuestListItemData)i.data).asset.questId == questId).Rect2D);
+	}
+
+	/// <summary>The requirement rows the window shows for the selected quest: each text, with a check where it shows one.</summary>
+	public static string[] Rows(QuestsWindowContent w)
+	{
+		if (w.heroLayer.gameObject.activeSelf) return w.heroList.itemList.Select(i => ((HeroQuestListItem)i).heroCount.text + (((HeroQuestListItem)i).checkIcon.gameObject.activeSelf ? "+" : "")).ToArray();
+		if (w.heroTaskLayer.gameObject.activeSelf) return w.heroTaskList.itemList.Select(i => ((HeroTaskQuestListItem)i).taskCount.text + (((HeroTaskQuestListItem)i).checkIcon.gameObject.activeSelf ? "+" : "")).ToArray();
+		if (w.productLayer.gameObject.activeSelf) return w.productList.itemList.Select(i => ((ItemWithAmountListItem)i).amountText.text).ToArray();
+		return w.textItemList.itemList.Select(i => ((TextListItem)i).itemText.text + (((TextListItem)i).checkIcon.gameObject.activeSelf ? "+" : "")).ToArray();
+	}
+
 	/// <summary>The farm's fruit ready to harvest (a minute passed while the game was closed).</summary>
 	public static void FarmReady(ParkWorld world) { Prod.Reopen(world, "farm", "prodsimple", Prod.Ago(61) + ",0,0"); }
 }
@@ -273,12 +288,37 @@ public class ProgressTests
 			Progress.Tap(quests.deliverButton);
 			Assert.Equal(gems + 4, ParkWorld.Amount("gems"));
 			Assert.DoesNotContain("fair", Progress.StoryQuests());
+			Assert.True(QuestManager.Instance.eventVehicleController.eventVehicles[0].activeSelf); // the event goes on
+
+			// The fair's next quest (of the event kind) counts the harvests from its start: its line reads 0 / 1.
+			Assert.Equal(new[] { "fair_harvest:availableQuest" }, Progress.Listed(quests));
+			var line = (TextListItem)quests.textItemList.itemList.Single();
+			Assert.Equal(("Harvests: 0 / 1", false), (line.itemText.text, line.checkIcon.gameObject.activeSelf));
+			Assert.False(quests.deliverButton.gameObject.activeSelf);
+			Progress.FarmReady(world);
+			Assert.Equal("Active", ((EventListItem)Progress.Open<EventWindowContent>("EventsButton").questList.itemList.Single()).status.text);
+			WindowManager.Instance.CloseAllWindows();
+			Ui.Clips();
+			Ui.Tap(Prod.Building("farm"));
+			Progress.Tap(Ui.Button(Progress.Open<EventWindowContent>("EventsButton"), "View"));
+			ParkWorld.Frames(30);
+			quests = Assert.IsType<QuestsWindowContent>(Ui.Window.GetContent());
+			line = (TextListItem)quests.textItemList.itemList.Single();
+			Assert.Equal(("Harvests: 1 / 1", true), (line.itemText.text, line.checkIcon.gameObject.activeSelf));
+			int coins = ParkWorld.Amount("coins");
+			Progress.Tap(quests.deliverButton);
+			Assert.Equal(coins + 25, ParkWorld.Amount("coins"));
+			Assert.Empty(Progress.Listed(quests));
+			Progress.Tap(quests.deliverButton);
+			Assert.Equal(coins + 25, ParkWorld.Amount("coins"));
+			Assert.False(QuestManager.Instance.eventVehicleController.eventVehicles[0].activeSelf); // the event is over
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 
 			world.Restart();
 			row = (EventListItem)Progress.Open<EventWindowContent>("EventsButton").questList.itemList.Single();
 			Assert.Equal("Complete", row.status.text);
 			Assert.Equal(gems + 4, ParkWorld.Amount("gems"));
+			Assert.Equal(coins + 25, ParkWorld.Amount("coins"));
 		}
 	}
 
@@ -322,6 +362,77 @@ public class ProgressTests
 			world.Restart();
 			Assert.DoesNotContain("quest_galaga", Progress.StoryQuests());
 			Assert.Equal(gems + 2, ParkWorld.Amount("gems"));
+		}
+	}
+
+	[Fact]
+	public void LevelTwoOpensTheParksMultiQuestAndItsHireTaskTruckAndOrderQuestsWhichCountByPlayAndEachDeliverPaysOnce()
+	{
+		using (var world = new ParkWorld())
+		{
+			StorageManager.Instance.StoreProduct(D.xp, 300);
+			Progress.CloseLevelUp();
+			Progress.CloseLevelUp();
+			string[] kinds = { "quest_hire", "quest_patrol", "quest_truck", "quest_orders" };
+			QuestsWindowContent w = Progress.OpenQuests();
+			Assert.Subset(Progress.Listed(w).ToHashSet(), kinds.Concat(new[] { "quest_park" }).Select(q => q + ":newQuest").ToHashSet());
+			foreach (string quest in kinds)
+			{
+				Progress.Select(w, quest);
+				Assert.Equal(new[] { "0/1" }, Progress.Rows(w));
+				Assert.False(w.deliverButton.gameObject.activeSelf);
+			}
+			Progress.Select(w, "quest_park");
+			Assert.Equal(kinds, Progress.Rows(w));
+			Progress.Tap(Ui.Button(w, "Close"));
+			ParkWorld.Frames(30);
+
+			// The workshop's first order given its bread (the workshop away from the road, where the guests with orders walk), the
+			// ranger hired and sent on a patrol, the truck bought at the depot.
+			Prod.Place(D.workshop, 5, 6);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<WorkshopHud>(Prod.Building("workshop"));
+			Prod.Storage.StoreProduct(D.bread, 2);
+			Clicks.On(Ui.Button(((WorkshopOrderListItem)hud.orderList.itemList[0]).requiredProductsList.itemList[0], "Tap").Rect2D);
+			Clicks.On(Ui.Button(hud.buyPopup, "Give").Rect2D);
+			Clicks.At(new Vector2(5, 5));
+			BuildingInstance depot = ParkWorld.Place(D.depot, -1, 2);
+			ParkWorld.Frames(30);
+			Ui.Click(Prod.OpenHud<SuppliesHud>(depot), "Buy");
+			Prod.Answer("Yes");
+			Clicks.At(new Vector2(5, 5));
+			Characters.Lodge();
+			Characters.OpenTasks();
+			Characters.Press(Characters.Row("patrol").startButton);
+			Characters.Ranger.busyTimeStamp -= D.patrol.duration + 0.1;
+			ParkWorld.Frames(2);
+			Characters.Press(Characters.Row("patrol").collectButton);
+			WindowManager.Instance.CloseAllWindows();
+			Ui.Clips();
+
+			w = Progress.OpenQuests();
+			Assert.Subset(Progress.Listed(w).ToHashSet(), kinds.Select(q => q + ":completedQuest").ToHashSet());
+			int coins = ParkWorld.Amount("coins"), gems = ParkWorld.Amount("gems");
+			foreach (string quest in kinds)
+			{
+				Progress.Select(w, quest);
+				Assert.Equal(new[] { quest == "quest_orders" || quest == "quest_truck" ? "1/1" : "1/1+" }, Progress.Rows(w));
+				Progress.Tap(w.deliverButton);
+				Assert.DoesNotContain(quest, Progress.StoryQuests());
+			}
+			Assert.Equal((coins + 10 + 15, gems + 1 + 2), (ParkWorld.Amount("coins"), ParkWorld.Amount("gems")));
+			Progress.Select(w, "quest_park");
+			Assert.Equal(kinds.Select(q => q + "+"), Progress.Rows(w));
+			Progress.Tap(w.deliverButton);
+			Assert.Equal(gems + 1 + 2 + 5, ParkWorld.Amount("gems"));
+			Progress.Tap(w.deliverButton);
+			Assert.Equal((coins + 10 + 15, gems + 1 + 2 + 5), (ParkWorld.Amount("coins"), ParkWorld.Amount("gems")));
+			Assert.Equal(new[] { "quest_fruit", "quest_galaga", "quest_level" }, Progress.Listed(w).Select(q => q.Split(':')[0]).OrderBy(q => q)); // the story quests
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+
+			world.Restart();
+			Assert.Equal(new[] { "quest_fruit", "quest_galaga", "quest_level" }, Progress.StoryQuests().OrderBy(q => q));
+			Assert.Equal((coins + 10 + 15, gems + 1 + 2 + 5), (ParkWorld.Amount("coins"), ParkWorld.Amount("gems")));
 		}
 	}
 
