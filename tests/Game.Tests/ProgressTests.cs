@@ -412,6 +412,9 @@ public class ProgressTests
 
 			w = Progress.OpenQuests();
 			Assert.Subset(Progress.Listed(w).ToHashSet(), kinds.Select(q => q + ":completedQuest").ToHashSet());
+			Progress.Select(w, "quest_park");
+			Assert.Equal(kinds, Progress.Rows(w)); // its quests done, none delivered yet
+			Assert.False(w.deliverButton.gameObject.activeSelf);
 			int coins = ParkWorld.Amount("coins"), gems = ParkWorld.Amount("gems");
 			foreach (string quest in kinds)
 			{
