@@ -98,7 +98,9 @@ namespace Host
 			category.unselectedColor = new Color(1f, 1f, 1f, 0f);
 			category.categoryName = Text("Name", item.transform);
 			hud.headerList.templateItem = category;
-			hud.contentList.dragItem = Rect<Gfx2DListItem>("DragItem", hud.transform);
+			var dragged = Rect<BuildingWidgetDragItem>("DragItem", hud.transform); // the building's icon under the finger
+			dragged.buildingIcon = Sprite(dragged.gameObject);
+			hud.contentList.dragItem = dragged;
 			hud.contentList.dragItem.gameObject.SetActive(false);
 			var state = ScriptableObject.CreateInstance<MainHudStateBehavior>();
 			state.mainHudState.Value = typeof(MainHudState_Default).Name;

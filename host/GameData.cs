@@ -93,12 +93,20 @@ namespace Host
 		}
 
 		// --- Builder data: products, buildings, categories, xp levels, the map config ---
+		/// <summary>An asset's own icon, on the blank art, named after it.</summary>
+		static UnityEngine.Sprite OwnIcon(string id)
+		{
+			var icon = UnityEngine.Sprite.Create(data.blankSprite.texture, data.blankSprite.rect, new Vector2(0.5f, 0.5f));
+			icon.name = id;
+			return icon;
+		}
+
 		ProductAsset Product(string id, bool consumable = true)
 		{
 			var p = Asset<ProductAsset>(id);
 			p.id = id;
 			p.displayName = id;
-			p.uiSprite = blankSprite;
+			p.uiSprite = OwnIcon(id);
 			p.consumable = consumable;
 			return p;
 		}
@@ -109,6 +117,7 @@ namespace Host
 			var b = Asset<BuildingAsset>(id);
 			b.id = id;
 			b.displayName = id;
+			b.uiSprite = OwnIcon(id);
 			b.model = Prefab(id + "Model").AddComponent<BuildingModel>();
 			b.model.transformObject = Obj("Model", b.model.transform).transform;
 			b.model.placementMesh = Child<PlacementMesh>("Placement", b.model.transform);

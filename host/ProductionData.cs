@@ -8,7 +8,7 @@ namespace Host
 {
 	public partial class GameData
 	{
-		public ProductAsset bread, pie, cookXp;
+		public ProductAsset bread, pie, cake, cookXp;
 		public BuildingAsset kitchen, bakery, workshop;
 
 		static SubclassPropertyProductBehavior Behavior(string name) { return new SubclassPropertyProductBehavior { Value = name }; }
@@ -34,7 +34,8 @@ namespace Host
 			farmProd.productionTime = 60;
 			farmProd.amountForIcon = 5;
 
-			// The kitchen cooks a pie from 2 fruit in 60 s; a pie earns 3 coins and 10 cook xp; cook level 1 at 10 xp gives a gem.
+			// The kitchen cooks a pie from 2 fruit in 60 s; a pie earns 3 coins and 10 cook xp; cook level 1 at 5 xp gives a gem
+			// and unlocks a cake (2 fruit in 90 s, earning as a pie); level 2 takes 20 xp more.
 			cookXp = Product("cookxp");
 			pie = Product("pie");
 			pie.behavior = Behavior("ProductBehavior_Processed");
@@ -45,14 +46,20 @@ namespace Host
 			cook.staffXpProduct = cookXp;
 			cook.skipTimeCurrency = gems;
 			cook.cookMultiplierReward = new List<ProductAmountF> { new ProductAmountF(coins, 1f), new ProductAmountF(cookXp, 1f) };
-			cook.productList = new List<ProductWithDuration> { new ProductWithDuration { productAsset = pie, duration = 60 } };
+			cake = Product("cake");
+			cake.behavior = pie.behavior;
+			cake.cost = new Cost { mainCosts = { new ProductAmount(fruit, 2) } };
+			cake.baseReward = pie.baseReward;
+			cook.productList = new List<ProductWithDuration> { new ProductWithDuration { productAsset = pie, duration = 60 }, new ProductWithDuration { productAsset = cake, duration = 90 } };
 			cook.xpLevels = new List<BuildingComponentAsset_ProdAdvanced.CookXpData>
 			{
 				new BuildingComponentAsset_ProdAdvanced.CookXpData { xp = 0 },
-				new BuildingComponentAsset_ProdAdvanced.CookXpData { xp = 10, rewards = { new ProductAmount(gems, 1) } },
+				new BuildingComponentAsset_ProdAdvanced.CookXpData { xp = 5, rewards = { new ProductAmount(gems, 1) } },
+				new BuildingComponentAsset_ProdAdvanced.CookXpData { xp = 20 },
 			};
 			kitchen = Building("kitchen", 1, 1, InstantBuild("kitchen", 10, coins), cook);
-			pie.buildingForProduction = kitchen;
+			pie.buildingForProduction = cake.buildingForProduction = kitchen;
+			cake.unlockConditions = new List<ProductUnlockCondition> { new ProductUnlockCondition { unlockCondition = ProductUnlockCondition.UnlockCondition.Cook_Level, building = kitchen, level = 1 } };
 
 			// The bakery bakes 2 bread from 2 fruit in 30 s, one at a time from a queue of 2 into 1 finished slot; a skip costs 1 gem.
 			bread = Product("bread");
@@ -85,7 +92,7 @@ namespace Host
 			workshop = Building("workshop", 1, 1, InstantBuild("workshop", 10, coins), shop);
 			workshop.model.productionAnimator = Child<Animator>("Animator", workshop.model.transform);
 
-			builderAsset.productList.AddRange(new[] { cookXp, pie, bread });
+			builderAsset.productList.AddRange(new[] { cookXp, pie, cake, bread });
 			buildingCategory.buildingList.AddRange(new[] { kitchen, bakery, workshop });
 		}
 	}

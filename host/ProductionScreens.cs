@@ -68,6 +68,7 @@ namespace Host
 			var products = hud.productsList = Area(Rect<ProductionProductWidget>("Products", go.transform), 0.05f, 0.3f, 0.2f, 0.3f);
 			products.maskRect = Mask(products.transform);
 			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
+			products.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // the dishes one under the other
 			GameObject item = Prefab("ProductionProduct");
 			item.AddComponent<Gfx2DRect>();
 			var product = item.AddComponent<ProductionProductItem>();
@@ -75,11 +76,34 @@ namespace Host
 			product.productIconLocked = Icon("Locked", item.transform);
 			products.templateItem = product;
 			products.dragOut = true;
-			products.dragItem = Rect<Gfx2DListItem>("DragItem", go.transform);
-			Sprite(products.dragItem.gameObject);
+			// The dish under the finger: an item of the list, which shows the dish of its index.
+			var dragged = Rect<ProductionProductItem>("DragItem", go.transform);
+			dragged.productIconAvailable = Icon("Available", dragged.transform);
+			dragged.productIconLocked = Icon("Locked", dragged.transform);
+			products.dragItem = dragged;
 			products.dragItem.gameObject.SetActive(false);
 			products.dropTarget = cooks.Rect2D;
 			PersistentCalls.Add(go, products, "onDrop", products, "OnDropItem");
+			// A tap on a dish shows its tooltip for a while, a long press while it is held.
+			products.itemLongPress = true;
+			PersistentCalls.Add(go, products, "onTap", products, "ShowToolTip", true);
+			PersistentCalls.Add(go, products, "onLongPress", products, "ShowToolTip", false);
+			PersistentCalls.Add(go, products, "onPressEnd", products, "HideToolTip");
+			var tip = hud.productItemTooltip = ProductTooltip<ProductionProductItemTooltip>(go);
+			Transform available = tip.tooltipLayer[0].layerObject.transform, locked = tip.tooltipLayer[1].layerObject.transform;
+			tip.aspectComponent = Rect<Gfx2DAspectRatioFilter>("Background", available);
+			tip.aspectComponent.mode = Gfx2DAspectRatioFilter.ModeEnum.freeHeight; // as wide as the longer line
+			Sprite(tip.aspectComponent.gameObject);
+			tip.firstLine = Area(Rect<Gfx2DRect>("FirstLine", available), 0f, 0.5f, 1f, 0.5f);
+			tip.itemTitle = Text("Title", tip.firstLine.transform);
+			tip.secondLine = Area(Rect<Gfx2DRect>("SecondLine", available), 0f, 0f, 1f, 0.5f);
+			Transform second = tip.secondLine.transform;
+			tip.itemDuration = Area(Text("Time", second), 0f, 0f, 0.3f, 1f);
+			tip.costList = Area(List<Gfx2DListCtrlLite>("Cost", second), 0.3f, 0f, 0.4f, 1f);
+			tip.costList.templateItem = AmountRow(tip.costList.templateItem);
+			tip.itemStorage = Area(FormatText("Stored", second, "{0} stored"), 0.7f, 0f, 0.3f, 1f);
+			tip.itemTitleLocked = Text("Title", locked);
+			tip.itemLockedMessage = FormatText("Unlock", locked, "Cook level {0}");
 
 			var popup = Area(Rect<ProductionCookLevelUpPopup>("CookLevelUp", go.transform), 0.3f, 0.65f, 0.4f, 0.3f);
 			popup.gameObject.AddComponent<TooltipWidget>();
@@ -87,13 +111,72 @@ namespace Host
 			popup.cookCrtLevelTxt.font = data.font;
 			popup.rewardItemsList = List<Gfx2DListCtrlLite>("Rewards", popup.transform);
 			popup.unlockedItemsList = Area(List<Gfx2DListCtrl>("Unlocked", popup.transform), 0f, 0f, 0.75f, 0.5f); // clear of the close button
+			var unlocked = Template<GfxMeshSpriteListItem>(popup.unlockedItemsList.templateItem); // a row: the unlocked dish's icon
+			unlocked.itemIcon = Sprite(unlocked.gameObject);
+			popup.unlockedItemsList.templateItem = unlocked;
 			Area(Button("Close", popup.transform, popup, "Close"), 0.8f, 0.8f, 0.2f, 0.2f);
 			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "Open");
 			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "RefreshContent");
 			go.AddComponent<PopupClip>().popup = popup.GetComponent<TooltipWidget>();
 			popup.gameObject.SetActive(false);
 			go.AddComponent<CycleCalls>();
+			CookLevelBar(hud);
+
+			// The Supplies button opens the depot's HUD (whose Back button returns here), shown while a depot stands.
+			var supplies = Area(Button("Supplies", go.transform, hud, "OnTapSuppliesBtn"), 0.05f, 0.2f, 0.1f, 0.08f);
+			go.AddComponent<DepotButton>().button = supplies.gameObject;
+			PersistentCalls.Add(go, hud, "replaceEvent", hud, "OnFinishCloseTransition"); // the replace clip's end event
 			return hud;
+		}
+
+		/// <summary>
+		/// The cook's level bar above the cook slots, refreshed on the HUD's open and on a cook level-up: the level and the xp
+		/// toward the next, or the max level, or the building upgrade it waits for.
+		/// </summary>
+		static void CookLevelBar(global::ProductionHud hud)
+		{
+			var level = Area(Rect<ProductionCookLevelHelper>("CookLevel", hud.transform), 0.4f, 0.6f, 0.3f, 0.04f);
+			var bar = level.cookXPBar = Area(Rect<UIProgressBar>("XpBar", level.transform), 0.1f, 0f, 0.9f, 1f);
+			bar.maxValue = 1f; // the helper sets the fraction of the level done
+			bar.progressHolder = bar.Rect2D;
+			bar.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the fill and the rest share the bar by their flex factors
+			bar.progressFillItem = Rect<Gfx2DRect>("Fill", bar.transform);
+			Sprite(bar.progressFillItem.gameObject);
+			bar.progressPaddingItem = Rect<Gfx2DRect>("Padding", bar.transform);
+			level.currentLevelIcon = Area(Icon("LevelIcon", level.transform), 0f, 0f, 0.1f, 1f); // moved to the fill's end
+			level.currentLevelText = Area(Text("Level", level.transform), 0f, 0f, 0.1f, 1f);
+			level.maxLevelText = Text("Max", level.transform);
+			level.maxLevelText.text = "MAX";
+			level.maxLevelReachedText = Text("UpgradeNeeded", level.transform);
+			level.maxLevelReachedText.text = "Upgrade the building";
+			level.maxLevelReachedIcon = Icon("UpgradeIcon", level.transform);
+			PersistentCalls.Add(hud.gameObject, hud, "openEvent", level, "Refresh");
+			PersistentCalls.Add(hud.gameObject, hud, "onCookLevelUpEvent", level, "Refresh");
+		}
+
+		static GfxMeshTextWithFormat FormatText(string name, Transform parent, string format)
+		{
+			var text = Rect<GfxMeshTextWithFormat>(name, parent);
+			text.font = data.font;
+			text.format = format;
+			return text;
+		}
+
+		/// <summary>
+		/// A product's tooltip on a building HUD (the HUD's child): its available and locked layers in a body that its open and
+		/// close clips show and hide; its open fills it and places it over the product, its close clip ends in OnExitCloseTransition.
+		/// </summary>
+		static T ProductTooltip<T>(GameObject hud) where T : ProductItemTooltip
+		{
+			var tip = Area(Rect<T>("ProductTooltip", hud.transform), 0f, -1f, 0.25f, 0.12f);
+			var widget = tip.gameObject.AddComponent<TooltipWidget>();
+			tip.gameObject.AddComponent<TooltipClip>();
+			Transform body = Rect<Gfx2DRect>("Body", tip.transform).transform;
+			foreach (ProductItemTooltip.TooltipType type in new[] { ProductItemTooltip.TooltipType.Available, ProductItemTooltip.TooltipType.Locked })
+				tip.tooltipLayer.Add(new ProductItemTooltip.LayerDefinitionHelper { type = type, layerObject = Rect<Gfx2DRect>(type.ToString(), body).gameObject });
+			PersistentCalls.Add(hud, widget, "openEvent", tip, "RefreshContent");
+			PersistentCalls.Add(hud, widget, "closeEvent", tip, "OnExitCloseTransition"); // the close clip's end event
+			return tip;
 		}
 
 		/// <summary>
@@ -137,7 +220,9 @@ namespace Host
 			product.lockSprite = product.unavailableSprite = data.blankSprite;
 			available.templateItem = product;
 			available.dragOut = true;
-			available.dragItem = Rect<Gfx2DListItem>("DragItem", t);
+			var dragged = Rect<BuildingWidgetDragItem>("DragItem", t); // the product's icon under the finger
+			dragged.buildingIcon = Sprite(dragged.gameObject);
+			available.dragItem = dragged;
 			available.dragItem.gameObject.SetActive(false);
 			available.dropTarget = content.queuedProducts.Rect2D;
 			PersistentCalls.Add(content.gameObject, available, "onDrop", content, "OnDropProduct");
@@ -301,6 +386,14 @@ namespace Host
 		}
 
 		void OnExit() { StartCoroutine(Clips.After(Clips.Length, () => { m_hud.OutOfScreenRefresh(); m_hud.UpdateNavigationArrows(); })); }
+	}
+
+	/// <summary>The kitchen's Supplies button, whose call taps the supply depot, shows while one stands (as the HUD's supply button).</summary>
+	public class DepotButton : MonoBehaviour
+	{
+		public GameObject button;
+
+		void Update() { button.SetActive(SupplyManager.Instance.suppliesBuildingInstance != null); }
 	}
 
 	/// <summary>Stands in for a popup's open and close clips: the popup shows while open.</summary>

@@ -18,7 +18,10 @@ namespace Host
 				v.visualAsset = new VehicleAsset.VisualAsset { sprite = blankSprite, spriteOnOrder = blankSprite, spriteOrderComplete = blankSprite };
 			truck.runCost = new ProductAmount(coins, 8); // the order's cost shows each vehicle's run
 			foreach (ProductWithDuration supplied in supplyManagerAsset.suppliedProducts)
+			{
 				supplied.productAsset.unlockConditions = new List<ProductUnlockCondition> { new ProductUnlockCondition { unlockCondition = ProductUnlockCondition.UnlockCondition.Park_Level } };
+				supplied.productAsset.cost.mainCosts.Add(new ProductAmount(coins, 1)); // each one loaded adds a coin to the run (its tooltip shows it)
+			}
 		}
 	}
 
@@ -40,6 +43,8 @@ namespace Host
 			PersistentCalls.Add(go, hud, "openEvent", hud, "ForceRefreshProducts");
 			PersistentCalls.Add(go, hud, "closeEvent", hud, "OnCloseAnimationComplete"); // the close clip's end event
 			hud.backButton = Area(Button("Back", t, hud, "OnBack"), 0.9f, 0.88f, 0.08f, 0.1f);
+			hud.useBackButton = true; // shown when opened from another building's HUD (the kitchen's Supplies button), back to it
+			PersistentCalls.Add(go, hud, "replaceEvent", hud, "OnCloseAnimationComplete"); // the replace clip's end event
 
 			var fleet = hud.fleetWidget = Area(Rect<SuppliesFleetWidget>("Fleet", t), 0.05f, 0.15f, 0.15f, 0.7f);
 			fleet.maskRect = Mask(fleet.transform);
@@ -95,6 +100,18 @@ namespace Host
 			dragged.suppliesCargoWidget = cargo;
 			dragged.gameObject.SetActive(false);
 			products.dragItem = dragged;
+			// A long press on a product shows its tooltip (name, time, price and amount stored) until released.
+			products.itemLongPress = true;
+			PersistentCalls.Add(go, products, "onLongPress", hud, "OpenProductItemTooltip");
+			PersistentCalls.Add(go, products, "onPressEnd", hud, "CloseProductItemTooltip");
+			var tip = hud.productItemTooltip = ProductTooltip<SuppliesProductItemTooltip>(go);
+			Transform available = tip.tooltipLayer[0].layerObject.transform, locked = tip.tooltipLayer[1].layerObject.transform;
+			tip.itemTitle = Area(Text("Title", available), 0f, 0.5f, 1f, 0.5f);
+			tip.itemDuration = Area(Text("Time", available), 0f, 0f, 0.3f, 0.5f);
+			tip.itemCost = Area(GalagaCost("Cost", available), 0.3f, 0f, 0.3f, 0.5f);
+			tip.itemStorage = Area(FormatText("Stored", available, "{0} stored"), 0.6f, 0f, 0.4f, 0.5f);
+			tip.itemTitleLocked = Text("Title", locked);
+			tip.itemLockedMessage = FormatText("Unlock", locked, "Level {0}");
 			return hud;
 		}
 

@@ -145,15 +145,33 @@ public class ProductionTests
 		using (var world = new ParkWorld())
 		{
 			Prod.Place(D.kitchen, 5, 4);
+			Assert.Same(D.kitchen.uiSprite, ((BuildingWidgetDragItem)Builder.Hud.contentList.dragItem).buildingIcon.GetSprite()); // the kitchen was under the finger
 			ParkWorld.Frames(30);
 			var hud = Prod.OpenHud<ProductionHud>(Prod.Building("kitchen"));
 			var kitchen = hud.BuildingData;
 			Rect screen = new Rect(0f, 0f, Screen.width, Screen.height);
 			Assert.False(screen.Contains(MainGameObject.Instance.topBar.coinsItem.GetScreenRect().center), "the top bar shows on the kitchen's HUD");
 			ProductionWorkItem[] slots = hud.cooksList.GetComponentsInChildren<ProductionWorkItem>();
-			Gfx2DListItem pie = hud.productsList.itemList[0];
+			Gfx2DListItem pie = hud.productsList.itemList[0], cake = hud.productsList.itemList[1];
+			var bar = hud.GetComponentInChildren<ProductionCookLevelHelper>();
+			Assert.Equal("0", bar.currentLevelText.text);
+			Assert.Equal(0f, bar.cookXPBar.value);
+
+			// A long press on the locked cake shows its unlock level while held; the release, a tap too, leaves it two seconds more.
+			ProductionProductItemTooltip tip = hud.productItemTooltip;
+			Clicks.Hold(cake.Rect2D.GetScreenRect().center, 1f);
+			Assert.True(tip.tooltipLayer[1].layerObject.activeInHierarchy && !tip.tooltipLayer[0].layerObject.activeSelf);
+			Assert.Equal("Cook level 1", tip.itemLockedMessage.text);
+			Clicks.Release();
+			Assert.True(ParkWorld.RunUntil(() => !tip.tooltipLayer[1].layerObject.activeInHierarchy, 90), "the dish's tooltip stays");
+			Clicks.On(pie.Rect2D);
+			ParkWorld.Frames(2);
+			Assert.True(tip.tooltipLayer[0].layerObject.activeInHierarchy);
+			Assert.Equal("pie", tip.itemTitle.text);
+			Assert.Single(tip.costList.itemList); // its 2 fruit
 
 			Clicks.Drag(pie.Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center);
+			Assert.Same(D.pie.uiSprite, ((ProductionProductItem)hud.productsList.dragItem).productIconAvailable.GetSprite()); // the pie was under the finger
 			Prod.Answer("No"); // no fruit: buying it with gems is offered and declined
 			Assert.Null(kitchen.cookList.Find(c => c.product != null)); // no fruit: nothing cooks
 			Prod.Storage.StoreProduct(D.fruit, 2);
@@ -167,13 +185,16 @@ public class ProductionTests
 			Assert.Equal(9, ParkWorld.Amount("gems"));
 			ParkWorld.Frames(2);
 			Assert.Equal(ProductionWorkItem.PopupType.Complete, slots[0].currentType);
-			Clicks.On(slots[0].Rect2D); // collect: the pie, its coins and the cook's first level, whose popup pays a gem
+			Clicks.On(slots[0].Rect2D); // collect: the pie, its coins and the cook's first level, whose popup pays a gem and shows the cake unlocked
 			ParkWorld.Frames(2);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(1, kitchen.GetCurrentCookLevel());
+			Assert.Equal("1", bar.currentLevelText.text);
+			Assert.Equal(0.25f, bar.cookXPBar.value); // 5 of the 20 xp of level 2
 			var popup = hud.GetComponentInChildren<ProductionCookLevelUpPopup>();
 			Assert.True(popup != null);
 			Assert.Equal(10, ParkWorld.Amount("gems"));
+			Assert.Same(D.cake.uiSprite, Assert.IsType<GfxMeshSpriteListItem>(Assert.Single(popup.unlockedItemsList.itemList)).itemIcon.GetSprite());
 			Clicks.On(Ui.Button(popup, "Close").Rect2D);
 			Assert.False(popup.gameObject.activeSelf);
 			Clicks.Drag(slots[1].Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center); // a swipe over the slots stays on them

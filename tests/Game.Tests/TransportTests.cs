@@ -153,6 +153,14 @@ public class TransportTests
 			Assert.True(Builder.Showing(MessageBox.MessageActionType.CurrierEmpty));
 			Ui.Click(Ui.Shown, "Ok");
 
+			// A long press on a product shows its tooltip until released.
+			SuppliesProductItemTooltip tip = hud.productItemTooltip;
+			Clicks.Hold(Transport.Product(hud, GameSetup.data.suppliedWood), 1f);
+			Assert.True(tip.tooltipLayer[0].layerObject.activeInHierarchy);
+			Assert.Equal(new[] { "wood", "5m", "1" }, new[] { tip.itemTitle.text, tip.itemDuration.text, tip.itemCost.costValue.text });
+			Clicks.Release();
+			Assert.False(tip.tooltipLayer[0].layerObject.activeInHierarchy);
+
 			SuppliesProductCargoItem[] cells = Transport.Cells(hud);
 			Assert.Equal(2, cells.Length); // the van's 1 x 2 cargo
 			Clicks.Drag(Transport.Product(hud, GameSetup.data.suppliedWood), cells[0].Rect2D.GetScreenRect().center);
@@ -161,7 +169,7 @@ public class TransportTests
 			Ui.Click(hud, "Dispatch");
 			Vehicle van = SupplyManager.Instance.GetVehicle(1);
 			Assert.Equal(new[] { GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit }, van.productList);
-			Assert.Equal(100 - 20 - 5, ParkWorld.Amount("coins")); // the slot and the van's run
+			Assert.Equal(100 - 20 - 5 - 2, ParkWorld.Amount("coins")); // the slot, the van's run and a coin a product
 			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(1).amount); // five minutes left
 
 			Prod.Storage.ConsumeProduct(ParkWorld.Product("gems"), 8);
@@ -185,6 +193,28 @@ public class TransportTests
 			Ui.Click(hud, "Collect");
 			Assert.Equal(fruit + 1, ParkWorld.Amount("fruit"));
 			Assert.False(SupplyManager.Instance.GetVehicle(1).HasProducts());
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
+	[Fact]
+	public void TheKitchensSuppliesButtonOpensTheDepotWhoseBackButtonReturnsToTheKitchen()
+	{
+		using (ParkWorld world = Transport.ParkWithDepot())
+		{
+			var depot = Prod.OpenHud<SuppliesHud>(SupplyManager.Instance.suppliesBuildingInstance);
+			Assert.False(depot.backButton.gameObject.activeSelf); // opened from the park: nothing to go back to
+			Clicks.At(new Vector2(5, 5));
+			BuildingInstance kitchen = Prod.Place(GameSetup.data.kitchen, 5, 4);
+			ParkWorld.Frames(30);
+			var hud = Prod.OpenHud<ProductionHud>(kitchen);
+			Ui.Click(hud, "Supplies");
+			Assert.Same(depot, BuildingManager.Instance.currentHud);
+			Assert.False(hud.gameObject.activeSelf);
+			Ui.Click(depot, "Back");
+			Assert.Same(hud, BuildingManager.Instance.currentHud);
+			Assert.Same(kitchen, hud.BuildingData.buildingInstance);
+			Assert.True(hud.gameObject.activeSelf && !depot.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
