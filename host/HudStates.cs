@@ -23,6 +23,7 @@ namespace Host
 				Slide(animator.gameObject, hudShown ? 0f : -1f);
 				states.hudShown = hudShown;
 				states.SlideTopBar();
+				Slide(states.parkInfo, hudShown ? 0f : 1f);
 			}
 		}
 
@@ -38,6 +39,8 @@ namespace Host
 		}
 
 		public GameObject buildPanel;
+		/// <summary>The park info, which stays on the screen while the HUD is slid off.</summary>
+		public GameObject parkInfo;
 		bool hudShown = true;
 		bool currenciesShown = true;
 

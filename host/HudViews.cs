@@ -1,6 +1,6 @@
 // The engine's part for the main HUD's views: its buttons (a column on the right edge, each with its star), the build
 // panel's list templates, layouts and inspector-wired list events, the building tooltip, the building menu's button row,
-// the font's glyphs and the message box presets' texts.
+// the player's plate and the park info it opens, the font's glyphs and the message box presets' texts.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -157,6 +157,53 @@ namespace Host
 			amount.amountText = Text("Amount", amount.transform);
 			Area(amount.amountText, 0.4f, 0f, 0.6f, 1f);
 			return amount;
+		}
+
+		/// <summary>
+		/// The player's plate in the HUD's top left corner (the level and the XP bar), whose tap opens the park info: a panel
+		/// with the level, the XP bar, a row of what the next level unlocks, the park's name (a tap on it opens the keyboard,
+		/// whose finished text names the park) and the close button. The park info stays on the screen while the HUD is slid off.
+		/// </summary>
+		static void PlayerPlate(MainHud hud)
+		{
+			var info = Rect<ParkInfo>("ParkInfo", hud.transform);
+			info.gameObject.AddComponent<TooltipWidget>();
+			info.gameObject.AddComponent<TooltipClip>();
+			hud.GetComponent<HudStates>().parkInfo = info.gameObject;
+			Transform panel = Part<Gfx2DRect>("Panel", info.transform, 0.25f, 0.2f, 0.5f, 0.6f).transform;
+			Sprite(panel.gameObject);
+			info.curretLevel = Area(Text("Level", panel), 0f, 0.8f, 0.2f, 0.2f);
+			info.currentXPProgress = Area(XpBar(panel), 0.2f, 0.8f, 0.6f, 0.2f);
+			info.rewardList = Area(List<Gfx2DListCtrl>("Rewards", panel), 0f, 0.4f, 1f, 0.3f);
+			var reward = Template<GfxMeshSpriteListItem>(info.rewardList.templateItem);
+			reward.itemIcon = Sprite(reward.gameObject);
+			reward.GetComponent<Gfx2DRect>().aspectRatio = 1f;
+			info.rewardList.templateItem = reward;
+			info.rewardList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>().paddingSpacing = 8f;
+			info.parkNameTxt = Area(Text("ParkName", panel), 0.2f, 0.1f, 0.6f, 0.2f);
+			info.parkNameKeyboardComp = info.parkNameTxt.gameObject.AddComponent<DorlaBex.UI.KeyboardControllerComponent>();
+			var nameTap = info.parkNameTxt.gameObject.AddComponent<Gfx2DInputReceiverClick>();
+			PersistentCalls.Add(nameTap.gameObject, nameTap, "onPointerClick", info.parkNameKeyboardComp, "OpenKeyboard");
+			PersistentCalls.Add(nameTap.gameObject, info.parkNameKeyboardComp, "onFinishInput", info, "set_OnFinishParkNameInput");
+			Area(Button("Close", panel, info, "Close"), 0.9f, 0.9f, 0.1f, 0.1f);
+			panel.gameObject.SetActive(false);
+
+			Gfx2DButtonFast button = Area(Button("PlayerPlate", hud.transform, info, "Open"), 0.01f, 0.88f, 0.15f, 0.1f);
+			PersistentCalls.Add(button.gameObject, button, "onClick", info, "RefreshContent");
+			var plate = button.gameObject.AddComponent<PlayerNamePlate>();
+			plate.playerLevel = Area(Text("Level", button.transform), 0f, 0f, 0.3f, 1f);
+			plate.xpProgressBar = Area(XpBar(button.transform), 0.3f, 0.3f, 0.7f, 0.4f);
+		}
+
+		/// <summary>An XP bar: its fill and the padding after it share its length.</summary>
+		static UIProgressBar XpBar(Transform parent)
+		{
+			var bar = Rect<UIProgressBar>("XpBar", parent);
+			bar.progressHolder = bar.Rect2D;
+			bar.progressFillItem = Rect<Gfx2DRect>("Fill", bar.transform);
+			Sprite(bar.progressFillItem.gameObject);
+			bar.progressPaddingItem = Rect<Gfx2DRect>("Padding", bar.transform);
+			return bar;
 		}
 	}
 

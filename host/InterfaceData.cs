@@ -280,8 +280,8 @@ namespace Host
 
 	/// <summary>
 	/// Stands in for Unity's persistent calls (the inspector's event entries): on each instance, the event of source calls
-	/// target's method, with the event's bool when it has one, or a fixed bool (a static argument) when the call names one.
-	/// The references point into the instance, as Unity's do.
+	/// target's method, with the event's bool or string when it has one (a property by its setter, set_ and its name), or a
+	/// fixed bool (a static argument) when the call names one. The references point into the instance, as Unity's do.
 	/// </summary>
 	public class PersistentCalls : MonoBehaviour
 	{
@@ -319,6 +319,11 @@ namespace Host
 				{
 					MethodInfo m = target.GetType().GetMethod(call.method, new[] { typeof(bool) });
 					boolEvent.AddListener(b => m.Invoke(target, new object[] { b }));
+				}
+				else if (ev is UnityEvent<string> stringEvent)
+				{
+					MethodInfo m = target.GetType().GetMethod(call.method, new[] { typeof(string) });
+					stringEvent.AddListener(s => m.Invoke(target, new object[] { s }));
 				}
 				else if (call.hasArgument)
 				{

@@ -254,6 +254,7 @@ namespace Host
 			QuestButtons(hud);
 			BuildLists(hud);
 			HudAppParts(hud);
+			PlayerPlate(hud);
 			return hud;
 		}
 

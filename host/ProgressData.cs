@@ -80,6 +80,7 @@ namespace Host
 			var build = Asset<BuildingComponentAsset_Build>("fountain_build");
 			build.playerLevelRestrictions.Add(new RestrictionPlayerXP { playerLevel = 1, maximumCount = -1 });
 			fountain = Building("fountain", 1, 1, build);
+			fountain.uiSprite = blankSprite; // its icon, which the park info shows among the next level's unlocks
 			decoCategory = Category("decorations", true, fountain);
 			builderAsset.categoryList.Add(decoCategory);
 

@@ -28,6 +28,20 @@ public class PlayerNamePlate : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Refreshes whenever the shown level or XP is not the player's: at the start (the save is
+	/// loaded after the HUD is made, and the load raises no event), after each XP gain and each
+	/// level-up.
+	/// </summary>
+	void Update()
+	{
+		Player playerController = GameplayManager.Instance.player;
+		if (playerLevelValue != playerController.CurrentLevel || playerXPValue != playerController.CurrentXP)
+		{
+			RefreshValues();
+		}
+	}
+
+	/// <summary>
 	/// The bar spans the current level's XP range. For example, with min 100, max 250 and XP 175 it
 	/// is half full.
 	/// </summary>

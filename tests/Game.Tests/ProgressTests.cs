@@ -415,6 +415,72 @@ public class ProgressTests
 		}
 	}
 
+	[Fact]
+	public void PlayerPlateShowsLevelAndXpAndOpensTheParkInfoWhoseNameTapRenamesThePark()
+	{
+		using (var world = new ParkWorld())
+		{
+			PlayerNamePlate plate = Hud.Main.GetComponentInChildren<PlayerNamePlate>();
+			Assert.Equal("0", plate.playerLevel.text);
+			Assert.Equal(new Vector3(0f, 100f, 0f), new Vector3(plate.xpProgressBar.minValue, plate.xpProgressBar.maxValue, plate.xpProgressBar.value));
+
+			// A delivered quest's 10 XP moves the bar.
+			Progress.HarvestFarm(world);
+			plate = Hud.Main.GetComponentInChildren<PlayerNamePlate>();
+			QuestsWindowContent w = Progress.OpenQuests();
+			Progress.Tap(w.deliverButton);
+			Assert.Equal(10f, plate.xpProgressBar.progressFillItem.flexFactor.x);
+			Progress.Tap(Ui.Button(w, "Close"));
+			ParkWorld.Frames(30);
+
+			// The plate's tap opens the panel: level, bar and the fountain that level 1 unlocks; the HUD and currencies go.
+			Progress.Tap(plate);
+			ParkInfo info = Hud.Main.GetComponentInChildren<ParkInfo>();
+			Assert.True(info.rewardList.gameObject.activeInHierarchy);
+			Assert.Equal("0", info.curretLevel.text);
+			Assert.Equal(10f, info.currentXPProgress.value);
+			Assert.Equal(new[] { D.blankSprite }, info.rewardList.itemList.Select(i => ((GfxMeshSpriteListItem)i).itemIcon.GetSprite()));
+			Assert.IsType<MainHudState_Hidden>(Hud.Main.currentState);
+			Assert.False(MainGameObject.Instance.topBar.coinsItem.GetScreenRect().Overlaps(new Rect(0, 0, Screen.width, Screen.height)));
+			Hud.Press("Storage");
+			ParkWorld.Frames(30);
+			Assert.Null(Ui.Window.GetContent());
+
+			// A tap on the name opens the keyboard; the text done names the park, a cancelled one changes nothing.
+			Progress.Tap(info.parkNameTxt);
+			TouchScreenKeyboard keyboard = TouchScreenKeyboard.opened;
+			Assert.Equal(20, keyboard.characterLimit);
+			keyboard.Type("Sunny Park");
+			keyboard.Done();
+			ParkWorld.Frames(2);
+			Assert.Equal("Sunny Park", info.parkNameTxt.text);
+			Progress.Tap(info.parkNameTxt);
+			Assert.Equal("Sunny Park", TouchScreenKeyboard.opened.text);
+			TouchScreenKeyboard.opened.Type("Rainy Park");
+			TouchScreenKeyboard.opened.Cancel();
+			ParkWorld.Frames(2);
+			Assert.Equal("Sunny Park", info.parkNameTxt.text);
+			Assert.Equal("Sunny Park", GameplayManager.Instance.player.parkName);
+
+			// The close button brings the HUD and the currencies back.
+			Ui.Click(info, "Close");
+			ParkWorld.Frames(2);
+			Assert.IsType<MainHudState_Default>(Hud.Main.currentState);
+			Assert.True(MainGameObject.Instance.topBar.coinsItem.GetScreenRect().Overlaps(new Rect(0, 0, Screen.width, Screen.height)));
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+
+			StorageManager.Instance.StoreProduct(D.xp, 90);
+			ParkWorld.Frames(1);
+			Assert.Equal("1", plate.playerLevel.text);
+			Progress.CloseLevelUp();
+			world.Restart();
+			Assert.Equal("1", Hud.Main.GetComponentInChildren<PlayerNamePlate>().playerLevel.text);
+			Progress.Tap(Hud.Main.GetComponentInChildren<PlayerNamePlate>());
+			Assert.Equal("Sunny Park", Hud.Main.GetComponentInChildren<ParkInfo>().parkNameTxt.text);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		}
+	}
+
 	// --- Missions ---
 
 	[Fact]
