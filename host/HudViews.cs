@@ -66,6 +66,12 @@ namespace Host
 			hud.takeawayButtonStar = stars[4];
 			stars[1].gameObject.SetActive(false);
 			stars[5].gameObject.SetActive(false);
+			// The supply button's star is its badge while cargo waits to be collected, and its icon the courier, loaded or empty.
+			var cargo = buttons[5].AddComponent<SuppliesButtonBadgeHelper>();
+			cargo.badge = stars[5].gameObject;
+			cargo.courierMesh = buttons[5].GetComponent<Gfx2DButton>().icon;
+			cargo.courierEmptySprite = data.blankSprite;
+			cargo.courierWithOrderSprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 			var shown = hud.gameObject.AddComponent<BuildingButtons>();
 			shown.buttons = new[] { buttons[3], buttons[4], buttons[5] };
 		}

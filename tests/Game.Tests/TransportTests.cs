@@ -172,6 +172,8 @@ public class TransportTests
 
 			world.Restart();
 			Prod.Storage.StoreProduct(ParkWorld.Product("gems"), 8);
+			var badge = Ui.Button(Builder.Hud, "SupplyButton").GetComponent<SuppliesButtonBadgeHelper>();
+			Assert.False(badge.badge.activeSelf);
 			Ui.Click(Builder.Hud, "SupplyButton");
 			hud = Assert.IsType<SuppliesHud>(BuildingManager.Instance.currentHud);
 			Clicks.On(hud.fleetWidget.itemList[1].Rect2D); // the van on its way
@@ -180,11 +182,17 @@ public class TransportTests
 			Assert.Equal(5, ParkWorld.Amount("gems"));
 			int fruit = ParkWorld.Amount("fruit");
 			ParkWorld.Frames(2);
+			// The HUD's supply button shows its badge and the loaded courier while the cargo waits, until the last of it is collected.
+			Assert.True(badge.badge.activeSelf);
+			Assert.Same(badge.courierWithOrderSprite, badge.courierMesh.GetSprite());
 			Clicks.On(Transport.Cells(hud)[0].Rect2D); // the wood alone
 			Assert.Equal(1, ParkWorld.Amount("wood"));
+			Assert.True(badge.badge.activeSelf);
 			Ui.Click(hud, "Collect");
 			Assert.Equal(fruit + 1, ParkWorld.Amount("fruit"));
 			Assert.False(SupplyManager.Instance.GetVehicle(1).HasProducts());
+			Assert.False(badge.badge.activeSelf);
+			Assert.Same(badge.courierEmptySprite, badge.courierMesh.GetSprite());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
