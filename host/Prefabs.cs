@@ -118,12 +118,13 @@ namespace Host
 			return new LocalNotificationManager.NotificationTexts { type = type, title = title, message = message, secondaryMessage = secondaryMessage };
 		}
 
-		/// <summary>The plate floating above a building: its icon group, hidden until there is something to collect.</summary>
+		/// <summary>The plate floating above a building or an actor: its background, and its icon group, hidden until there is something to collect.</summary>
 		static BuildingPlate BuildingPlate()
 		{
 			GameObject go = Prefab("BuildingPlate");
 			var plate = go.AddComponent<global::BuildingPlate>();
 			plate.iconGroup = Obj("Icon", go.transform);
+			plate.background = GameSetup.Child<Sprite3D>("Background", go.transform);
 			// The face an actor's plate shows (its collect state): a tap on it goes through the plate to the actor.
 			var face = GameSetup.Child<Plate>("Collect", go.transform);
 			face.parentPlate = plate;

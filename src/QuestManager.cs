@@ -1247,6 +1247,7 @@ public class QuestManager : MonoBehaviour
         {
             UpdateSpecialGuestList(false);
         }
+        CheckSideQuests();
         // A pending status refresh runs once, a full second after the last RefreshQuestStatus
         // call. This folds repeated requests into one pass.
         if (tsQuestStatus > 0 && tsQuestStatus + questStatusDelay < Time.time)

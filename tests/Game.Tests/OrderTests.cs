@@ -93,7 +93,14 @@ public class OrderTests
 	{
 		Orders.InPark(world =>
 		{
+			// A visitor's plate shows his order, ready once its goods are stored.
+			var visitors = QuestManager.Instance.specialGuestList;
+			Assert.True(ParkWorld.RunUntil(() => visitors.Count == 2 && visitors.TrueForAll(v => v.plate != null)), "no visitor carries an order");
+			var orders = QuestManager.Instance.questManagerAsset.proceduralQuestsData;
+			Assert.All(visitors, v => Assert.Same(orders.sprite, v.plate.background.sprite));
 			StorageManager.Instance.StoreProduct(D.honey, 4);
+			ParkWorld.Frames(1);
+			Assert.All(visitors, v => Assert.Same(orders.spriteReady, v.plate.background.sprite));
 			NoticeBoardWindowContent board = Orders.OpenBoard();
 			var order = QuestManager.Instance.GetCurrentSideQuest();
 			TestActor visitor = QuestManager.Instance.GetCurrentVisitorWithQuest();
