@@ -342,6 +342,7 @@ public class MissionsWindowContent : NWPWindowContent
         mission.startTime       = TimeManager.UtcTime;
 
         SerializationManager.Instance.SaveMission(mission);
+        LocalNotificationManager.Instance.ScheduleMissionEndNotification(mission);
         
         // Every slot must be filled here; SetStartButton keeps the start button disabled while any
         // slot is null.
@@ -410,6 +411,7 @@ public class MissionsWindowContent : NWPWindowContent
         StorageManager.Instance.DeductCost(mission.asset.skipCost);
         // The skip cost is deducted before OnSkip applies its changes.
         mission.OnSkip();
+        LocalNotificationManager.Instance.CancelMissionEndNotification(mission);
         missionWidget.SetMission(mission);
         (missionListCtrl.itemList[missionListCtrl.SelectedIndex] as MissionListItem).missionWidget.SetMission(mission);
     }
@@ -458,6 +460,7 @@ public class MissionsWindowContent : NWPWindowContent
         }
 
         // Remove Mission
+        LocalNotificationManager.Instance.CancelMissionEndNotification(mission);
         mission.FinalizeMission();
 
         // The index is kept so the next row, or the last one if the removed row was last, gets

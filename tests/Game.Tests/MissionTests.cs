@@ -39,6 +39,16 @@ static class Missions
 
 	public static void Press(Gfx2DButton button) { Clicks.On(button.Rect2D); }
 
+	/// <summary>The mission reminders that the game hands to the phone as it goes to the background (their delays in seconds); then it comes back.</summary>
+	public static long[] MissionRemindersOnPause()
+	{
+		AndroidJavaObject.calls.Clear();
+		FrameDriver.SendApplicationPause(true);
+		long[] delays = AndroidJavaObject.calls.Where(c => c.methodName == "SetNotification" && (string)c.args[2] == "Mission Completed!").Select(c => (long)c.args[1] / 1000).ToArray();
+		FrameDriver.SendApplicationPause(false);
+		return delays;
+	}
+
 	/// <summary>Level 1 reached (its window closed) and the missions dealt again: the scout and the expert.</summary>
 	public static void BothMissions()
 	{
@@ -132,6 +142,8 @@ public class MissionTests
 			Missions.DropHero(w, 0);
 			Missions.Press(w.startButton);
 			Mission scout = Missions.Selected(w);
+			// Sent to the background, the game leaves the phone a reminder for the mission's end.
+			Assert.InRange(Assert.Single(Missions.MissionRemindersOnPause()), scout.duration - 1, scout.duration);
 			scout.startTime -= scout.duration + 1; // the mission's time passes
 			ParkWorld.Frames(2);
 			Assert.Equal(MissionStatusEnum.succeded, scout.status);
@@ -141,6 +153,7 @@ public class MissionTests
 
 			int coins = ParkWorld.Amount("coins"), xp = ParkWorld.Amount("xp");
 			Missions.Press(w.collectButton);
+			Assert.Empty(Missions.MissionRemindersOnPause());
 			Assert.Equal(coins + 40, ParkWorld.Amount("coins"));
 			Assert.Equal(xp + 5, ParkWorld.Amount("xp"));
 			Assert.Equal(HeroActor.HeroStatusEnum.available, Characters.Ranger.heroStatus);
@@ -212,6 +225,7 @@ public class MissionTests
 			int gems = ParkWorld.Amount("gems");
 			Missions.Press(w.skipButton);
 			Assert.Equal(gems - 2, ParkWorld.Amount("gems"));
+			Assert.Empty(Missions.MissionRemindersOnPause());
 			ParkWorld.Frames(2);
 			Assert.Equal(MissionStatusEnum.succeded, Missions.Selected(w).status);
 			Assert.True(w.collectButton.gameObject.activeSelf);
