@@ -196,7 +196,9 @@ namespace Host
 			orders.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			orders.templateItem = WorkshopOrder();
 			hud.buyPopup = Area(Rect<Gfx2DRect>("GivePopup", go.transform), 0.5f, 0.4f, 0.5f, 0.3f);
-			hud.productIcon = Icon("Product", hud.buyPopup.transform);
+			hud.buyPopup.zOffset = -2f; // in front of the order card it opens over
+			// A tap on the product's icon goes where it is made: the kitchen that cooks it, or the depot for an ingredient.
+			hud.productIcon = Area(GameButton("Product", hud.buyPopup.transform, hud, "OnPopupProductPressed"), 0f, 0f, 0.5f, 1f).icon;
 			hud.productAmount = Text("Amount", hud.buyPopup.transform);
 			// The popup opens on the product tapped; its buttons are at its right, clear of the order card.
 			Area(GameButton("Give", hud.buyPopup.transform, hud, "GiveItems"), 0.75f, 0f, 0.25f, 0.5f);

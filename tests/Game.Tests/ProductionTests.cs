@@ -223,6 +223,7 @@ public class ProductionTests
 		using (var world = new ParkWorld())
 		{
 			Prod.Place(D.workshop, 5, 4); // no kitchen: the next order asks for what the starter park makes
+			ParkWorld.Place(D.depot, -1, 2);
 			ParkWorld.Frames(30);
 			var hud = Prod.OpenHud<WorkshopHud>(Prod.Building("workshop"));
 			var workshop = Prod.Building("workshop").GetComponent<BuildingComponent_Workshop>();
@@ -251,6 +252,11 @@ public class ProductionTests
 			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status); // the next order
 			Assert.Equal(D.fruit, workshop.orders[0].productsRequired[0].product);
+			// A tap on the popup's icon of an ingredient closes the workshop and opens the depot.
+			ParkWorld.Frames(10); // the card shows the next order
+			Clicks.On(Ui.Button(card.requiredProductsList.itemList[0], "Tap").Rect2D);
+			Clicks.On(Ui.Button(hud.buyPopup, "Product").Rect2D);
+			Assert.IsType<SuppliesHud>(BuildingManager.Instance.currentHud);
 			Clicks.At(new Vector2(5, 5));
 			Assert.False(hud.gameObject.activeSelf);
 
