@@ -103,7 +103,8 @@ namespace Host
 
 	public static partial class Prefabs
 	{
-		/// <summary>The service building's panel: its title, the products it needs, the buy-all button and its price, the checkmark.</summary>
+		/// <summary>The service building's panel: its title, the products it needs, the buy-all button and its price, the checkmark
+		/// and the go-to-workshop button.</summary>
 		public static ServiceHud ServiceHud()
 		{
 			GameObject go = Prefab("ServiceHud");
@@ -128,6 +129,7 @@ namespace Host
 			hud.ButtonBuyAll = Area(GameButton("BuyAll", go.transform, hud, "OnBuyAll"), 0.4f, 0.25f, 0.2f, 0.1f);
 			hud.allCost = GalagaCost("Cost", hud.ButtonBuyAll.transform);
 			hud.confirmCheckmark = Rect<Gfx2DRect>("Check", go.transform);
+			Area(GameButton("Workshop", go.transform, hud, "GoToWorkShop"), 0.65f, 0.25f, 0.2f, 0.1f);
 			return hud;
 		}
 	}

@@ -186,8 +186,9 @@ public class UpkeepTests
 	{
 		using (new ParkWorld())
 		{
+			BuildingInstance workshop = ParkWorld.Place(D.workshop, 1, 0);
 			BuildingInstance well = Upkeep.Place(D.well);
-			Assert.Equal(90, Builder.Coins);
+			Assert.Equal(80, Builder.Coins);
 			Assert.True(ParkWorld.RunUntil(() => well.GetComponent<BuildingComponent_Service>().UtcStartTime > 0.5, 300), "the drone has not started");
 			Upkeep.Press("speedup");
 			Upkeep.AfterDrone();
@@ -203,6 +204,13 @@ public class UpkeepTests
 			Clicks.On(row.buttonBuy.Rect2D);
 			Ui.Click(Ui.Shown, "Yes");
 			Assert.Equal((2, 8), (ParkWorld.Amount("fruit"), ParkWorld.Amount("gems")));
+			// Its workshop button closes it, and the camera goes to the workshop, which opens.
+			Clicks.On(Ui.Button(hud, "Workshop").Rect2D);
+			Assert.False(hud.gameObject.activeSelf);
+			Assert.True(ParkWorld.RunUntil(() => BuildingManager.Instance.currentHud is WorkshopHud, 60), "the workshop does not open");
+			Assert.Same(workshop, BuildingManager.Instance.m_selectedBuilding);
+			Builder.TapGround();
+			Builder.Tap(5, 4);
 			Clicks.On(hud.ButtonBuyAll.Rect2D);
 			Assert.Equal(0, ParkWorld.Amount("fruit"));
 			Assert.False(well.IsBuilding());
