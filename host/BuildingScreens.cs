@@ -94,9 +94,9 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The drones window: a row of drone slots (each showing it at work or idle, or its price and buy button, or what
-		/// unlocks it, with the drone's 3D worker), the actions' row, and the popup with what the drones brought or a word
-		/// about them.
+		/// The drones window: a row of drone slots (each showing it at work with the button to its building, or idle, or its
+		/// price and buy button, or what unlocks it, with the drone's 3D worker), the actions' row, and the popup with what
+		/// the drones brought or a word about them.
 		/// </summary>
 		public static DronesWindowContent DronesWindow()
 		{
@@ -114,6 +114,9 @@ namespace Host
 			drone.busyLayer = Rect<Gfx2DRect>("Busy", d);
 			drone.txtBusy = Text("Text", drone.busyLayer.transform);
 			drone.busyTimeText = Text("Time", drone.busyLayer.transform);
+			// A busy drone's button shows its building; the window closes as the camera goes there.
+			Area(Button("Show", drone.busyLayer.transform, drone, "OnShowBuilding"), 0.1f, 0.05f, 0.8f, 0.3f);
+			PersistentCalls.Add(d.gameObject, drone, "onShowBuilding", content, "OnCloseWindow");
 			drone.availableLayer = Rect<Gfx2DRect>("Buyable", d);
 			drone.buyCost = Area(List<Gfx2DListCtrlLite>("Cost", drone.availableLayer.transform), 0.1f, 0.4f, 0.8f, 0.2f);
 			drone.buyCost.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();

@@ -187,6 +187,17 @@ public class BuildingTests
 			Assert.True(build.UtcStartTime > 0.5, "the drone has not started the work");
 			Assert.Same(farm, drone.targetBuilding);
 
+			// With the view moved off the farm, the hangar's drones window: the busy drone's button closes it, and the camera goes to the farm.
+			Clicks.Drag(new Vector2(1000, 600), new Vector2(800, 600));
+			Clicks.OnWorld(Prod.Building("hangar").GetCenterPosition());
+			Ui.Clips();
+			var row = (DroneListItem)((DronesWindowContent)Ui.Window.GetContent()).dronesList.itemList[0];
+			Assert.True(row.busyLayer.gameObject.activeSelf);
+			Clicks.On(Ui.Button(row.busyLayer, "Show").Rect2D);
+			Ui.Clips();
+			Assert.False(WindowManager.Instance.HasWindowOpened());
+			Assert.True(Vector2.Distance(Camera.main.WorldToScreenPoint(farm.GetCenterPosition()), new Vector2(Screen.width, Screen.height) * 0.5f) < 20f, "the camera is not on the farm");
+
 			// Speeding up from the farm's menu costs a gem a minute.
 			Assert.Same(farm, Builder.Tap(6, 2));
 			Assert.True(Builder.Press("speedup"));
