@@ -263,6 +263,7 @@ namespace Host
 			task.speedUpCurrency = Sprite(Rect<Gfx2DRect>("Currency", task.speedUpButton.transform).gameObject);
 			task.speedUpAmount = Text("Amount", task.speedUpButton.transform);
 			PersistentCalls.Add(content.heroesList.gameObject, content.heroesList, "onSelectionChanged", content, "OnSelectHero");
+			PersistentCalls.Add(content.taskList.gameObject, content.taskList, "onSelectionChanged", content, "OnSelectTask");
 			return content;
 		}
 	}

@@ -98,6 +98,9 @@ public class CharacterTests
 			int coins = ParkWorld.Amount("coins"), fruit = ParkWorld.Amount("fruit");
 			HeroTaskListItem[] rows = Characters.OpenTasks();
 			Assert.Equal(new[] { "patrol", "expedition", "rescue" }, rows.Select(r => r.taskAsset.id));
+			var tasks = ((HeroTasksWindowContent)Ui.Window.GetContent()).taskList;
+			Clicks.At(new Vector2(rows[1].Rect2D.GetScreenRect().xMin + 10, rows[1].Rect2D.GetScreenRect().center.y)); // a tap on the row, left of its button
+			Assert.Equal(1, tasks.SelectedIndex);
 			var heroRow = Assert.IsType<HeroListItem>(Assert.Single(((HeroTasksWindowContent)Ui.Window.GetContent()).heroesList.itemList));
 			Assert.Same(ranger.icon, heroRow.characterIcon.GetSprite()); // the roster's row shows him
 			Assert.True(heroRow.Rect2D.GetScreenRect().height > 32);
