@@ -1,4 +1,4 @@
-// The orders area's data: visitors' orders (side quests) for honey paid in coins, and the notice board panel that shows them.
+// The orders area's data: visitors' orders (side quests) for honey (from level 1, pies) paid in coins, and the notice board panel that shows them.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
@@ -34,6 +34,14 @@ namespace Host
 			honeyOrder.itemNumber = Value(1, 1);
 			honeyOrder.rewardMultiplier = new List<QuestAsset.ProductInfo> { new QuestAsset.ProductInfo { product = coins, amount = Value(1, 1) } };
 			honeyOrder.itemList = new List<ProceduralQuestAsset.ItemInfo> { new ProceduralQuestAsset.ItemInfo { product = honey, requestedProduct = Value(2, 4) } };
+			// From level 1 the orders are for 1 or 2 pies, which the kitchen cooks, instead.
+			honeyOrder.maxPlayerLevel = 0;
+			var pieOrder = Asset<ProceduralQuestAsset>("pieorder");
+			pieOrder.questId = "pieorder";
+			pieOrder.minPlayerLevel = 1;
+			pieOrder.itemNumber = honeyOrder.itemNumber;
+			pieOrder.rewardMultiplier = honeyOrder.rewardMultiplier;
+			pieOrder.itemList = new List<ProceduralQuestAsset.ItemInfo> { new ProceduralQuestAsset.ItemInfo { product = pie, requestedProduct = Value(1, 2) } };
 
 			QuestManagerAsset.ProceduralQuestData orders = questManagerAsset.proceduralQuestsData;
 			if (withOrders) orders.unlockLevel = 0;
@@ -41,7 +49,7 @@ namespace Host
 			orders.discardCooldown = Value(3600, 3600);
 			orders.speedUpCost = new QuestAsset.ProductInfo { product = gems, amount = Value(3, 3) };
 			orders.numberOfActiveQuests = Value(2, 2);
-			orders.templateQuestList = new List<ProceduralQuestAsset> { honeyOrder };
+			orders.templateQuestList = new List<ProceduralQuestAsset> { honeyOrder, pieOrder };
 			orders.hudPrefab = Prefabs.NoticeBoard();
 
 			// The takeaway counter serves the same orders, one card each; it stays disabled (and fixed) until they open.
@@ -92,6 +100,9 @@ namespace Host
 			((ItemWithAmountListItem)details.rewardsList.templateItem).showRequirementsOnly = true; // the reward's amount
 			details.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			details.questIndex = Text("Index", details.transform);
+			// A tap on an asked product opens the kitchen that cooks it; the visitor button brings the camera to the order's visitor.
+			PersistentCalls.Add(go, details.requirementsList, "onTap", board, "OnProductSelectFocus");
+			Area(GameButton("Visitor", details.transform, details, "FocusOnVisitor"), 0.8f, 0.9f, 0.15f, 0.1f);
 			details.completeQuestButton = Area(GameButton("Deliver", details.transform, details, "OnCollect"), 0.55f, 0.05f, 0.3f, 0.15f);
 			details.skipButton = Area(GameButton("Discard", details.transform, details, "OnDiscard"), 0.15f, 0.05f, 0.3f, 0.15f);
 			var discarded = board.discardedPanel = Area(Rect<NoticeBoardDiscardedPanel>("Discarded", go.transform), 0.15f, 0.1f, 0.7f, 0.8f);
@@ -215,6 +226,7 @@ namespace Host
 			row.simpleItem = amountOnly;
 			row.productIcon = Sprite(row.gameObject);
 			row.productCount = Text("Count", row.transform);
+			if (!amountOnly) Button("Tap", row.transform, row, "OnProductSelectFocus"); // to where the goods are made
 			return row;
 		}
 	}

@@ -204,6 +204,48 @@ public class OrderTests
 		});
 	}
 
+	[Fact]
+	public void FromLevelOneAPieOrderLeadsFromTheTakeawayCardAndTheBoardToTheKitchenAndTheBoardShowsItsVisitor()
+	{
+		Orders.InPark(world =>
+		{
+			BuildingInstance takeaway = Orders.Takeaway();
+			BuildingInstance kitchen = Prod.Place(D.kitchen, 5, 1);
+			StorageManager.Instance.StoreProduct(D.xp, 100);
+			Progress.CloseLevelUp();
+
+			// A served honey order makes way for a pie order; a tap on its card's pie opens the kitchen.
+			TakeAwayOrderListItem card = Orders.OpenCards(takeaway)[0];
+			StorageManager.Instance.StoreProduct(D.honey, 4);
+			Ui.Click(card, "Deliver");
+			Assert.True(ParkWorld.RunUntil(() => card.takeAwayItemData.orderData.requiredProducts[0].product == D.pie && Ui.Button(card, "Deliver").gameObject.activeInHierarchy, 100));
+			var pies = card.takeAwayItemData.orderData;
+			Clicks.On(card.requiredProductsList.itemList[0].Rect2D);
+			Assert.IsType<ProductionHud>(BuildingManager.Instance.currentHud);
+			Assert.Same(kitchen, BuildingManager.Instance.m_selectedBuilding);
+			Clicks.At(new Vector2(5, 5));
+			ParkWorld.Frames(30);
+
+			// On the board, the visitor button brings the camera onto the order's visitor, and a tap on the pie opens the kitchen.
+			var visitors = QuestManager.Instance.specialGuestList;
+			Assert.True(ParkWorld.RunUntil(() => visitors.Count == 2 && visitors.TrueForAll(v => v.plate != null), 300), "the pie order's visitor does not come");
+			NoticeBoardWindowContent board = Orders.OpenBoard();
+			Vector2 middle = new Vector2(Screen.width, Screen.height) * 0.5f;
+			TestActor visitor = QuestManager.Instance.GetCurrentVisitorWithQuest();
+			Assert.True(Vector2.Distance(Camera.main.WorldToScreenPoint(visitor.transform.position), middle) > 50f);
+			Orders.Click((Gfx2DButton)Ui.Button(board.detailsPanel, "Visitor"));
+			ParkWorld.Frames(30);
+			Assert.True(Vector2.Distance(Camera.main.WorldToScreenPoint(visitor.transform.position), middle) < 50f, "the camera is not on the visitor");
+			Clicks.On(Ui.Button(board.forwardArrow, "Button").Rect2D); // the board opened on the other visitor's honey
+			ParkWorld.Frames(30);
+			Assert.Same(pies, QuestManager.Instance.GetCurrentSideQuest());
+			Clicks.On(board.detailsPanel.requirementsList.itemList[0].Rect2D);
+			Assert.IsType<ProductionHud>(BuildingManager.Instance.currentHud);
+			Assert.Same(kitchen, BuildingManager.Instance.m_selectedBuilding);
+			Assert.Equal(0, ParkWorld.ExceptionsLogged);
+		});
+	}
+
 	// --- Takeaway ---
 
 	[Fact]
@@ -256,8 +298,8 @@ public class OrderTests
 			ProductAmount price = StorageManager.Instance.GetAlternateCost(next.requiredProducts);
 			coins = ParkWorld.Amount("coins");
 
-			// A click on the card's goods does nothing; Deliver without the goods asks for their price in gems, and the order is
-			// kept until it is paid.
+			// A click on the card's honey, which nothing in the park makes, goes nowhere; Deliver without the goods asks for their
+			// price in gems, and the order is kept until it is paid.
 			Clicks.On(cards[0].requiredProductsList.Rect2D);
 			Ui.Click(cards[0], "Deliver");
 			Assert.False(next.bDiscarded);
