@@ -1,4 +1,5 @@
-// The orders area's data: visitors' orders (side quests) for honey (from level 1, pies) paid in coins, and the notice board panel that shows them.
+// The orders area's data: visitors' orders (side quests) for honey, from level 1 for pies, paid in coins, and the notice
+// board panel that shows them.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.GameSetup;
