@@ -136,13 +136,8 @@ namespace Host
 		static void CookLevelBar(global::ProductionHud hud)
 		{
 			var level = Area(Rect<ProductionCookLevelHelper>("CookLevel", hud.transform), 0.4f, 0.6f, 0.3f, 0.04f);
-			var bar = level.cookXPBar = Area(Rect<UIProgressBar>("XpBar", level.transform), 0.1f, 0f, 0.9f, 1f);
+			var bar = level.cookXPBar = Area(XpBar(level.transform), 0.1f, 0f, 0.9f, 1f);
 			bar.maxValue = 1f; // the helper sets the fraction of the level done
-			bar.progressHolder = bar.Rect2D;
-			bar.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the fill and the rest share the bar by their flex factors
-			bar.progressFillItem = Rect<Gfx2DRect>("Fill", bar.transform);
-			Sprite(bar.progressFillItem.gameObject);
-			bar.progressPaddingItem = Rect<Gfx2DRect>("Padding", bar.transform);
 			level.currentLevelIcon = Area(Icon("LevelIcon", level.transform), 0f, 0f, 0.1f, 1f); // moved to the fill's end
 			level.currentLevelText = Area(Text("Level", level.transform), 0f, 0f, 0.1f, 1f);
 			level.maxLevelText = Text("Max", level.transform);
