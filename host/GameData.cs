@@ -94,7 +94,7 @@ namespace Host
 
 		// --- Builder data: products, buildings, categories, xp levels, the map config ---
 		/// <summary>An asset's own icon, on the blank art, named after it.</summary>
-		static UnityEngine.Sprite OwnIcon(string id)
+		public static UnityEngine.Sprite OwnIcon(string id)
 		{
 			var icon = UnityEngine.Sprite.Create(data.blankSprite.texture, data.blankSprite.rect, new Vector2(0.5f, 0.5f));
 			icon.name = id;

@@ -71,7 +71,7 @@ namespace Host
 			cargo.badge = stars[5].gameObject;
 			cargo.courierMesh = buttons[5].GetComponent<Gfx2DButton>().icon;
 			cargo.courierEmptySprite = data.blankSprite;
-			cargo.courierWithOrderSprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+			cargo.courierWithOrderSprite = GameData.OwnIcon("courier");
 			var shown = hud.gameObject.AddComponent<BuildingButtons>();
 			shown.buttons = new[] { buttons[3], buttons[4], buttons[5] };
 		}

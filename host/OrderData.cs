@@ -47,7 +47,7 @@ namespace Host
 			QuestManagerAsset.ProceduralQuestData orders = questManagerAsset.proceduralQuestsData;
 			if (withOrders) orders.unlockLevel = 0;
 			orders.sprite = blankSprite;
-			orders.spriteReady = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+			orders.spriteReady = OwnIcon("orderready");
 			orders.discardCooldown = Value(3600, 3600);
 			orders.speedUpCost = new QuestAsset.ProductInfo { product = gems, amount = Value(3, 3) };
 			orders.numberOfActiveQuests = Value(2, 2);
