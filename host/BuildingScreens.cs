@@ -63,9 +63,7 @@ namespace Host
 			Area(content.productList, 0.05f, 0.25f, 0.4f, 0.65f);
 			Area(content.upgradeButton.transform, 0.55f, 0.05f, 0.15f, 0.12f);
 			Area(System.Array.Find(content.GetComponentsInChildren<Gfx2DButtonFast>(true), b => b.name == "Close"), 0.8f, 0.05f, 0.15f, 0.12f);
-			// The rows stack down the list, a row 60 high each.
-			content.productList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
-			content.productList.templateItem.Rect2D.minSize = new Vector2(0f, 60f);
+			Rows(content.productList, content.productList.templateItem, 8f); // the rows stack down the list, 64 high each
 			PersistentCalls.Add(content.productList.gameObject, content.productList, "onSelectionChanged", content, "ShowSellPopup");
 			SellPopup popup = Area(content.sellPopup, 0f, 0f, 0.3f, 0.3f);
 			Transform t = popup.transform;
@@ -141,6 +139,8 @@ namespace Host
 			action.actionIcon = Sprite(Rect<Gfx2DRect>("Icon", action.transform).gameObject);
 			action.txtItemLocked = Text("Locked", action.transform);
 			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", t), 0.05f, 0.05f, 0.6f, 0.15f);
+			content.rewardsList.templateItem = AmountRow(content.rewardsList.templateItem, true); // a product brought and its amount
+			content.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			content.popupWithCollect = Area(Rect<Gfx2DRect>("Collect", t), 0.05f, 0.05f, 0.6f, 0.15f);
 			content.popupTextCollectItems = Text("Text", content.popupWithCollect.transform);
 			content.popupWithoutCollect = Area(Rect<Gfx2DRect>("Generic", t), 0.05f, 0.05f, 0.6f, 0.15f);

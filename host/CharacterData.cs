@@ -221,11 +221,7 @@ namespace Host
 			content.taskList = Area(List<Gfx2DListCtrl>("Tasks", t), 0.3f, 0.1f, 0.65f, 0.6f);
 			content.taskList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>();
 			content.heroIcon = Sprite(Rect<Gfx2DRect>("HeroIcon", t).gameObject);
-			content.xpBar = Rect<UIProgressBar>("XpBar", content.heroPanel.transform);
-			content.xpBar.progressHolder = content.xpBar.Rect2D;
-			content.xpBar.progressFillItem = Rect<Gfx2DRect>("Fill", content.xpBar.transform);
-			Sprite(content.xpBar.progressFillItem.gameObject);
-			content.xpBar.progressPaddingItem = Rect<Gfx2DRect>("Padding", content.xpBar.transform);
+			content.xpBar = XpBar(content.heroPanel.transform);
 			content.levelText = Text("Level", content.heroPanel.transform);
 			content.statusSprite = Sprite(Rect<Gfx2DRect>("Status", content.heroPanel.transform).gameObject);
 			content.busySprite = d.blankSprite;

@@ -209,6 +209,8 @@ namespace Host
 			ui.scoreWindow = Rect<Gfx2DRect>("ScoreWindow", t);
 			ui.rewardScore = Text("Score", ui.scoreWindow.transform);
 			ui.rewardList = Area(List<Gfx2DListCtrl>("Rewards", ui.scoreWindow.transform), 0.1f, 0.4f, 0.8f, 0.3f);
+			ui.rewardList.templateItem = RewardRow(ui.rewardList.templateItem);
+			ui.rewardList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the rewards side by side, where they fly from
 			ui.scoreWindowCollect = Area(Button("Collect", ui.scoreWindow.transform, manager, "OnCollect"), 0.35f, 0.2f, 0.3f, 0.1f).gameObject;
 			ui.newGameWindow = Rect<Gfx2DRect>("NewGameWindow", t);
 			ui.newGame = Area(Button("NewGame", ui.newGameWindow.transform, manager, "TryAgain"), 0.2f, 0.2f, 0.25f, 0.1f);

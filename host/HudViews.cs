@@ -201,15 +201,15 @@ namespace Host
 			plate.xpProgressBar = Area(XpBar(button.transform), 0.3f, 0.3f, 0.7f, 0.4f);
 		}
 
-		/// <summary>An XP bar: its fill and the padding after it share its length by their flex factors.</summary>
+		/// <summary>An XP bar: its fill and the padding after it share its length by their flex factors (no aspect ratio of their own).</summary>
 		static UIProgressBar XpBar(Transform parent)
 		{
 			var bar = Rect<UIProgressBar>("XpBar", parent);
 			bar.progressHolder = bar.Rect2D;
 			bar.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
-			bar.progressFillItem = Rect<Gfx2DRect>("Fill", bar.transform);
+			bar.progressFillItem = Weighted("Fill", bar.transform);
 			Sprite(bar.progressFillItem.gameObject);
-			bar.progressPaddingItem = Rect<Gfx2DRect>("Padding", bar.transform);
+			bar.progressPaddingItem = Weighted("Padding", bar.transform);
 			return bar;
 		}
 	}

@@ -115,6 +115,7 @@ namespace Host
 			var content = (StorageWindowContent)Content<StorageWindowContent>("StorageWindow", "Storage");
 			Transform t = content.transform;
 			content.productList = List<Gfx2DListCtrl>("Products", t);
+			content.productList.templateItem = AmountRow(content.productList.templateItem, true); // a product and the amount stored
 			content.capacityText = Text("Capacity", t);
 			content.popupPosRect = Rect<Gfx2DRect>("PopupArea", t);
 			content.sellPopup = Rect<SellPopup>("SellPopup", t);
@@ -208,7 +209,9 @@ namespace Host
 			c.background = Sprite(Rect<Gfx2DRect>("Background", t).gameObject);
 			c.minigameIcon = Sprite(Rect<Gfx2DRect>("Icon", t).gameObject);
 			c.tokenIcons.Add(Sprite(Rect<Gfx2DRect>("TokenIcon", t).gameObject));
-			c.rewardsList = List<Gfx2DListCtrlLite>("Rewards", t);
+			c.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", t), 0.2f, 0.25f, 0.6f, 0.15f);
+			c.rewardsList.templateItem = RewardRow(c.rewardsList.templateItem);
+			c.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the rewards side by side
 			c.acceptButton = Area(Button("Accept", t, box, "OnYes"), 0.2f, 0.1f, 0.2f, 0.1f);
 			Area(Button("Cancel", t, box, "OnCancel"), 0.5f, 0.1f, 0.2f, 0.1f);
 			// The close clip ends by calling Closed.

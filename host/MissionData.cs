@@ -96,6 +96,17 @@ namespace Host
 		/// The missions window: the mission list, the selected mission's panel, rewards and team slots, the roster of
 		/// heroes dragged into the slots, the start, skip and collect buttons and the refresh panel.
 		/// </summary>
+		/// <summary>A reward's row: its product, its amount once won, else a status icon.</summary>
+		static RewardListItem RewardRow(Gfx2DListItem template)
+		{
+			var reward = Template<RewardListItem>(template);
+			reward.productIcon = Sprite(reward.gameObject);
+			reward.amountText = Text("Amount", reward.transform);
+			reward.statusIcon = Sprite(Rect<Gfx2DRect>("Status", reward.transform).gameObject);
+			reward.unknownStatusSprite = reward.acceptedStatusSprite = reward.rejectedStatusSprite = GameSetup.data.blankSprite;
+			return reward;
+		}
+
 		public static MissionsWindowContent MissionsWindow()
 		{
 			var content = (MissionsWindowContent)Content<MissionsWindowContent>("MissionsWindow", "Missions");
@@ -116,13 +127,7 @@ namespace Host
 			content.description = Area(Text("Description", d), 0f, 0.6f, 1f, 0.15f);
 			content.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", d), 0f, 0.45f, 1f, 0.15f);
 			content.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the rewards side by side
-			// A reward: its product, its amount once won, else a status icon.
-			var reward = Template<RewardListItem>(content.rewardsList.templateItem);
-			content.rewardsList.templateItem = reward;
-			reward.productIcon = Sprite(reward.gameObject);
-			reward.amountText = Text("Amount", reward.transform);
-			reward.statusIcon = Sprite(Rect<Gfx2DRect>("Status", reward.transform).gameObject);
-			reward.unknownStatusSprite = reward.acceptedStatusSprite = reward.rejectedStatusSprite = GameSetup.data.blankSprite;
+			content.rewardsList.templateItem = RewardRow(content.rewardsList.templateItem);
 			content.teamWidget = Area(Rect<Gfx2DRect>("Team", d), 0f, 0.2f, 1f, 0.25f).gameObject.AddComponent<TeamEditPanel>();
 			TeamEditPanel team = content.teamWidget;
 			// A tap on a slot (a second one soon after empties it).

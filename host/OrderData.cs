@@ -98,8 +98,7 @@ namespace Host
 			details.requirementsList.templateItem = AmountRow(details.requirementsList.templateItem); // goods held / asked
 			details.requirementsList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			details.rewardsList = Area(List<Gfx2DListCtrlLite>("Rewards", details.transform), 0.05f, 0.25f, 0.9f, 0.2f);
-			details.rewardsList.templateItem = AmountRow(details.rewardsList.templateItem);
-			((ItemWithAmountListItem)details.rewardsList.templateItem).showRequirementsOnly = true; // the reward's amount
+			details.rewardsList.templateItem = AmountRow(details.rewardsList.templateItem, true); // the reward's amount
 			details.rewardsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			details.questIndex = Text("Index", details.transform);
 			// A tap on an asked product opens the kitchen that cooks it; the visitor button brings the camera to the order's visitor.

@@ -109,7 +109,9 @@ namespace Host
 			popup.gameObject.AddComponent<TooltipWidget>();
 			popup.cookCrtLevelTxt = Rect<GfxMeshTextWithFormat>("Level", popup.transform);
 			popup.cookCrtLevelTxt.font = data.font;
-			popup.rewardItemsList = List<Gfx2DListCtrlLite>("Rewards", popup.transform);
+			popup.rewardItemsList = Area(List<Gfx2DListCtrlLite>("Rewards", popup.transform), 0f, 0.5f, 0.75f, 0.3f); // above the unlocked dishes
+			popup.rewardItemsList.templateItem = AmountRow(popup.rewardItemsList.templateItem, true);
+			popup.rewardItemsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			popup.unlockedItemsList = Area(List<Gfx2DListCtrl>("Unlocked", popup.transform), 0f, 0f, 0.75f, 0.5f); // clear of the close button
 			var unlocked = Template<GfxMeshSpriteListItem>(popup.unlockedItemsList.templateItem); // a row: the unlocked dish's icon
 			unlocked.itemIcon = Sprite(unlocked.gameObject);
@@ -211,7 +213,9 @@ namespace Host
 			product.unlockIcon = Icon("Unlock", item.transform);
 			product.productName = Text("Name", item.transform);
 			product.productTime = Text("Time", item.transform);
-			product.productList = List<Gfx2DListCtrlLite>("Cost", item.transform);
+			product.productList = Area(List<Gfx2DListCtrlLite>("Cost", item.transform), 0.5f, 0f, 0.5f, 0.3f);
+			product.productList.templateItem = AmountRow(product.productList.templateItem, true); // a product asked and its amount
+			product.productList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			product.lockSprite = product.unavailableSprite = data.blankSprite;
 			available.templateItem = product;
 			available.dragOut = true;

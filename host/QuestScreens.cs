@@ -254,12 +254,13 @@ namespace Host
 			row.GetComponent<Gfx2DRect>().aspectRatio = aspect;
 		}
 
-		/// <summary>A row of a product and its amount (a requirement or a reward).</summary>
-		static ItemWithAmountListItem AmountRow(Gfx2DListItem template)
+		/// <summary>A row of a product and its amount (a requirement or a reward; with requirementsOnly the amount asked alone).</summary>
+		static ItemWithAmountListItem AmountRow(Gfx2DListItem template, bool requirementsOnly = false)
 		{
 			var row = Template<ItemWithAmountListItem>(template);
 			row.productIcon = Sprite(row.gameObject);
 			row.amountText = Text("Amount", row.transform);
+			row.showRequirementsOnly = requirementsOnly;
 			return row;
 		}
 

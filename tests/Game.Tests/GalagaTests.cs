@@ -198,6 +198,7 @@ public class GalagaTests
 			Assert.False(ui.bossHp.gameObject.activeSelf);
 			Assert.Equal("0", ui.rewardScore.text);
 			// Below every limit: the default reward.
+			Assert.Equal(new[] { "coins 1" }, Ui.Rows(ui.rewardList.itemList));
 			Ui.Click(ui.scoreWindow, "Collect");
 			Assert.Equal(101, Builder.Coins);
 		}

@@ -22,6 +22,19 @@ static class Ui
 	public static MessageBoxContent Shown { get { return Box.gameObject.activeSelf ? Box.GetComponentsInChildren<MessageBoxContent>().Single() : null; } }
 	public static MinigameMessageBox GameBox { get { return MainGameObject.Instance.minigameMessageBoxObject.GetComponent<MinigameMessageBox>(); } }
 
+	/// <summary>What each row shows, as "product amount": its icon (named after the product) and its amount, where the row is laid out and each is shown.</summary>
+	public static string[] Rows(System.Collections.Generic.IEnumerable<Gfx2DListItem> rows)
+	{
+		return rows.Select(r =>
+		{
+			var row = r as ItemWithAmountListItem;
+			Gfx2DMesh_Sprite icon = row != null ? row.productIcon : ((RewardListItem)r).productIcon;
+			Gfx2DMesh_Text amount = row != null ? row.amountText : ((RewardListItem)r).amountText;
+			if (!r.gameObject.activeInHierarchy || r.Rect2D.GetScreenRect().width <= 1f) return "";
+			return (icon.gameObject.activeSelf ? icon.GetSprite().name : "") + " " + (amount.gameObject.activeSelf ? amount.text : "");
+		}).ToArray();
+	}
+
 	/// <summary>A click on the button of that name under root.</summary>
 	public static void Click(Component root, string name) { Clicks.On(Button(root, name).Rect2D); }
 
@@ -347,6 +360,7 @@ public class InterfaceTests
 			Assert.Equal("arcade", box.content.titleText.text);
 			Assert.Equal("1", box.content.costText.text);
 			Assert.Equal("3", box.content.creditsText.text);
+			Assert.Equal(new[] { "coins 20" }, Ui.Rows(box.content.rewardsList.itemList));
 			Assert.Null(BuildingManager.Instance.m_selectedBuilding);
 
 			// While the box asks, a click on the storage behind it opens nothing; while the token popup is up, Accept under it

@@ -96,6 +96,7 @@ public class ProductionTests
 			Clicks.On(Ui.MenuButtons().Single(b => b.data.itemId.Value == GameData.ProxyItemId).Rect2D);
 			Ui.Clips();
 			var window = Assert.IsType<ProductionWindowContent>(Ui.Window.GetContent());
+			Assert.Equal(new[] { "fruit 2" }, Ui.Rows(((AvailableProductListItem)window.availableProducts.itemList[0]).productList.itemList)); // the bread's cost
 
 			Vector2 bread = window.availableProducts.itemList[0].Rect2D.GetScreenRect().center, queue = window.queuedProducts.Rect2D.GetScreenRect().center;
 			for (int i = 0; i < 3; i++) Clicks.Drag(bread, queue); // the third finds no fruit left
@@ -155,7 +156,7 @@ public class ProductionTests
 			Gfx2DListItem pie = hud.productsList.itemList[0], cake = hud.productsList.itemList[1];
 			var bar = hud.GetComponentInChildren<ProductionCookLevelHelper>();
 			Assert.Equal("0", bar.currentLevelText.text);
-			Assert.Equal(0f, bar.cookXPBar.value);
+			Assert.Equal(0f, Progress.Filled(bar.cookXPBar));
 
 			// A long press on the locked cake shows its unlock level while held; the release, a tap too, leaves it two seconds more.
 			ProductionProductItemTooltip tip = hud.productItemTooltip;
@@ -190,9 +191,11 @@ public class ProductionTests
 			Assert.Equal(1, ParkWorld.Amount("pie"));
 			Assert.Equal(1, kitchen.GetCurrentCookLevel());
 			Assert.Equal("1", bar.currentLevelText.text);
-			Assert.Equal(0.25f, bar.cookXPBar.value); // 5 of the 20 xp of level 2
+			Assert.Equal(0.25f, Progress.Filled(bar.cookXPBar), 3); // 5 of the 20 xp of level 2
+			Assert.Equal(bar.cookXPBar.progressFillItem.GetScreenRect().xMax, bar.currentLevelIcon.Rect2D.GetScreenRect().xMin, 3); // the level at the fill's end
 			var popup = hud.GetComponentInChildren<ProductionCookLevelUpPopup>();
 			Assert.True(popup != null);
+			Assert.Equal(new[] { "gems 1" }, Ui.Rows(popup.rewardItemsList.itemList));
 			Assert.Equal(10, ParkWorld.Amount("gems"));
 			Assert.Same(D.cake.uiSprite, Assert.IsType<GfxMeshSpriteListItem>(Assert.Single(popup.unlockedItemsList.itemList)).itemIcon.GetSprite());
 			Clicks.On(Ui.Button(popup, "Close").Rect2D);

@@ -45,6 +45,9 @@ static class Progress
 		return Assert.IsType<T>(WindowManager.Instance.window.GetContent());
 	}
 
+	/// <summary>The share of the bar's length that its fill covers on the screen.</summary>
+	public static float Filled(UIProgressBar bar) { return bar.progressFillItem.GetScreenRect().width / bar.Rect2D.GetScreenRect().width; }
+
 	/// <summary>A click on the middle of the component's element.</summary>
 	public static void Tap(Component c) { Clicks.On(c.GetComponent<Gfx2DElement>()); }
 
@@ -536,14 +539,14 @@ public class ProgressTests
 		{
 			PlayerNamePlate plate = Hud.Main.GetComponentInChildren<PlayerNamePlate>();
 			Assert.Equal("0", plate.playerLevel.text);
-			Assert.Equal(new Vector3(0f, 100f, 0f), new Vector3(plate.xpProgressBar.minValue, plate.xpProgressBar.maxValue, plate.xpProgressBar.value));
+			Assert.Equal(0f, Progress.Filled(plate.xpProgressBar));
 
 			// A delivered quest's 10 XP moves the bar.
 			Progress.HarvestFarm(world);
 			plate = Hud.Main.GetComponentInChildren<PlayerNamePlate>();
 			QuestsWindowContent w = Progress.OpenQuests();
 			Progress.Tap(w.deliverButton);
-			Assert.Equal(10f, plate.xpProgressBar.progressFillItem.flexFactor.x);
+			Assert.Equal(0.1f, Progress.Filled(plate.xpProgressBar), 3); // 10 of level 0's 100
 			Progress.Tap(Ui.Button(w, "Close"));
 			ParkWorld.Frames(30);
 
@@ -552,7 +555,7 @@ public class ProgressTests
 			ParkInfo info = Hud.Main.GetComponentInChildren<ParkInfo>();
 			Assert.True(info.rewardList.gameObject.activeInHierarchy);
 			Assert.Equal("0", info.curretLevel.text);
-			Assert.Equal(10f, info.currentXPProgress.value);
+			Assert.Equal(0.1f, Progress.Filled(info.currentXPProgress), 3);
 			Assert.Equal(new[] { D.blankSprite }, info.rewardList.itemList.Select(i => ((GfxMeshSpriteListItem)i).itemIcon.GetSprite()));
 			Assert.IsType<MainHudState_Hidden>(Hud.Main.currentState);
 			Assert.False(MainGameObject.Instance.topBar.coinsItem.GetScreenRect().Overlaps(new Rect(0, 0, Screen.width, Screen.height)));
@@ -586,6 +589,7 @@ public class ProgressTests
 			StorageManager.Instance.StoreProduct(D.xp, 90);
 			ParkWorld.Frames(1);
 			Assert.Equal("1", plate.playerLevel.text);
+			Assert.Equal(0f, Progress.Filled(plate.xpProgressBar)); // level 1's start
 			Progress.CloseLevelUp();
 			world.Restart();
 			Assert.Equal("1", Hud.Main.GetComponentInChildren<PlayerNamePlate>().playerLevel.text);

@@ -31,7 +31,7 @@ public class StorageUpgradeTests
 		{
 			StorageManager.Instance.StoreProduct(GameSetup.data.fruit, 12);
 			StorageWindowContent window = StorageUpgrade.Open();
-			Assert.Contains(window.productList.itemList, item => ((ProductAmountListItemData)item.data).product == GameSetup.data.fruit);
+			Assert.Contains("fruit 12", Ui.Rows(window.productList.itemList));
 			Assert.Equal("Capacity: " + StorageManager.Instance.GetStoredAmount() + " / 50", window.capacityText.text);
 			Assert.Equal(50, StorageUpgrade.Capacity);
 			Assert.True(window.upgradeButton.activeSelf);
