@@ -35,8 +35,10 @@ namespace Host
 			drones.expansionSlots.Add(new BuildingComponentAsset_Drone.DroneData { cost = new Cost { mainCosts = { new ProductAmount(coins, 50) } } });
 			drones.dronesWindowId = new WindowIdEnum { Value = DronesWindowId };
 			foreach (DroneAction action in drones.actionList) action.droneActionBusyText = "drones_busy";
+			// What the drones bring back from a repair waits in the hangar, up to 30 xp, until the drones window collects it.
 			var rewards = Asset<BuildingComponentAsset_CustomStorage>("hangar_storage");
 			rewards.buildingAsset = hangar;
+			rewards.specificStorageLimits.Add(new ProductAmount(xp, 30));
 			hangar.componentList.Add(rewards);
 			Localized("drones_generic", "Drones build, repair and clear for you.");
 			Localized("drones_collect", "Your drones brought these.");

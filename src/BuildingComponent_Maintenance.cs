@@ -125,7 +125,8 @@ public class BuildingComponent_Maintenance : BuildingComponent_DroneAction, IBui
 	}
 
 	/// <summary>
-	/// The repair is done: the drone goes back, the building works again and the reward is stored.
+	/// The repair is done: the drone goes back, the building works again and the reward goes to
+	/// the hangar's custom storage, where the drones window collects it.
 	/// </summary>
 	private void OnRepairDone()
 	{
@@ -140,8 +141,7 @@ public class BuildingComponent_Maintenance : BuildingComponent_DroneAction, IBui
 		List<ProductAmount> rewards = ToProductAmounts(maintenanceAsset.RewardProducts);
 		if (rewards.Count > 0)
 		{
-			StorageManager.Instance.Store(rewards);
-			StartCoroutine(DisplayHudItems(rewards));
+			EventManager.TriggerEvent(EventManager.EventTypes.BUILDING_REWARD_READY, rewards);
 		}
 		SaveBuilding();
 	}

@@ -29,6 +29,14 @@ static class Upkeep
 		Clicks.On(button.Rect2D);
 	}
 
+	/// <summary>Clicks the hangar on the map: its drones window opens.</summary>
+	public static DronesWindowContent OpenHangar()
+	{
+		Clicks.OnWorld(Prod.Building("hangar").GetCenterPosition());
+		Ui.Clips();
+		return Assert.IsType<DronesWindowContent>(Ui.Window.GetContent());
+	}
+
 	public static BuildingInstance AtCell { get { return BuildingManager.Instance.GetBuildingAtCanvasPos(Builder.CellPoint(5, 4)); } }
 
 	/// <summary>The building on cell (5, 4) once the drone is back in the hangar.</summary>
@@ -107,7 +115,7 @@ public class UpkeepTests
 	}
 
 	[Fact]
-	public void TheRideBreaksDownAfterItsTimeAndATapSendsTheDroneWhoseRepairGivesXp()
+	public void TheRideBreaksDownAfterItsTimeAndATapSendsTheDroneWhoseRepairXpWaitsInTheHangarUntilItsWindowCollectsIt()
 	{
 		using (var world = new ParkWorld())
 		{
@@ -129,7 +137,23 @@ public class UpkeepTests
 			Upkeep.AfterDrone();
 			Assert.Equal(BuildingComponent_Maintenance.RepairState.WORKING, upkeep.repairState);
 			Assert.Equal("normal", upkeep.buildingInstance.currentState);
+			Assert.Equal(0, ParkWorld.Amount("xp"));
+
+			// The hangar's window shows what the drones brought, still there after a restart; Collect stores it once.
+			DronesWindowContent window = Upkeep.OpenHangar();
+			Assert.Equal("Your drones brought these.", window.popupTextCollectItems.text);
+			Assert.Equal(new[] { "xp 3" }, Ui.Rows(window.rewardsList.itemList));
+			world.Restart();
+			window = Upkeep.OpenHangar();
+			Assert.True(window.popupWithCollect.gameObject.activeSelf);
+			Assert.Equal(new[] { "xp 3" }, Ui.Rows(window.rewardsList.itemList));
+			Ui.Click(window, "Collect");
+			Ui.Click(window, "Collect");
 			Assert.Equal(3, ParkWorld.Amount("xp"));
+			Assert.True(ParkWorld.RunUntil(() => !Ui.Window.gameObject.activeSelf, 300), "the window stays open once collected");
+			window = Upkeep.OpenHangar();
+			Assert.False(window.popupWithCollect.gameObject.activeSelf);
+			Assert.Equal("Drones build, repair and clear for you.", window.popupTextGeneric.text);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
@@ -278,6 +302,8 @@ public class UpkeepTests
 		using (var world = new ParkWorld())
 		{
 			Upkeep.Place(D.ride);
+			// The hangar holds 29 of its 30 xp already.
+			Prod.Reopen(world, "hangar", "customStorage", "{\"productDatas\":[{\"productId\":\"xp\",\"amount\":29}]}");
 			var upkeep = Prod.Reopen(world, "ride", "maintenance", "0," + Prod.Ago(121) + ",0").GetComponent<BuildingComponent_Maintenance>();
 			ParkWorld.Frames(1);
 			Builder.Tap(5, 4);
@@ -287,8 +313,8 @@ public class UpkeepTests
 			Assert.Equal(8, ParkWorld.Amount("gems"));
 			ParkWorld.Frames(1);
 			Assert.Equal(BuildingComponent_Maintenance.RepairState.WORKING, upkeep.repairState);
-			Assert.Equal(3, ParkWorld.Amount("xp"));
 			Upkeep.AfterDrone();
+			Assert.Equal(new[] { "xp 30" }, Ui.Rows(Upkeep.OpenHangar().rewardsList.itemList));
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
