@@ -92,10 +92,6 @@ namespace Host
 			HeroRow(hero);
 		}
 
-		/// <summary>
-		/// The missions window: the mission list, the selected mission's panel, rewards and team slots, the roster of
-		/// heroes dragged into the slots, the start, skip and collect buttons and the refresh panel.
-		/// </summary>
 		/// <summary>A reward's row: its product, its amount once won, else a status icon.</summary>
 		static RewardListItem RewardRow(Gfx2DListItem template)
 		{
@@ -107,6 +103,10 @@ namespace Host
 			return reward;
 		}
 
+		/// <summary>
+		/// The missions window: the mission list, the selected mission's panel, rewards and team slots, the roster of
+		/// heroes dragged into the slots, the start, skip and collect buttons and the refresh panel.
+		/// </summary>
 		public static MissionsWindowContent MissionsWindow()
 		{
 			var content = (MissionsWindowContent)Content<MissionsWindowContent>("MissionsWindow", "Missions");
