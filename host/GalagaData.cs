@@ -201,6 +201,8 @@ namespace Host
 			ui.playerHP = List<Gfx2DListCtrl>("Lives", t);
 			// The strip along the top left, above the gameplay layer's input.
 			Area(ui.playerHP, 0.02f, 0.9f, 0.2f, 0.08f);
+			ui.playerHP.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // a ship's icon a life, side by side
+			SetSerialized(Sprite(ui.playerHP.templateItem.gameObject), "sprite", GameData.OwnIcon("life"));
 			ui.pauseWindow = Rect<Gfx2DRect>("PauseWindow", t);
 			ui.pauseMesage = Text("Message", ui.pauseWindow.transform);
 			// Resume: the button's call passes false, as the inspector's static argument would.

@@ -112,6 +112,8 @@ namespace Host
 			product.productCount = Text("Count", item.transform);
 			Area(product.productCount, 0.5f, 0f, 0.5f, 1f);
 			tooltip.productList.templateItem = product;
+			tooltip.productList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the products side by side, each its icon and count
+			item.GetComponent<Gfx2DRect>().aspectRatio = 2f;
 			go.AddComponent<TooltipClip>();
 			return tooltip;
 		}
@@ -232,7 +234,8 @@ namespace Host
 
 	/// <summary>
 	/// Stands in for the tooltip's open and close clips: its parts show from its open event to its close event. The tooltip
-	/// itself stays active, as its animator does, so the layout of its next open reaches it.
+	/// itself stays active, as its animator does, so the layout of its next open reaches it; its parts, shown after the
+	/// open's refresh (the event's persistent calls come first), are laid out again once shown.
 	/// </summary>
 	public class TooltipClip : MonoBehaviour
 	{
@@ -246,6 +249,7 @@ namespace Host
 		void Show(bool shown)
 		{
 			foreach (Transform part in transform) part.gameObject.SetActive(shown);
+			if (shown) GetComponent<Gfx2DRect>().RefreshLayout();
 		}
 	}
 }

@@ -339,8 +339,15 @@ namespace Host
 			var screen = go.AddComponent<global::LoadingScreen>();
 			screen.itemCount = 8;
 			screen.progressSpeed = 2f;
-			screen.progressList = List<Gfx2DListCtrlLite>("Progress", go.transform);
-			screen.progressItem = Rect<Gfx2DRect>("ProgressItem", go.transform);
+			// The pellets side by side along the bottom; each the full pellet, or the small one once the progress has passed it.
+			screen.progressList = Area(List<Gfx2DListCtrlLite>("Progress", go.transform), 0.1f, 0.1f, 0.8f, 0.1f);
+			screen.progressList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			var pellet = Template<PelletListItem>(screen.progressList.templateItem);
+			pellet.pelletIcon = Sprite(Rect<Gfx2DRect>("Pellet", pellet.transform).gameObject);
+			pellet.smallPelletIcon = Sprite(Area(Rect<Gfx2DRect>("SmallPellet", pellet.transform), 0.25f, 0.25f, 0.5f, 0.5f).gameObject);
+			screen.progressList.templateItem = pellet;
+			screen.progressItem = Area(Rect<Gfx2DRect>("ProgressItem", go.transform), 0f, 0f, 0.05f, 0.1f); // moved along the row, centred on its place
+			screen.progressItem.pivot = new Vector2(0.5f, 0.5f);
 			Sprite(screen.progressItem.gameObject);
 			return screen;
 		}

@@ -101,6 +101,7 @@ namespace Host
 			tip.itemDuration = Area(Text("Time", second), 0f, 0f, 0.3f, 1f);
 			tip.costList = Area(List<Gfx2DListCtrlLite>("Cost", second), 0.3f, 0f, 0.4f, 1f);
 			tip.costList.templateItem = AmountRow(tip.costList.templateItem);
+			tip.costList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the ingredients side by side
 			tip.itemStorage = Area(FormatText("Stored", second, "{0} stored"), 0.7f, 0f, 0.3f, 1f);
 			tip.itemTitleLocked = Text("Title", locked);
 			tip.itemLockedMessage = FormatText("Unlock", locked, "Cook level {0}");
@@ -116,6 +117,7 @@ namespace Host
 			var unlocked = Template<GfxMeshSpriteListItem>(popup.unlockedItemsList.templateItem); // a row: the unlocked dish's icon
 			unlocked.itemIcon = Sprite(unlocked.gameObject);
 			popup.unlockedItemsList.templateItem = unlocked;
+			popup.unlockedItemsList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the dishes side by side
 			Area(Button("Close", popup.transform, popup, "Close"), 0.8f, 0.8f, 0.2f, 0.2f);
 			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "Open");
 			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "RefreshContent");
@@ -203,6 +205,13 @@ namespace Host
 			content.finishedProducts = Area(List<Gfx2DListCtrl>("Finished", t), 0.7f, 0.4f, 0.25f, 0.5f);
 			foreach (Gfx2DListCtrl list in new[] { available, content.queuedProducts, content.finishedProducts })
 				list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // items one under the other, square
+			// A queued or finished slot shows its product's icon; an empty slot keeps its place and shows nothing.
+			foreach (Gfx2DListCtrl list in new[] { content.queuedProducts, content.finishedProducts })
+			{
+				var slot = Template<ItemWithAmountListItem>(list.templateItem);
+				slot.productIcon = Icon("Icon", slot.transform);
+				list.templateItem = slot;
+			}
 			GameObject item = Prefab("AvailableProduct");
 			item.AddComponent<Gfx2DRect>();
 			var product = item.AddComponent<AvailableProductListItem>();

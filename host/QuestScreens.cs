@@ -115,7 +115,7 @@ namespace Host
 
 		static MinigameQuestAsset.MinigameEventData GalagaRounds(Statistics.EventOpType eventType, int stars)
 		{
-			return new MinigameQuestAsset.MinigameEventData { eventType = eventType, count = 1, starsNeeded = stars, minigameId = new MinigameIdEnum { Value = GalagaId } };
+			return new MinigameQuestAsset.MinigameEventData { eventType = eventType, count = 1, starsNeeded = stars, minigameId = new MinigameIdEnum { Value = GalagaId }, minigameSprite = data.galagaArcade.uiSprite };
 		}
 	}
 
@@ -184,7 +184,7 @@ namespace Host
 			var game = Template<QuestMinigameListItem>(content.minigameList.templateItem);
 			content.minigameList.templateItem = game;
 			content.minigameList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
-			game.minigameIcon = Sprite(game.gameObject);
+			game.minigameIcon = Sprite(Layer("Icon", game.transform).gameObject); // hidden alone where a quest shows no icon
 			game.minigameCount = Text("Count", game.transform);
 			content.textLayer = Layer("Texts", r);
 			content.textItemList = List<Gfx2DListCtrlLite>("TextList", content.textLayer.transform);

@@ -129,7 +129,7 @@ public class ClickTests
 			var tooltip = (TooltipWidget_Building)WindowManager.Instance.GetTooltipWidget(typeof(TooltipWidget_Building));
 			Assert.True(tooltip.timeText.gameObject.activeInHierarchy);
 			Assert.StartsWith("in ", tooltip.timeText.text);
-			Assert.Single(tooltip.productList.itemList);
+			Assert.Equal(new[] { "fruit 5" }, Ui.Rows(tooltip.productList.itemList));
 			Clicks.Release();
 			Assert.False(tooltip.timeText.gameObject.activeInHierarchy);
 			Clicks.Hold(Hud.Item(Hud.Main.contentList, "farm").Rect2D.GetScreenRect().center, 0.5f); // and again

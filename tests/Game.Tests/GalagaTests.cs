@@ -156,14 +156,14 @@ public class GalagaTests
 			Galaga.Trigger(enemyShot, game.playerShip);
 			Assert.True(enemyShot.gameObject.activeSelf);
 			Assert.True(game.playerShip.gameObject.activeSelf);
-			Assert.Equal(2, ui.playerHP.itemList.Count);
+			Assert.Equal(new[] { "life", "life" }, Ui.Rows(ui.playerHP.itemList)); // a ship's icon a life in store
 
 			Galaga.FramesUntil(() => !game.IsInvincible());
 			enemyShot.Fire(MinigameGalagaProjectile.ProjectileType.Enemy, Vector3.left, game.GetEnemyBulletSpeed());
 			Galaga.Trigger(enemyShot, game.playerShip);
 			Assert.False(enemyShot.gameObject.activeSelf);
 			Assert.False(game.playerShip.gameObject.activeSelf);
-			Assert.Single(ui.playerHP.itemList);
+			Assert.Equal(new[] { "life" }, Ui.Rows(ui.playerHP.itemList));
 			Assert.Equal(MinigameGalagaManager.MinigameState.Running, game.state);
 			// It comes back after the spawn delay, blinking again.
 			Galaga.FramesUntil(() => game.playerShip.gameObject.activeSelf, 90);

@@ -22,16 +22,20 @@ static class Ui
 	public static MessageBoxContent Shown { get { return Box.gameObject.activeSelf ? Box.GetComponentsInChildren<MessageBoxContent>().Single() : null; } }
 	public static MinigameMessageBox GameBox { get { return MainGameObject.Instance.minigameMessageBoxObject.GetComponent<MinigameMessageBox>(); } }
 
-	/// <summary>What each row shows, as "product amount": its icon (named after the product) and its amount, where the row is laid out and each is shown.</summary>
+	/// <summary>
+	/// What each row shows, as "icon text": the names of its shown icons (each named after its product) and its shown texts,
+	/// where the row is laid out inside its list; "" where it is not.
+	/// </summary>
 	public static string[] Rows(System.Collections.Generic.IEnumerable<Gfx2DListItem> rows)
 	{
 		return rows.Select(r =>
 		{
-			var row = r as ItemWithAmountListItem;
-			Gfx2DMesh_Sprite icon = row != null ? row.productIcon : ((RewardListItem)r).productIcon;
-			Gfx2DMesh_Text amount = row != null ? row.amountText : ((RewardListItem)r).amountText;
-			if (!r.gameObject.activeInHierarchy || r.Rect2D.GetScreenRect().width <= 1f) return "";
-			return (icon.gameObject.activeSelf ? icon.GetSprite().name : "") + " " + (amount.gameObject.activeSelf ? amount.text : "");
+			Rect row = r.Rect2D.GetScreenRect(), list = ((Component)r.listCtrl).GetComponent<Gfx2DRect>().GetScreenRect();
+			bool inside = row.xMin > list.xMin - 0.5f && row.yMin > list.yMin - 0.5f && row.xMax < list.xMax + 0.5f && row.yMax < list.yMax + 0.5f;
+			if (!r.gameObject.activeInHierarchy || row.width <= 1f || !inside) return "";
+			var icons = r.GetComponentsInChildren<Gfx2DMesh_Sprite>().Select(i => i.GetSprite() != null ? i.GetSprite().name : "");
+			var texts = r.GetComponentsInChildren<Gfx2DMesh_Text>().Select(t => t.text);
+			return string.Join(" ", icons.Concat(texts).Where(part => part != ""));
 		}).ToArray();
 	}
 
@@ -421,6 +425,35 @@ public class InterfaceTests
 			Assert.False(Ui.GameBox.gameObject.activeSelf);
 			Assert.Equal(0, ParkWorld.Amount("tokens"));
 			Assert.False(WindowManager.Instance.HasWindowOpened());
+		}
+	}
+
+	[Fact]
+	public void TheLoadingScreensPelletsStandSideBySideAlongItsRowAndThoseTheProgressHasPassedShowSmall()
+	{
+		using (ParkWorld.AtLegalScreen())
+		{
+			LegalGate.AcceptOnce();
+			LoadingScreen screen = null;
+			// Frames, the player agreeing to the disclaimer, until the load's progress has passed a third of the row.
+			Assert.True(ParkWorld.RunUntil(() =>
+			{
+				Host.Program.TakePlayerSteps();
+				screen = MainGameObject.Instance.loadingScreen;
+				return screen != null && screen.currentProgress > 0.3f;
+			}, 500), "the loading screen's progress never moved");
+			Rect list = screen.progressList.Rect2D.GetScreenRect();
+			Rect[] rows = screen.progressList.itemList.Select(r => r.Rect2D.GetScreenRect()).ToArray();
+			for (int i = 0; i < rows.Length; i++)
+			{
+				Assert.True(rows[i].width > 1f && list.Contains(rows[i].center), "pellet " + i + " is not on its row");
+				if (i > 0) Assert.Equal(rows[i - 1].xMax, rows[i].xMin, 3);
+				// The pellet shown: the full one fills its place, the small one less.
+				Rect shown = screen.progressList.itemList[i].GetComponentsInChildren<Gfx2DMesh_Sprite>().Single().Rect2D.GetScreenRect();
+				Assert.Equal((float)i / (rows.Length - 1) < screen.currentProgress, shown.width < rows[i].width);
+			}
+			Assert.True(screen.progressList.itemList[0].GetComponentsInChildren<Gfx2DMesh_Sprite>().Single().Rect2D.GetScreenRect().width < rows[0].width);
+			Assert.Equal(rows[rows.Length - 1].width, screen.progressList.itemList[rows.Length - 1].GetComponentsInChildren<Gfx2DMesh_Sprite>().Single().Rect2D.GetScreenRect().width);
 		}
 	}
 

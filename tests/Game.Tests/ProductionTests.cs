@@ -103,12 +103,14 @@ public class ProductionTests
 			Assert.Equal(0, ParkWorld.Amount("fruit"));
 			Assert.Equal(0, bakery.currentProduct);
 			Assert.Equal(new[] { 0, -1 }, bakery.queuedProducts);
+			Assert.Equal(new[] { "bread", "" }, Ui.Rows(window.queuedProducts.itemList)); // the second slot free
 
 			Clicks.On(window.skipButton.Rect2D);
 			Prod.Answer("Yes");
 			Assert.Equal(9, ParkWorld.Amount("gems"));
 			System.Threading.Thread.Sleep(1000); // the skip leaves the bread's last second (of the clock's time)
 			Assert.True(ParkWorld.RunUntil(() => bakery.finishedProducts[0] == 0));
+			Assert.Equal(new[] { "bread" }, Ui.Rows(window.finishedProducts.itemList));
 			Clicks.On(window.finishedProducts.itemList[0].Rect2D);
 			Assert.Equal(2, ParkWorld.Amount("bread"));
 
@@ -169,7 +171,7 @@ public class ProductionTests
 			ParkWorld.Frames(2);
 			Assert.True(tip.tooltipLayer[0].layerObject.activeInHierarchy);
 			Assert.Equal("pie", tip.itemTitle.text);
-			Assert.Single(tip.costList.itemList); // its 2 fruit
+			Assert.Equal(new[] { "fruit 0/2" }, Ui.Rows(tip.costList.itemList)); // its 2 fruit, none held
 
 			Clicks.Drag(pie.Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center);
 			Assert.Same(D.pie.uiSprite, ((ProductionProductItem)hud.productsList.dragItem).productIconAvailable.GetSprite()); // the pie was under the finger
@@ -197,7 +199,7 @@ public class ProductionTests
 			Assert.True(popup != null);
 			Assert.Equal(new[] { "gems 1" }, Ui.Rows(popup.rewardItemsList.itemList));
 			Assert.Equal(10, ParkWorld.Amount("gems"));
-			Assert.Same(D.cake.uiSprite, Assert.IsType<GfxMeshSpriteListItem>(Assert.Single(popup.unlockedItemsList.itemList)).itemIcon.GetSprite());
+			Assert.Equal(new[] { "cake" }, Ui.Rows(popup.unlockedItemsList.itemList));
 			Clicks.On(Ui.Button(popup, "Close").Rect2D);
 			Assert.False(popup.gameObject.activeSelf);
 			Clicks.Drag(slots[1].Rect2D.GetScreenRect().center, slots[0].Rect2D.GetScreenRect().center); // a swipe over the slots stays on them

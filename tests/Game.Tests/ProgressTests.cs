@@ -356,7 +356,7 @@ public class ProgressTests
 
 			QuestsWindowContent w = Progress.OpenQuests();
 			Assert.Contains("quest_galaga:completedQuest", Progress.Listed(w));
-			Assert.Equal(new[] { "2/1", "1/1" }, w.minigameList.itemList.Select(i => ((QuestMinigameListItem)i).minigameCount.text));
+			Assert.Equal(new[] { "galaga 2/1", "galaga 1/1" }, Ui.Rows(w.minigameList.itemList));
 			int gems = ParkWorld.Amount("gems");
 			Progress.Tap(w.deliverButton);
 			Assert.Equal(gems + 2, ParkWorld.Amount("gems"));
