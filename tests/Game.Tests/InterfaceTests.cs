@@ -444,16 +444,17 @@ public class InterfaceTests
 			}, 500), "the loading screen's progress never moved");
 			Rect list = screen.progressList.Rect2D.GetScreenRect();
 			Rect[] rows = screen.progressList.itemList.Select(r => r.Rect2D.GetScreenRect()).ToArray();
+			// The pellet each row shows: the full one fills its place, the small one less.
+			Rect[] shown = screen.progressList.itemList.Select(r => r.GetComponentsInChildren<Gfx2DMesh_Sprite>().Single().Rect2D.GetScreenRect()).ToArray();
 			for (int i = 0; i < rows.Length; i++)
 			{
 				Assert.True(rows[i].width > 1f && list.Contains(rows[i].center), "pellet " + i + " is not on its row");
 				if (i > 0) Assert.Equal(rows[i - 1].xMax, rows[i].xMin, 3);
-				// The pellet shown: the full one fills its place, the small one less.
-				Rect shown = screen.progressList.itemList[i].GetComponentsInChildren<Gfx2DMesh_Sprite>().Single().Rect2D.GetScreenRect();
-				Assert.Equal((float)i / (rows.Length - 1) < screen.currentProgress, shown.width < rows[i].width);
+				Assert.Equal((float)i / (rows.Length - 1) < screen.currentProgress, shown[i].width < rows[i].width);
 			}
-			Assert.True(screen.progressList.itemList[0].GetComponentsInChildren<Gfx2DMesh_Sprite>().Single().Rect2D.GetScreenRect().width < rows[0].width);
-			Assert.Equal(rows[rows.Length - 1].width, screen.progressList.itemList[rows.Length - 1].GetComponentsInChildren<Gfx2DMesh_Sprite>().Single().Rect2D.GetScreenRect().width);
+			// Both kinds show: the first pellet passed, the last not yet.
+			Assert.True(shown[0].width < rows[0].width);
+			Assert.Equal(rows[rows.Length - 1].width, shown[rows.Length - 1].width);
 		}
 	}
 
