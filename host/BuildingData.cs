@@ -71,13 +71,13 @@ namespace Host
 			}
 		}
 
-		/// <summary>The menu button's price, shown by buttons that cost something (speeding up).</summary>
+		/// <summary>The menu button's price along its bottom, the currency's icon beside the amount, shown by buttons that cost something (speeding up).</summary>
 		static void PriceParts(global::BuildingMenu menu)
 		{
 			Transform button = menu.buttonPrefab.transform;
-			menu.buttonPrefab.priceGroup = Obj("Price", button);
-			menu.buttonPrefab.currency = Sprite(Rect<Gfx2DRect>("Currency", menu.buttonPrefab.priceGroup.transform).gameObject);
-			menu.buttonPrefab.price = Text("Amount", menu.buttonPrefab.priceGroup.transform);
+			menu.buttonPrefab.priceGroup = Part<Gfx2DRect>("Price", button, 0f, 0f, 1f, 0.35f).gameObject;
+			menu.buttonPrefab.currency = Sprite(Part<Gfx2DRect>("Currency", menu.buttonPrefab.priceGroup.transform, 0f, 0f, 0.35f, 1f).gameObject);
+			menu.buttonPrefab.price = Area(Text("Amount", menu.buttonPrefab.priceGroup.transform), 0.35f, 0f, 0.65f, 1f);
 		}
 
 		/// <summary>

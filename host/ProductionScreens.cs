@@ -319,7 +319,7 @@ namespace Host
 			card.buyAmount = Text("Amount", card.buyButton.transform);
 			card.buyProduct = Icon("Product", card.buyButton.transform);
 			card.requiredProductsList = Area(AnchoredList("Required", card.orderStates[1].container.transform, RequiredItem(), 2), 0f, 0.3f, 1f, 0.5f);
-			card.finishTimer = Obj("Timer", bussy);
+			card.finishTimer = Area(Rect<Gfx2DRect>("Timer", bussy), 0f, 0.3f, 1f, 0.15f).gameObject; // above the buttons
 			card.remainingTime = Text("Time", card.finishTimer.transform);
 			card.speedUpButton = Area(GameButton("SpeedUp", bussy, card, "SpeedUpOrder"), 0f, 0f, 0.45f, 0.25f).gameObject;
 			card.speedupCost = GalagaCost("Cost", card.speedUpButton.transform);

@@ -30,13 +30,26 @@ static class Ui
 	{
 		return rows.Select(r =>
 		{
-			Rect row = r.Rect2D.GetScreenRect(), list = ((Component)r.listCtrl).GetComponent<Gfx2DRect>().GetScreenRect();
-			bool inside = row.xMin > list.xMin - 0.5f && row.yMin > list.yMin - 0.5f && row.xMax < list.xMax + 0.5f && row.yMax < list.yMax + 0.5f;
-			if (!r.gameObject.activeInHierarchy || row.width <= 1f || !inside) return "";
+			Rect row = r.Rect2D.GetScreenRect();
+			if (!r.gameObject.activeInHierarchy || row.width <= 1f || !Inside(row, ((Component)r.listCtrl).GetComponent<Gfx2DRect>())) return "";
 			var icons = r.GetComponentsInChildren<Gfx2DMesh_Sprite>().Select(i => i.GetSprite() != null ? i.GetSprite().name : "");
 			var texts = r.GetComponentsInChildren<Gfx2DMesh_Text>().Select(t => t.text);
 			return string.Join(" ", icons.Concat(texts).Where(part => part != ""));
 		}).ToArray();
+	}
+
+	/// <summary>The part stands inside the area on screen.</summary>
+	public static bool Inside(Rect part, Gfx2DElement area)
+	{
+		Rect a = area.GetScreenRect();
+		return part.xMin > a.xMin - 0.5f && part.yMin > a.yMin - 0.5f && part.xMax < a.xMax + 0.5f && part.yMax < a.yMax + 0.5f;
+	}
+
+	/// <summary>The text as the player reads it inside the area: "" where it is hidden, has no size or stands outside the area.</summary>
+	public static string TextIn(Gfx2DMesh_Text text, Gfx2DElement area)
+	{
+		Rect r = text.Rect2D.GetScreenRect();
+		return text.gameObject.activeInHierarchy && r.width > 1f && Inside(r, area) ? text.text : "";
 	}
 
 	/// <summary>A click on the button of that name under root.</summary>

@@ -267,6 +267,14 @@ public class ProductionTests
 			Assert.Equal(0, ParkWorld.Amount("bread"));
 
 			ParkWorld.Frames(5);
+			// The busy card shows its time left inside it, clear of its buttons, counting down.
+			string left = Ui.TextIn(card.remainingTime, card.Rect2D);
+			Assert.Matches("^\\d+m \\d+s$", left);
+			Assert.False(new[] { card.speedUpButton, card.openButton }.Any(b => b.GetComponent<Gfx2DRect>().GetScreenRect().Overlaps(card.remainingTime.Rect2D.GetScreenRect())), "the time is under a button");
+			ParkWorld.Frames(40);
+			string later = Ui.TextIn(card.remainingTime, card.Rect2D);
+			Assert.Matches("^\\d+m \\d+s$", later);
+			Assert.NotEqual(left, later);
 			Clicks.On(card.speedUpButton.GetComponent<Gfx2DRect>());
 			Prod.Answer("Yes");
 			ParkWorld.Frames(5);

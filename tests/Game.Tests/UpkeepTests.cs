@@ -214,7 +214,14 @@ public class UpkeepTests
 			BuildingInstance well = Upkeep.Place(D.well);
 			Assert.Equal(80, Builder.Coins);
 			Assert.True(ParkWorld.RunUntil(() => well.GetComponent<BuildingComponent_Service>().UtcStartTime > 0.5, 300), "the drone has not started");
-			Upkeep.Press("speedup");
+			// The speed-up button shows its price, a gem, inside it beside the gem's icon.
+			Builder.Tap(5, 4);
+			BuildingMenuButton speedUp = Ui.MenuButtons().Single(b => b.data.itemId.Value == "speedup");
+			Assert.Equal("1", Ui.TextIn(speedUp.price, speedUp.Rect2D));
+			Rect icon = speedUp.currency.Rect2D.GetScreenRect();
+			Assert.True(Ui.Inside(icon, speedUp.Rect2D) && !icon.Overlaps(speedUp.price.Rect2D.GetScreenRect()), "the currency's icon is not beside the price");
+			Assert.Equal("gems", speedUp.currency.GetSprite().name);
+			Clicks.On(speedUp.Rect2D);
 			Upkeep.AfterDrone();
 
 			// The drone is done: a tap opens the well's panel; the fruit missing is bought for a gem on its row, and buy-all takes the 2 fruit.
