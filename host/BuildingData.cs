@@ -98,10 +98,7 @@ namespace Host
 			category.unselectedColor = new Color(1f, 1f, 1f, 0f);
 			category.categoryName = Text("Name", item.transform);
 			hud.headerList.templateItem = category;
-			var dragged = Rect<BuildingWidgetDragItem>("DragItem", hud.transform); // the building's icon under the finger
-			dragged.buildingIcon = Sprite(dragged.gameObject);
-			hud.contentList.dragItem = dragged;
-			hud.contentList.dragItem.gameObject.SetActive(false);
+			hud.contentList.dragItem = DragIcon(hud.transform); // the building's icon under the finger
 			var state = ScriptableObject.CreateInstance<MainHudStateBehavior>();
 			state.mainHudState.Value = typeof(MainHudState_Default).Name;
 			var controller = new RuntimeAnimatorController();

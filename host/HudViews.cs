@@ -183,10 +183,7 @@ namespace Host
 			info.curretLevel = Area(Text("Level", panel), 0f, 0.8f, 0.2f, 0.2f);
 			info.currentXPProgress = Area(XpBar(panel), 0.2f, 0.8f, 0.6f, 0.2f);
 			info.rewardList = Area(List<Gfx2DListCtrl>("Rewards", panel), 0f, 0.4f, 1f, 0.3f);
-			var reward = Template<GfxMeshSpriteListItem>(info.rewardList.templateItem);
-			reward.itemIcon = Sprite(reward.gameObject);
-			reward.GetComponent<Gfx2DRect>().aspectRatio = 1f;
-			info.rewardList.templateItem = reward;
+			info.rewardList.templateItem = IconRow(info.rewardList.templateItem);
 			info.rewardList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>().paddingSpacing = 8f;
 			info.parkNameTxt = Area(Text("ParkName", panel), 0.2f, 0.1f, 0.6f, 0.2f);
 			info.parkNameKeyboardComp = info.parkNameTxt.gameObject.AddComponent<DorlaBex.UI.KeyboardControllerComponent>();

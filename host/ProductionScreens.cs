@@ -46,6 +46,15 @@ namespace Host
 
 		static Gfx2DMesh_Sprite Icon(string name, Transform parent) { return Sprite(Rect<Gfx2DRect>(name, parent).gameObject); }
 
+		/// <summary>A list's dragged item, hidden until a drag: the icon of what its row shows, under the finger.</summary>
+		static BuildingWidgetDragItem DragIcon(Transform parent)
+		{
+			var dragged = Rect<BuildingWidgetDragItem>("DragItem", parent);
+			dragged.buildingIcon = Sprite(dragged.gameObject);
+			dragged.gameObject.SetActive(false);
+			return dragged;
+		}
+
 		/// <summary>
 		/// The kitchen's HUD: its products on the left (dragged onto the cook slots), three cook slots (locked, cooking with
 		/// its timer and speed-up price, or done) and the cook level-up popup, which its level-up event opens and fills.
@@ -114,9 +123,7 @@ namespace Host
 			popup.rewardItemsList.templateItem = AmountRow(popup.rewardItemsList.templateItem, true);
 			popup.rewardItemsList.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
 			popup.unlockedItemsList = Area(List<Gfx2DListCtrl>("Unlocked", popup.transform), 0f, 0f, 0.75f, 0.5f); // clear of the close button
-			var unlocked = Template<GfxMeshSpriteListItem>(popup.unlockedItemsList.templateItem); // a row: the unlocked dish's icon
-			unlocked.itemIcon = Sprite(unlocked.gameObject);
-			popup.unlockedItemsList.templateItem = unlocked;
+			popup.unlockedItemsList.templateItem = IconRow(popup.unlockedItemsList.templateItem); // a row: the unlocked dish's icon
 			popup.unlockedItemsList.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>(); // the dishes side by side
 			Area(Button("Close", popup.transform, popup, "Close"), 0.8f, 0.8f, 0.2f, 0.2f);
 			PersistentCalls.Add(go, hud, "onCookLevelUpEvent", popup, "Open");
@@ -228,10 +235,7 @@ namespace Host
 			product.lockSprite = product.unavailableSprite = data.blankSprite;
 			available.templateItem = product;
 			available.dragOut = true;
-			var dragged = Rect<BuildingWidgetDragItem>("DragItem", t); // the product's icon under the finger
-			dragged.buildingIcon = Sprite(dragged.gameObject);
-			available.dragItem = dragged;
-			available.dragItem.gameObject.SetActive(false);
+			available.dragItem = DragIcon(t); // the product's icon under the finger
 			available.dropTarget = content.queuedProducts.Rect2D;
 			PersistentCalls.Add(content.gameObject, available, "onDrop", content, "OnDropProduct");
 			PersistentCalls.Add(content.gameObject, content.finishedProducts, "onTap", content, "OnCollectFinishedProduct");

@@ -254,6 +254,14 @@ namespace Host
 			row.GetComponent<Gfx2DRect>().aspectRatio = aspect;
 		}
 
+		/// <summary>A row that shows an icon alone (a dish unlocked, what the next level unlocks).</summary>
+		static GfxMeshSpriteListItem IconRow(Gfx2DListItem template)
+		{
+			var row = Template<GfxMeshSpriteListItem>(template);
+			row.itemIcon = Sprite(row.gameObject);
+			return row;
+		}
+
 		/// <summary>A row of a product and its amount (a requirement or a reward; with requirementsOnly the amount asked alone).</summary>
 		static ItemWithAmountListItem AmountRow(Gfx2DListItem template, bool requirementsOnly = false)
 		{
