@@ -122,13 +122,12 @@ public class BuildingComponentAsset_Build : BuildingComponentAsset_DroneClient
         // With no restrictions the result stays -1 (unlimited). With restrictions but none reached
         // yet, the result is 0, so nothing can be built.
         int maximumCount = count > 0 ? 0 : -1;
-        int currentPlayerLevel = GameplayManager.Instance.player.CurrentLevel;
         // PARSE THROUGHT PLAYER LVL RESTRICTION LIST FIND THE BEST RESULT.
         for (int i = 0; i < count; ++i)
         {
-            // Picks the highest restriction level not above the player's level, in any list order.
-            // Example: levels 1, 5, 10 at player level 7 use the entry for level 5.
-            if (playerLevelRestrictions[i].playerLevel > bestLevel && playerLevelRestrictions[i].playerLevel <= currentPlayerLevel)
+            // Picks the highest restriction level not above the given level, in any list order.
+            // Example: levels 1, 5, 10 at level 7 use the entry for level 5.
+            if (playerLevelRestrictions[i].playerLevel > bestLevel && playerLevelRestrictions[i].playerLevel <= iLevel)
             {
                 bestLevel = playerLevelRestrictions[i].playerLevel;
                 maximumCount = playerLevelRestrictions[i].maximumCount;
