@@ -53,7 +53,12 @@ public class BuildingComponent_CustomStorage : BuildingComponent
 			{
 				// The first delivery of a product is cloned so later in-place additions never
 				// change the caller's reward list.
-				storedProducts.Add(productToStore.Clone());
+				var newProduct = productToStore.Clone();
+				if (limit != null && newProduct.amount > limit.amount)
+				{
+					newProduct.amount = limit.amount;
+				}
+				storedProducts.Add(newProduct);
 			}
 		}
 		// Persists after every reward so stored amounts survive a reload.
