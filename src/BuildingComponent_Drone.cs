@@ -259,6 +259,8 @@ public class BuildingComponent_Drone : BuildingComponent
 		foreach (var reqData in droneComponentHelper.requests)
 		{
 			var building = BuildingManager.Instance.GetBuilding(delegate(BuildingInstance x) { return x.name == reqData.bId; });
+			if (building == null)
+				continue;
 			var droneActComponents = building.GetComponents<BuildingComponent_DroneAction>();
 
 			BuildingComponent_DroneAction droneAct = null;
@@ -270,6 +272,8 @@ public class BuildingComponent_Drone : BuildingComponent
 					break;
 				}
 			}
+			if (droneAct == null)
+				continue;
 			DroneLogic.helper.AddBuildingRequest(building, droneAct.GetDroneAction(), droneAct.GetDroneActionDuration(), droneAct.GetComponentName());
 		}
 		bIsUpdatingRequests = false;
