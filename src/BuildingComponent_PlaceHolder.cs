@@ -30,6 +30,11 @@ public class BuildingComponent_PlaceHolder : BuildingComponent
                 {
                     sprites.Add(sprite3d);
 
+                    if (townMap == null)
+                    {
+                        continue;
+                    }
+
                     Vector3 worldCoords = buildingInstance.transform.TransformPoint(child.localPosition);
 
                     Vector3 localCoords = townMap.WorldToLocal(worldCoords);
