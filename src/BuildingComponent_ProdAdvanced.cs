@@ -321,9 +321,14 @@ public class BuildingComponent_ProdAdvanced : BuildingComponent
     public ProductAmount GetExpansionCost()
     {
         // Expansion costs are indexed from the first slot beyond the starting ones. For example, 1
-        // start slot and 2 current slots use entry 1. Once every expansion is bought, the index
-        // goes past the end of the list.
-        return advProdAsset.cookExpansionSlotCost[cookSlots - advProdAsset.cookStartSlots];
+        // start slot and 2 current slots use entry 1. Once every expansion is bought, null is
+        // returned.
+        int costIndex = cookSlots - advProdAsset.cookStartSlots;
+        if (costIndex >= advProdAsset.cookExpansionSlotCost.Count)
+        {
+            return null;
+        }
+        return advProdAsset.cookExpansionSlotCost[costIndex];
     }
 
     /// <summary>
@@ -732,7 +737,7 @@ public class BuildingComponent_ProdAdvanced : BuildingComponent
 
     public double GetProductRemainingTime(int index)
     {
-        if (cookList[index] == null || cookList[index].product == null)
+        if (index >= cookList.Count || cookList[index] == null || cookList[index].product == null)
         {
             // -1 marks an empty slot. A finished product returns a negative value too, showing how
             // long it is overdue.
@@ -746,7 +751,7 @@ public class BuildingComponent_ProdAdvanced : BuildingComponent
 
     public bool HasFreeSlots()
     {
-        return cookList.Count < cookSlots;
+        return cookList.Count < cookSlots || cookList.Exists(x => x == null || x.product == null);
     }
 
     public int GetCurrentCookLevel()
