@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -180,7 +181,7 @@ public class BuildingComponent_Production : BuildingComponent
 	{
 		// Format is "current,start,queueSize,slotSize,paused!queued,...!finished,..." with
 		// trailing commas, which Load skips as empty entries.
-		string strVal = currentProduct.ToString () + "," + currentProductStartTime + "," + queueSize + "," + slotSize + "," + currentProductPausedTime + "!";
+		string strVal = currentProduct.ToString () + "," + currentProductStartTime.ToString (CultureInfo.InvariantCulture) + "," + queueSize + "," + slotSize + "," + currentProductPausedTime.ToString (CultureInfo.InvariantCulture) + "!";
 		foreach (int i in queuedProducts) {
 			strVal += i.ToString () + ",";
 		}
