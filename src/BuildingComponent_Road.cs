@@ -56,6 +56,7 @@ public class BuildingComponent_Road : BuildingComponent {
 		// Captures the new cell before UpdateMapCell paints it as road, so it still holds the
 		// terrain state.
 		emptyCellString = JsonUtility.ToJson(BuildingComponent_Road.Helper.FromMapCell(LevelManager.Instance.townMap.m_townMapCells[ilastCell]), true);
+		backupString = emptyCellString;
 
 		UpdateMapCell(townMap, true, true);
 	}
@@ -219,8 +220,8 @@ public class BuildingComponent_Road : BuildingComponent {
 		road.GetRoadItems(townMap, north, east, south, west, out group, out gameMapSprite, out blendMode);
 
 		if (bAdd) {
-			// The backup is written only once, so repeated adds keep the original terrain rather
-			// than the road state.
+			// The backup is written once per cell (a move takes the new cell's), so repeated adds
+			// keep the original terrain rather than the road state.
 			if (string.IsNullOrEmpty(backupString)) {
 				backupString = JsonUtility.ToJson(BuildingComponent_Road.Helper.FromMapCell(townMap.m_townMapCells[iCell]), true);
 			}
