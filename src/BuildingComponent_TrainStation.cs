@@ -242,7 +242,7 @@ public class BuildingComponent_TrainStation : BuildingComponent {
         base.OnMenuReject();
 
         // The cells from the rejected placement are always freed. They are only re-claimed and the
-        // train refreshed when the building is not being destroyed.
+        // trains refreshed when the building is not being destroyed.
         this.UpdateRailCells(this.lastiCells, false);
 
         if (isDestroying) {
@@ -250,7 +250,7 @@ public class BuildingComponent_TrainStation : BuildingComponent {
         }
 
         this.UpdateRailCells(true);
-        this.UpdateTrain();
+        this.UpdateAllTrains();
     }
 
     public override void LoadFromString(string strVal) {
@@ -785,6 +785,9 @@ public class BuildingComponent_TrainStation : BuildingComponent {
             if (trainActor) {
                 trainActor.RailRoadChanged();
                 RegeneratePath();
+                while (trainActors.Count < trainStations.Count) {
+                    trainActors.Add(new List<GameObject>());
+                }
                 foreach (BuildingComponent_TrainStation.TrainStationProperties trainStationProp in trainStations) {
                     if (trainStationProp.station.railPathID >= 0 && trainActors[trainStationProp.station.railPathID].Count == 0) {
                         trainStationProp.station.UpdateTrain();
