@@ -160,17 +160,12 @@ public class CharacterManager : ManagerBase {
     private bool DisabledAnimals = false;
 
     /// <summary>
-    /// While animals are toggled off, nothing in this update runs, including guest unspawning and
-    /// guest and hero updates.
+    /// While animals are toggled off, no flying units are spawned; guest unspawning and guest and
+    /// hero updates still run.
     /// </summary>
     void Update()
     {
-        if(DisabledAnimals)
-        {
-            return;
-        }
-        
-        if (Time.time > lastFlyingUnitSpawnTime + timeToRespawn)
+        if (!DisabledAnimals && Time.time > lastFlyingUnitSpawnTime + timeToRespawn)
         {
             SpawnFlyingUnits();
         }

@@ -333,7 +333,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void HiddenAnimalsStandStillUntilShownAgain()
+	public void HiddenAnimalsStandStillUntilShownAgainWhileTheGuestsWalkOn()
 	{
 		using (new ParkWorld())
 		{
@@ -342,8 +342,11 @@ public class CharacterTests
 			AnimalsManager.Instance.ToggleAnimalActors(false);
 			Assert.False(deer.gameObject.activeSelf);
 			Vector3 at = deer.transform.position;
+			Actor guest = CharacterManager.Instance.crowdList[0];
+			Vector3 guestAt = guest.transform.position;
 			ParkWorld.Frames(30);
 			Assert.Equal(at, deer.transform.position);
+			Assert.True(guest.transform.position != guestAt || ParkWorld.RunUntil(() => guest.transform.position != guestAt, 270), "the park's guests stand still too");
 			AnimalsManager.Instance.ToggleAnimalActors(true);
 			ParkWorld.Frames(30);
 			Assert.True(deer.gameObject.activeSelf);
