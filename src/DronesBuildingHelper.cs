@@ -235,7 +235,7 @@ public class DronesBuildingHelper : MonoBehaviour
 
     /// <summary>
     /// Handles a building leaving the drone queue. A busy drone on it is recalled; otherwise its
-    /// pending request is dropped. Either way the matching drone-action component is cancelled.
+    /// pending request is dropped. Either way the matching drone-action component, if any, is cancelled.
     /// </summary>
     void OnBuildingRemoveFromQueue(object arg0)
     {
@@ -264,10 +264,10 @@ public class DronesBuildingHelper : MonoBehaviour
             }
             // If the building had neither a busy drone nor a pending request, buildingRequest is
             // null here.
-            string componentName = buildingRequest.componentType;
+            string componentName = (buildingRequest != null) ? buildingRequest.componentType : null;
             foreach (BuildingComponent_DroneAction action in removedBuilding.GetComponents<BuildingComponent_DroneAction>())
             {
-                if (action.GetComponentName() == componentName)
+                if (buildingRequest != null && action.GetComponentName() == componentName)
                 {
                     action.OnCancelAction();
                     if (BuildingManager.Instance.droneBuilding.droneBuildingEvent_onDroneReleased != null)
