@@ -136,7 +136,8 @@ public class DynamicEnum<T> : DynamicEnumBase
 
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		string v = this.Value;
+		return v != null ? v.GetHashCode() : 0;
 	}
 
     /// <summary>
