@@ -137,8 +137,8 @@ public class GalagaEnemy : MonoBehaviour
         {
             // Once the path is used up the enemy keeps flying along its facing until it leaves the
             // 0..1 area, with a 0.1 margin in y.
-            transform.position += transform.up * Time.deltaTime * currentMoveSpeed;
-            if (transform.localPosition.y < -0.1f || transform.localPosition.y > 1.1f || transform.localPosition.x < 0 || transform.localPosition.x > 1)
+            transform.parent.position += transform.up * Time.deltaTime * currentMoveSpeed;
+            if (transform.parent.localPosition.y < -0.1f || transform.parent.localPosition.y > 1.1f || transform.parent.localPosition.x < 0 || transform.parent.localPosition.x > 1)
             {
                 if (tier != MinigameGalagaManager.EnemyTier.Boss)
                 {
