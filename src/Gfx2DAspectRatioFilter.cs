@@ -148,6 +148,9 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 			case ModeEnum.fitInParent:
 				
 				Gfx2DRect parent = viewRect.parentRect;
+				if (parent == null) {
+					break;
+				}
 				Vector2 size = parent.size - viewRect.size;
 				Rect parentRect = parent.GetRect();
 
