@@ -110,8 +110,8 @@ public class  Gfx2DButtonFast : Gfx2DInputReceiverBase
 		icon.SetColor(buttonStates.pressed.color);
 		TutorialManager.TriggerButtonPresset(gameObject);
 		onClick.Invoke();
-		// Update restores the normal look after timeToRelease (0.1 s by default), whatever the
-		// input.
+		// Update restores the normal look after timeToRelease (0.1 s by default), unless the
+		// button was made non-interactive meanwhile.
 		timeCountdown = timeToRelease;
 	}
 
@@ -164,7 +164,7 @@ public class  Gfx2DButtonFast : Gfx2DInputReceiverBase
 		if (timeCountdown > 0f)
 		{
 			timeCountdown -= Time.deltaTime;
-			if (timeCountdown <= 0f)
+			if (timeCountdown <= 0f && m_bInteractive)
 			{
 				ReleaseButton();
 			}
