@@ -50,9 +50,12 @@ public class Gfx2DElement : MonoBehaviour
 
         if (_transform.parent != null)
         {
-            // Stays at its previous value when the new transform parent has no element, so a stale
-            // parent can survive a move.
+            // Becomes null when the new transform parent has no element.
             _parentElement = _transform.parent.GetComponent<Gfx2DElement>();
+        }
+        else
+        {
+            _parentElement = null;
         }
 
         if (_parentElement != null)
