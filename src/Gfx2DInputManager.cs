@@ -451,6 +451,7 @@ public class Gfx2DInputManager : MonoBehaviour
 		case InputStatus.off: return Gfx2DInputTypeEnum.none;
 		case InputStatus.down: return Gfx2DInputTypeEnum.down;
 		case InputStatus.up: return Gfx2DInputTypeEnum.up;
+		case InputStatus.invalid: return Gfx2DInputTypeEnum.none;
 		default:
 			// check for state change...
 			if(inputChannel.hasMoved != inputChannel.hasMovedPrior)
