@@ -14,9 +14,10 @@ public class Gfx2DLayoutGroupStack : Gfx2DLayoutGroup
     public void UpdateSizeDelegate (Gfx2DElement child)
     {
         var oGfxRect = child as Gfx2DRect;
+        if (oGfxRect == null)
+            return;
 
-        // Assumes every valid child is a Gfx2DRect; any other element makes oGfxRect null and this
-        // throws.
+        // Only Gfx2DRect children are sized; any other element is skipped.
         oGfxRect.size = childSize;
         oGfxRect.UpdateSize();
     }
@@ -33,6 +34,8 @@ public class Gfx2DLayoutGroupStack : Gfx2DLayoutGroup
     public void UpdatePositionDelegate (Gfx2DElement child)
     {
         var oGfxRect = child as Gfx2DRect;
+        if (oGfxRect == null)
+            return;
 
         // Puts each child's min corner at the padded bottom-left corner of the container.
         oGfxRect.position = childPos + Vector2.Scale (oGfxRect.size, oGfxRect.pivot);
