@@ -545,7 +545,7 @@ public class Gfx2DListCtrl : Gfx2DInputReceiverBase, IGfx2DLayoutComponent, IGfx
         bool bAcceptDrop = false;
         if (dropTarget == null && altDropTargets.Count == 0) {
             bAcceptDrop = true;
-        } else if (dropTarget.IsCanvasPointInRect(pos)) {
+        } else if (dropTarget != null && dropTarget.IsCanvasPointInRect(pos)) {
             if (!object.ReferenceEquals(dropTarget.gameObject, this.gameObject)) {
                 if (!Rect2D.IsCanvasPointInRect(pos)) {
                     m_crtDropTargetImpl = dropTarget;
@@ -848,7 +848,7 @@ public class Gfx2DListCtrl : Gfx2DInputReceiverBase, IGfx2DLayoutComponent, IGfx
         if (horizontalScroll != ScrollMode.off) {
             return (contentRect.size.x - maskRect.size.x);
         } else if (verticalScroll != ScrollMode.off) {
-            return (maskRect.size.y - contentRect.size.y);
+            return (contentRect.size.y - maskRect.size.y);
         }
         return 0;
     }
