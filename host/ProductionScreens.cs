@@ -78,6 +78,7 @@ namespace Host
 			products.maskRect = Mask(products.transform);
 			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
 			products.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupVertical>(); // the dishes one under the other
+			products.visibleItemsCount = 2; // both dishes
 			GameObject item = Prefab("ProductionProduct");
 			item.AddComponent<Gfx2DRect>();
 			var product = item.AddComponent<ProductionProductItem>();

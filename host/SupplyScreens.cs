@@ -92,6 +92,7 @@ namespace Host
 			products.maskRect = Mask(products.transform);
 			products.contentRect = Rect<Gfx2DRect>("Content", products.maskRect.transform);
 			products.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+			products.visibleItemsCount = 5; // as many as the mask holds side by side
 			GameObject item = Prefab("SuppliesProduct");
 			item.AddComponent<Gfx2DRect>();
 			products.templateItem = ProductItem(item);

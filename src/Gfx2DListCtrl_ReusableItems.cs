@@ -420,7 +420,7 @@ public class Gfx2DListCtrl_ReusableItems : Gfx2DListCtrl
 		int maxItemCount = Mathf.Min(visibleItemsCount, itemDataList.Count);
 
 		// List is empty, just add some more items
-		for (int index = 0; index < itemDataList.Count; index++)
+		for (int index = 0; index < maxItemCount; index++)
 		{
 			Gfx2DListItemData data = itemDataList[index];
 			AddItemToList(data);
@@ -493,7 +493,7 @@ public class Gfx2DListCtrl_ReusableItems : Gfx2DListCtrl
 			if (verticalScroll != ScrollMode.none)
 			{
 				float itemOffset = Mathf.Abs(itemList[0].Rect2D.position.y - itemList[1].Rect2D.position.y);
-				return maskRect.size.y - contentRect.size.y + invisibleItemCount * itemOffset;
+				return contentRect.size.y - maskRect.size.y + invisibleItemCount * itemOffset;
 			}
 			else
 			{
@@ -579,6 +579,11 @@ public class Gfx2DListCtrl_ReusableItems : Gfx2DListCtrl
 		}
 		else
 		{
+			if (itemList.Count <= 1)
+			{
+				return 0;
+			}
+
 			if (horizontalScroll != ScrollMode.none)
 			{
 				float itemOffset = Mathf.Abs(itemList[0].Rect2D.position.x - itemList[1].Rect2D.position.x);
