@@ -65,12 +65,12 @@ public class Gfx2DMeshTextModifier_FontColor_Gradient : Gfx2DMeshTextModifier_Fo
 	
 	/// <summary>
 	/// Rebuilds the gradient with every colour key and alpha key set to the given alpha, keeping
-	/// the key times. Key arrays of one or no entries are left null.
+	/// the key times. Key arrays with no entries are left null.
 	/// </summary>
 	public override void SetAlpha(float fAlpha)
 	{
 		GradientColorKey[] colorKeys = null;
-		if (_effectGradient.colorKeys.Length > 1) {
+		if (_effectGradient.colorKeys.Length > 0) {
 			colorKeys = new GradientColorKey[_effectGradient.colorKeys.Length];
 			for (int i = 0; i < _effectGradient.colorKeys.Length; i++) {
 				Color newColor = _effectGradient.colorKeys[i].color;
@@ -79,7 +79,7 @@ public class Gfx2DMeshTextModifier_FontColor_Gradient : Gfx2DMeshTextModifier_Fo
 			}
 		}	
 		GradientAlphaKey[] alphaKeys = null;
-		if (_effectGradient.alphaKeys.Length > 1) {
+		if (_effectGradient.alphaKeys.Length > 0) {
 			alphaKeys = new GradientAlphaKey[_effectGradient.alphaKeys.Length];
 			for (int i = 0; i < _effectGradient.alphaKeys.Length; i++) {
 				alphaKeys[i] = new GradientAlphaKey(fAlpha, _effectGradient.alphaKeys[i].time);
