@@ -427,7 +427,7 @@ public class Gfx2DMesh_TextWithSprites : Gfx2DMesh_TextNoColor {
 		; skipWhiteSpaces++) {};
 		foreach (RegisteredSpriteWithPosition sprite in sprites) {
 			if (sprite.positionInText >= lineStart) {
-				if (sprite.positionInText <= (lineStart + line.Length) || forceAllOutsideAtEnd) {
+				if (sprite.positionInText < (lineStart + line.Length) || forceAllOutsideAtEnd) {
 					int posInText = sprite.positionInText - lineStart - skipWhiteSpaces;
 					// Positions past the end are clamped onto the last character slot.
 					if (posInText >= line.Length) posInText = line.Length - 1;
@@ -506,6 +506,9 @@ public class Gfx2DMesh_TextWithSprites : Gfx2DMesh_TextNoColor {
 			// Existing children are reused, matched by texture, so a rebuild does not create new
 			// GameObjects.
 			spr.childMesh = children_objs.Find(x => x.sprite.texture == spr.sprite.texture);
+			spr.spritesInTextCount = 0;
+			spr.quadCounter = 0;
+			if (spr.childMesh != null) spr.childMesh.ResetMesh();
 		}
 
 		for (int i = 0; i < registered_sprites.Count; ++i) {
@@ -563,12 +566,19 @@ public class Gfx2DMesh_TextWithSprites : Gfx2DMesh_TextNoColor {
 		for (int i = 0; i < registered_sprites.Count; i++) {
 			int spritesCount2 = registered_sprites[i].spritesInTextCount;
 			if (spritesCount2 > 0) {
-				// The counter is bumped again after sizing; the streams use the count taken before
-				// the bump.
+				// The counter is bumped again after counting; the streams use the counts taken
+				// before the bump.
+				int c = children_objs.IndexOf(registered_sprites[i].childMesh);
+				registered_sprites[i].quadCounter = spritesCount[c];
+				spritesCount[c] += spritesCount2;
 				registered_sprites[i].spritesInTextCount++;
-				registered_sprites[i].childMesh.ResizeStreams(spritesCount2 * 4, spritesCount2 * 6);
 			}
 		} // end for i registered sprites		
+		for (int c = 0; c < children_objs.Count; c++) {
+			if (spritesCount[c] > 0) {
+				children_objs[c].ResizeStreams(spritesCount[c] * 4, spritesCount[c] * 6);
+			}
+		}
 
 	} // END CreateMeshInTextChildren
 
