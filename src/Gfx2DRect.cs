@@ -594,9 +594,9 @@ public class Gfx2DRect : Gfx2DElement
 		for (int i=0;i<nChildCount;i++)
 		{
 			Gfx2DRect r = _transform.GetChild(i).GetComponent<Gfx2DRect>();
-		    // Per its name, valid children are skipped and the rest are stacked; each one
+		    // Invalid children are skipped and the valid ones are stacked; each one
 		    // processed gets a cumulative depth, e.g. -0.1, -0.2, -0.3.
-		    if (IsChildValid(r))
+		    if (!IsChildValid(r))
 		        continue;
 
             childZOffset += childrenZOffset;
