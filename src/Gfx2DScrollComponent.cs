@@ -69,9 +69,9 @@ public class Gfx2DScrollComponent : Gfx2DInputReceiverBase {
 	
 	protected void UpdateLayoutHorizontal()
 	{
-		// Content narrower than the mask is pinned to the mask and cannot scroll.
+		// Content narrower than the mask is pinned to the mask's left edge and cannot scroll.
 		if (contentRect.size.x <= maskRect.size.x) {
-			contentRect.position = new Vector2(maskRect.position.x, contentRect.position.y);
+			contentRect.position = new Vector2(maskRect.position.x - maskRect.size.x * maskRect.pivot.x + contentRect.size.x * contentRect.pivot.x, contentRect.position.y);
 			horizontalOffset = 0;
 			return;
 		}
@@ -106,9 +106,9 @@ public class Gfx2DScrollComponent : Gfx2DInputReceiverBase {
 		if (contentRect.size.y <= maskRect.size.y) {
 			float t = maskRect.size.y - contentRect.size.y;
 			
-			// Short content gets a position built from the mask's y plus the gap; the content's
-			// pivot is not applied here.
-			contentRect.position = new Vector2(contentRect.position.x, maskRect.position.y + t);
+			// Short content gets a position built from the mask's bottom edge plus the gap, placed
+			// through the content's pivot.
+			contentRect.position = new Vector2(contentRect.position.x, maskRect.position.y - maskRect.size.y * maskRect.pivot.y + t + contentRect.size.y * contentRect.pivot.y);
 			verticalOffset = 0;
 			return;
 		}
@@ -136,6 +136,6 @@ public class Gfx2DScrollComponent : Gfx2DInputReceiverBase {
 		Vector2 tempPos = new Vector2(maskRect.position.x - maskRect.size.x * maskRect.pivot.x, maskRect.position.y - maskRect.size.y * maskRect.pivot.y);
 		tempPos.y += reflectedContentOffset;
 		
-		contentRect.position = new Vector2(tempPos.x + contentRect.size.x * contentRect.pivot.x, tempPos.y + contentRect.size.y * contentRect.pivot.y);
+		contentRect.position = new Vector2(contentRect.position.x, tempPos.y + contentRect.size.y * contentRect.pivot.y);
 	}
 }
