@@ -175,11 +175,12 @@ public class Gfx2DWindow : Gfx2DComponent
             rect.RefreshLayout();
             
             m_bIsOpen = true;
-            m_mainContent.OnOpenComplete();
+            if (m_bIsRestoring)
+                m_mainContent.OnOpenComplete();
         }
 
-        // On the non-push-back path with no restore pending, OnOpenComplete runs twice: once above
-        // and once below.
+        // On the non-push-back path OnOpenComplete runs once: above when restoring, below
+        // otherwise.
         m_bIsOpen = true;
         
         // After a restore the old main, now parked in the secondary slot, is hidden.
