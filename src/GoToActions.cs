@@ -273,15 +273,17 @@ public class GoToActions
 					}
 					else
 					{
-						// A target without an id ends the method without setting a timer or
-						// calling SubActionDone.
+						// A target without an id ends the step at once.
+						SubActionDone();
 						return;
 					}
 				}
 			}
+			SubActionDone();
 		}
 		else
 		{
+			SubActionDone();
 			return;
 		}
 	}
