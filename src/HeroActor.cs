@@ -94,8 +94,8 @@ public class HeroActor : Actor
         int                 xp              = inventory.GetAmount(CharacterManager.Instance.characterManagerAsset.heroesData.heroXpProduct);
         int                 heroLevelIdx    = GetLevelByExp(xp);
         // GetLevelByExp can return heroLevelData.Count when XP reaches the last threshold, so i
-        // can equal Count here and index past the table.
-        for (int i = 0; i <= heroLevelIdx; ++i)
+        // is also bounded by Count here.
+        for (int i = 0; i <= heroLevelIdx && i < heroLevelData.Count; ++i)
         {
             // Abilities are matched by the runtime type name of the wrapped object, not by
             // reference.
@@ -934,10 +934,10 @@ public class HeroActor : Actor
                     {
                         // Eases yaw toward the road-facing angle and switches to standard once
                         // within 10 degrees.
-                        transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, 
-                            new Vector3(transform.eulerAngles.x, GetOrientationAngle(heroOrientation), transform.eulerAngles.z), 2.0f * Time.deltaTime);
+                        transform.eulerAngles = new Vector3(transform.eulerAngles.x, 
+                            Mathf.LerpAngle(transform.eulerAngles.y, GetOrientationAngle(heroOrientation), 2.0f * Time.deltaTime), transform.eulerAngles.z);
 
-                        if (Mathf.Abs(transform.eulerAngles.y - GetOrientationAngle(heroOrientation)) < 10.0f)
+                        if (Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, GetOrientationAngle(heroOrientation))) < 10.0f)
                         {
                             mode = Mode.standard;
                             SetState(mainState);

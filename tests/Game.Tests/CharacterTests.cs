@@ -186,16 +186,18 @@ public class CharacterTests
 	// --- The rules heroes rest on ---
 
 	[Fact]
-	public void HeroOnATaskIsRestoredOnReloadWithHisTaskAndBuilding()
+	public void HeroAtHisTopLevelOnATaskIsRestoredOnReloadWithHisTaskAndBuilding()
 	{
 		using (var world = new ParkWorld())
 		{
 			string lodge = Characters.Lodge().name;
+			Characters.Ranger.inventory.Store(D.heroXp, 30, Inventory.StoreModeEnum.set); // his top level's xp
 			Characters.OpenTasks();
 			Characters.Press(Characters.Row("patrol").startButton);
 			double started = Characters.Ranger.busyTimeStamp;
 			world.Restart();
 			HeroActor ranger = Characters.Ranger;
+			Assert.Equal(30, ranger.inventory.GetAmount(D.heroXp));
 			Assert.True(CharacterManager.Instance.IsHeroUnlocked(D.ranger));
 			Assert.Equal(HeroActor.HeroStatusEnum.task, ranger.heroStatus);
 			Assert.Same(D.patrol, ranger.currentTask);
