@@ -59,7 +59,7 @@ public class Inventory
             if (genTime > 0 && amount < capacity)
             {
                 // Remaining seconds computed from amount, timestamp and genTime, clamped to zero.
-                int speedUpTime = Mathf.RoundToInt((float)(capacity - amount + genTime + timestamp - TimeManager.UtcTime));
+                int speedUpTime = Mathf.RoundToInt((float)((capacity - amount) * genTime + timestamp - TimeManager.UtcTime));
                 if (speedUpTime < 0)
                     speedUpTime = 0;
                 return speedUpTime;
