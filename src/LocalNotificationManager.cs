@@ -745,6 +745,10 @@ public class LocalNotificationManager : ManagerBase
         // Walks backwards so RemoveAt does not skip the next entry.
         for(int i = m_notificationsList.Count - 1; i >= 0; i --)
         {
+            if(m_notificationsList[i].pauseTime > 0)
+            {
+                continue;
+            }
             if(UtcTime() >= m_notificationsList[i].timeToShow - timeRemoveAlarmBeforeTrigger)
             {
                 if(m_notificationsList[i].isRepeating)
