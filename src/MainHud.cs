@@ -5,7 +5,7 @@ using DorlaBex.Utils;
 
 /// <summary>
 /// Main screen overlay. Most calls are forwarded to currentState, which the animator's
-/// MainHudStateBehavior sets on state enter and clears on exit.
+/// MainHudStateBehavior sets on state enter and clears on exit, unless a newer state has entered.
 /// </summary>
 public class MainHud : Gfx2DComponent
 {
@@ -615,22 +615,26 @@ public class MainHud : Gfx2DComponent
 }
 
 /// <summary>
-/// Animator behaviour that hands the current HUD state to MainHud on enter and clears it on exit.
+/// Animator behaviour that hands the current HUD state to MainHud on enter and clears it on exit,
+/// unless a newer state has entered.
 /// </summary>
 public class MainHudStateBehavior : StateMachineBehaviour
 {
 	public SubclassPropertyMainHudState mainHudState;
 	public DroneLogic	drone { get; set; }
+	// The state made on enter; OnExitState clears currentState only while it is still this one.
+	MainHudState		m_state;
 
 	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
 		drone = animator.GetComponent<DroneLogic>();
-		mainHudState.GetObject().OnEnterState();
+		m_state = mainHudState.GetObject();
+		m_state.OnEnterState();
 	}
 
 	override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
-		mainHudState.GetObject().OnExitState();
+		m_state.OnExitState();
 	}
 };
 
@@ -658,14 +662,16 @@ public class MainHudState
 
 	public void OnEnterState()
 	{
-		// If an exit runs after the next state's enter, the state is left null, so enter and exit
-		// order matters.
+		// An exit that runs after the next state's enter leaves that newer state in place.
 		mainHud.currentState = this;
 	}
 
 	public void OnExitState()
 	{
-		mainHud.currentState = null;
+		if (mainHud.currentState == this)
+		{
+			mainHud.currentState = null;
+		}
 	}
 };
 
