@@ -652,6 +652,12 @@ public class MinigameGalagaManager : MinigameManager
         {
             playerShip.gameObject.SetActive(false);
         }
+
+        if (boss)
+        {
+            Destroy(boss.transform.parent.gameObject);
+        }
+        boss = null;
         
         if (waveSpawning != null)
         {
