@@ -224,7 +224,8 @@ public class Mission
 
 		int heroPrc = 0;
 
-		heroPrc = (heroMaxPrc * heroPrc) / heroSize;
+		if (heroSize > 0)
+			heroPrc = (heroMaxPrc * heroPrc) / heroSize;
 
 		if (reqSize > 0)
 		{
