@@ -22,6 +22,8 @@ public class OkCancelWindowContent : NWPWindowContent
             SocialManager.Instance.onUserLoggedInOrOut.AddListener(RefreshButtons);
 
         inviteButton.SetInteractive(false);
+        if (SocialManager.Instance != null)
+            RefreshButtons();
     }
 
     public override void OnOpen()
