@@ -52,13 +52,27 @@ namespace PELDENOR.AssetBundles
 			{
 				// Name order gives the dependency pass a fixed starting order.
 				this.resources[i].assets.Sort((x, y) => String.Compare(x.name, y.name));
-				this.resources[i].assets.Sort((x, y) => 
-				{
-					// An asset that lists the other one in its dep sorts after it; pairs with no
-					// direct dependency compare equal.
-					return x.dep.FindIndex(z => z == y.name) >= 0 ? 1 : y.dep.FindIndex(z => z == x.name) >= 0 ? -1 : 0;
-				});
+				// An asset is placed after every asset of the category listed in its dep; otherwise
+				// the name order is kept.
+				List<AssetBundlesListElementAsset> ordered = OrderByDependencies(this.resources[i].assets);
+				this.resources[i].assets.Clear();
+				this.resources[i].assets.AddRange(ordered);
 			}
+		}
+
+		private static List<AssetBundlesListElementAsset> OrderByDependencies(List<AssetBundlesListElementAsset> assets)
+		{
+			List<AssetBundlesListElementAsset> pending = new List<AssetBundlesListElementAsset>(assets);
+			List<AssetBundlesListElementAsset> ordered = new List<AssetBundlesListElementAsset>();
+			while (pending.Count > 0)
+			{
+				int next = pending.FindIndex(a => !a.dep.Exists(d => pending.Exists(p => p != a && p.name == d)));
+				if (next < 0)
+					next = 0;
+				ordered.Add(pending[next]);
+				pending.RemoveAt(next);
+			}
+			return ordered;
 		}
 
 		public void UpdateAssetsHash(AssetBundlesUtils assetBundlesUtils)
