@@ -1243,6 +1243,8 @@ namespace PELDENOR.AssetBundles {
 			if (abRMS != null && abRMS.resources != null && abRMS.resources.Count > 0)
 			{
 				AssetBundlesListElement element = abRMS.FindListElement(groupType);
+				if ((element == null) || (element.assets == null))
+					return;
 				for (int i = 0; i < element.assets.Count; i++)
 				{
 					AssetBundlesListElementAsset elementAsset = element.assets[i];
