@@ -213,7 +213,8 @@ public class ProductionWindowContent : NWPWindowContent
 
 	public override void OnClose()
 	{
-		m_crtProdComp.SetRefreshDelegate(null);
+		if(m_crtProdComp != null)
+			m_crtProdComp.SetRefreshDelegate(null);
 	}
 
 	public override void OnOpenComplete()
