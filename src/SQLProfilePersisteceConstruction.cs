@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -36,7 +37,7 @@ public static class EventInsertHelper
 		 	" VALUES (" +
 			OpType + ", " +
 			"'" + SqlLiteralHelper.Escape(MapId) + "', " +
-			OpDate + ", " +
+			OpDate.ToString(CultureInfo.InvariantCulture) + ", " +
 			Param1 + " );";
 		// This row must be inserted before any Event* or Quests row, because those take their OpId
 		// from the highest OpId in Event.
@@ -194,7 +195,7 @@ public static class QuestsInsertHelper
 			QuestType + ", " +
 			OpType + ", " +
 			"'" + SqlLiteralHelper.Escape(MapId) + "', " +
-			EventEndTime + ", " +
+			EventEndTime.ToString(CultureInfo.InvariantCulture) + ", " +
 			((Params == null) ? ("NULL ") : ("'" + SqlLiteralHelper.Escape(Params) + "' ")) +
 			");" +
 			"\n";
