@@ -85,7 +85,7 @@ public class ServiceHud : BuildingHud
         {
             this.productAmounts = this.CurrentBuildingData.GetCompletionCost();
             this.productDifferences = StorageManager.Instance.GetNeededProducts(this.productAmounts);
-            this.alternateCost = StorageManager.Instance.GetAlternateCost(this.productDifferences);
+            this.alternateCost = StorageManager.Instance.GetAlternateCost(this.productAmounts);
         }
     }
 
@@ -109,14 +109,14 @@ public class ServiceHud : BuildingHud
 
     /// <summary>
     /// Besides testing, this recomputes productAmounts, productDifferences and alternateCost, and
-    /// always hides allCost and shows the checkmark, whatever it returns.
+    /// shows allCost when products are missing, otherwise the checkmark.
     /// </summary>
     public bool HasNeededProducts()
     {
         this.CalculateAlternateCost();
         bool result = this.productDifferences.Count <= 0;
-        this.allCost.gameObject.SetActive(false);
-        this.confirmCheckmark.gameObject.SetActive(true);
+        this.allCost.gameObject.SetActive(!result);
+        this.confirmCheckmark.gameObject.SetActive(result);
         return result;
     }
 

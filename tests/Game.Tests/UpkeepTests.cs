@@ -230,6 +230,9 @@ public class UpkeepTests
 			var hud = BuildingManager.Instance.currentHud as ServiceHud;
 			Assert.True(hud != null && hud.gameObject.activeSelf);
 			Assert.True(well.IsBuilding());
+			// A fruit is missing: buy-all shows its price, a gem, and no checkmark.
+			Assert.Equal("1", Ui.TextIn(hud.allCost.costValue, hud.ButtonBuyAll.Rect2D));
+			Assert.False(hud.confirmCheckmark.gameObject.activeSelf);
 			var row = (RequiredProductListItem)hud.requiredProductsList.itemList[0];
 			Assert.True(hud.requiredProductsList.Rect2D.GetScreenRect().Contains(row.buttonBuy.Rect2D.GetScreenRect().center), "the row is not in the list");
 			Clicks.On(row.buttonBuy.Rect2D);
