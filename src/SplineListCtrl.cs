@@ -197,9 +197,9 @@ public class SplineListCtrl : Gfx2DInputReceiverBase, IGfx2DRectListener
             {
                 if (circularList)
                 {
-                    // Circular lists wrap the data index, so an empty itemList here divides by
-                    // zero.
-                    holderList[holderList.Count - i - 1].item.SetItem(itemList[(i - 1 + startIndex) % itemList.Count]);
+                    // Circular lists wrap the data index; an empty itemList leaves the holder
+                    // empty.
+                    holderList[holderList.Count - i - 1].item.SetItem(itemList.Count > 0 ? itemList[(i - 1 + startIndex) % itemList.Count] : null);
                 }
                 else
                 {
@@ -484,7 +484,7 @@ public class SplineListCtrl : Gfx2DInputReceiverBase, IGfx2DRectListener
                 break;
             case Gfx2DInputTypeEnum.longPress:
                 int idxLongP = GetItem(canvasPosition);
-                longPressedItem = (idxLongP >= 0) ? holderList[idxLongP].item.data.itemIndex : -1;
+                longPressedItem = (idxLongP >= 0 && holderList[idxLongP].item.data != null) ? holderList[idxLongP].item.data.itemIndex : -1;
                 longPressEvent.Invoke();
                 bLongPress = true;
                 break;
