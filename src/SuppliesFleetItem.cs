@@ -150,8 +150,10 @@ public class SuppliesFleetItem : Gfx2DListItem
                 else
                 {
                     SetVehicleIcons(vehicle.vehicleAsset.visualAsset.spriteOnOrder);
+                    returnTimerLayer.SetActive(true);
                     // Seeded here so UpdateInOrder only redraws when the remaining seconds change.
                     lastTimeLeft = (int)((vehicle.startTime + SupplyManager.Instance.GetProductDuration(vehicle.productList)) - TimeManager.UtcTime);
+                    returnTimeText.SetText(Util.DurationToString(lastTimeLeft));
                 }
 			}
 			else
@@ -220,7 +222,9 @@ public class SuppliesFleetItem : Gfx2DListItem
 
 	void Update()
 	{
-        
+        // The return timer counts down while the vehicle is on its way.
+        if (returnTimerLayer.activeSelf)
+            UpdateInOrder();
     }
 
    

@@ -171,6 +171,14 @@ public class TransportTests
 			Assert.Equal(new[] { GameSetup.data.suppliedWood, GameSetup.data.suppliedFruit }, van.productList);
 			Assert.Equal(100 - 20 - 5 - 2, ParkWorld.Amount("coins")); // the slot, the van's run and a coin a product
 			Assert.Equal(5, SupplyManager.Instance.GetSpeedUpCost(1).amount); // five minutes left
+			// The van's slot shows the time left of its run, counting down.
+			var vanSlot = (SuppliesFleetItem)hud.fleetWidget.itemList[1];
+			string left = Ui.TextIn(vanSlot.returnTimeText, vanSlot.Rect2D);
+			Assert.Matches("^4m 5[0-9]s$", left);
+			System.Threading.Thread.Sleep(1100);
+			ParkWorld.Frames(1);
+			Assert.Matches("^4m [45][0-9]s$", Ui.TextIn(vanSlot.returnTimeText, vanSlot.Rect2D));
+			Assert.NotEqual(left, Ui.TextIn(vanSlot.returnTimeText, vanSlot.Rect2D));
 
 			Prod.Storage.ConsumeProduct(ParkWorld.Product("gems"), 8);
 			Ui.Click(hud, "SpeedUp");
