@@ -272,6 +272,8 @@ public class Text3D : MonoBehaviour
 
                     startIndex = i;
                     lastIndex = -1;
+                    width = 0;
+                    --i;
                 }
                 else
                 {
@@ -361,15 +363,18 @@ public class Text3D : MonoBehaviour
         var uv = new List<Vector2> ();
         var idx = new List<int> ();
 
-        // Fit mode copies the extent measured by the previous pass, since ProcessText only runs
-        // afterwards; a change of text takes a second rebuild to fit.
+        // Fit mode measures the text without size limits and then takes its extent as the
+        // virtual size.
         if (fitMode == PreferredSizeMode.fit)
         {
+            virtualSize.x = float.MaxValue;
+            virtualSize.y = float.MaxValue;
+            ProcessText ();
             virtualSize.x = m_textExtent.x;
             virtualSize.y = m_textExtent.y;
         }
-
-        ProcessText ();
+        else
+            ProcessText ();
         //for alignment
         var top = (m_textExtent.y - fontSize * m_fontAscent / (font.fontSize)) / virtualSize.y;
         var bottom = (1.0f - fontSize * m_fontAscent / font.fontSize / virtualSize.y);
@@ -441,6 +446,8 @@ public class Text3D : MonoBehaviour
     /// </summary>
     void UpdateTextColors ()
     {
+        if (m_mesh == null || m_positions == null)
+            return;
         var length = m_positions.Length;
 
         var gradientData1UV = new List<Vector4>();
