@@ -26,12 +26,12 @@ public class TextListItem: Gfx2DListItem
 
 		if(eventData.image != null)
 		{
+			image.gameObject.SetActive(true);
 			image.SetSprite(eventData.image);
 		}
 		else
 		{
-			// The image is hidden when there is none but is never reactivated here, so a reused
-			// row stays without an image.
+			// The image is hidden when there is none.
 			image.gameObject.SetActive(false);
 		}
 		
