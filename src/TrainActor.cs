@@ -246,7 +246,7 @@ public class TrainActor : WagonActor {
             //Barrier Event
             case RailRoadEventTypes.RoadBarrier:
                 if (currentLevelTownMap.m_townMapCells[eventPointProperties[eventID].iCell].expansionObject == null) {
-                    return;
+                    break;
                 }
                 // Barrier time grows with wagon count plus 3 and shrinks with speed and cell size.
                 currentLevelTownMap.m_townMapCells[eventPointProperties[eventID].iCell].expansionObject.GetComponent<BuildingComponent_RailRoad>().DoRoadBarrier(((wagons.Count + 3) / speed) / currentLevelTownMap.CellSize); //3 = start point offset
