@@ -274,6 +274,7 @@ public class TransportFlurry : TransportBase
                 paramDict.Add(decl.m_paramNameList[j], FormatParam(evt.m_params[j], decl.m_paramNameList[j]));
             }
         }
+        base.ProcessEvents ();
     }
 
     public void Init (string keyIos, string keyAndroid)
