@@ -205,7 +205,7 @@ public class TutorialItem : MonoBehaviour
     {
         // Retries every frame until registered, which covers items enabled before TutorialManager
         // was initialized.
-        if(!m_bRegistered && itemId.Value != DynamicEnum<TEnumTypeTutorialItemId>.DefaultValue)
+        if(SelfRegister && !m_bRegistered && itemId.Value != DynamicEnum<TEnumTypeTutorialItemId>.DefaultValue)
             RegisterItem(false);
     }
 
