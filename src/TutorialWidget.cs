@@ -298,6 +298,9 @@ public class TutorialWidget : Gfx2DComponent {
             tutorialPage.customContentData.customContent != null
         ) {
             // A fresh copy each page; OnEndStage destroys it, so each page holds at most one.
+            if (m_customContent != null) {
+                DestroyImmediate(m_customContent.gameObject);
+            }
             m_customContent = Instantiate(tutorialPage.customContentData.customContent);
             m_customContent.gameObject.SetActive(true);
             prefabHolder.gameObject.SetActive(true);
@@ -725,11 +728,11 @@ public class TutorialWidget : Gfx2DComponent {
         Gfx2DInputManager.CaptureInput(m_inputReceiver, this);
 
         TutorialAsset.TutorialPage tutorialPage = m_currentAsset.pageList[m_currentStage];
-        Gfx2DRect itemRect =
-            m_currentItem == null ? null : m_currentItem.GetComponent<Gfx2DRect>(); 
-
-        // Positions against the current item, not the page's anchor item as UpdateContent does.
-        tutorialHolder.position = ComputePosition(itemRect, tutorialPage);
+        // Positions against the page's anchor item, as UpdateContent does.
+        TutorialItem anchorItem = TutorialManager.Instance.GetItem(tutorialPage.anchorItemId.Value);
+        Gfx2DRect anchorRect2D =
+            (anchorItem == null) ? null : anchorItem.GetComponent<Gfx2DRect>();
+        tutorialHolder.position = ComputePosition(anchorRect2D, tutorialPage);
         tutorialHolder.UpdateFromElement();
         tutorialHolder.RefreshLayout();
         if (m_currentAsset.pageList[m_currentStage].inputType == TutorialAsset.InputType.selectBuilding) {
