@@ -40,6 +40,9 @@ public class UIProgressBar : Gfx2DComponent
     public float            maxSize = -1;
 
     Gfx2DMesh_Sprite  m_progressFillMesh;
+    // Range last drawn; NaN until the first draw, so the first SetValue always draws.
+    float             m_drawnMin = float.NaN;
+    float             m_drawnMax = float.NaN;
 
     void Start()
     {       
@@ -60,10 +63,12 @@ public class UIProgressBar : Gfx2DComponent
 
     public void SetValue(float val)
     {
-        // Changes under 0.001 are ignored, so setting the same value again does not refresh text
-        // or layout.
-        if (Mathf.Abs(val - value) < 0.001f)
+        // Changes under 0.001 are ignored while the range is the one last drawn, so setting the
+        // same value again does not refresh text or layout.
+        if (Mathf.Abs(val - value) < 0.001f && minValue == m_drawnMin && maxValue == m_drawnMax)
             return;
+        m_drawnMin = minValue;
+        m_drawnMax = maxValue;
         value = val;
 
         float   percent = 100;
