@@ -65,13 +65,13 @@ public class Gfx2DMeshTextModifier_StrokeColor_Gradient : Gfx2DMeshTextModifier_
 	}
 	
 	/// <summary>
-	/// Sets every key's alpha to the given value and keeps the key times. Arrays with one key or
-	/// fewer become null.
+	/// Sets every key's alpha to the given value and keeps the key times. Arrays with no keys
+	/// become null.
 	/// </summary>
 	public override void SetAlpha(float fAlpha)
 	{
 		GradientColorKey[] colorKeys = null;
-		if (_effectGradient.colorKeys.Length > 1) {
+		if (_effectGradient.colorKeys.Length > 0) {
 			colorKeys = new GradientColorKey[_effectGradient.colorKeys.Length];
 			for (int i = 0; i < _effectGradient.colorKeys.Length; i++) {
 				Color newColor = _effectGradient.colorKeys[i].color;
@@ -80,7 +80,7 @@ public class Gfx2DMeshTextModifier_StrokeColor_Gradient : Gfx2DMeshTextModifier_
 			}
 		}	
 		GradientAlphaKey[] alphaKeys = null;
-		if (_effectGradient.alphaKeys.Length > 1) {
+		if (_effectGradient.alphaKeys.Length > 0) {
 			alphaKeys = new GradientAlphaKey[_effectGradient.alphaKeys.Length];
 			for (int i = 0; i < _effectGradient.alphaKeys.Length; i++) {
 				alphaKeys[i] = new GradientAlphaKey(fAlpha, _effectGradient.alphaKeys[i].time);
