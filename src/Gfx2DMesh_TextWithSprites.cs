@@ -313,6 +313,7 @@ public class Gfx2DMesh_TextWithSprites : Gfx2DMesh_TextNoColor {
 						iLineStart = iChr;
 						iLastSpacing = -1;
 						nLineWidth = 0;                        
+						--iChr;
 					} else {
 						string newLine = line.Substring(iLineStart, iLastSpacing - iLineStart);
 						Vector3 extent = GetLineExtent(newLine, sprites, iLineStart);
@@ -361,6 +362,7 @@ public class Gfx2DMesh_TextWithSprites : Gfx2DMesh_TextNoColor {
 						iLineStart = iChr;
 						iLastSpacing = -1;
 						nLineWidth = 0;                        
+						--iChr;
 					}
 					else {
 						string newLine = line.Substring(iLineStart, iLastSpacing - iLineStart);
