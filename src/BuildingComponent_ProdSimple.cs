@@ -97,7 +97,8 @@ public class BuildingComponent_ProdSimple : BuildingComponent
 		// A suspended building saves an empty string, which LoadFromString reads as a single empty
 		// field.
 		if (!this.IsSuspended) {
-			strVal = startTime.ToString () + "," + elapsedTime + "," + isFirstCycle;
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.InvariantCulture;
+			strVal = startTime.ToString (culture) + "," + elapsedTime.ToString (culture) + "," + isFirstCycle;
 		}
 
 		return strVal;

@@ -35,7 +35,8 @@ public class BuildingComponent_Prop : BuildingComponent
 	public override string SaveToString ()
 	{
 		// Rotation is not saved, so it is lost when the game is reloaded.
-		return scaleFactor.x + "," + scaleFactor.y + "," + scaleFactor.z + "," + offset.x + "," + offset.y + "," + offset.z;
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.InvariantCulture;
+		return scaleFactor.x.ToString (culture) + "," + scaleFactor.y.ToString (culture) + "," + scaleFactor.z.ToString (culture) + "," + offset.x.ToString (culture) + "," + offset.y.ToString (culture) + "," + offset.z.ToString (culture);
 	}
 
 	public override void LoadFromString (string strVal)

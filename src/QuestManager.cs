@@ -1795,7 +1795,7 @@ public class QuestManager : MonoBehaviour
         sideQuestData.speedUpProduct = questManagerAsset.proceduralQuestsData.speedUpCost.product;
         // The OpId subquery takes the newest event, which is the discard event inserted just
         // before in the same script. Reordering these statements would link the wrong event.
-        sqlQuery += "UPDATE Quests SET OpType = " + (int)QuestStatus.cancelled + ", Params = '" + timestamp + "," + SqlEscape(sideQuestData.speedUpProduct.id) + "," + sideQuestData.speedUpAmount + "," + sideQuestData.takeawayIdx + "," + sideQuestData.visitormodelID + "', OpId = ( SELECT MAX(OpId) FROM Event ) WHERE QuestId = '" + SqlEscape(sideQuestData.questId) + "' ;\n";
+        sqlQuery += "UPDATE Quests SET OpType = " + (int)QuestStatus.cancelled + ", Params = '" + timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + SqlEscape(sideQuestData.speedUpProduct.id) + "," + sideQuestData.speedUpAmount + "," + sideQuestData.takeawayIdx + "," + sideQuestData.visitormodelID + "', OpId = ( SELECT MAX(OpId) FROM Event ) WHERE QuestId = '" + SqlEscape(sideQuestData.questId) + "' ;\n";
 		var database = new SqliteDatabase(Statistics.databaseFileName);
 		try
 		{
