@@ -267,7 +267,7 @@ public class DronesBuildingHelper : MonoBehaviour
             string componentName = (buildingRequest != null) ? buildingRequest.componentType : null;
             foreach (BuildingComponent_DroneAction action in removedBuilding.GetComponents<BuildingComponent_DroneAction>())
             {
-                if (buildingRequest != null && action.GetComponentName() == componentName)
+                if (action.GetComponentName() == componentName)
                 {
                     action.OnCancelAction();
                     if (BuildingManager.Instance.droneBuilding.droneBuildingEvent_onDroneReleased != null)
