@@ -81,6 +81,8 @@ public class BuildingComponent_Workshop : BuildingComponent
                 orders = new List<OrderData>();
             // Rebuilds slotsBought from scratch next to the existing orders, so both lists end
             // with one entry per unlockOrderLevel entry and share indices.
+            while (slotsBought.Count < orders.Count)
+                slotsBought.Add(SlotDefaultUnlocked(slotsBought.Count));
             while (orders.Count != workshopAsset.unlockOrderLevel.Count)
             {
                 // Slots whose unlock cost is empty count as bought from the start; slots with a
@@ -459,9 +461,9 @@ public class BuildingComponent_Workshop : BuildingComponent
         if (productsAvailable.Count == 0)
         {
             Debug.LogError("No Products Available at level : " + level);
-            // A null order is returned here and stored in the orders list by every caller, so code
-            // that walks orders must tolerate a null entry once this happens.
-            return null;
+            // The slot stays Locked, and RefreshOrders gives it an order at a later level-up.
+            order.status = BuildingComponentAsset_Workshop.OrderStatus.Locked;
+            return order;
         }
 
         // generate the "recipe" of required products with their amounts

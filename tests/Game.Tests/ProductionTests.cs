@@ -299,6 +299,12 @@ public class ProductionTests
 			Assert.Equal(BuildingComponentAsset_Workshop.OrderStatus.Unlocked, workshop.orders[0].status);
 			Assert.Equal(5, workshop.orders[0].productsRequired[0].amount);
 			Assert.Equal(1, ParkWorld.Amount("pie"));
+			// Its save, loaded where the workshop has a second open slot, keeps its order and gets one for the new slot.
+			workshop.workshopAsset.unlockOrderLevel.Add(new BuildingComponent_Workshop.OrderUnlockData { unlockLevel = 0, cost = new Cost() });
+			workshop.LoadFromString(workshop.SaveToString());
+			workshop.AfterLoad();
+			Assert.Equal(new[] { 5, 5 }, workshop.orders.Select(o => o.productsRequired[0].amount));
+			Assert.Equal(new[] { true, true }, workshop.slotsBought);
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 	}
