@@ -81,6 +81,9 @@ namespace Host
 			row.characterIcon = Sprite(Rect<Gfx2DRect>("Icon", row.transform).gameObject);
 			row.bkgImg = Sprite(Rect<Gfx2DRect>("Background", row.transform).gameObject);
 			row.levelText = Text("Level", row.transform);
+			row.lockIcon = Sprite(Rect<Gfx2DRect>("Status", row.transform).gameObject);
+			row.busySprite = GameData.OwnIcon("busy");
+			row.doneSprite = GameData.OwnIcon("done");
 		}
 
 		/// <summary>The heroes' roster: a hero's row per hero, stacked down the list.</summary>

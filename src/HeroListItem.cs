@@ -105,15 +105,13 @@ public class HeroListItem : Gfx2DListItem
                     case HeroActor.HeroStatusEnum.mission:
                     case HeroActor.HeroStatusEnum.task:
                     {
-                        // The busy sprite is shown when IsTaskDone is true and the done sprite
-                        // when it is false, the reverse of what the names suggest.
                         if (hero.IsTaskDone())
                         {
-                            lockIcon.SetSprite(busySprite);
+                            lockIcon.SetSprite(doneSprite);
                         }
                         else
                         {
-                            lockIcon.SetSprite(doneSprite);
+                            lockIcon.SetSprite(busySprite);
                         }
                         break;
                     }

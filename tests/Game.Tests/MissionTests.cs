@@ -98,6 +98,24 @@ public class MissionTests
 			Missions.Press(w.startButton);
 			Assert.Equal(MissionStatusEnum.available, Missions.Selected(w).status);
 			Assert.Equal(coins, ParkWorld.Amount("coins"));
+
+			// The ranger on his patrol: his row shows him busy, and done once its time has passed.
+			Ui.Click(Ui.Window.mainPanel.panelContentWithFrameRect, "Close");
+			Characters.OpenTasks();
+			Characters.Press(Characters.Row("patrol").startButton);
+			System.Func<string> status = () =>
+			{
+				Ui.Click(Ui.Window.mainPanel.panelContentWithFrameRect, "Close");
+				Ui.Tap(BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == GameSetup.data.missionsHall));
+				ParkWorld.Frames(30);
+				Assert.True(Ui.Press(GameData.MissionsItemId));
+				ParkWorld.Frames(30);
+				Gfx2DMesh_Sprite badge = ((HeroListItem)w.heroesListCtrl.itemList[0]).lockIcon;
+				return badge.gameObject.activeInHierarchy ? badge.GetSprite().name : null;
+			};
+			Assert.Equal("busy", status());
+			Characters.Ranger.busyTimeStamp -= GameSetup.data.patrol.duration + 0.1;
+			Assert.Equal("done", status());
 			Assert.Equal(0, ParkWorld.ExceptionsLogged);
 		}
 		}
