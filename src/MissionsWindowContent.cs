@@ -367,9 +367,10 @@ public class MissionsWindowContent : NWPWindowContent
         // Update Mission Heroes that are unavailable
         foreach(Gfx2DListItem currItem in missionListCtrl.itemList)
         {
-            // Other missions' teams are emptied because their heroes may now be busy on this one.
+            // Teams of the other missions not yet started are emptied, because their heroes may now
+            // be busy on this one; started and returned missions keep their teams.
             Mission currMission = (currItem.data as MissionListItemData).mission;
-            if (!ReferenceEquals(mission, currMission))
+            if (!ReferenceEquals(mission, currMission) && currMission.status == MissionStatusEnum.available)
             {
                 for (int i = 0, c = currMission.heroArr.Length; i < c; ++i)
                 {
