@@ -659,9 +659,8 @@ public class Gfx2DInputManager : MonoBehaviour
 					// deliver message to the very same receiver which handled the down event of the finger first
 					// otherwise, when sliding a finger from one object to another, the previous 
 					// object wont get an up event, but only the current one..					
-					Gfx2DInputReceiverBase receiver = DispatchEvent(Gfx2DInputTypeEnum.up, m_inputChannels[i]);					
-					// An up that hit no receiver goes to the one that took the down, so the finger
-					// still releases after sliding off it.
+					Gfx2DInputReceiverBase receiver = DispatchEvent(Gfx2DInputTypeEnum.up, m_inputChannels[i], m_inputChannels[i].receiverUsedForDownEvent);					
+					// With no receiver for the down, the up goes to the receiver under the finger.
 					if(receiver == null && m_inputChannels[i].receiverUsedForDownEvent != null)
 					{
 						receiver = m_inputChannels[i].receiverUsedForDownEvent;
