@@ -174,10 +174,8 @@ public class Gfx2DLayoutGroupVertical : Gfx2DLayoutGroup
             else
             {
                 flexHeight = parentVirtualHeight - loosingHeight;
+                parent.ForeachChild (UpdateFlexSizeDelegate);
             }
-            // Runs even after shrinking. flexHeight is 0 then, so flex children are reset to their
-            // minimum height after scaling.
-            parent.ForeachChild (UpdateFlexSizeDelegate);
         }
     }
 
