@@ -59,8 +59,8 @@ public class RequiredProductListItem: Gfx2DListItem
 
 		if(!bHasEnough)
 		{
-			// The alternate cost is computed only when stock is short, and it prices the whole
-			// required amount.
+			// The alternate cost is computed only when stock is short, and it prices the part
+			// missing.
 			requiredAmount = StorageManager.Instance.GetAlternateCost(new List<ProductAmount>(){RequiredProduct.productAmount});
 			buttonCost.Init(requiredAmount);
 		}	
@@ -81,9 +81,8 @@ public class RequiredProductListItem: Gfx2DListItem
 	}
 	
 	/// <summary>
-	/// Buys only the shortfall, for example requiring 10 with 4 held stores 6, while alternateCost
-	/// is computed on the full required amount. The products are stored only after DeductCost
-	/// succeeds.
+	/// Buys only the shortfall, for example requiring 10 with 4 held stores 6, and alternateCost
+	/// prices those 6. The products are stored only after DeductCost succeeds.
 	/// </summary>
 	void OnBuyYes()
 	{
