@@ -39,8 +39,8 @@ public class BuildingComponent_CustomStorage : BuildingComponent
 			if (storedProduct != null)
 			{
 				var newAmount = productToStore.amount + storedProduct.amount;
-				// we have too much
-				if (newAmount > limit.amount)
+				// we have too much; a product with no limit is kept whole, as on its first arrival
+				if (limit != null && newAmount > limit.amount)
 				{
 					storedProduct.amount = limit.amount;
 				}
