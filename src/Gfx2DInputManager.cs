@@ -661,11 +661,6 @@ public class Gfx2DInputManager : MonoBehaviour
 					// object wont get an up event, but only the current one..					
 					Gfx2DInputReceiverBase receiver = DispatchEvent(Gfx2DInputTypeEnum.up, m_inputChannels[i], m_inputChannels[i].receiverUsedForDownEvent);					
 					// With no receiver for the down, the up goes to the receiver under the finger.
-					if(receiver == null && m_inputChannels[i].receiverUsedForDownEvent != null)
-					{
-						receiver = m_inputChannels[i].receiverUsedForDownEvent;
-						DispatchEvent(Gfx2DInputTypeEnum.up, m_inputChannels[i],receiver);
-					}							
 					// Every release is followed by exactly one of endDrag or click, sent to the
 					// same receiver the up reached.
 					if(m_inputChannels[i].hasMoved)
