@@ -12,7 +12,12 @@ static class Missions
 	public static MissionsWindowContent Open()
 	{
 		Characters.Lodge();
-		BuildingInstance hall = ParkWorld.Place(D.missionsHall, 1, 1);
+		return Reopen(ParkWorld.Place(D.missionsHall, 1, 1));
+	}
+
+	/// <summary>The hall tapped and its missions button pressed.</summary>
+	public static MissionsWindowContent Reopen(BuildingInstance hall)
+	{
 		Ui.Tap(hall);
 		ParkWorld.Frames(30);
 		Assert.True(Ui.Press(GameData.MissionsItemId));
@@ -106,10 +111,7 @@ public class MissionTests
 			System.Func<string> status = () =>
 			{
 				Ui.Click(Ui.Window.mainPanel.panelContentWithFrameRect, "Close");
-				Ui.Tap(BuildingManager.Instance.buildingList.Last(b => b.buildingAsset == GameSetup.data.missionsHall));
-				ParkWorld.Frames(30);
-				Assert.True(Ui.Press(GameData.MissionsItemId));
-				ParkWorld.Frames(30);
+				w = Missions.Reopen(Prod.Building("hall"));
 				Gfx2DMesh_Sprite badge = ((HeroListItem)w.heroesListCtrl.itemList[0]).lockIcon;
 				return badge.gameObject.activeInHierarchy ? badge.GetSprite().name : null;
 			};
